@@ -1,0 +1,22 @@
+using Branevia.HorizonChase.UINavigation.Context;
+using Branevia.HorizonChase.UINavigation.UIEvent;
+using Branevia.HorizonChase.UINavigation.Event;
+using UnityEngine;
+
+namespace Branevia.HorizonChase.UINavigation.UIAction
+{
+    /// <summary>
+    /// Steps the car selection forward through the view's right-arrow handler. m_carSelView must be
+    /// assigned in the inspector.
+    /// </summary>
+    public class UINavCarSelNextAction : UINavAction
+    {
+        [SerializeField]
+        private CarSelectionView m_carSelView;
+
+        protected override void DoExecute( UINavContext p_currentContext )
+        {
+            m_carSelView.TriggerArrowRight();
+        }
+    }
+}

@@ -1,0 +1,29 @@
+namespace Branevia.Logging
+{
+	internal class UnityLogger : BaseLogger
+	{
+		public UnityLogger(string p_prefix)
+			: base(p_prefix)
+		{
+		}
+
+		/// <summary>
+		/// LogType values other than INFO, WARNING and ERROR are dropped without output.
+		/// </summary>
+		protected override void LogString(LogType p_type, string p_message)
+		{
+			switch (p_type)
+			{
+				case LogType.INFO:
+					HDebug.Log((object)p_message);
+					break;
+				case LogType.WARNING:
+					HDebug.LogWarning((object)p_message);
+					break;
+				case LogType.ERROR:
+					HDebug.LogError((object)p_message);
+					break;
+			}
+		}
+	}
+}

@@ -1,0 +1,38 @@
+using Branevia.HorizonChase.UINavigation.Context;
+using UnityEngine;
+
+public class RRScene : MonoBehaviour
+{
+    /// <summary>
+    /// There is no duplicate guard: the most recently awakened instance wins.
+    /// </summary>
+    public static RRScene Instance
+    {
+        get; private set;
+    }
+
+    public UINavContextManager UIContextManager
+    {
+        get;
+        private set;
+    }
+
+    private void Awake()
+    {
+        Instance = this;
+
+        Initialize();
+    }
+
+    private void OnDestroy()
+    {
+        // Any instance being destroyed clears the reference, even one that is not the current
+        // Instance.
+        Instance = null;
+    }
+
+    private void Initialize()
+    {
+        UIContextManager = ComponentFactory<UINavContextManager>.Get(transform);
+    }
+}
