@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using HadesCommon;
 using LitJson;
 
 /// <summary>   单例类，管理从服务器获取的各种活动配置/數據，和活动相关的一些逻辑判定   **/
@@ -179,7 +178,7 @@ public class ActivityManager
         return operatorType;
     }
 
-	public void SendGetActivityList(HDelegateReference succeed, HDelegateReference fail)
+	public void SendGetActivityList(HDelegateReference succeed = null, HDelegateReference fail = null)
 	{
 		CmdUp cmd = new CmdUp(true);
 		cmd.Add("version", HVersionManager.Instance.GetLocalBaseVersion());
@@ -258,7 +257,7 @@ public class ActivityManager
 		});
 	}
     
-    public void SendGetChannelSwitchList(HDelegateReference succeed, Action fail = null)
+    public void SendGetChannelSwitchList(HDelegateReference succeed = null, Action fail = null)
     {
         CmdUp cmd = new CmdUp(true);
         cmd.Add("version", HVersionManager.Instance.GetLocalBaseVersion());
@@ -460,7 +459,7 @@ public class ActivityManager
 			m_activityList.Remove(data5);	
 		}
 		// 复活礼包
-		ActivityData data6 = GetActivityData((int)ActivityID.ReliveCar);
+		ActivityData data6 = GetActivityData((int)ActivityID.RelivePackage);
 		if(data6 != null && UserProfilePersistence.Instance.UserProfile.relive_package > 0)
 		{
 			m_activityList.Remove(data6);	
@@ -694,7 +693,7 @@ public class ActivityManager
 
 	public int GetChargeRebateCount(int commodityID)
 	{
-		ActivityData activity = GetActivityData((int)ActivityID.RMBTurn);
+		ActivityData activity = GetActivityData((int)ActivityID.ChargeRebate);
 		
 		if(activity != null && activity.data != null)
 		{
@@ -714,7 +713,7 @@ public class ActivityManager
 
 	public ActivityDetailData GetRallyDoubleInfo(int rallyID)
 	{
-		ActivityData activity = GetActivityData((int)ActivityID.DoubleRally);
+		ActivityData activity = GetActivityData((int)ActivityID.RallyDouble);
 		
 		if(activity != null && activity.data != null)
 		{
@@ -804,7 +803,7 @@ public class ActivityManager
         if (ActivityManager.instance.IsSwitchOpen(ChannelSwitchType.Turntable))
         {
 
-            ActivityData tmpTurnTableData = ActivityManager.instance.GetActivityData((int)ActivityID.FortuneTurntable);
+            ActivityData tmpTurnTableData = ActivityManager.instance.GetActivityData((int)ActivityID.TurnTable);
             if (tmpTurnTableData == null)
             {
                 // A missing turntable activity while its switch is open counts as a red point.
@@ -2166,7 +2165,7 @@ public class ActivityManager
             // 金币礼包 钻石礼包 复活礼包
             if(ActivityManager.instance.m_activityList[i].templateId == (int)ActivityID.CoinPackage ||
                ActivityManager.instance.m_activityList[i].templateId == (int)ActivityID.DiamondPackage ||
-               ActivityManager.instance.m_activityList[i].templateId == (int)ActivityID.ReliveCar ||
+               ActivityManager.instance.m_activityList[i].templateId == (int)ActivityID.RelivePackage ||
                ActivityManager.instance.m_activityList[i].templateId == (int)ActivityID.DayCoinPackage)
             {
                 if (ActivityManager.instance.m_activityList[i] != null && 

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Tween;
 using Branevia.HorizonChase;
 using Branevia.DoctorAudio;
-using TRUI;
 
 /// <summary>
 /// Dialog that tops up stamina. The choice is stored on click and acted on only after the closing

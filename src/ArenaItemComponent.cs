@@ -3,7 +3,6 @@ using com.branevia.retroracers.model.item.game.race;
 using UnityEngine;
 using com.branevia.retroracers.model.item;
 using UnityEngine.UI;
-using com.branevia.retroracers.services.GameItem;
 using UnityEngine.EventSystems;
 using Random = UnityEngine.Random;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TRUI;
-using I2.Loc;
 using Branevia.HorizonChase;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Branevia.HorizonChase.UINavigation.Context;
-using HedgehogTeam.EasyTouch;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

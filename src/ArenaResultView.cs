@@ -673,7 +673,7 @@ public class ArenaResultView : MonoBehaviour
         // enemy-car package button.
         if(!m_myWin)
         {
-            if(ActivityManager.instance.TrialCar_step_arena == TrialCarStep.NoNeed)
+            if(ActivityManager.instance.TrialCar_step_arena == TrialCarStep.NotTrigger)
             {
                 ActivityManager.instance.TrialCar_step_arena = TrialCarStep.NeedTrail;
             }
@@ -712,7 +712,7 @@ public class ArenaResultView : MonoBehaviour
     /// </summary>
     void CheckNeedTrailCar()
     {
-        if(ActivityManager.instance.TrialCar_step_arena == TrialCarStep.NoNeed
+        if(ActivityManager.instance.TrialCar_step_arena == TrialCarStep.NotTrigger
         || ActivityManager.instance.TrialCar_step_arena == TrialCarStep.NeedTrail)
         {
             int carId = ActivityManager.instance.GetTrialCar(TrialCarPlace.Arena);

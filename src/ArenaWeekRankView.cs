@@ -334,7 +334,7 @@ public class ArenaWeekRankView : MonoBehaviour {
             }
             else
             {
-                ModalManager.AddModal( TextLocalization.Localize( "tips" ), TextLocalization.Localize( "need_net" ), null, (int)ModalManager.ButtonType.One, null );
+                ModalManager.AddModal( TextLocalization.Localize( "tips" ), TextLocalization.Localize( "need_net" ), null, ModalManager.NormalPriority, null );
             }
         });
         Branevia.DoctorAudio.DoctorAudio.Play("sfx_ui_entermenu", false);

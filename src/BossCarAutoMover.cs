@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Cute;
-using Branevia.Ads;
-using fastJSON;
 using Branevia.DoctorAudio;
 
 /// <summary>

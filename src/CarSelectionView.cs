@@ -1,17 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using MH.ItemContainer;
-using MH.ItemContainer.Item;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using com.branevia.event_processing;
 using com.branevia.platform;
-using com.branevia.retroracers.model.data;
 using com.branevia.retroracers.model.item.game.city;
 using Branevia.HorizonChase.UINavigation.Context;
 using System.Text;
-using com.branevia.platform.manager;
 using Branevia.DoctorAudio;
 
 public class CarSelectionView : MonoBehaviour

@@ -160,7 +160,7 @@ public class CommodityManager {
     public System.Collections.Generic.List<CommodityConfig> GetRaceShopItemCommoditys() {
         System.Collections.Generic.List<CommodityConfig> tempList = new System.Collections.Generic.List<CommodityConfig>();
         for (int i = 0; i < m_configs.Length; i++) {
-            if (m_configs[i].Place == 91 && m_configs[i].Type == (int)CommodityType.RaceShopItem &&
+            if (m_configs[i].Place == 91 && m_configs[i].Type == (int)CommodityType.Item &&
                 CheckCommodityPlatform(m_configs[i].Platform)) {
                 tempList.Add(m_configs[i]);
             }
@@ -501,7 +501,7 @@ public class CommodityManager {
                         OnPayCallback(data, commodity, isShowPanel, isSave, callback, commodityCount, methodId);
                     }), commodity.CommodityID.ToString(), payType);
                     break;
-                case ChannelPayType.LedouPay:
+                case ChannelPayType.PrironorPay:
                     ChannelPayConfig channelPayConfig = GetAvailableChannelPayConfig((int)commodity.CommodityID);
                     ChannelPayConfig_Method method = channelPayConfig.GetMethodByMethodId(methodId);
                     HSDKManager.LedouPay(new BFCallback((data) => {
@@ -678,7 +678,7 @@ public class CommodityManager {
 
     }
 
-    public FreeGiftResource CommodityToFreeGiftResource(CommodityConfig commodity, int count) {
+    public FreeGiftResource CommodityToFreeGiftResource(CommodityConfig commodity, int count = 1) {
         FreeGiftResource gift = new FreeGiftResource();
         CommodityType type = (CommodityType)commodity.Type;
         switch (type) {
@@ -946,8 +946,8 @@ public class CommodityManager {
     public string GetIconByChannelPayMethod(int method, bool isShop) {
         string icon = string.Empty;
         switch (method) {
-            case (int)ChannelPayMethodType.Wechat:
-            case (int)ChannelPayMethodType.Wechat_BaiCheng:
+            case (int)ChannelPayMethodType.ChannelPay_Wc:
+            case (int)ChannelPayMethodType.PrironorPay_Wc:
                 if (isShop) {
                     icon = "ICON_WECHAT";
                 }
@@ -955,9 +955,9 @@ public class CommodityManager {
                     icon = "ICON_PAY_WECHAT";
                 }
                 break;
-            case (int)ChannelPayMethodType.Alipay:
-            case (int)ChannelPayMethodType.Alipay_YiBao:
-            case (int)ChannelPayMethodType.Alipay_YiBao_Second:
+            case (int)ChannelPayMethodType.ChannelPay_Epay:
+            case (int)ChannelPayMethodType.PrironorPay_Epay1:
+            case (int)ChannelPayMethodType.PrironorPay_Epay2:
                 if (isShop) {
                     icon = "ICON_STORE_ALIPAY";
                 }
@@ -965,7 +965,7 @@ public class CommodityManager {
                     icon = "ICON_PAY_ALIPAY";
                 }
                 break;
-            case (int)ChannelPayMethodType.Message:
+            case (int)ChannelPayMethodType.ShortTermLoan:
                 if (isShop) {
                     icon = "ICON_STORE_MESSAGE";
                 }
@@ -973,7 +973,7 @@ public class CommodityManager {
                     icon = "ICON_PAY_MESSAGE";
                 }
                 break;
-            case (int)ChannelPayMethodType.None:
+            case (int)ChannelPayMethodType.ChannelPay_10000:
             default:
                 if (isShop) {
                     icon = "ICON_STORE_OTHERS";
@@ -1018,26 +1018,26 @@ public class CommodityManager {
     public ChannelPayType GetChannelPayTypeByMethod(int p_methodType) {
         ChannelPayType type = ChannelPayType.ShortTermLoan;
         switch (p_methodType) {
-            case (int)ChannelPayMethodType.Message:
+            case (int)ChannelPayMethodType.ShortTermLoan:
                 type = ChannelPayType.ShortTermLoan;
                 break;
-            case (int)ChannelPayMethodType.Wechat:
+            case (int)ChannelPayMethodType.ChannelPay_Wc:
                 type = ChannelPayType.ChannelPay;
                 break;
-            case (int)ChannelPayMethodType.Alipay:
+            case (int)ChannelPayMethodType.ChannelPay_Epay:
                 type = ChannelPayType.ChannelPay;
                 break;
-            case (int)ChannelPayMethodType.None:
+            case (int)ChannelPayMethodType.ChannelPay_10000:
                 type = ChannelPayType.ChannelPay;
                 break;
-            case (int)ChannelPayMethodType.Wechat_BaiCheng:
-                type = ChannelPayType.LedouPay;
+            case (int)ChannelPayMethodType.PrironorPay_Wc:
+                type = ChannelPayType.PrironorPay;
                 break;
-            case (int)ChannelPayMethodType.Alipay_YiBao:
-                type = ChannelPayType.LedouPay;
+            case (int)ChannelPayMethodType.PrironorPay_Epay1:
+                type = ChannelPayType.PrironorPay;
                 break;
-            case (int)ChannelPayMethodType.Alipay_YiBao_Second:
-                type = ChannelPayType.LedouPay;
+            case (int)ChannelPayMethodType.PrironorPay_Epay2:
+                type = ChannelPayType.PrironorPay;
                 break;
             default:
                 type = ChannelPayType.ChannelPay;

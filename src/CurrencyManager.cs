@@ -316,7 +316,7 @@ public class CurrencyManager
     /// <summary>
     /// 尝试消耗体力
     /// </summary>
-	public bool ContuseStrength(Action callback)
+	public bool ContuseStrength(Action callback = null)
 	{
 		// Earned refill is banked first, so the check sees current stamina.
 		VerifyStrength();
@@ -417,7 +417,7 @@ public class CurrencyManager
     /// <summary>
     /// 金币不够
     /// </summary>
-    public void NotEnoughCoin(int number, Action<bool> callback, bool isShowTips = true)
+    public void NotEnoughCoin(int number, Action<bool> callback = null, bool isShowTips = true)
     {
         // Read before the package panel opens, so the choice below reflects availability before
         // this attempt.
@@ -467,7 +467,7 @@ public class CurrencyManager
     /// <summary>
     /// 钻石不够
     /// </summary>
-    public void NotEnoughDiamond(double number, Action<bool> callback, bool isShowTips = true)
+    public void NotEnoughDiamond(double number, Action<bool> callback = null, bool isShowTips = true)
     {
         bool hasShow = ActivityManager.instance.CheckNotEnoughDiamondPackageEnable();
         ActivityManager.instance.ShowNotEnoughPackage(CommodityPayType.Diamond, (bool buySuccess) => {

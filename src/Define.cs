@@ -29,6 +29,8 @@ public enum ActivityID
     FuryPackage = 17,
     WorthPackage = 18,
     UserLayerPackage = 19,
+    DayCoinPackage = 20,
+    GameRedeemCode = 21,
 
     ThirdPayPackage = 25,
     CheatPackage = 26,
@@ -591,6 +593,7 @@ public enum Channel
     tencent_jp = 3,    //Tencent
     meizu   = 4,    // 魅族
     jinli   = 5,     // 金立
+    debug   = 6,
 };
 
 public enum ChannelSwitchType

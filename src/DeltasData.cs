@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using JsonFx.Json;
-using HDebug;
 
 [Serializable   ]
 public class VersionAndValue

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Cute;
 
 
 public class DropedBoxAttractedMover : MonoBehaviour

@@ -60,7 +60,7 @@ public class EndlessManager {
              });
     }
 
-    public void SendGetRankList(int minRank, int maxRank, System.Action<EndlessRankData[]> success, System.Action fail)
+    public void SendGetRankList(int minRank, int maxRank, System.Action<EndlessRankData[]> success, System.Action fail = null)
     {
         CmdUp cmdUp = new CmdUp();
         cmdUp.Add("minRank", minRank);

@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using Hamster.Utils;
-using Hamster.Debugging;
-using Hamster.Internationalization;
-using Hamster.Gameplay.RhythmPoint;
 
 /// <summary>
 /// View for a computer-driven rival car: loads its model, places it along the track from an offset

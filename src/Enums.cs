@@ -1,4 +1,3 @@
-using Math2D;
 using UnityEngine;
 
 

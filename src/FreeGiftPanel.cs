@@ -38,7 +38,7 @@ public class FreeGiftPanel : ActivityPanelBase
 					m_giftImage.texture = texture;
 					m_giftImage.SetNativeSize();
 				}
-			}, HClientManager.URL_ACTIVITY_Picture + m_freeGiftData.icon, "Images", needBlurCache: false, managerMemory: true);
+			}, HClientManager.URL_ACTIVITY_Picture + m_freeGiftData.icon, "Images", cacheEnable: false, writeEnable: true);
 		}
 		m_drawBtn.gameObject.SetActive(m_activityInfo.status == 1);
 		m_hasDrawBtn.gameObject.SetActive(m_activityInfo.status == 3);

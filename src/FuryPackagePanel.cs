@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Metadata;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -560,7 +560,7 @@ public class HAccountManager
         });
     }
 
-    public void PostUserData(Action<bool> callback)
+    public void PostUserData(Action<bool> callback = null)
     {
         CmdUp up = new CmdUp();
         up.Add("userId", UserId);
@@ -637,7 +637,7 @@ public class HAccountManager
         MailManager.Instance.RaiseMailCountChange();
     }
 
-    public void CheckSubscription(Action onComplete)
+    public void CheckSubscription(Action onComplete = null)
     {
         if (UserProfilePersistence.Instance.UserProfile == null)
         {

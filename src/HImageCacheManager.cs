@@ -1,4 +1,3 @@
-using com.branevia.platform.item.user;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,7 +1,4 @@
-using Core.Src;
-using Core.Src.Net.Protocol;
 using GamePacketData;
-using HWeb.Net;
 using Protocols;
 using System;
 using System.Collections.Generic;

@@ -386,7 +386,7 @@ public class HSDKManager
     /// <summary>
     /// 记录玩家增减道具流水
     /// </summary>
-    public static void DlogItemFlow(int iGoodsType, int iGoodsId, int afterCount, int count, int reason, int subReason, int isAdd, string extStr1)
+    public static void DlogItemFlow(int iGoodsType, int iGoodsId, int afterCount, int count, int reason, int subReason, int isAdd, string extStr1 = "")
     {
         sdk.DlogItemFlow(iGoodsType, iGoodsId, afterCount, count, reason, subReason, isAdd, extStr1);
     }
@@ -407,7 +407,7 @@ public class HSDKManager
     /// <summary>
     /// 记录自定义事件
     /// </summary>
-    public static void DlogCustomEventFlow(string eventId, string eventParam, string eventParamValue, string extStr1 = "")
+    public static void DlogCustomEventFlow(string eventId, string eventParam = "", string eventParamValue = "", string extStr1 = "")
     {
         // A null or empty event ID is dropped here and never reaches the logger.
         if (string.IsNullOrEmpty(eventId))

@@ -124,7 +124,7 @@ public class HSDK_Android_SNS {
                 ModalManager.AddModal(TextLocalization.Localize("user_profile_conflict_title"), TextLocalization.Localize("sns_login_status_expired"), () => {
                         shouldReloginUserID = HAccountManager.Instance.UserId;
                         LoadingManager.LoadScene(EProjectScene.Title);
-                    }, ModalManager.BUTTON_TYPE.OK);
+                    });
                     break;
                 // Remembers which link was cancelled, 101 or 102, so that CheckPay can ask for the
                 // login again.

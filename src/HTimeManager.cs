@@ -11,6 +11,7 @@ public class HTimeManager : MonoBehaviour {
     private const int BOOT_TIME_TOLERANCE_SECOND = 180;
     private const int ELAPSED_REALTIME_TOLERANCE_SECOND = 3600;
     private const int SERVER_TIME_TOERANCE_SECOND = 60;
+    public const long ONE_DAY = 86400;
     //获取本地时间和服务器时间的差值
     private long _serverSynTimestamp;
 

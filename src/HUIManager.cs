@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GameEventType;
 /// <summary>
 /// 界面管理器（车库，游戏，主场景等等之类的界面后续通过他来管理显示）
 /// 处理游戏相关界面，所有和游戏相关的UI都从这里加载。
@@ -139,7 +138,7 @@ public class HUIManager
         Instance.ShowPanel("TaskPanel");
     }
 
-    public void ShowLoadingMask(bool isShow, bool showConnetIcon = true)
+    public void ShowLoadingMask(bool isShow = true, bool showConnetIcon = true)
     {
         if (isShow)
         {
@@ -183,7 +182,7 @@ public class HUIManager
         return panel.GetComponent<T>();
     }
 
-    public void ShowShareGetCarPanel(int carId, Action callback)
+    public void ShowShareGetCarPanel(int carId, Action callback = null)
     {
         ShareGetCarView sharePanel = this.ShowPanel<ShareGetCarView>("ShareGetCarPanel");
         if (sharePanel != null)
@@ -268,7 +267,7 @@ public class HUIManager
     /// <summary>
     /// 显示消息界面
     /// </summary>
-    public void ShowMailPanel(Action callback)
+    public void ShowMailPanel(Action callback = null)
     {
         GameObject go = ShowPanel("Mail", true);
         if (go == null)
@@ -281,7 +280,7 @@ public class HUIManager
         }
     }
 
-    public void ShowAddStrengthPanel(Action callback, bool fromMap = false, Action closeCallback = null, bool m_isShowPanel = false)
+    public void ShowAddStrengthPanel(Action callback = null, bool fromMap = false, Action closeCallback = null, bool m_isShowPanel = false)
     {
 
         GameObject go = ShowPanel("add_strength");
@@ -294,7 +293,7 @@ public class HUIManager
         }
     }
 
-    public void ShowItemRewardsPanel(FreeGiftResource awards, Action callback, UIEventListener.VoidDelegate bt_questionClicked = null)
+    public void ShowItemRewardsPanel(FreeGiftResource awards, Action callback = null, UIEventListener.VoidDelegate bt_questionClicked = null)
     {
         // With nothing to award the panel is skipped but the callback still fires, so callers'
         // continuation logic runs either way.
@@ -818,7 +817,7 @@ public class HUIManager
     /// Type values other than the three handled cases do nothing and the callback is not invoked;
     /// only the Activity case passes the callback on.
     /// </summary>
-    public void SkipToGameUI(UISkipTpye type, Action callback) {
+    public void SkipToGameUI(UISkipTpye type, Action callback = null) {
         switch (type) {
             case UISkipTpye.DiamondShop:
                 // Assumes a map is loaded; RRMap.Instance is not null-checked here.

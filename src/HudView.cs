@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using HellFire;
-using Bol;
-using UnityEngine.Video;
 
 public class HudView : BaseView{
 

@@ -1,4 +1,3 @@
-using Metadata;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Item data loaded from Data/ItemConfig; Type compares against ItemConfig.EType values.
+/// Item data loaded from Data/ItemConfig; Type compares against ItemType values.
 /// </summary>
 public class ItemConfig 
 {

@@ -88,7 +88,7 @@ public class ItemManager
 			CurrencyManager.Instance.AddCoin( rewards.coin, false, true );
 			if( moneyFlowReason != DlogMoneyFlowReason.None )
 			{
-				HSDKManager.DlogMoneyFlow( ExpManager.Instance.GetPlayerLevel(),(int)CurrencyManager.CurrencyType.Coin,rewards.coin, CurrencyManager.Instance.GetCoin(), 0,(int)moneyFlowReason,0,string.Empty);
+				HSDKManager.DlogMoneyFlow( ExpManager.Instance.GetPlayerLevel(),(int)EMoneyType.Coin,rewards.coin, CurrencyManager.Instance.GetCoin(), 0,(int)moneyFlowReason,0,string.Empty);
 			}
 		}
 		if( rewards.diamond > 0 ) {
@@ -96,7 +96,7 @@ public class ItemManager
 			CurrencyManager.Instance.AddDiamond( rewards.diamond, false, true );
 			if( moneyFlowReason != DlogMoneyFlowReason.None )
 			{
-				HSDKManager.DlogMoneyFlow( ExpManager.Instance.GetPlayerLevel(),(int)CurrencyManager.CurrencyType.Diamond,rewards.diamond, CurrencyManager.Instance.GetDiamond(), 0,(int)moneyFlowReason,0,string.Empty);
+				HSDKManager.DlogMoneyFlow( ExpManager.Instance.GetPlayerLevel(),(int)EMoneyType.Diamond,rewards.diamond, CurrencyManager.Instance.GetDiamond(), 0,(int)moneyFlowReason,0,string.Empty);
 			}
 		}
 		if( rewards.power > 0 ) {
@@ -130,7 +130,7 @@ public class ItemManager
 					// Once card pieces reach the car's pieceCount and the car isn't owned yet, the
 					// pieces are consumed and the car is granted. Only one car's worth of pieces
 					// is consumed per reward entry.
-					if(config.Type == (int)ItemConfig.EType.CardDebris)
+					if(config.Type == (int)ItemType.Piece)
 					{
 						CarConfig carConfig = CarConfigManager.Instance.GetCarInfoByPieceID( config.ID );
 						if( carConfig != null && GetItemCount( config.ID ) >= carConfig.pieceCount && !CarConfigManager.Instance.HasCar( carConfig.IntID ) )

@@ -62,7 +62,7 @@ public class LadderManager
 	/// MyInfo.honor only changes once the server accepts it, so the local view trails until the
 	/// sync succeeds.
 	/// </summary>
-	public void ChangeHonor( int number, Action<bool> callback,bool isCommitProfile = true )
+	public void ChangeHonor( int number, Action<bool> callback = null,bool isCommitProfile = true )
 	{
 		UserProfilePersistence.Instance.UserProfile.HonorData.AddValue( number );
 		UserProfilePersistence.Instance.CommitProfile( isCommitProfile );
@@ -258,7 +258,7 @@ public class LadderManager
 		return string.Empty;
 	}
 
-	public void CheckDeltasHonor( Action<bool> callBack )
+	public void CheckDeltasHonor( Action<bool> callBack = null )
 	{
 		SendDeltasResString(callBack);
 	}

@@ -812,7 +812,7 @@ public class LadderResultView : MonoBehaviour {
         // button is evaluated.
         if(!m_iWin)
         {
-            if (ActivityManager.instance.TrialCar_step_arena == TrialCarStep.None)
+            if (ActivityManager.instance.TrialCar_step_arena == TrialCarStep.NotTrigger)
             {
                 ActivityManager.instance.TrialCar_step_arena = TrialCarStep.NeedTrail;
             }
@@ -856,7 +856,7 @@ public class LadderResultView : MonoBehaviour {
     /// </summary>
     void CheckNeedTrailCar()
     {
-        if (ActivityManager.instance.TrialCar_step_arena == TrialCarStep.NeedTrail || ActivityManager.instance.TrialCar_step_arena == TrialCarStep.None)
+        if (ActivityManager.instance.TrialCar_step_arena == TrialCarStep.NeedTrail || ActivityManager.instance.TrialCar_step_arena == TrialCarStep.NotTrigger)
         {
             int carId = ActivityManager.instance.GetTrialCar(TrialCarPlace.Arena);
             if(carId > 0)
@@ -882,7 +882,7 @@ public class LadderResultView : MonoBehaviour {
 	void OnChangeRoomClicked(GameObject go)
 	{
         DoctorAudio.Play("sfx_ui_backmenu", false);
-        LoadingManager.LoadScene(EProjectScene.Map, changeMap :true);
+        LoadingManager.LoadScene(EProjectScene.Map, ShowNextRace :true);
         HSDKManager.DlogCustomEventFlow("arena_change_room_btn", "", "", "");
 	}
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.Events;
-using UnityEngine.Analytics;
 using com.branevia.retroracers.model.item.game.race;
 using UnityEngine.SceneManagement;
 

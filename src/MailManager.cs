@@ -2,7 +2,6 @@ using System ;
 using System . Collections ;
 using System . Collections . Generic ;
 using System . Text ;
-using Branevia . DataCollection ;
 using UnityEngine ;
 using System . Globalization ;
 
@@ -120,7 +119,7 @@ public class MailManager
 
         if (rewards.coin > 0)
         {
-            CurrencyManager.Instance.AddCoin(rewards.coin, saveProfile: false);
+            CurrencyManager.Instance.AddCoin(rewards.coin, isSaveProfile: false);
 
             //dlog start
             HSDKManager.DlogMoneyFlow(ExpManager.Instance.GetPlayerLevel()
@@ -136,7 +135,7 @@ public class MailManager
 
         if (rewards.diamond > 0)
         {
-            CurrencyManager.Instance.AddDiamond(rewards.diamond, saveProfile:false);
+            CurrencyManager.Instance.AddDiamond(rewards.diamond, isSaveProfile:false);
             //dlog start
             HSDKManager.DlogMoneyFlow(ExpManager.Instance.GetPlayerLevel(),
                 (int)EMoneyType.Diamond,
@@ -150,7 +149,7 @@ public class MailManager
         }
 
         if (rewards.power > 0)
-            CurrencyManager.Instance.AddStrength(rewards.power, saveProfile: false);
+            CurrencyManager.Instance.AddStrength(rewards.power, isSaveProfile: false);
 
 		if (rewards.honor > 0)
 			LadderManager.Instance.ChangeHonor(rewards.honor);

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Hd_GameLoad;
-using RedirectMethod;
 
 /// <summary>
 /// One mail row: shows title and expiry, and claims the attachment when its button is pressed.

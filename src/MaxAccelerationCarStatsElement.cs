@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Hd_GameLoad;
 
 public class MaxAccelerationCarStatsElement : CarStatsElement
 {

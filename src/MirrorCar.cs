@@ -1,4 +1,3 @@
-using HDebug;
 using UnityEngine;
 using JsonFx.Json;
 

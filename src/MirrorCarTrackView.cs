@@ -1,8 +1,4 @@
 using UnityEngine;
-using Hamster.Utils;
-using Hamster.Debugging;
-using Hamster.Internationalization;
-using Hamster.Gameplay.RhythmPoint;
 
 /// <summary>
 /// View for a mirrored car: it is placed like a rival car but has no driver, no delayed collision

@@ -103,7 +103,7 @@ public class ModalManager : MonoBehaviour
     private bool m_showingBg;
     private bool m_hidingBg;
 
-    public static void AddModal(string Title, string Description, UnityAction OnClick, int Priority = NormalPriority, UnityAction OnBeforeShowModal = null)
+    public static void AddModal(string Title, string Description, UnityAction OnClick = null, int Priority = NormalPriority, UnityAction OnBeforeShowModal = null)
     {
         if (m_instance != null)
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using BestHTTP.JSON;
 using UnityEngine.UI;
 using System;
 using Branevia.HorizonChase.UINavigation.Context;

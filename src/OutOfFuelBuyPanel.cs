@@ -1,6 +1,4 @@
-using Branevia.Hydra;
 using Branevia.HorizonChase.UINavigation.Context;
-using BestHTTP.JSON;
 using LitJson;
 using System;
 using System.Collections;

@@ -1,5 +1,4 @@
 using Branevia.DoctorAudio;
-using Net;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -836,11 +835,11 @@ public class PlayerCar : BaseCar
     {
         // Separating from a car that had been hit on its back turns on the acceleration override.
         // DoFrontCollision turns it off again.
-        if (p_collidable.type == Collidable.Type.Car && StaticData.RaceType != RaceType.PVP && _collisionMap.ContainsKey(p_collidable) && _collisionMap[p_collidable] == BaseCar.CardinalSide.Back)
+        if (p_collidable.type == Collidable.Type.Car && StaticData.RaceType != RaceType.PVP && _collisionMap.ContainsKey(p_collidable) && _collisionMap[p_collidable] == _backCollision)
         {
             m_accelOverride = true;
         }
-        else if (p_collidable.type == Collidable.Type.PropCar && _collisionMap.ContainsKey(p_collidable) && _collisionMap[p_collidable] == BaseCar.CardinalSide.Back)
+        else if (p_collidable.type == Collidable.Type.PropCar && _collisionMap.ContainsKey(p_collidable) && _collisionMap[p_collidable] == _backCollision)
         {
             m_accelOverride = true;
         }

@@ -7,8 +7,6 @@ using com.branevia.retroracers.model.item.game.cup;
 using com.branevia.retroracers.model.item.player.cup;
 using com.branevia.retroracers.model.item.player.race;
 using com.branevia.retroracers.model.item.player.city;
-using com.branevia.retroracers.model.item.player.car;
-using com.branevia.retroracers.model.item.game.model;
 
 /// <summary>
 /// Rebuilds what the player has unlocked from the game data and the current profile, and grants the

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System;
 using Object = UnityEngine.Object;
-using HDebug = Cute.HDebug;
-using Cute;
-using Cute.Races;
-using Cute.Profile.Operation;
 
 public class PropAutoMover : TrackObjectPositioner
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Branevia.DoctorAudio;
-using Cute;
 
 public class PropCarCollidable : PropCollidable
 {

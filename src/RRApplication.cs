@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LanlaLin;
 
 /// <summary>
 /// Main RR object. Acts as a central point to access all the other managers
@@ -174,7 +175,7 @@ public class RRApplication : MonoBehaviour {
     /// </summary>
     private void CheckNeedTrailCar()
     {
-        if(ActivityManager.instance.TrialCar_step_normal == TrialCarStep.None || ActivityManager.instance.TrialCar_step_normal == TrialCarStep.NeedTrail)
+        if(ActivityManager.instance.TrialCar_step_normal == TrialCarStep.NotTrigger || ActivityManager.instance.TrialCar_step_normal == TrialCarStep.NeedTrail)
         {
             ActivityManager.instance.TrialCar_step_normal = TrialCarStep.NeedTrail;
             int bestCarId = ActivityManager.instance.GetTrialCar(TrialCarPlace.Normal);

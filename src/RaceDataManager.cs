@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.branevia.hs.world;
 using UnityEngine;
 using com.branevia.retroracers.model.item.game.race;
 

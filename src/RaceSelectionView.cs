@@ -7,7 +7,6 @@ using com.branevia.retroracers.model.item.game.race;
 using com.branevia.retroracers.model.item.game.cup;
 using com.branevia.retroracers.model.item.game.race.ui;
 using System;
-using HatBoxUI;
 
 /// <summary>
 /// This component is responsible for containing the views for the "Select Track" UI screen.

@@ -1,20 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Branevia.HorizonChase.UINavigation.View;
 using Branevia.HorizonChase.UINavigation.Context;
 using System.Collections;
-using Branevia.HorizonChase.UINavigation.Flow;
-using com.branevia.service.item;
-using Branevia.HorizonChase.Game.Map;
 using com.branevia.retroracers.model.item.game.race;
 using com.branevia.retroracers.model.item.game.race.ui;
 using com.branevia.retroracers.model.item.game.city;
-using com.branevia.retroracers.model.item.game.widget;
 using System;
-using com.branevia.service.player;
 using UnityEngine.Events;
-using com.branevia.retroracers.model.item.game.mode.championship;
-using OnePF;
 using UnityEngine.UI;
 using Branevia.DoctorAudio;
 

@@ -1,7 +1,6 @@
 using Branevia.HorizonChase.UINavigation.Context;
 using Branevia.HorizonChase.UINavigation.UIAction;
 using Branevia.DoctorAudio;
-using HDebug;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Branevia.DoctorAudio;
-using com.branevia.retroracers.model.item.car;
 using com.branevia.retroracers.model.item.game.race;
 using UnityEngine;
 using UnityEngine.UI;

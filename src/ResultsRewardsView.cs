@@ -2,14 +2,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using com.branevia.retroracers.model.item.game.race;
-using com.branevia.retroracers.model.item.game.map;
 using com.branevia.retroracers.model.item.game.city;
 using com.branevia.retroracers.model.item.player;
 using UnityEngine.EventSystems;
 using com.branevia.retroracers.model.item.player.race;
 using com.branevia.retroracers.model.item.game.cup;
 using System;
-using com.branevia.retroracers.model.item.player.car;
 using com.branevia.platform;
 
 /// <summary>

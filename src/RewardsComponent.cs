@@ -1,4 +1,3 @@
-using BradaNo.Audio;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

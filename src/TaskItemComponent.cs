@@ -142,7 +142,7 @@ public class TaskItemComponent : MonoBehaviour {
             m_carImg.texture = SpriteHelper.GetCarSprite(carId);
         }
         //进行中
-        if (m_task.Status == TaskStatus.Accepted)
+        if (m_task.Status == TaskStatus.None)
         {
             m_FinishedMark.SetActive(false);
             m_btnAward.SetActive(false);
@@ -262,7 +262,7 @@ public class TaskItemComponent : MonoBehaviour {
         {
             return;
         }
-        else if (m_task.Status == TaskStatus.Accepted)
+        else if (m_task.Status == TaskStatus.None)
         {
             GotoPanel();
         }

@@ -480,7 +480,7 @@ public class TaskManager
     /// is empty. Pass-race progress only counts when condition2 is at most the config's Condition2,
     /// and both must parse as integers.
     /// </summary>
-    public void SubmitTask(TaskSubType subType, string condition, string condition2, int value, bool commitProfile = true, bool isShowPanel = true)
+    public void SubmitTask(TaskSubType subType, string condition, string condition2 = "", int value = 1, bool commitProfile = true, bool isShowPanel = true)
     {
         CheckAndInitDayTask();
         bool isModify = false;

@@ -1,7 +1,6 @@
 using System;
 using Branevia.DoctorAudio;
 using Branevia.HorizonChase.UINavigation.Context;
-using HDebug;
 using JsonFx.Json;
 using UnityEngine;
 using UnityEngine.UI;
@@ -492,7 +491,7 @@ public class TurntableView : ActivityPanelBase
 				}
 				else
 				{
-					var ItemRewardsPanel = HUIManager.Instance.ShowItemRewardsPanel(m_award);
+					HUIManager.Instance.ShowItemRewardsPanel(m_award);
 				}
 				HSDKManager.DlogCustomEventFlow("turntable_get_zeus", string.Empty, string.Empty, string.Empty);
 
@@ -538,7 +537,7 @@ public class TurntableView : ActivityPanelBase
             }
             else
             {
-                var rewardDialog = HUIManager.Instance.ShowItemRewardsPanel(m_award, () => ItemManager.Instance.AddItems(m_award, DlogMoneyFlowReason.Turntable, DlogItemFlowReason.Turntable), null);
+                HUIManager.Instance.ShowItemRewardsPanel(m_award, () => ItemManager.Instance.AddItems(m_award, DlogMoneyFlowReason.Turntable, DlogItemFlowReason.Turntable), null);
             }
 		}
 	}

@@ -105,7 +105,7 @@ public class Turntable_doubleRewardsView : MonoBehaviour
 	/// <summary>
 	/// 设置Awards
 	/// </summary>
-	public void Init(FreeGiftResource awards, FreeGiftResource awards_crit, Action callback,UIEventListener.VoidDelegate bt_questionClicked = null)
+	public void Init(FreeGiftResource awards, FreeGiftResource awards_crit, Action callback = null,UIEventListener.VoidDelegate bt_questionClicked = null)
 	{
 		// Store the callback before filling the slots; it is read only after the close animation
 		// ends.

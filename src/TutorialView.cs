@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using WCardFramework;
 
 /// <summary>
 /// 向导界面

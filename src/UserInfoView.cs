@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using com.branevia.retroracers.model.core;
 
 /// <summary>
 /// Profile panel showing ID, level and experience, coin bonus, race placings, ladder medals and VIP

@@ -5,25 +5,12 @@ using UnityEngine;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
-using com.norrobex.unity.save;
 using com.branevia.retroracers.model.item.player.city;
 using com.branevia.retroracers.model.item.player.cup;
 using com.branevia.retroracers.model.item.player.race;
 using com.branevia.retroracers.model.item.player.upgrade;
 using System.Text;
 using JsonFx.Json;
-
-public class DeltasData
-{
-    public int MaxVersion = 0;
-    public List<DeltaRecord> data = new List<DeltaRecord>();
-}
-
-public class DeltaRecord
-{
-    public int version = 1;
-    public int value = 0;
-}
 
 [Serializable]
 public class UserProfile

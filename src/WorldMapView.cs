@@ -1337,8 +1337,8 @@ public class WorldMapView : MonoBehaviour
 			TutorialManager.Instance.ReOpenTutorial(HTutorialType.RaceShop_Next);
 		}
 		// The package and trial-car offers apply only to normal races on the Net platform when the
-		// normal trial-car step is Invalid or Over.
-		if (StaticData.RaceType == RaceType.Normal && CommodityManager.Instance.Platform == PlatformType.Net && (ActivityManager.instance.TrialCar_step_normal == TrialCarStep.Invalid || ActivityManager.instance.TrialCar_step_normal == TrialCarStep.Over))
+		// normal trial-car step is NotTrigger or Over.
+		if (StaticData.RaceType == RaceType.Normal && CommodityManager.Instance.Platform == PlatformType.Net && (ActivityManager.instance.TrialCar_step_normal == TrialCarStep.NotTrigger || ActivityManager.instance.TrialCar_step_normal == TrialCarStep.Over))
 		{
 			if (ActivityManager.instance.RoyalPackageEnable() && StaticData.Race.ItemId == "san_francisco_02" && UserProfilePersistence.Instance.UserProfile.trial_car_san_francisco_02 == 0)
 			{

@@ -1,13 +1,7 @@
 using UnityEngine;
 using Branevia.HorizonChase;
-using Branevia.Economics.Services;
-using SimpleJson;
-using TRUI;
-using I2.Loc;
-using DreamRacer.Services.PurchaseServices;
 using UnityEngine.UI;
 using JsonFx.Json;
-using Branevia.RaceResults;
 
 /// <summary>
 /// Shows the reward contents of the first urgent-gift entry and buys it by its price.

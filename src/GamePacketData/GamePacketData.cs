@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
-using HWeb.Net;
 using Protocols;
-using Core.Src.Net.Protocol;
 
 namespace GamePacketData
 {

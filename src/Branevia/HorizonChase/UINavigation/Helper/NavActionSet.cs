@@ -3,21 +3,6 @@ namespace Branevia.HorizonChase.UINavigation.Helper
     using UnityEngine;
     using InControl;
 
-    public enum NavActionType
-    {
-        Up,
-        Down,
-        Left,
-        Right,
-        Confirm,
-        Cancel,
-        Option,
-        Extra,
-        Start,
-        LeftBumper,
-        RightBumper
-    }
-
     /// <summary>
     /// InControl action set for menu navigation: each action is bound to gamepad inputs here and to
     /// a fixed keyboard key in CheckActions.

@@ -1,6 +1,4 @@
-using Branevia.HorizonChase.UINavigation.UIEvent;
 using Branevia.HorizonChase.UINavigation.Context;
-using Branevia.HorizonChase.UINavigation.Event;
 
 namespace Branevia.HorizonChase.UINavigation.UIAction
 {

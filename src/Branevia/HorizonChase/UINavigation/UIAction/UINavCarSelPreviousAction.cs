@@ -1,6 +1,4 @@
 using Branevia.HorizonChase.UINavigation.Context;
-using Branevia.HorizonChase.UINavigation.UIEvent;
-using Branevia.HorizonChase.UINavigation.Event;
 using UnityEngine;
 
 namespace Branevia.HorizonChase.UINavigation.UIAction

@@ -1,0 +1,11 @@
+using Protocols;
+
+public class ComfirmRoomUp : HProtocol
+{
+    public long userID;
+
+    public ComfirmRoomUp()
+    {
+        msgID = PackageType.COMFIRMROOM;
+    }
+}

@@ -1,0 +1,11 @@
+using Protocols;
+
+public class ExitRoomUp : HProtocol
+{
+    public long userID;
+
+    public ExitRoomUp()
+    {
+        msgID = PackageType.EXITROOM;
+    }
+}

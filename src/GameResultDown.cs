@@ -1,0 +1,11 @@
+using Protocols;
+
+public class GameResultDown : HProtocol
+{
+    public MembersResult[] membersResult;
+
+    public GameResultDown()
+    {
+        msgID = PackageType.GAMERESULT;
+    }
+}

@@ -1,0 +1,9 @@
+using Protocols;
+
+public class PingUp : HProtocol
+{
+    public PingUp()
+    {
+        msgID = PackageType.PING;
+    }
+}

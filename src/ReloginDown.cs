@@ -1,0 +1,11 @@
+using Protocols;
+
+public class ReloginDown : HProtocol
+{
+    public int errCode;
+
+    public ReloginDown()
+    {
+        msgID = PackageType.RELOGIN;
+    }
+}

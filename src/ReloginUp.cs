@@ -1,0 +1,11 @@
+using Protocols;
+
+public class ReloginUp : HProtocol
+{
+    public long userID;
+
+    public ReloginUp()
+    {
+        msgID = PackageType.RELOGIN;
+    }
+}

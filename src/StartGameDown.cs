@@ -1,0 +1,9 @@
+using Protocols;
+
+public class StartGameDown : HProtocol
+{
+    public StartGameDown()
+    {
+        msgID = PackageType.STARTGAME;
+    }
+}

@@ -1,0 +1,11 @@
+using Protocols;
+
+public class UpdateCarStatusDown : HProtocol
+{
+    public MembersCarStatus[] membersCarStatus;
+
+    public UpdateCarStatusDown()
+    {
+        msgID = PackageType.UPDATECARSTATUS;
+    }
+}

@@ -1,0 +1,11 @@
+using Protocols;
+
+public class UpdateRoomDown : HProtocol
+{
+    public MembersInfo[] members;
+
+    public UpdateRoomDown()
+    {
+        msgID = PackageType.UPDATEROOM;
+    }
+}

@@ -1,0 +1,117 @@
+// The start (stand-in for the Unity player): the table of scenes. Scenes are not written; for each scene
+// name the code loads, this says which objects and components (by type name) the code expects there, and
+// the few Inspector wirings the code depends on.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class Scenes
+{
+    // scene name -> objects: "path: Component, Component"
+    public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
+    {
+        ["boot"] = new[] {
+            "Bootstrap: Bootstrap", "Bootstrap/Logo: SpriteRenderer", "GameConfig: GameConfig",
+            "HTimeManager: HTimeManager", "HUnityCallbacks: HUnityCallbacks",
+            "AudioManager: AudioManager", "DoctorAudio: DoctorAudio" },
+        ["Scenes/title"] = new[] {
+            "UICanvas: Canvas, RRUIManager, RRScene", "UICanvas/Splash: SplashScreenManager",
+            "UICanvas/ResourceDownload: ResourceDownloadView",
+            "UICanvas/BtnTouchToStart: Button, TitleScreenFunctions", "UICanvas/SnsLoginBar: SnsLoginBar" },
+        ["Scenes/preload"] = new string[0],
+        ["loading"] = new string[0],
+        ["map"] = new[] {
+            "Map: RRMap, EnvironmentManager, UINavContextManager",
+            "Map/UICanvas: Canvas, MapHudView, MapMailView", "Map/UICanvas/WorldMap: WorldMapView",
+            "Map/UICanvas/WorldMap/Transition: MapTransitionAnimatorEventListener",
+            "Map/UICanvas/Broadcast: BroadcastView" },
+        ["tutorial"] = new[] { "Race: RRApplication" },
+        ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
+        ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
+    };
+
+    // Inspector wirings: "path:Component.field" = "path" (an object, or the named component on it).
+    static readonly Dictionary<string, string> Fields = new Dictionary<string, string>
+    {
+        ["Bootstrap:Bootstrap.renderer"] = "Bootstrap/Logo:SpriteRenderer",
+        ["UICanvas/Splash:SplashScreenManager._btnTouchToStart"] = "UICanvas/BtnTouchToStart:Button",
+        ["UICanvas/Splash:SplashScreenManager._snsLoginBar"] = "UICanvas/SnsLoginBar",
+        ["UICanvas/ResourceDownload:ResourceDownloadView._splashScreenManager"] = "UICanvas/Splash:SplashScreenManager",
+        ["UICanvas:RRUIManager.mainCanvas"] = "UICanvas:Canvas",
+    };
+
+    static Assembly[] _assemblies;
+
+    public static Type FindType(string name)
+    {
+        _assemblies ??= new[] { typeof(GameObject).Assembly, LoadGame() }.Where(a => a != null).ToArray();
+        foreach (var a in _assemblies)
+        {
+            var t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
+            if (t != null) return t;
+        }
+        return null;
+    }
+
+    static Assembly LoadGame()
+    {
+        try { return Assembly.Load("Game"); } catch { return null; }
+    }
+
+    public static void RegisterAll()
+    {
+        foreach (var scene in Table)
+        {
+            var objects = scene.Value;
+            EngineHost.RegisterScene(scene.Key, () => Build(objects));
+        }
+    }
+
+    // Builds the objects inactive, wires and fills them, then activates the roots (so Awake sees a filled
+    // object, as after a scene load in Unity).
+    static void Build(string[] objects)
+    {
+        var made = new Dictionary<string, GameObject>();
+        var roots = new List<GameObject>();
+        var components = new List<Component>();
+        foreach (var spec in objects)
+        {
+            var parts = spec.Split(':');
+            string path = parts[0].Trim();
+            int slash = path.LastIndexOf('/');
+            var go = new GameObject(path.Substring(slash + 1));
+            if (slash < 0) { go.SetActive(false); roots.Add(go); }
+            else go.transform.SetParent(made[path.Substring(0, slash)].transform, false);
+            made[path] = go;
+            foreach (var typeName in parts[1].Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
+            {
+                var type = FindType(typeName);
+                if (type == null) { Console.WriteLine($"[Player] {typeName} is not in the build yet; {path} goes without it"); continue; }
+                components.Add(go.GetComponent(type) ?? go.AddComponent(type));
+            }
+        }
+        foreach (var wire in Fields)
+        {
+            var target = wire.Key.Split(':');
+            if (!made.ContainsKey(target[0])) continue;
+            var member = target[1].Split('.');
+            var owner = FindType(member[0]) is Type ot ? made[target[0]].GetComponent(ot) : null;
+            var valuePath = wire.Value.Split(':');
+            object value = made.TryGetValue(valuePath[0], out var vo) ? vo : null;
+            if (value != null && valuePath.Length > 1) value = FindType(valuePath[1]) is Type vt ? vo.GetComponent(vt) : null;
+            var field = owner?.GetType().GetField(member[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (field != null && value != null) field.SetValue(owner, value);
+        }
+        foreach (var c in components) EngineHost.FillSerializedFields(c);
+        if (made.TryGetValue("UICanvas/BtnTouchToStart", out var start) && start.GetComponent<Button>() is Button button)
+        {
+            var functions = start.GetComponent(FindType("TitleScreenFunctions") ?? typeof(Transform));
+            var method = functions?.GetType().GetMethod("LoadMapDelayed");
+            if (method != null) button.onClick.AddListener(() => method.Invoke(functions, new object[] { 0f }));
+        }
+        foreach (var root in roots) root.SetActive(true);
+    }
+}

@@ -1,0 +1,9 @@
+// Part of the Unity engine stand-in: the host's keyboard entry point.
+namespace UnityEngine
+{
+    public static partial class EngineHost
+    {
+        // The key reads as pressed (Input.GetKeyDown) during the next frame only; call it between frames.
+        public static void PressKey(KeyCode key) => Input.PressKey(key);
+    }
+}

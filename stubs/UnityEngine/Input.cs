@@ -1,0 +1,51 @@
+// Part of the Unity engine stand-in: UnityEngine.Input (keys pressed through EngineHost.PressKey; no accelerometer, no pointer).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
+        internal static readonly HashSet<int> s_MouseDown = new HashSet<int>();
+        internal static readonly HashSet<int> s_MouseUp = new HashSet<int>();
+        internal static Vector3 s_MousePosition = Vector3.zero;
+
+        // The host has no accelerometer: Unity reports zero then.
+        public static Vector3 acceleration => Vector3.zero;
+        public static Vector3 mousePosition => s_MousePosition;
+
+        public static bool GetKeyDown(KeyCode key) => s_KeysDown.Contains(key);
+        public static bool GetMouseButtonDown(int button) => s_MouseDown.Contains(button);
+        public static bool GetMouseButtonUp(int button) => s_MouseUp.Contains(button);
+
+        // Unity's default "Horizontal"/"Vertical" keyboard axes, read raw (no sensitivity/gravity smoothing).
+        public static float GetAxis(string axisName)
+        {
+            switch (axisName)
+            {
+                case "Horizontal": return Axis(KeyCode.LeftArrow, KeyCode.A, KeyCode.RightArrow, KeyCode.D);
+                case "Vertical": return Axis(KeyCode.DownArrow, KeyCode.S, KeyCode.UpArrow, KeyCode.W);
+                default: throw new ArgumentException("Input Axis " + axisName + " is not setup.\n To change the input settings use: Edit -> Settings -> Input");
+            }
+        }
+
+        private static float Axis(KeyCode neg, KeyCode altNeg, KeyCode pos, KeyCode altPos)
+        {
+            float v = 0f;
+            if (s_KeysDown.Contains(pos) || s_KeysDown.Contains(altPos)) v += 1f;
+            if (s_KeysDown.Contains(neg) || s_KeysDown.Contains(altNeg)) v -= 1f;
+            return v;
+        }
+
+        internal static void PressKey(KeyCode key) => s_KeysDown.Add(key);
+
+        // Called by the player loop at the end of each frame: presses last one frame.
+        internal static void EndFrame()
+        {
+            s_KeysDown.Clear();
+            s_MouseDown.Clear();
+            s_MouseUp.Clear();
+        }
+    }
+}
