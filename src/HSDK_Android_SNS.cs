@@ -1,5 +1,4 @@
 using UnityEngine;
-using LitJson;
 using System.Collections.Generic;
 using JsonFx.Json;
 

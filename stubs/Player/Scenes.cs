@@ -14,7 +14,7 @@ static class Scenes
     public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
     {
         ["boot"] = new[] {
-            "Bootstrap: Bootstrap", "Bootstrap/Logo: SpriteRenderer", "GameConfig: GameConfig",
+            "Bootstrap: Bootstrap", "Bootstrap/Logo: SpriteRenderer",
             "HTimeManager: HTimeManager", "HUnityCallbacks: HUnityCallbacks",
             "AudioManager: AudioManager", "DoctorAudio: DoctorAudio" },
         ["Scenes/title"] = new[] {
@@ -50,7 +50,7 @@ static class Scenes
         _assemblies ??= new[] { typeof(GameObject).Assembly, LoadGame() }.Where(a => a != null).ToArray();
         foreach (var a in _assemblies)
         {
-            var t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
+            var t = a.GetTypes().FirstOrDefault(x => (x.FullName == name || x.Name == name) && typeof(Component).IsAssignableFrom(x));
             if (t != null) return t;
         }
         return null;

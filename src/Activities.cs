@@ -1,0 +1,7 @@
+/// <summary>
+/// Activity template ids of the member offers (same numbers as ActivityID).
+/// </summary>
+public static class Activities
+{
+    public const int PlatinumMember = (int)ActivityID.PlatinumMember;
+}

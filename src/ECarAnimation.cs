@@ -1,0 +1,14 @@
+public enum ECarAnimation
+{
+	CollisionBack,
+	CollisionFront,
+	CollisionLeft,
+	CollisionRight,
+	DriftStartLeft,
+	DriftStartRight,
+	ShakeMedium,
+	ShakeStrong,
+	ShakeWeak,
+	SpinLeft,
+	SpinRight,
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class FloatPair
+{
+	public string key;
+	public float value;
+}

@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Controller of the race HUD: passes the driving buttons on as events and the race values on to
+/// the HudView.
+/// </summary>
+public class HudController : BaseController
+{
+    public Action<bool> onAcceleratorPress;
+    public Action<bool> onLeftPress;
+    public Action<bool> onRightPress;
+    public Action<bool> onNitroPress;
+
+    protected override string m_path
+    {
+        get { return "HUD"; }
+    }
+
+    protected HudView m_view
+    {
+        get { return base.m_view as HudView; }
+    }
+
+    /// <summary>
+    /// English ordinal suffix: 1 "st", 2 "nd", 3 "rd", 11 to 13 "th", 21 "st", and so on.
+    /// </summary>
+    public static string GetOrdinal(int p_position)
+    {
+        int lastTwo = Math.Abs(p_position) % 100;
+        if (lastTwo >= 11 && lastTwo <= 13)
+            return "th";
+        switch (lastTwo % 10)
+        {
+            case 1: return "st";
+            case 2: return "nd";
+            case 3: return "rd";
+            default: return "th";
+        }
+    }
+
+    public void OnAcceleratorPress(bool p_pressed)
+    {
+        if (onAcceleratorPress != null)
+            onAcceleratorPress(p_pressed);
+    }
+
+    public void OnLeftPress(bool p_pressed)
+    {
+        if (onLeftPress != null)
+            onLeftPress(p_pressed);
+    }
+
+    public void OnRightPress(bool p_pressed)
+    {
+        if (onRightPress != null)
+            onRightPress(p_pressed);
+    }
+
+    public void OnNitroPress(bool p_pressed)
+    {
+        if (onNitroPress != null)
+            onNitroPress(p_pressed);
+    }
+
+    public void SetRevCounter(float p_value)
+    {
+        m_view.SetRevCounter(p_value);
+    }
+
+    public void InitFuelGauge(float p_value, int p_extraNumber)
+    {
+        m_view.InitFuelGauge(p_value, p_extraNumber);
+    }
+
+    public void SetFuelGauge(float p_value, int p_extraNumber)
+    {
+        m_view.SetFuelGauge(p_value, p_extraNumber);
+    }
+
+    public void SetNitroCount(int p_count)
+    {
+        m_view.SetNitroCount(p_count);
+    }
+
+    public void PickUpNitroAnimation()
+    {
+        m_view.PickUpNitro();
+    }
+
+    public void ShowReliveFullFuelAlert()
+    {
+        m_view.ShowReliveFullFuelAlert();
+    }
+
+    public void SetBossCarDistance(bool p_isShow, float p_lapLength, float p_bossDistance, float p_distance)
+    {
+        m_view.SetBossCarDistance(p_isShow, p_lapLength, p_bossDistance, p_distance);
+    }
+
+    public void FlyBox(Vector3 p_startWorldPos, List<int> p_awardIds)
+    {
+        m_view.FlyBox(p_startWorldPos, p_awardIds);
+    }
+
+    public void RefreshDropBoxNum()
+    {
+        m_view.RefreshDropBoxNum();
+    }
+
+    public void RefreshRaceCoinNum()
+    {
+        m_view.RefreshCoinNum();
+    }
+
+    public void BossCarDopBox()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void OnPauseClick()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void OnResumeClick(float p_waitTime)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void OnRetryClick()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void OnRetryClick_OutOfFuel()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void OnRetryClick_Rewards()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void OnNextResultsClick()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void OnMapResultsClick()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void OnVoiceClick()
+    {
+        throw new NotImplementedException();
+    }
+}

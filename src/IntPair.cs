@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class IntPair
+{
+	public string key;
+	public int value;
+}

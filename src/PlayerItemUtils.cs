@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using com.branevia.platform;
+using com.branevia.retroracers.model.item.game.city;
+using com.branevia.retroracers.model.item.game.cup;
+using com.branevia.retroracers.model.item.game.race;
+using com.branevia.retroracers.model.item.player.race;
+
+/// <summary>
+/// The player's progress in cups, computed from the game items and the profile.
+/// </summary>
+public static class PlayerItemUtils
+{
+    /// <summary>Race counts, placings, pro scores, cars and upgrades of one cup.</summary>
+    public static CupProgress GetPlayerProgress(Cup p_cup)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>The progress of every cup added together.</summary>
+    public static TotalProgress GetPlayerTotalProgress()
+    {
+        TotalProgress total = new TotalProgress();
+        List<Cup> cups = GameItemContainer.Instance.GetItemsOfType<Cup>();
+        for (int i = 0; i < cups.Count; i++)
+        {
+            total.AddProgress(GetPlayerProgress(cups[i]));
+        }
+        return total;
+    }
+
+    /// <summary>Completion of the cup from 0 to 1.</summary>
+    public static float GetCupCompletionPercentage(Cup p_cup)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>Every race of the cup is finished (UnlockManager's rule for a finished cup).</summary>
+    public static bool HasFinishedCup(Cup p_cup)
+    {
+        return UnlockManager.Instance.CheckCupFinished(p_cup);
+    }
+
+    /// <summary>The cup has a bonus city and every race of it is finished.</summary>
+    public static bool HasFinishedCupBonusCity(Cup p_cup)
+    {
+        for (int i = 0; i < p_cup.CityIds.Count; i++)
+        {
+            City city = GameItemContainer.Instance.GetGameItem<City>(p_cup.CityIds[i]);
+            if (city != null && city.IsBonus)
+            {
+                return UnlockManager.Instance.CheckCityFinished(city);
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Golden cup: first place in every race of the cup's cities (tutorial cities left out, as in
+    /// UnlockManager.CheckCupFinished).
+    /// </summary>
+    public static bool HasCompletedCup(Cup p_cup)
+    {
+        for (int i = 0; i < p_cup.CityIds.Count; i++)
+        {
+            City city = GameItemContainer.Instance.GetGameItem<City>(p_cup.CityIds[i]);
+            if (city == null || city.ItemId.Contains("tutorial"))
+            {
+                continue;
+            }
+            for (int j = 0; j < city.RacesIds.Count; j++)
+            {
+                Race race = GameItemContainer.Instance.GetGameItem<Race>(city.RacesIds[j]);
+                if (race == null)
+                {
+                    return false;
+                }
+                PlayerRace playerRace = PlayerItemContainer.Instance.GetPlayerItemByTypeId<PlayerRace>(race.ItemId);
+                if (playerRace == null || playerRace.BestPosition != 1)
+                {
+                    return false;
+                }
+            }
+        }
+        return true;
+    }
+
+    /// <summary>Everything of the cup at its best: the counts of GetPlayerProgress.</summary>
+    public static bool HasCompletedCupPro(Cup p_cup)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// 100% completion: a gold trophy in every race, every pro score, every car and every upgrade.
+    /// </summary>
+    public static bool HasCompletedCupPro(int p_raceCount, int p_goldTrophies, int p_proScores, int p_proScoresTotal, int p_carsUnlocked, int p_carsTotal, int p_upgradesUnlocked, int p_upgradesTotal)
+    {
+        return p_goldTrophies >= p_raceCount
+            && p_proScores >= p_proScoresTotal
+            && p_carsUnlocked >= p_carsTotal
+            && p_upgradesUnlocked >= p_upgradesTotal;
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using com.branevia.retroracers.model.item.game.race;
+using com.branevia.retroracers.model.item.game.city;
+
+/// <summary>
+/// Race ids and names, the PVE race rank, bonus city rewards, and where the player returns after
+/// a race.
+/// </summary>
+public class RaceManager
+{
+    private static RaceManager m_instance = new RaceManager();
+
+    public static RaceManager instance
+    {
+        get { return m_instance; }
+    }
+
+    private RaceJumpState m_raceJumpState = RaceJumpState.None;
+    private City m_lastUnlockCity;
+
+    public int GetIDByName(string p_raceName)
+    {
+        throw new NotImplementedException();
+    }
+
+    public string GetNameByID(int p_raceId)
+    {
+        throw new NotImplementedException();
+    }
+
+    public Race GetRaceByID(int p_raceId)
+    {
+        return GameItemContainer.Instance.GetGameItem<Race>(GetNameByID(p_raceId));
+    }
+
+    public bool IsShowRank()
+    {
+        throw new NotImplementedException();
+    }
+
+    public bool IsShowArenaRank()
+    {
+        throw new NotImplementedException();
+    }
+
+    public List<RallyAwardConfig> GetRankAwardConfigs()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SendCommitPVEData(int p_raceId, int p_timeMs, HDelegateReference p_callback)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SendGetPVERank(int p_raceId, HDelegateReference p_callback)
+    {
+        throw new NotImplementedException();
+    }
+
+    public FreeGiftResource GetBonus(City p_city, int p_position)
+    {
+        throw new NotImplementedException();
+    }
+
+    public int GetPostionInBonus()
+    {
+        throw new NotImplementedException();
+    }
+
+    public int GetBonusAwardCarID(int p_raceId)
+    {
+        throw new NotImplementedException();
+    }
+
+    public int GetNextBonusAwardCarID(int p_raceId)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void RecordRaceJumpState(RaceJumpState p_state)
+    {
+        m_raceJumpState = p_state;
+    }
+
+    public void RecordLastUnlockCity(City p_city)
+    {
+        m_lastUnlockCity = p_city;
+    }
+
+    public bool HasUnlockCity()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void CheckShowLastUnlockCityPopup(RaceJumpState p_state)
+    {
+        throw new NotImplementedException();
+    }
+}

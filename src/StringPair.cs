@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class StringPair
+{
+	public string key;
+	public string value;
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Looks keys up in the table of the selected language. A key the table lacks comes back as the
+/// key itself, so a missing text shows up on screen as its key.
+/// </summary>
+public static class TextLocalization
+{
+	// LocalizationInitializer forces Chinese Traditional on every start.
+	private const string DEFAULT_LANGUAGE = "tw";
+
+	private static readonly Dictionary<string, Dictionary<string, string>> s_tables = new Dictionary<string, Dictionary<string, string>>();
+
+	private static string s_currentLanguage;
+
+	public static string CurrentLanguage
+	{
+		get { return s_currentLanguage ?? DEFAULT_LANGUAGE; }
+	}
+
+	public static void Init()
+	{
+		if (s_currentLanguage == null)
+			SelectLanguage(DEFAULT_LANGUAGE);
+	}
+
+	public static void SelectLanguage(string p_language)
+	{
+		GetTable(p_language);
+		s_currentLanguage = p_language;
+	}
+
+	public static string Localize(string p_key)
+	{
+		if (string.IsNullOrEmpty(p_key))
+			return p_key;
+		string text;
+		if (GetTable(CurrentLanguage).TryGetValue(p_key, out text))
+			return text;
+		HDebug.LogWarning("[TextLocalization] Missing key '" + p_key + "' for language " + CurrentLanguage);
+		return p_key;
+	}
+
+	private static Dictionary<string, string> GetTable(string p_language)
+	{
+		Dictionary<string, string> table;
+		if (!s_tables.TryGetValue(p_language, out table))
+		{
+			table = LoadTable(p_language);
+			s_tables[p_language] = table;
+		}
+		return table;
+	}
+
+	// The resource holding the texts (its path and format) is not in the code.
+	private static Dictionary<string, string> LoadTable(string p_language)
+	{
+		throw new NotImplementedException();
+	}
+}
