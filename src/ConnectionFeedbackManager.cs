@@ -1,17 +1,22 @@
 using System;
 
 /// <summary>
-/// Connection feedback shown while the profile loads at start-up.
+/// Connection feedback shown while the profile loads at start-up: the loading mask over the screen,
+/// then a hint when the connection failed.
 /// </summary>
 public static class ConnectionFeedbackManager
 {
     public static void ShowFullscreenFeedback()
     {
-        throw new NotImplementedException();
+        HUIManager.Instance.ShowLoadingMask();
     }
 
     public static void ReportConnectionResult(bool p_success)
     {
-        throw new NotImplementedException();
+        HUIManager.Instance.ShowLoadingMask(false);
+        if (!p_success)
+        {
+            HHintPanel.Show(TextLocalization.Localize("need_net"));
+        }
     }
 }

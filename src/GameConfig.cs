@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using Branevia.Utilities;
 
 /// <summary>
 /// Global settings of the build: channel, environment and server hosts. isInited turns true once
@@ -6,6 +8,9 @@ using System;
 /// </summary>
 public class GameConfig
 {
+    /// <summary>The settings file under Resources (a JSON object of the fields below).</summary>
+    private const string SETTINGS_PATH = "GameConfig";
+
     private static GameConfig m_instance;
 
     /// <summary>Created and started on first use.</summary>
@@ -15,9 +20,11 @@ public class GameConfig
         {
             if (m_instance == null)
             {
-                GameConfig config = new GameConfig();
-                config.Init();
-                m_instance = config;
+                // Set before Init: the SDK and switch setup read GameConfig.instance back. A failed
+                // Init leaves no half-made instance, so every later use fails the same way.
+                m_instance = new GameConfig();
+                try { m_instance.Init(); }
+                catch { m_instance = null; throw; }
             }
             return m_instance;
         }
@@ -35,9 +42,30 @@ public class GameConfig
         get { return constantsConfig.environment; }
     }
 
-    /// <summary>Reads the settings file and sets isInited.</summary>
+    /// <summary>
+    /// Reads the settings file, loads the switches and starts the platform SDK, then reads the
+    /// channel switch file from StreamingAssets; isInited turns true when that is done.
+    /// </summary>
     private void Init()
     {
-        throw new NotImplementedException();
+        GameConfig settings = Resourcer.LoadObjectConfig<GameConfig>(SETTINGS_PATH);
+        if (settings == null || settings.constantsConfig == null)
+            throw new InvalidOperationException("[GameConfig] Resources/" + SETTINGS_PATH + " is missing or has no constantsConfig");
+
+        channel = settings.channel;
+        nativeChannel = settings.nativeChannel;
+        userId = settings.userId;
+        supportLowestVersonCode = settings.supportLowestVersonCode;
+        constantsConfig = settings.constantsConfig;
+
+        HSwitchManager.Instance.Init();
+        HSDKManager.Init();
+        CoroutineTools.Invoke(LoadStreamingFiles);
+    }
+
+    private IEnumerator LoadStreamingFiles()
+    {
+        yield return HChannelSwitchManager.Instance.GetStreamingFile();
+        isInited = true;
     }
 }

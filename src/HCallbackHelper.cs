@@ -4,12 +4,16 @@ using UnityEngine;
 
 /// <summary>
 /// Holds the callbacks handed to the native SDK under a message id. The native side answers
-/// through HUnityCallbacks.HandleCallbacks with a JSON object whose "ID" names the callback.
-/// A callback registered with a timeout (seconds, 0 for none) that gets no answer in time is
-/// called with STATUS Error and REASON Timeout.
+/// through HUnityCallbacks.HandleCallbacks with two values in one JSON object: "ID", the message
+/// id that names the callback, and "DATA", the platform's reply as a JSON string (STATUS, and for
+/// example the user id under its own "ID"), which is what the callback gets. A callback
+/// registered with a timeout (seconds, 0 for none) that gets no answer in time is called with
+/// STATUS Error and REASON Timeout.
 /// </summary>
 public class HCallbackHelper
 {
+	private const string REPLY_KEY = "DATA";
+
 	private class CallbackEntry
 	{
 		public BFCallback callback;
@@ -51,21 +55,23 @@ public class HCallbackHelper
 	}
 
 	/// <summary>
-	/// Calls and removes the callback named by the answer's ID; an answer for an unknown or
-	/// expired id is dropped.
+	/// Calls and removes the callback named by the message's ID with the reply in its DATA; an
+	/// answer for an unknown or expired id is dropped.
 	/// </summary>
 	public static void HandleCallbacks(string p_dataJson)
 	{
-		Dictionary<string, object> data = JsonReader.Deserialize<Dictionary<string, object>>(p_dataJson);
+		Dictionary<string, object> message = JsonReader.Deserialize<Dictionary<string, object>>(p_dataJson);
+		object idValue = null, replyValue = null;
+		if (message == null || !message.TryGetValue(HSDKFlag.MSG_ID_KEY, out idValue) || idValue == null
+			|| !message.TryGetValue(REPLY_KEY, out replyValue) || !(replyValue is string))
+		{
+			HDebug.LogError("HCallbackHelper: callback data without ID and DATA " + p_dataJson);
+			return;
+		}
+		Dictionary<string, object> data = JsonReader.Deserialize<Dictionary<string, object>>((string)replyValue);
 		if (data == null)
 		{
 			HDebug.LogError("HCallbackHelper: unreadable callback data " + p_dataJson);
-			return;
-		}
-		object idValue;
-		if (!data.TryGetValue(HSDKFlag.MSG_ID_KEY, out idValue) || idValue == null)
-		{
-			HDebug.LogError("HCallbackHelper: callback data without ID " + p_dataJson);
 			return;
 		}
 		string id = idValue.ToString();
@@ -103,7 +109,6 @@ public class HCallbackHelper
 			{
 				entry.callback(new Dictionary<string, object>
 				{
-					{ HSDKFlag.MSG_ID_KEY, id },
 					{ HSDKFlag.MSG_STATUS_KEY, HSDKFlag.MSG_STATUS_ERROR },
 					{ HSDKFlag.MSG_REASON_KEY, HSDKFlag.MSG_REASON_TIMEOUT }
 				});

@@ -33,11 +33,13 @@ public class HSwitchManager
     }
 
     /// <summary>
-    /// (Re)loads the switches from the config.
+    /// (Re)loads the switches from the config: Resources/Data/SwitchConfig, a JSON object of name
+    /// to value. Without it every name gives the caller's default.
     /// </summary>
     public void Init()
     {
-        throw new NotImplementedException();
+        Dictionary<string, object> switches = Resourcer.LoadObjectConfig<Dictionary<string, object>>("Data/SwitchConfig");
+        m_switches = switches ?? new Dictionary<string, object>();
     }
 
     public static int GetOrDefault(string key, int defaultValue)

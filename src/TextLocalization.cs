@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using JsonFx.Json;
+using UnityEngine;
 
 /// <summary>
 /// Looks keys up in the table of the selected language. A key the table lacks comes back as the
@@ -53,9 +55,16 @@ public static class TextLocalization
 		return table;
 	}
 
-	// The resource holding the texts (its path and format) is not in the code.
+	// The texts of a language: Resources/Localization/<language>, a JSON object of key to text. A
+	// language without a table gets an empty one, so its keys show as themselves.
 	private static Dictionary<string, string> LoadTable(string p_language)
 	{
-		throw new NotImplementedException();
+		TextAsset asset = Resources.Load<TextAsset>("Localization/" + p_language);
+		if (asset == null)
+		{
+			HDebug.LogWarning("[TextLocalization] No table for language " + p_language);
+			return new Dictionary<string, string>();
+		}
+		return JsonReader.Deserialize<Dictionary<string, string>>(asset.text) ?? new Dictionary<string, string>();
 	}
 }

@@ -53,7 +53,7 @@ namespace HTTP
             response = null;
             exception = null;
             m_cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
-            Task.Run(async () =>
+            EngineHost.TrackIO(Task.Run(async () =>
             {
                 try { response = uri.IsFile ? ReadFile() : await SendHttp(m_cancel.Token); }
                 catch (Exception e) { exception = e; response = null; }
@@ -63,7 +63,7 @@ namespace HTTP
                     isDone = true;
                     callback?.Invoke(this);
                 });
-            });
+            }));
         }
 
         private Response ReadFile()

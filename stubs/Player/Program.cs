@@ -3,6 +3,7 @@
 //   wait <seconds> | click <path> | key <KeyCode> | tree [path] | quit
 using System;
 using System.Globalization;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -13,6 +14,11 @@ static class Program
 
     static int Main(string[] args)
     {
+        // The game server stand-in runs in this process, on the port of the settings' gameHost.
+        var settings = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(EngineHost.ResourcesRoot, "GameConfig.json")));
+        GameServer.Start(new Uri((string)settings["constantsConfig"]["gameHost"]).Port);
+        // GAME_DEVICE_LOGIN=refuse makes the device refuse the login, to see the game's failure path.
+        if (Environment.GetEnvironmentVariable("GAME_DEVICE_LOGIN") == "refuse") AndroidDevice.LoginAnswer = "Error";
         Scenes.RegisterAll();
         SceneManager.LoadSceneAsync(FirstScene, LoadSceneMode.Single);
         EngineHost.Step();
@@ -24,7 +30,7 @@ static class Program
             string arg = words.Length > 1 ? words[1].Trim() : null;
             switch (words[0])
             {
-                case "quit": EngineHost.SendApplicationQuit(); return 0;
+                case "quit": EngineHost.SendApplicationQuit(); GameServer.Stop(); return 0;
                 case "wait": EngineHost.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "click": Click(arg); break;
                 case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); EngineHost.Step(); break;
@@ -33,6 +39,7 @@ static class Program
             }
         }
         EngineHost.SendApplicationQuit();
+        GameServer.Stop();
         return 0;
     }
 

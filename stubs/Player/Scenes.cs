@@ -10,25 +10,29 @@ using UnityEngine.UI;
 
 static class Scenes
 {
-    // scene name -> objects: "path: Component, Component"
+    // scene name -> objects: "path: Component, Component", or "path = prefab" (a Resources prefab). The
+    // native side sends its answers to the object named HUnityCallbacks: it sits under HTimeManager,
+    // which keeps itself across scene loads.
     public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
     {
         ["boot"] = new[] {
             "Bootstrap: Bootstrap", "Bootstrap/Logo: SpriteRenderer",
-            "HTimeManager: HTimeManager", "HUnityCallbacks: HUnityCallbacks",
-            "AudioManager: AudioManager", "DoctorAudio: DoctorAudio" },
+            "HTimeManager: HTimeManager", "HTimeManager/HUnityCallbacks: HUnityCallbacks",
+            "DoctorAudio: DoctorAudio" },
         ["Scenes/title"] = new[] {
             "UICanvas: Canvas, RRUIManager, RRScene", "UICanvas/Splash: SplashScreenManager",
-            "UICanvas/ResourceDownload: ResourceDownloadView",
+            "UICanvas/ResourceDownload: ResourceDownloadView", "UICanvas/ResourceDownload/Name: Image",
+            "UICanvas/ResourceDownload/Name/Text: Text", "UICanvas/ResourceDownload/Name/RandomName: Button",
             "UICanvas/BtnTouchToStart: Button, TitleScreenFunctions", "UICanvas/SnsLoginBar: SnsLoginBar" },
-        ["Scenes/preload"] = new string[0],
+        ["Scenes/preload"] = new[] { "ResourceMapper = ResourceMapper" },
         ["loading"] = new string[0],
         ["map"] = new[] {
-            "Map: RRMap, EnvironmentManager, UINavContextManager",
+            "ResourceMapper = ResourceMapper", "Map: RRMap, EnvironmentManager, UINavContextManager",
+            "AudioManager: AudioManager",
             "Map/UICanvas: Canvas, MapHudView, MapMailView", "Map/UICanvas/WorldMap: WorldMapView",
             "Map/UICanvas/WorldMap/Transition: MapTransitionAnimatorEventListener",
             "Map/UICanvas/Broadcast: BroadcastView" },
-        ["tutorial"] = new[] { "Race: RRApplication" },
+        ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
     };
@@ -40,7 +44,10 @@ static class Scenes
         ["UICanvas/Splash:SplashScreenManager._btnTouchToStart"] = "UICanvas/BtnTouchToStart:Button",
         ["UICanvas/Splash:SplashScreenManager._snsLoginBar"] = "UICanvas/SnsLoginBar",
         ["UICanvas/ResourceDownload:ResourceDownloadView._splashScreenManager"] = "UICanvas/Splash:SplashScreenManager",
-        ["UICanvas:RRUIManager.mainCanvas"] = "UICanvas:Canvas",
+        ["UICanvas/ResourceDownload:ResourceDownloadView.m_txtName"] = "UICanvas/ResourceDownload/Name/Text:Text",
+        ["UICanvas/ResourceDownload:ResourceDownloadView.m_buttonRandomName"] = "UICanvas/ResourceDownload/Name/RandomName",
+        ["UICanvas/SnsLoginBar:SnsLoginBar._splashScreenManager"] = "UICanvas/Splash:SplashScreenManager",
+        ["UICanvas:RRUIManager.mainCanvas"] = "UICanvas",
     };
 
     static Assembly[] _assemblies;
@@ -79,6 +86,14 @@ static class Scenes
         var components = new List<Component>();
         foreach (var spec in objects)
         {
+            if (spec.Contains('='))
+            {
+                var prefab = spec.Split('=');
+                var copy = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab[1].Trim()));
+                copy.name = prefab[0].Trim();
+                made[copy.name] = copy;
+                continue;
+            }
             var parts = spec.Split(':');
             string path = parts[0].Trim();
             int slash = path.LastIndexOf('/');

@@ -1,4 +1,5 @@
-// Stands in for the Android device behind Unity's Java bridge: the objects know their Java class; the device's answers are not written yet.
+// Stands in for Unity's Java bridge on the Android device: each object knows its Java class, and every call,
+// static call and static field is answered by the device stand-in (AndroidDevice).
 using System;
 
 namespace UnityEngine
@@ -11,19 +12,20 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args)
         {
+            AndroidDevice.CheckClass(className);
             this.className = className;
             constructorArgs = args ?? new object[0];
         }
 
-        public void Call(string methodName, params object[] args) => throw new NotImplementedException();
+        public void Call(string methodName, params object[] args) => AndroidDevice.Call(this, methodName, args);
 
-        public ReturnType Call<ReturnType>(string methodName, params object[] args) => throw new NotImplementedException();
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) => (ReturnType)AndroidDevice.Call(this, methodName, args);
 
-        public void CallStatic(string methodName, params object[] args) => throw new NotImplementedException();
+        public void CallStatic(string methodName, params object[] args) => AndroidDevice.Call(this, methodName, args);
 
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => throw new NotImplementedException();
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => (ReturnType)AndroidDevice.Call(this, methodName, args);
 
-        public FieldType GetStatic<FieldType>(string fieldName) => throw new NotImplementedException();
+        public FieldType GetStatic<FieldType>(string fieldName) => (FieldType)AndroidDevice.GetStatic(className, fieldName);
 
         public void Dispose() => disposed = true;
     }

@@ -57,10 +57,25 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Step();
         }
 
+        private static readonly List<System.Threading.Tasks.Task> s_IO = new List<System.Threading.Tasks.Task>();
+
+        // Network work in flight (a web request): while some is, a frame takes up to its real time
+        // waiting for it, as a frame on the device would, so simulated time does not outrun the network.
+        public static void TrackIO(System.Threading.Tasks.Task task) { lock (s_IO) s_IO.Add(task); }
+
+        private static void AwaitIO()
+        {
+            System.Threading.Tasks.Task[] pending;
+            lock (s_IO) { s_IO.RemoveAll(t => t.IsCompleted); pending = s_IO.ToArray(); }
+            if (pending.Length > 0) System.Threading.Tasks.Task.WaitAll(pending, TimeSpan.FromSeconds(FrameTime));
+        }
+
         // One frame, in Unity's order.
         public static void Step()
         {
+            AwaitIO();
             Time.Advance(FrameTime);
+            AndroidDevice.DeliverMessages();
             foreach (MonoBehaviour mb in s_Enabled.ToArray())
                 if (mb.m_EnableState && mb.Msg.FixedUpdate != null && EnsureStarted(mb)) Call(mb, mb.Msg.FixedUpdate, null);
             foreach (MonoBehaviour mb in s_Enabled.ToArray())
@@ -90,6 +105,7 @@ namespace UnityEngine
             s_Invokes.Clear();
             Coroutine.Clear();
             Time.Reset();
+            AndroidDevice.Reset();
             s_ActiveScene = "";
         }
 

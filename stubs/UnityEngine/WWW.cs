@@ -32,7 +32,7 @@ namespace UnityEngine
             this.url = url;
             byte[] body = post ? (postData ?? new byte[0]) : null;
             Dictionary<string, string> sent = headers != null ? new Dictionary<string, string>(headers) : new Dictionary<string, string>();
-            Task.Run(() => Fetch(body, sent));
+            EngineHost.TrackIO(Task.Run(() => Fetch(body, sent)));
         }
 
         public string url { get; }

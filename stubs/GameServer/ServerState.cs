@@ -1,0 +1,56 @@
+// The game server stand-in: its in-memory state. Accounts (keyed by userId) hold what the clients committed;
+// the server-wide lists hold what the server offers (none configured yet: the lists start empty) and what
+// players posted (broadcasts, leaderboard scores). Every access holds Lock.
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+
+public static partial class GameServer
+{
+    public class ServerState
+    {
+        public readonly object Lock = new object();
+
+        public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+
+        // What the server offers, as the client's classes read them (GetNews_Down, ActivityData with templateId,
+        // PackagePopupInfo, SwitchData {templateId, status}, TrialCarDown, ChannelPayConfig, video entries).
+        public readonly JArray News = new JArray();
+        public readonly JArray Activities = new JArray();
+        public readonly JArray Popups = new JArray();
+        public readonly JArray Switches = new JArray();
+        public readonly JArray TrialCars = new JArray();
+        public readonly JArray PayConfigs = new JArray();
+        public readonly JArray Videos = new JArray();
+
+        /// <summary>Posted by /radio/set_data: {userId, type, parameters}, oldest first.</summary>
+        public readonly List<JObject> Broadcasts = new List<JObject>();
+
+        /// <summary>Leaderboard id to (userId to best entry {userId, name, score}).</summary>
+        public readonly Dictionary<string, Dictionary<string, JObject>> Scores = new Dictionary<string, Dictionary<string, JObject>>();
+    }
+
+    public class Account
+    {
+        public string userId;
+        public string platform;
+        public string openId;
+        public string nickname = "";
+        public string avatar = "";
+        public int? IsVip;
+        public int? sex;
+
+        /// <summary>As the last /user/commit_userdata sent them: basedata JSON, alldata gzip/Base64 text.</summary>
+        public string basedata;
+        public string alldata;
+
+        public int honor;
+        /// <summary>The highest honor delta version applied.</summary>
+        public int honorVersion;
+
+        /// <summary>Mails held for the user (MailData JSON with mailId).</summary>
+        public readonly List<JObject> Mails = new List<JObject>();
+
+        /// <summary>How many of ServerState.Broadcasts this user has been sent.</summary>
+        public int broadcastsSeen;
+    }
+}
