@@ -114,9 +114,16 @@ public class CarConfigManager
         throw new NotImplementedException();
     }
 
+    /// <summary>The player's rating: the shown top speed of every car owned, at its level.</summary>
     public int GetPlayerCombat()
     {
-        throw new NotImplementedException();
+        int combat = 0;
+        foreach (PlayerCarModel car in UserProfilePersistence.Instance.UserProfile.Cars)
+        {
+            CarModel model = GameItemContainer.Instance.GetGameItem<CarModel>(car.BaseGameItemId);
+            combat += CarUpgradeManager.Instance.GetMaskedCarSpeed(model, CarUpgradeManager.Instance.GetPlayerCarLevel(car.BaseGameItemId));
+        }
+        return combat;
     }
 
     public GameObject AddCarEffect(string p_carId, GameObject p_carModel, float p_scale)

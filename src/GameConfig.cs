@@ -58,6 +58,14 @@ public class GameConfig
         supportLowestVersonCode = settings.supportLowestVersonCode;
         constantsConfig = settings.constantsConfig;
 
+        // The profile's obfuscated ints are saved as plain numbers.
+        LitJson.JsonMapper.RegisterExporter<int32_1>((v, w) => w.Write((int)v));
+        LitJson.JsonMapper.RegisterExporter<int32_2>((v, w) => w.Write((int)v));
+        LitJson.JsonMapper.RegisterExporter<int32_3>((v, w) => w.Write((int)v));
+        LitJson.JsonMapper.RegisterImporter<int, int32_1>(v => v);
+        LitJson.JsonMapper.RegisterImporter<int, int32_2>(v => v);
+        LitJson.JsonMapper.RegisterImporter<int, int32_3>(v => v);
+
         HSwitchManager.Instance.Init();
         HSDKManager.Init();
         CoroutineTools.Invoke(LoadStreamingFiles);

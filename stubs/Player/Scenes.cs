@@ -29,7 +29,15 @@ static class Scenes
         ["map"] = new[] {
             "ResourceMapper = ResourceMapper", "Map: RRMap, EnvironmentManager, UINavContextManager",
             "AudioManager: AudioManager",
-            "Map/UICanvas: Canvas, MapHudView, MapMailView", "Map/UICanvas/WorldMap: WorldMapView",
+            "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/Mail: MapMailView", "Map/UICanvas/Mail/Badge:",
+            "Map/UICanvas/Mail/Badge/Count: Text", "Map/UICanvas/Mail/OptionsBadge:", "Map/UICanvas/Mail/OptionsBadge/Count: Text",
+            "Map/UICanvas/WorldMap: WorldMapView", "Map/UICanvas/WorldMap/Service:", "Map/UICanvas/WorldMap/Service/Box:",
+            "Map/UICanvas/WorldMap/Service/Box/CustomService: Button", "Map/UICanvas/WorldMap/Video:",
+            "Map/UICanvas/WorldMap/Video/Box:", "Map/UICanvas/WorldMap/Video/Box/Video: Button",
+            "Map/UICanvas/WorldMap/DayPackage:", "Map/UICanvas/WorldMap/DayPackage/Button: Button",
+            "Map/UICanvas/WorldMap/BroadcastStart:", "Map/UICanvas/WorldMap/BroadcastStart/Button: Button",
+            "Map/UICanvas/WorldMap/YybGift:", "Map/UICanvas/WorldMap/YybGift/Button: Button",
+            "Map/UICanvas/WorldMap/VideoCar:", "Map/UICanvas/WorldMap/VideoCar/Button: Button",
             "Map/UICanvas/WorldMap/Transition: MapTransitionAnimatorEventListener",
             "Map/UICanvas/Broadcast: BroadcastView" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
@@ -48,6 +56,14 @@ static class Scenes
         ["UICanvas/ResourceDownload:ResourceDownloadView.m_buttonRandomName"] = "UICanvas/ResourceDownload/Name/RandomName",
         ["UICanvas/SnsLoginBar:SnsLoginBar._splashScreenManager"] = "UICanvas/Splash:SplashScreenManager",
         ["UICanvas:RRUIManager.mainCanvas"] = "UICanvas",
+        ["Map/UICanvas/Mail:MapMailView.m_mailCount"] = "Map/UICanvas/Mail/Badge/Count:Text",
+        ["Map/UICanvas/Mail:MapMailView.m_mailCount_Options"] = "Map/UICanvas/Mail/OptionsBadge/Count:Text",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_btnCustomServie"] = "Map/UICanvas/WorldMap/Service/Box/CustomService",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_btnVideo"] = "Map/UICanvas/WorldMap/Video/Box/Video",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_dayPackageButton"] = "Map/UICanvas/WorldMap/DayPackage/Button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_broadcastStart"] = "Map/UICanvas/WorldMap/BroadcastStart/Button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_yybGiftBtn"] = "Map/UICanvas/WorldMap/YybGift/Button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_videoCarBtn"] = "Map/UICanvas/WorldMap/VideoCar/Button",
     };
 
     static Assembly[] _assemblies;
