@@ -29,10 +29,32 @@ public static class PlayerItemUtils
         return total;
     }
 
-    /// <summary>Completion of the cup from 0 to 1.</summary>
+    /// <summary>
+    /// Completion of the cup from 0 to 1: the share of its races that UnlockManager counts as
+    /// finished, over the cities that UnlockManager.CheckCupFinished counts (no tutorial city, bonus
+    /// cities only when they are in the main line), so 1 means the cup is finished.
+    /// </summary>
     public static float GetCupCompletionPercentage(Cup p_cup)
     {
-        throw new NotImplementedException();
+        int total = 0;
+        int finished = 0;
+        for (int i = 0; i < p_cup.CityIds.Count; i++)
+        {
+            City city = GameItemContainer.Instance.GetGameItem<City>(p_cup.CityIds[i]);
+            if (city == null || city.ItemId.Contains("tutorial") || (city.IsBonus && !UnlockManager.Instance.IsBonusInMainLine()))
+            {
+                continue;
+            }
+            for (int j = 0; j < city.RacesIds.Count; j++)
+            {
+                total++;
+                if (UnlockManager.Instance.CheckRaceFinished(GameItemContainer.Instance.GetGameItem<Race>(city.RacesIds[j])))
+                {
+                    finished++;
+                }
+            }
+        }
+        return total == 0 ? 0f : (float)finished / total;
     }
 
     /// <summary>Every race of the cup is finished (UnlockManager's rule for a finished cup).</summary>

@@ -91,11 +91,17 @@ public class RaceManager
 
     public bool HasUnlockCity()
     {
-        throw new NotImplementedException();
+        return m_lastUnlockCity != null;
     }
 
+    /// <summary>Tells the player of the city the last race unlocked, once, on the screen the race returned to.</summary>
     public void CheckShowLastUnlockCityPopup(RaceJumpState p_state)
     {
-        throw new NotImplementedException();
+        if (m_lastUnlockCity == null || m_raceJumpState != p_state)
+            return;
+        string cityName = TextLocalization.Localize(m_lastUnlockCity.ItemName);
+        m_lastUnlockCity = null;
+        m_raceJumpState = RaceJumpState.None;
+        ModalManager.AddModal(TextLocalization.Localize("tips"), string.Format(TextLocalization.Localize("city_unlocked"), cityName));
     }
 }

@@ -1,4 +1,4 @@
-using System;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -18,9 +18,18 @@ public class ResourceAdditional
         }
     }
 
-    /// <summary>The additional texture named p_name, or null when there is none.</summary>
+    /// <summary>
+    /// The additional texture named p_name, or null when there is none: a downloaded image
+    /// "&lt;p_name&gt;.png" under the download folder (HFileUtil.DataCachingPath).
+    /// </summary>
     public Texture GetTuxture(string p_name)
     {
-        throw new NotImplementedException();
+        string path = Path.Combine(HFileUtil.DataCachingPath, p_name + ".png");
+        if (!File.Exists(path))
+        {
+            return null;
+        }
+        Texture2D texture = new Texture2D(0, 0);
+        return texture.LoadImage(File.ReadAllBytes(path)) ? texture : null;
     }
 }

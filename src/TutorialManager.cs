@@ -46,14 +46,18 @@ public class TutorialManager
         return UserProfilePersistence.Instance.UserProfile.CompleteTutorials.Contains(type);
     }
 
+    /// <summary>
+    /// No switch or setting of this build turns the tutorials off; the one tutorial switch,
+    /// Canncel_Tutorial_Force, only makes them skippable (IsTutorialForce).
+    /// </summary>
     public bool IsTutorialEnable()
     {
-        throw new NotImplementedException();
+        return true;
     }
 
     public bool IsTutorialForce()
     {
-        throw new NotImplementedException();
+        return !ActivityManager.instance.IsSwitchOpen(ChannelSwitchType.Canncel_Tutorial_Force);
     }
 
     public void TryShowTutorial(HTutorialType type)
@@ -81,9 +85,32 @@ public class TutorialManager
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// Shows the first world-map step not yet passed, once the cup tutorial race is passed: the
+    /// San Francisco cup step, then the arena, ladder and endless buttons once they are open.
+    /// </summary>
     public void CheckWorldMapTutorial()
     {
-        throw new NotImplementedException();
+        if (!IsTutorialEnable() || !IsTutorialPassed(HTutorialType.Tutorial_Cap))
+        {
+            return;
+        }
+        if (!IsTutorialPassed(HTutorialType.Tutorial_Cap_San_Francisco))
+        {
+            TryShowTutorial(HTutorialType.Tutorial_Cap_San_Francisco);
+        }
+        else if (ArenaManager.Instance.CanOpenArena() && !IsTutorialPassed(HTutorialType.Tutorial_Cap_Arena))
+        {
+            TryShowTutorial(HTutorialType.Tutorial_Cap_Arena);
+        }
+        else if (LadderManager.Instance.IsLadderOpen() && !IsTutorialPassed(HTutorialType.Tutorial_Cap_Ladder))
+        {
+            TryShowTutorial(HTutorialType.Tutorial_Cap_Ladder);
+        }
+        else if (!IsTutorialPassed(HTutorialType.Tutorial_Cap_Endless))
+        {
+            TryShowTutorial(HTutorialType.Tutorial_Cap_Endless);
+        }
     }
 
     public void OnTutorialViewDestroy()

@@ -14,9 +14,7 @@ static class Program
 
     static int Main(string[] args)
     {
-        // The game server stand-in runs in this process, on the port of the settings' gameHost.
-        var settings = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(EngineHost.ResourcesRoot, "GameConfig.json")));
-        GameServer.Start(new Uri((string)settings["constantsConfig"]["gameHost"]).Port);
+        StartServer();
         // GAME_DEVICE_LOGIN=refuse makes the device refuse the login, to see the game's failure path.
         if (Environment.GetEnvironmentVariable("GAME_DEVICE_LOGIN") == "refuse") AndroidDevice.LoginAnswer = "Error";
         Scenes.RegisterAll();
@@ -41,6 +39,13 @@ static class Program
         EngineHost.SendApplicationQuit();
         GameServer.Stop();
         return 0;
+    }
+
+    // The game server stand-in runs in this process, on the port of the settings' gameHost.
+    internal static void StartServer()
+    {
+        var settings = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(EngineHost.ResourcesRoot, "GameConfig.json")));
+        GameServer.Start(new Uri((string)settings["constantsConfig"]["gameHost"]).Port);
     }
 
     static void Click(string path)

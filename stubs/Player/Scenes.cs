@@ -23,6 +23,7 @@ static class Scenes
             "UICanvas: Canvas, RRUIManager, RRScene", "UICanvas/Splash: SplashScreenManager",
             "UICanvas/ResourceDownload: ResourceDownloadView", "UICanvas/ResourceDownload/Name: Image",
             "UICanvas/ResourceDownload/Name/Text: Text", "UICanvas/ResourceDownload/Name/RandomName: Button",
+            "UICanvas/ResourceDownload/Name/Tween: Animation",
             "UICanvas/BtnTouchToStart: Button, TitleScreenFunctions", "UICanvas/SnsLoginBar: SnsLoginBar" },
         ["Scenes/preload"] = new[] { "ResourceMapper = ResourceMapper" },
         ["loading"] = new string[0],
@@ -38,7 +39,10 @@ static class Scenes
             "Map/UICanvas/WorldMap/BroadcastStart:", "Map/UICanvas/WorldMap/BroadcastStart/Button: Button",
             "Map/UICanvas/WorldMap/YybGift:", "Map/UICanvas/WorldMap/YybGift/Button: Button",
             "Map/UICanvas/WorldMap/VideoCar:", "Map/UICanvas/WorldMap/VideoCar/Button: Button",
-            "Map/UICanvas/WorldMap/Transition: MapTransitionAnimatorEventListener",
+            "Map/UICanvas/WorldMap/Transition: Animator, MapTransitionAnimatorEventListener",
+            "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
+            "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
+            "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
             "Map/UICanvas/Broadcast: BroadcastView" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
@@ -54,6 +58,7 @@ static class Scenes
         ["UICanvas/ResourceDownload:ResourceDownloadView._splashScreenManager"] = "UICanvas/Splash:SplashScreenManager",
         ["UICanvas/ResourceDownload:ResourceDownloadView.m_txtName"] = "UICanvas/ResourceDownload/Name/Text:Text",
         ["UICanvas/ResourceDownload:ResourceDownloadView.m_buttonRandomName"] = "UICanvas/ResourceDownload/Name/RandomName",
+        ["UICanvas/ResourceDownload:ResourceDownloadView.m_randomNameAnim"] = "UICanvas/ResourceDownload/Name/Tween:Animation",
         ["UICanvas/SnsLoginBar:SnsLoginBar._splashScreenManager"] = "UICanvas/Splash:SplashScreenManager",
         ["UICanvas:RRUIManager.mainCanvas"] = "UICanvas",
         ["Map/UICanvas/Mail:MapMailView.m_mailCount"] = "Map/UICanvas/Mail/Badge/Count:Text",
@@ -64,6 +69,22 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_broadcastStart"] = "Map/UICanvas/WorldMap/BroadcastStart/Button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_yybGiftBtn"] = "Map/UICanvas/WorldMap/YybGift/Button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_videoCarBtn"] = "Map/UICanvas/WorldMap/VideoCar/Button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_snap"] = "Map/UICanvas/WorldMap/Cups:ScrollRectSnap",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_buttonActivator"] = "Map/UICanvas/WorldMap/Cups:CityButtonActivator",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_mapAnimator"] = "Map/UICanvas/WorldMap/Transition:Animator",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_raceSelectionView"] = "Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_RaceShopView"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
+        ["Map/UICanvas/WorldMap:WorldMapView.BroadcastView"] = "Map/UICanvas/Broadcast:BroadcastView",
+        ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
+        ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
+    };
+
+    // "path" = the clip name its Animation must hold.
+    static readonly Dictionary<string, string> Clips = new Dictionary<string, string>
+    {
+        ["UICanvas/ResourceDownload/Name/Tween"] = "scale_tween",
     };
 
     static Assembly[] _assemblies;
@@ -137,12 +158,73 @@ static class Scenes
             if (field != null && value != null) field.SetValue(owner, value);
         }
         foreach (var c in components) EngineHost.FillSerializedFields(c);
+        // Animation clips the code plays by name (the art itself is not here: blank clips).
+        foreach (var clip in Clips)
+            if (made.TryGetValue(clip.Key, out var holder) && holder.GetComponent<Animation>() is Animation animation)
+                animation.AddClip(new AnimationClip(), clip.Value);
         if (made.TryGetValue("UICanvas/BtnTouchToStart", out var start) && start.GetComponent<Button>() is Button button)
         {
             var functions = start.GetComponent(FindType("TitleScreenFunctions") ?? typeof(Transform));
             var method = functions?.GetType().GetMethod("LoadMapDelayed");
             if (method != null) button.onClick.AddListener(() => method.Invoke(functions, new object[] { 0f }));
         }
+        if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
         foreach (var root in roots) root.SetActive(true);
+    }
+
+    // The map's wiring that the table cannot hold: one page per cup under the cup scroller, named after the cup
+    // and holding one city button per city (UI/CityButton), with its snap target; the snap events' persistent
+    // listeners; the car list asset of the garage views; the views the map opens start hidden; and the map
+    // animator's transition clip, whose end event calls FinishedTransition on the animator's object.
+    static void WireMap(Dictionary<string, GameObject> made)
+    {
+        var map = made["Map/UICanvas/WorldMap"].GetComponent<WorldMapView>();
+        var cups = made["Map/UICanvas/WorldMap/Cups"];
+        var snap = cups.GetComponent<ScrollRectSnap>();
+        var activator = cups.GetComponent<CityButtonActivator>();
+        var content = made["Map/UICanvas/WorldMap/Cups/Content"].transform;
+        const float pageWidth = 1280f;
+        foreach (var cup in GameItemContainer.Instance.GetItemsOfType<com.branevia.retroracers.model.item.game.cup.Cup>())
+        {
+            var page = new GameObject(cup.ItemId);
+            page.transform.SetParent(content, false);
+            for (int i = 0; i < cup.CityIds.Count; i++)
+            {
+                var button = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/CityButton"), page.transform);
+                button.name = cup.CityIds[i];
+                Set(button.GetComponent<CityButtonComponent>(), "m_cityNumber", i);
+            }
+            // Targets sort by descending x, so the cup of index i sits at -i pages.
+            snap.SnapTargets.Add(new ScrollRectSnap.SnapTarget { Name = cup.ItemId, Position = new Vector2(-GameItemContainer.GetIndexOfCup(cup) * pageWidth, 0f), Content = page.transform });
+        }
+        snap.OnSnapEnter.AddListener(activator.OnSnapEnter);
+        snap.OnSnapEnter.AddListener(map.OnSnapEnter);
+        snap.OnSnapExit.AddListener(map.OnSnapExit);
+        var carList = Resources.Load<CarModelDataList>("Cars/CarModelDataList");
+        made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>().CarList = carList;
+        Set(made["Map/UICanvas/WorldMap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);
+        foreach (var view in new[] { "RaceSelection", "CarSelection", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
+        var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
+        clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
+    }
+
+    static void Set(object owner, string field, object value)
+    {
+        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
+    }
+}
+
+// Stands in for an Animator's clips, which have no data here: a trigger listed in EndEvents plays a clip that
+// ends on the next frame, and the clip's end event calls the named method on the animator's object, as Unity's
+// animation events do.
+sealed class AnimatorClipEvents : MonoBehaviour
+{
+    public readonly Dictionary<int, string> EndEvents = new Dictionary<int, string>();
+
+    void Update()
+    {
+        var animator = GetComponent<Animator>();
+        foreach (var clip in EndEvents)
+            if (animator.triggers.Remove(clip.Key)) SendMessage(clip.Value);
     }
 }

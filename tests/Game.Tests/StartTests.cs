@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class StartTests
+{
+    // The start as the Player runs it: boot, title, device and server login, profile sync, then the map
+    // for a profile past the tutorial. The server stand-in then holds the profile the client committed
+    // at login (later saves wait for the client's commit interval) and the nickname it gave the player.
+    [Fact]
+    public void StartRunsThroughLoginAndProfileSyncToTheMap()
+    {
+        EngineHost.Reset();
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.SetInt("CacheVersionCode", 37);
+        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101]}");
+        Program.StartServer();
+        try
+        {
+            Scenes.RegisterAll();
+            SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
+            EngineHost.Run(30);
+
+            Assert.Equal("map", SceneManager.GetActiveScene().name);
+            string Shown(string name) => GameObject.Find("Map/UICanvas/WorldMap/" + name).GetComponent<UnityEngine.UI.Text>().text;
+            Assert.Equal(new[] { "100", "0", "5" }, new[] { Shown("m_coinCount"), Shown("m_diamondsCount"), Shown("m_strengthCount") });
+            Assert.Equal(HAccountManager.Instance.Nickname, Shown("m_text_user_name"));
+            Assert.NotEmpty(Shown("m_text_user_name"));
+            GameServer.Account account;
+            lock (GameServer.State.Lock) account = GameServer.State.Accounts.Values.Single();
+            var profile = LitJson.JsonMapper.ToObject<UserProfile>(Ionic.Zlib.GZipStream.WELDENEX_GZipDecompressString(account.alldata));
+            Assert.Contains(HTutorialType.Tutorial_Cap, profile.CompleteTutorials);
+            Assert.Equal(100, (int)profile.Coin);
+            Assert.Equal(HAccountManager.Instance.Nickname, account.nickname);
+        }
+        finally
+        {
+            GameServer.Stop();
+            EngineHost.Reset();
+        }
+    }
+}
