@@ -21,8 +21,6 @@ namespace HTTP
         public float timeout;                      // seconds; 0 or less waits for ever
         public Response response;
         public Exception exception;
-        public RequestState state = RequestState.Waiting;
-        public bool isDone;
 
         public Request(string method, string uri) { this.method = method; this.uri = new Uri(uri); }
 
@@ -35,21 +33,11 @@ namespace HTTP
             foreach (KeyValuePair<string, string> h in form.headers) headers[h.Key] = h.Value;
         }
 
-        public void AddHeader(string name, string value) { headers[name] = value; }
-        public void SetHeader(string name, string value) { headers[name] = value; }
-        public string GetHeader(string name) { return headers.TryGetValue(name, out string v) ? v : ""; }
-
-        public void Abort() { m_cancel?.Cancel(); }
-
-        public void Send() { Send(null); }
-
         // Runs the request off the main thread; the callback is handed to the main thread when it ends
-        // (response set, or response null and exception set on failure, timeout or abort).
+        // (response set, or response null and exception set on failure or timeout).
         public void Send(Action<Request> callback)
         {
             RequestDispatcher.Ensure();
-            state = RequestState.Reading;
-            isDone = false;
             response = null;
             exception = null;
             m_cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
@@ -59,8 +47,6 @@ namespace HTTP
                 catch (Exception e) { exception = e; response = null; }
                 RequestDispatcher.Post(() =>
                 {
-                    state = RequestState.Done;
-                    isDone = true;
                     callback?.Invoke(this);
                 });
             }));
@@ -70,8 +56,8 @@ namespace HTTP
         {
             string path = Uri.UnescapeDataString(uri.OriginalString.Substring("file://".Length));
             while (path.StartsWith("//")) path = path.Substring(1);
-            if (!File.Exists(path)) return new Response(404, "Not Found", new byte[0], null);
-            return new Response(200, "OK", File.ReadAllBytes(path), null);
+            if (!File.Exists(path)) return new Response(404, new byte[0]);
+            return new Response(200, File.ReadAllBytes(path));
         }
 
         private async Task<Response> SendHttp(CancellationToken token)
@@ -85,11 +71,7 @@ namespace HTTP
                     msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 }
             using HttpResponseMessage rsp = await s_client.SendAsync(msg, token);
-            byte[] body = await rsp.Content.ReadAsByteArrayAsync(token);
-            Dictionary<string, List<string>> rh = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
-            foreach (var h in rsp.Headers) rh[h.Key] = new List<string>(h.Value);
-            foreach (var h in rsp.Content.Headers) rh[h.Key] = new List<string>(h.Value);
-            return new Response((int)rsp.StatusCode, rsp.ReasonPhrase ?? "", body, rh);
+            return new Response((int)rsp.StatusCode, await rsp.Content.ReadAsByteArrayAsync(token));
         }
     }
 }

@@ -3,11 +3,7 @@ namespace InControl
 {
     public class InputDevice
     {
-        public static readonly InputDevice Null = new InputDevice("None");
-
-        public string Name { get; private set; }
-
-        public InputDevice(string name) { Name = name; }
+        public static readonly InputDevice Null = new InputDevice();
 
         // The value of one control, 0..1; a device without that control (and the null device) reads 0.
         public virtual float GetValue(InputControlType control) { return 0f; }

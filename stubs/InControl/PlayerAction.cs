@@ -6,7 +6,7 @@ namespace InControl
 {
     public class PlayerActionSet
     {
-        public PlayerAction CreatePlayerAction(string name) { return new PlayerAction(name); }
+        public PlayerAction CreatePlayerAction(string name) { return new PlayerAction(); }
 
         public PlayerOneAxisAction CreateOneAxisPlayerAction(PlayerAction negativeAction, PlayerAction positiveAction)
         {
@@ -21,10 +21,6 @@ namespace InControl
         private float m_value;
         private bool m_pressed;
         private bool m_wasPressed;
-
-        public string Name { get; private set; }
-
-        public PlayerAction(string name) { Name = name; }
 
         public void AddDefaultBinding(InputControlType control) { m_bindings.Add(new DeviceBindingSource(control)); }
 

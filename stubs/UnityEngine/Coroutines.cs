@@ -28,7 +28,6 @@ namespace UnityEngine
     {
         internal bool m_IsDone = true;
         public bool isDone { get { return m_IsDone; } }
-        public float progress { get { return m_IsDone ? 1f : 0f; } }
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -25,10 +25,5 @@ namespace UnityEngine.Events
         {
             return m_Calls.ToArray();
         }
-
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
     }
 }

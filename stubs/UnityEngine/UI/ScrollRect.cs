@@ -45,18 +45,6 @@ namespace UnityEngine.UI
             set { m_Viewport = value; }
         }
 
-        public bool horizontal
-        {
-            get { return m_Horizontal; }
-            set { m_Horizontal = value; }
-        }
-
-        public bool vertical
-        {
-            get { return m_Vertical; }
-            set { m_Vertical = value; }
-        }
-
         public ScrollRectEvent onValueChanged
         {
             get { return m_OnValueChanged; }
