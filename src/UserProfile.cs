@@ -228,6 +228,8 @@ public class UserProfile
 
         Exp = p_other.Exp;
         Combat = p_other.Combat;
+        HonorData = new DeltasData { MaxVersion = p_other.HonorData.MaxVersion, data = new List<VersionAndValue>(p_other.HonorData.data) };
+        payment = p_other.payment;
 
         TelemetryData = new ProfileTelemetryData(p_other.TelemetryData);
 
