@@ -46,13 +46,9 @@ public class TutorialManager
         return UserProfilePersistence.Instance.UserProfile.CompleteTutorials.Contains(type);
     }
 
-    /// <summary>
-    /// No switch or setting of this build turns the tutorials off; the one tutorial switch,
-    /// Canncel_Tutorial_Force, only makes them skippable (IsTutorialForce).
-    /// </summary>
     public bool IsTutorialEnable()
     {
-        return true;
+        throw new NotImplementedException();
     }
 
     public bool IsTutorialForce()
