@@ -27,6 +27,7 @@ public static partial class GameServer
     {
         if (s_listener != null) throw new InvalidOperationException("GameServer already started");
         s_state = new ServerState();
+        s_state.LoadSeed(Path.Combine(AppContext.BaseDirectory, "Seed"));
         Port = port;
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");

@@ -1,12 +1,13 @@
 // The game server stand-in: its in-memory state. Accounts (keyed by userId) hold what the clients committed;
-// the server-wide lists hold what the server offers (none configured yet: the lists start empty) and what
-// players posted (broadcasts, leaderboard scores). Every access holds Lock.
+// the server-wide lists hold what the server offers (its own small seed, Seed/*.json: each file an object
+// whose keys name these lists) and what players posted (broadcasts, leaderboard scores). Every access holds Lock.
 using System.Collections.Generic;
+using System.IO;
 using Newtonsoft.Json.Linq;
 
 public static partial class GameServer
 {
-    public class ServerState
+    public partial class ServerState
     {
         public readonly object Lock = new object();
 
@@ -27,9 +28,21 @@ public static partial class GameServer
 
         /// <summary>Leaderboard id to (userId to best entry {userId, name, score}).</summary>
         public readonly Dictionary<string, Dictionary<string, JObject>> Scores = new Dictionary<string, Dictionary<string, JObject>>();
+
+        /// <summary>Appends the rows of each seed file in folder to the offered list its key names.</summary>
+        public void LoadSeed(string folder)
+        {
+            if (!Directory.Exists(folder)) return;
+            foreach (string file in Directory.GetFiles(folder, "*.json"))
+                foreach (KeyValuePair<string, JToken> list in JObject.Parse(File.ReadAllText(file)))
+                {
+                    JArray target = (JArray)GetType().GetField(list.Key).GetValue(this);
+                    foreach (JToken row in (JArray)list.Value) target.Add(row.DeepClone());
+                }
+        }
     }
 
-    public class Account
+    public partial class Account
     {
         public string userId;
         public string platform;
