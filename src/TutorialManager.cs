@@ -36,9 +36,30 @@ public class TutorialManager
 
     public GameObject Tutorial_Score_Coin;
 
+    private const string TUTORIAL_PANEL = "UI/UI_Tutorial";
+
+    private TutorialView m_view;
+
+    private TutorialVoiceConfig[] m_configs;
+
+    /// <summary>
+    /// The San Francisco chain (map step, track, car and shop "next") runs again before each race
+    /// until a race of the city is finished and its next-race step shows.
+    /// </summary>
     public bool Is_San_Francisco
     {
-        get { throw new NotImplementedException(); }
+        get { return IsTutorialPassed(HTutorialType.Tutorial_Cap_San_Francisco) && !IsTutorialPassed(HTutorialType.Cap_San_Francisco_NextRace); }
+    }
+
+    /// <summary>   The steps of the tutorial layout (the TutorialView prefab).   **/
+    private HTutorialData[] Steps
+    {
+        get
+        {
+            GameObject prefab = Resources.Load<GameObject>(TUTORIAL_PANEL);
+            HTutorial layout = prefab == null ? null : prefab.GetComponent<HTutorial>();
+            return layout == null || layout.tutorialData == null ? new HTutorialData[0] : layout.tutorialData;
+        }
     }
 
     public bool IsTutorialPassed(HTutorialType type)
@@ -46,9 +67,10 @@ public class TutorialManager
         return UserProfilePersistence.Instance.UserProfile.CompleteTutorials.Contains(type);
     }
 
+    /// <summary>   Tutorials run while the layout holds a step the player has not passed.   **/
     public bool IsTutorialEnable()
     {
-        throw new NotImplementedException();
+        return Array.Exists(Steps, delegate(HTutorialData it) { return !IsTutorialPassed((HTutorialType)it.type); });
     }
 
     public bool IsTutorialForce()
@@ -56,29 +78,86 @@ public class TutorialManager
         return !ActivityManager.instance.IsSwitchOpen(ChannelSwitchType.Canncel_Tutorial_Force);
     }
 
+    /// <summary>
+    /// Shows the step unless it is passed, has no layout, or another step is still showing (the
+    /// next one follows on OnTutorialOver).
+    /// </summary>
     public void TryShowTutorial(HTutorialType type)
     {
-        throw new NotImplementedException();
+        if (!IsTutorialEnable() || IsTutorialPassed(type)
+            || !Array.Exists(Steps, delegate(HTutorialData it) { return it.type == (int)type; }))
+        {
+            return;
+        }
+        if (m_view != null && !m_view.CanShowNextTutorial && m_view.currentData != null)
+        {
+            return;
+        }
+        if (m_view == null)
+        {
+            GameObject canvas = HUIManager.Instance.FindUICanvas();
+            GameObject go = Resourcer.LoadGameObject(TUTORIAL_PANEL, canvas == null ? null : canvas.transform);
+            if (go == null)
+            {
+                return;
+            }
+            m_view = go.GetComponent<TutorialView>();
+        }
+        m_view.transform.SetAsLastSibling();
+        m_view.Show(type);
     }
 
+    /// <summary>
+    /// Records the step in the profile (isRecord) and closes its view (isClear). The next-race step
+    /// of the forced tutorial race ends the cap tutorial itself.
+    /// </summary>
     public void OverTutorial(HTutorialType type, bool isClear, bool isRecord)
     {
-        throw new NotImplementedException();
+        // A new view reports its empty previous type (0) on its first Show: nothing to record.
+        if (isRecord && Enum.IsDefined(typeof(HTutorialType), type) && !IsTutorialPassed(type))
+        {
+            UserProfilePersistence.Instance.UserProfile.CompleteTutorials.Add(type);
+            if (type == HTutorialType.Tutorial_Cap_NextRace && Is_Tutorial_Cap && !IsTutorialPassed(HTutorialType.Tutorial_Cap))
+            {
+                Is_Tutorial_Cap = false;
+                UserProfilePersistence.Instance.UserProfile.CompleteTutorials.Add(HTutorialType.Tutorial_Cap);
+            }
+            UserProfilePersistence.Instance.CommitProfile(false);
+        }
+        if (isClear && m_view != null && m_view.currentData != null && m_view.currentData.type == (int)type)
+        {
+            HideTutorial();
+        }
     }
 
     public void ReOpenTutorial(HTutorialType type)
     {
-        throw new NotImplementedException();
+        UserProfilePersistence.Instance.UserProfile.CompleteTutorials.Remove(type);
     }
 
     public void TriggerHideTutorial(HTutorialType type)
     {
-        throw new NotImplementedException();
+        if (m_view != null && m_view.currentData != null && m_view.currentData.type == (int)type)
+        {
+            m_view.HideTutorial(true);
+        }
     }
 
+    /// <summary>   Closes the view, then shows the step it names as next, and tells the screens.   **/
     public void HideTutorial()
     {
-        throw new NotImplementedException();
+        if (m_view == null)
+        {
+            return;
+        }
+        HTutorialData data = m_view.currentData;
+        UnityEngine.Object.Destroy(m_view.gameObject);
+        m_view = null;
+        if (data != null && data.nextType > 0)
+        {
+            TryShowTutorial((HTutorialType)data.nextType);
+        }
+        OnTutorialOver.SafeCall();
     }
 
     /// <summary>
@@ -111,16 +190,23 @@ public class TutorialManager
 
     public void OnTutorialViewDestroy()
     {
-        throw new NotImplementedException();
+        m_view = null;
     }
 
+    /// <summary>   The camera that draws the UI canvas, or null for an overlay canvas.   **/
     public Camera FindUICamera()
     {
-        throw new NotImplementedException();
+        GameObject canvas = HUIManager.Instance.FindUICanvas();
+        Canvas uiCanvas = canvas == null ? null : canvas.GetComponentInParent<Canvas>();
+        return uiCanvas == null ? null : uiCanvas.worldCamera;
     }
 
     public TutorialVoiceConfig GetTutorialConfig(int id)
     {
-        throw new NotImplementedException();
+        if (m_configs == null)
+        {
+            m_configs = Resourcer.LoadConfig<TutorialVoiceConfig>("Data/TutorialVoiceConfig") ?? new TutorialVoiceConfig[0];
+        }
+        return Array.Find(m_configs, delegate(TutorialVoiceConfig it) { return it.Id == id; });
     }
 }

@@ -4,5 +4,6 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public bool overrideSorting { get; set; }
+        public Camera worldCamera { get; set; }
     }
 }
