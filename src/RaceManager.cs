@@ -19,14 +19,18 @@ public class RaceManager
     private RaceJumpState m_raceJumpState = RaceJumpState.None;
     private City m_lastUnlockCity;
 
+    /// <summary>The numeric race id: the race's place in the container's sorted race list, from 1; 0 for an unknown race.</summary>
     public int GetIDByName(string p_raceName)
     {
-        throw new NotImplementedException();
+        Race race = GameItemContainer.Instance.GetGameItem<Race>(p_raceName);
+        return race == null ? 0 : GameItemContainer.Instance.GetIndexOfRace(race) + 1;
     }
 
     public string GetNameByID(int p_raceId)
     {
-        throw new NotImplementedException();
+        List<Race> races = GameItemContainer.Instance.GetItemsOfType<Race>();
+        Race race = races.Find(r => GameItemContainer.Instance.GetIndexOfRace(r) + 1 == p_raceId);
+        return race == null ? null : race.ItemId;
     }
 
     public Race GetRaceByID(int p_raceId)
@@ -34,9 +38,10 @@ public class RaceManager
         return GameItemContainer.Instance.GetGameItem<Race>(GetNameByID(p_raceId));
     }
 
+    /// <summary>The PVE race rank is shown while the remote switch opens it, as the other modes' switches do.</summary>
     public bool IsShowRank()
     {
-        throw new NotImplementedException();
+        return HSwitchManager.GetOrDefault("is_pve_rank_open", 0) == 1;
     }
 
     public bool IsShowArenaRank()

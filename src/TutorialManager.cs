@@ -36,9 +36,10 @@ public class TutorialManager
 
     public GameObject Tutorial_Score_Coin;
 
+    /// <summary>   The San Francisco cup step is under way: the cup tutorial race is passed, that step is not.   **/
     public bool Is_San_Francisco
     {
-        get { throw new NotImplementedException(); }
+        get { return IsTutorialPassed(HTutorialType.Tutorial_Cap) && !IsTutorialPassed(HTutorialType.Tutorial_Cap_San_Francisco); }
     }
 
     public bool IsTutorialPassed(HTutorialType type)

@@ -52,9 +52,14 @@ static class Program
     {
         var go = path == null ? null : GameObject.Find(path);
         if (go == null) { Console.WriteLine($"[Player] no active object at {path}"); return; }
-        if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
-        else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
-        else { Console.WriteLine($"[Player] {path} has no Button or Toggle"); return; }
+        // As in Unity, an exception of a click handler is logged and the player goes on.
+        try
+        {
+            if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
+            else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
+            else { Console.WriteLine($"[Player] {path} has no Button or Toggle"); return; }
+        }
+        catch (Exception e) { Console.WriteLine(e); }
         EngineHost.Step();
     }
 

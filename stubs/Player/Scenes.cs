@@ -41,8 +41,13 @@ static class Scenes
             "Map/UICanvas/WorldMap/VideoCar:", "Map/UICanvas/WorldMap/VideoCar/Button: Button",
             "Map/UICanvas/WorldMap/Transition: Animator, MapTransitionAnimatorEventListener",
             "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
-            "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
-            "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
+            "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView, UIAnimationComponent", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView, UIAnimationComponent",
+            "Map/UICanvas/WorldMap/RaceShop: RaceShopView, UIAnimationComponent",
+            "Map/UICanvas/WorldMap/RaceSelection/Races3: RaceSelectionComponent, ToggleGroup",
+            "Map/UICanvas/WorldMap/RaceSelection/Races3/Race1: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Races3/Race2: NormalRaceComponent",
+            "Map/UICanvas/WorldMap/RaceSelection/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Next: Button",
+            "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
+            "Map/UICanvas/WorldMap/CarSelection/Next: Button",
             "Map/UICanvas/Broadcast: BroadcastView" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
@@ -78,7 +83,17 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.BroadcastView"] = "Map/UICanvas/Broadcast:BroadcastView",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
+        ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/RaceSelection/RaceName:Text",
+        ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/RaceSelection/CupName:Text",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
+    };
+
+    // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments).
+    static readonly Dictionary<string, string> Listeners = new Dictionary<string, string>
+    {
+        ["Map/UICanvas/WorldMap/RaceSelection/Next"] = "Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.OnNextButtonClicked",
+        ["Map/UICanvas/WorldMap/CarSelection/Next"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowRaceShop",
+        ["Map/UICanvas/WorldMap/RaceShop/m_button_normal_race"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
     };
 
     // "path" = the clip name its Animation must hold.
@@ -154,8 +169,7 @@ static class Scenes
             var valuePath = wire.Value.Split(':');
             object value = made.TryGetValue(valuePath[0], out var vo) ? vo : null;
             if (value != null && valuePath.Length > 1) value = FindType(valuePath[1]) is Type vt ? vo.GetComponent(vt) : null;
-            var field = owner?.GetType().GetField(member[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (field != null && value != null) field.SetValue(owner, value);
+            if (owner != null && value != null) SetMember(owner, member, 1, value);
         }
         foreach (var c in components) EngineHost.FillSerializedFields(c);
         // Animation clips the code plays by name (the art itself is not here: blank clips).
@@ -167,6 +181,16 @@ static class Scenes
             var functions = start.GetComponent(FindType("TitleScreenFunctions") ?? typeof(Transform));
             var method = functions?.GetType().GetMethod("LoadMapDelayed");
             if (method != null) button.onClick.AddListener(() => method.Invoke(functions, new object[] { 0f }));
+        }
+        foreach (var listener in Listeners)
+        {
+            var clicked = FindMade(made, listener.Key);
+            var onClick = clicked == null ? null : (clicked.GetComponent<Button>() ?? clicked.AddComponent<Button>()).onClick;
+            var target = listener.Value.Split(':');
+            var call = target[1].Split('.');
+            var owner = FindMade(made, target[0])?.GetComponent(FindType(call[0]));
+            var method = owner?.GetType().GetMethod(call[1], Type.EmptyTypes);
+            if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, null));
         }
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
         foreach (var root in roots) root.SetActive(true);
@@ -206,6 +230,29 @@ static class Scenes
         foreach (var view in new[] { "RaceSelection", "CarSelection", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
         var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
+    }
+
+    // An object of the table, or one that filling the serialized fields made under it.
+    static GameObject FindMade(Dictionary<string, GameObject> made, string path)
+    {
+        if (made.TryGetValue(path, out var go)) return go;
+        int slash = path.LastIndexOf('/');
+        var parent = slash < 0 ? null : FindMade(made, path.Substring(0, slash));
+        return parent?.transform.Find(path.Substring(slash + 1))?.gameObject;
+    }
+
+    // Sets owner.a.b... (members[i..]); a struct or class in between is written back.
+    static void SetMember(object owner, string[] members, int i, object value)
+    {
+        var field = owner.GetType().GetField(members[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (field == null) return;
+        if (i < members.Length - 1)
+        {
+            var inner = field.GetValue(owner) ?? Activator.CreateInstance(field.FieldType);
+            SetMember(inner, members, i + 1, value);
+            value = inner;
+        }
+        field.SetValue(owner, value);
     }
 
     static void Set(object owner, string field, object value)
