@@ -42,13 +42,10 @@ public class TutorialManager
 
     private TutorialVoiceConfig[] m_configs;
 
-    /// <summary>
-    /// The San Francisco chain (map step, track, car and shop "next") runs again before each race
-    /// until a race of the city is finished and its next-race step shows.
-    /// </summary>
+    /// <summary>   The San Francisco cup step is under way: the cup tutorial race is passed, that step is not.   **/
     public bool Is_San_Francisco
     {
-        get { return IsTutorialPassed(HTutorialType.Tutorial_Cap_San_Francisco) && !IsTutorialPassed(HTutorialType.Cap_San_Francisco_NextRace); }
+        get { return IsTutorialPassed(HTutorialType.Tutorial_Cap) && !IsTutorialPassed(HTutorialType.Tutorial_Cap_San_Francisco); }
     }
 
     /// <summary>   The steps of the tutorial layout (the TutorialView prefab).   **/
