@@ -58,6 +58,10 @@ public class TutorialManager
 
     public void TryShowTutorial(HTutorialType type)
     {
+        if (IsTutorialPassed(type))
+        {
+            return;
+        }
         throw new NotImplementedException();
     }
 

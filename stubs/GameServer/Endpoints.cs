@@ -33,6 +33,10 @@ public static partial class GameServer
         { "/radio/set_data", User(SetBroadcast) },
         { "/radio/get_data", User(GetBroadcasts) },
         { "/attr/setRes", User(SetRes) },
+        { "/activity/set_activity_award", User(SetActivityAward) },
+        { "/game/readDrawAct", User(ReadDrawAct) },
+        { "/game/startDrawGoods", User(StartDrawGoods) },
+        { "/game/readDrawList", User(ReadDrawList) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>
@@ -107,7 +111,7 @@ public static partial class GameServer
     private static JObject GetActivityData(Form f, Account a)
     {
         HashSet<string> ids = new HashSet<string>((f["templateId"] ?? "").Split(',').Select(s => s.Trim()));
-        return Ok(new JArray(s_state.Activities.Where(t => ids.Contains((string)t["templateId"])).Select(t => t.DeepClone())));
+        return Ok(new JArray(s_state.Activities.Where(t => ids.Contains((string)t["templateId"])).Select(t => ActivityFor((JObject)t, a))));
     }
 
     /// <summary>

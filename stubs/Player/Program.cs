@@ -5,6 +5,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -50,12 +51,30 @@ static class Program
 
     static void Click(string path)
     {
-        var go = path == null ? null : GameObject.Find(path);
+        var go = path == null ? null : Find(path);
         if (go == null) { Console.WriteLine($"[Player] no active object at {path}"); return; }
         if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
         else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
+        else if (go.GetComponent<EventTrigger>() is EventTrigger trigger) trigger.OnPointerClick(new PointerEventData(EventSystem.current));
         else { Console.WriteLine($"[Player] {path} has no Button or Toggle"); return; }
         EngineHost.Step();
+    }
+
+    // GameObject.Find, where the last name may end in [n]: the n-th (from 0) active object of that name
+    // under the same parent (copies of one prefab share their name).
+    static GameObject Find(string path)
+    {
+        var m = System.Text.RegularExpressions.Regex.Match(path, @"^(.*)/([^/]+)\[(\d+)\]$");
+        if (!m.Success) return GameObject.Find(path);
+        var parent = GameObject.Find(m.Groups[1].Value);
+        if (parent == null) return null;
+        int n = int.Parse(m.Groups[3].Value);
+        for (int i = 0; i < parent.transform.childCount; i++)
+        {
+            var child = parent.transform.GetChild(i).gameObject;
+            if (child.activeSelf && child.name == m.Groups[2].Value && n-- == 0) return child;
+        }
+        return null;
     }
 
     // Prints the active objects (the "screen") with the text of each Text.

@@ -43,7 +43,8 @@ static class Scenes
             "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
             "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
-            "Map/UICanvas/Broadcast: BroadcastView" },
+            "Map/UICanvas/Broadcast: BroadcastView",
+            "Map/UICanvas/WorldMap/Activity: Button" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -79,6 +80,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_activityButton"] = "Map/UICanvas/WorldMap/Activity",
     };
 
     // "path" = the clip name its Animation must hold.
@@ -206,6 +208,7 @@ static class Scenes
         foreach (var view in new[] { "RaceSelection", "CarSelection", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
         var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
+        made["Map/UICanvas/WorldMap/Activity"].GetComponent<Button>().onClick.AddListener(made["Map/UICanvas"].GetComponent<MapHudView>().ShowActivity);
     }
 
     static void Set(object owner, string field, object value)
