@@ -117,8 +117,10 @@ namespace UnityEngine
                         ? new JObject { ["STATUS"] = "OK", ["ID"] = (string)args[1] }
                         : new JObject { ["STATUS"] = PayAnswer, ["REASON"] = "Cancel" });
                 case "ShareQQ":
-                case "QQInvite":
                 case "ShareWeChat":
+                    Log(method, args);
+                    return Answer(args[0], new JObject { ["STATUS"] = "OK" });
+                case "QQInvite":
                 case "WeChatInvite":
                 case "GetWeChatUserInfo":
                 case "GetSnsUserInfo":
