@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// The turntable activity: its slots, the spin cost (costType 1 or 85 coins, 2 diamonds) and the
 /// daily spin limit.
@@ -16,19 +14,23 @@ public class TurntableDown
 
     public int dayMaxNum;
 
+    private int m_carIndex = -1;
+
+    /// <summary>   Open while it has slots to spin for.   **/
     public bool IsAvaiable()
     {
-        throw new NotImplementedException();
+        return award != null && award.Length > 0;
     }
 
+    /// <summary>   Finds the slot that holds a car (the wheel's highlighted prize), -1 without one.   **/
     public void ChangeCarIndex()
     {
-        throw new NotImplementedException();
+        m_carIndex = award == null ? -1 : System.Array.FindIndex(award, it => it.goodsType == (int)CommodityType.Car);
     }
 
     public int GetCarIndex()
     {
-        throw new NotImplementedException();
+        return m_carIndex;
     }
 }
 
