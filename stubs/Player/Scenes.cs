@@ -48,7 +48,8 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceSelection/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Next: Button",
             "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
             "Map/UICanvas/WorldMap/CarSelection/Next: Button",
-            "Map/UICanvas/Broadcast: BroadcastView" },
+            "Map/UICanvas/Broadcast: BroadcastView",
+            "Map/UICanvas/WorldMap/Activity: Button" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -86,6 +87,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/RaceSelection/RaceName:Text",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/RaceSelection/CupName:Text",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_activityButton"] = "Map/UICanvas/WorldMap/Activity",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments).
@@ -230,6 +232,7 @@ static class Scenes
         foreach (var view in new[] { "RaceSelection", "CarSelection", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
         var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
+        made["Map/UICanvas/WorldMap/Activity"].GetComponent<Button>().onClick.AddListener(made["Map/UICanvas"].GetComponent<MapHudView>().ShowActivity);
     }
 
     // An object of the table, or one that filling the serialized fields made under it.
