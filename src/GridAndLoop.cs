@@ -12,18 +12,34 @@ public class GridAndLoop : MonoBehaviour
     public int maxIndex;
     public Action<GameObject, int, int> onInitializeItem;
 
+    private int m_firstIndex;
+
     public void Init()
     {
-        throw new NotImplementedException();
+        m_firstIndex = 0;
     }
 
+    /// <summary>Scrolls back to the top of the list.</summary>
     public void ResetPosition()
     {
-        throw new NotImplementedException();
+        m_firstIndex = 0;
     }
 
+    /// <summary>
+    /// Lays the child items over the data from the first shown index: an item whose data index is
+    /// past maxIndex is hidden, the others are filled through onInitializeItem.
+    /// </summary>
     public void RePosition()
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            GameObject item = transform.GetChild(i).gameObject;
+            int realIndex = m_firstIndex + i;
+            item.SetActive(realIndex < maxIndex);
+            if (realIndex < maxIndex && onInitializeItem != null)
+            {
+                onInitializeItem(item, i, realIndex);
+            }
+        }
     }
 }

@@ -162,7 +162,7 @@ public class MailManager
 
                 //dlog start
 			    int itemId = rewards.items[i].id;
-			    HSDKManager.DlogItemFlow((int)DlogItemFlowReason.Mail, itemId, ItemManager.Instance.GetItemCount(itemId), rewards.items[i].num,5,0,0,"");
+			    HSDKManager.DlogItemFlow(6, itemId, ItemManager.Instance.GetItemCount(itemId), rewards.items[i].num, (int)DlogItemFlowReason.Mail, 0, 0, "");
                 //dlog end
 			}
 		}

@@ -34,9 +34,10 @@ public class RaceManager
         return GameItemContainer.Instance.GetGameItem<Race>(GetNameByID(p_raceId));
     }
 
+    /// <summary>The race ranks (and their rank mails) show while the switch is_show_rank is on.</summary>
     public bool IsShowRank()
     {
-        throw new NotImplementedException();
+        return HSwitchManager.GetOrDefault("is_show_rank", 1) == 1;
     }
 
     public bool IsShowArenaRank()

@@ -33,6 +33,9 @@ public static partial class GameServer
         { "/radio/set_data", User(SetBroadcast) },
         { "/radio/get_data", User(GetBroadcasts) },
         { "/attr/setRes", User(SetRes) },
+        { "/mail/getMailList", User(GetMailList) },
+        { "/mail/attachmentSingle", User(AttachmentSingle) },
+        { "/mail/attachmentMulti", User(AttachmentMulti) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>
@@ -63,6 +66,7 @@ public static partial class GameServer
             {
                 a = new Account { userId = userId, openId = Guid.NewGuid().ToString("N") };
                 s_state.Accounts.Add(userId, a);
+                GiveWelcomeMails(a);
             }
             a.platform = f["platform"] ?? a.platform;
             JObject data = new JObject { { "openId", a.openId }, { "userId", a.userId }, { "avatar", a.avatar }, { "nickname", a.nickname } };

@@ -1,0 +1,23 @@
+using Xunit;
+
+public class MailTests
+{
+    // The map's mail button lists the welcome mails the server gave at the first login; taking one
+    // attachment grants its coins, drops it from the list, and lowers the badge.
+    [Fact]
+    public void TakingAMailAttachmentGrantsItAndRemovesTheMail()
+    {
+        string before = PlayerRun.Run(PlayerRun.NewDataPath(), "wait 20", "tree Map/UICanvas/MapMail/Badge", "click Map/UICanvas/MapMail/m_mail_button", "wait 1",
+            "tree Map/UICanvas/Mail/Grid/slot0", "click Map/UICanvas/Mail/Grid/slot0/m_button", "wait 1", "tree Map/UICanvas/ItemRewards",
+            "click Map/UICanvas/ItemRewards/m_button_close", "wait 1", "tree Map/UICanvas/Mail/Grid", "tree Map/UICanvas/MapMail/Badge",
+            "tree Map/UICanvas/WorldMap/m_coinCount");
+        string[] parts = before.Split("Coins x500");
+        Assert.Equal(2, parts.Length);
+        Assert.Equal("2", PlayerRun.Shown(parts[0], "Count"));
+        Assert.Equal("Welcome to the race!", PlayerRun.Shown(parts[0], "Text"));
+        Assert.Equal("A gift for the road", PlayerRun.Shown(parts[1], "Text"));
+        Assert.Null(PlayerRun.Shown(parts[1], "slot1"));
+        Assert.Equal("1", PlayerRun.Shown(parts[1], "Count"));
+        Assert.Equal("600", PlayerRun.Shown(parts[1], "m_coinCount"));
+    }
+}
