@@ -43,7 +43,9 @@ static class Scenes
             "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
             "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
-            "Map/UICanvas/Broadcast: BroadcastView" },
+            "Map/UICanvas/Broadcast: BroadcastView",
+            "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
+            "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -79,6 +81,12 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
+    };
+
+    // The persistent onClick calls of the scenes' Buttons: "path" = "path:Component.Method" (no arguments).
+    static readonly Dictionary<string, string> Clicks = new Dictionary<string, string>
+    {
+        ["Map/UICanvas/WorldMap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
     };
 
     // "path" = the clip name its Animation must hold.
@@ -158,6 +166,14 @@ static class Scenes
             if (field != null && value != null) field.SetValue(owner, value);
         }
         foreach (var c in components) EngineHost.FillSerializedFields(c);
+        foreach (var click in Clicks)
+        {
+            var target = click.Value.Split(':', '.');
+            if (!made.TryGetValue(click.Key, out var source) || !made.TryGetValue(target[0], out var holder)) continue;
+            var component = holder.GetComponent(FindType(target[1]));
+            var method = component.GetType().GetMethod(target[2], Type.EmptyTypes);
+            source.GetComponent<Button>().onClick.AddListener(() => method.Invoke(component, null));
+        }
         // Animation clips the code plays by name (the art itself is not here: blank clips).
         foreach (var clip in Clips)
             if (made.TryGetValue(clip.Key, out var holder) && holder.GetComponent<Animation>() is Animation animation)
