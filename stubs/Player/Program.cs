@@ -1,6 +1,6 @@
 // The start: the host program that does the Unity player's part. It registers the scenes, loads the first
 // one and runs the player loop, reading one command a line from standard input:
-//   wait <seconds> | click <path> | key <KeyCode> | tree [path] | quit
+//   wait <seconds> | click <path> | key <KeyCode> | tree [path] | type <path> <text> | quit
 using System;
 using System.Globalization;
 using System.IO;
@@ -33,6 +33,7 @@ static class Program
                 case "click": Click(arg); break;
                 case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); EngineHost.Step(); break;
                 case "tree": Tree(arg); break;
+                case "type": Type(arg); break;
                 default: Console.WriteLine($"[Player] unknown command: {words[0]}"); break;
             }
         }
@@ -57,6 +58,16 @@ static class Program
         else if (go.GetComponent<UnityEngine.EventSystems.EventTrigger>() is UnityEngine.EventSystems.EventTrigger trigger)
             trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
         else { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
+        EngineHost.Step();
+    }
+
+    // Types text into the InputField at path, as the player would.
+    static void Type(string arg)
+    {
+        var words = (arg ?? "").Split(' ', 2);
+        var field = GameObject.Find(words[0])?.GetComponent<InputField>();
+        if (field == null) { Console.WriteLine($"[Player] no InputField at {words[0]}"); return; }
+        field.text = words.Length > 1 ? words[1] : "";
         EngineHost.Step();
     }
 
