@@ -37,6 +37,9 @@ public static partial class GameServer
         { "/game/readDrawAct", User(ReadDrawAct) },
         { "/game/startDrawGoods", User(StartDrawGoods) },
         { "/game/readDrawList", User(ReadDrawList) },
+        { "/mail/getMailList", User(GetMailList) },
+        { "/mail/attachmentSingle", User(AttachmentSingle) },
+        { "/mail/attachmentMulti", User(AttachmentMulti) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>
@@ -67,6 +70,7 @@ public static partial class GameServer
             {
                 a = new Account { userId = userId, openId = Guid.NewGuid().ToString("N") };
                 s_state.Accounts.Add(userId, a);
+                GiveWelcomeMails(a);
             }
             a.platform = f["platform"] ?? a.platform;
             JObject data = new JObject { { "openId", a.openId }, { "userId", a.userId }, { "avatar", a.avatar }, { "nickname", a.nickname } };

@@ -30,8 +30,8 @@ static class Scenes
         ["map"] = new[] {
             "ResourceMapper = ResourceMapper", "Map: RRMap, EnvironmentManager, UINavContextManager",
             "AudioManager: AudioManager",
-            "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/Mail: MapMailView", "Map/UICanvas/Mail/Badge:",
-            "Map/UICanvas/Mail/Badge/Count: Text", "Map/UICanvas/Mail/OptionsBadge:", "Map/UICanvas/Mail/OptionsBadge/Count: Text",
+            "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/MapMail: MapMailView", "Map/UICanvas/MapMail/Badge:",
+            "Map/UICanvas/MapMail/Badge/Count: Text", "Map/UICanvas/MapMail/OptionsBadge:", "Map/UICanvas/MapMail/OptionsBadge/Count: Text",
             "Map/UICanvas/WorldMap: WorldMapView", "Map/UICanvas/WorldMap/Service:", "Map/UICanvas/WorldMap/Service/Box:",
             "Map/UICanvas/WorldMap/Service/Box/CustomService: Button", "Map/UICanvas/WorldMap/Video:",
             "Map/UICanvas/WorldMap/Video/Box:", "Map/UICanvas/WorldMap/Video/Box/Video: Button",
@@ -49,7 +49,9 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
             "Map/UICanvas/WorldMap/CarSelection/Next: Button",
             "Map/UICanvas/Broadcast: BroadcastView",
-            "Map/UICanvas/WorldMap/Activity: Button" },
+            "Map/UICanvas/WorldMap/Activity: Button",
+            "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
+            "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -67,8 +69,8 @@ static class Scenes
         ["UICanvas/ResourceDownload:ResourceDownloadView.m_randomNameAnim"] = "UICanvas/ResourceDownload/Name/Tween:Animation",
         ["UICanvas/SnsLoginBar:SnsLoginBar._splashScreenManager"] = "UICanvas/Splash:SplashScreenManager",
         ["UICanvas:RRUIManager.mainCanvas"] = "UICanvas",
-        ["Map/UICanvas/Mail:MapMailView.m_mailCount"] = "Map/UICanvas/Mail/Badge/Count:Text",
-        ["Map/UICanvas/Mail:MapMailView.m_mailCount_Options"] = "Map/UICanvas/Mail/OptionsBadge/Count:Text",
+        ["Map/UICanvas/MapMail:MapMailView.m_mailCount"] = "Map/UICanvas/MapMail/Badge/Count:Text",
+        ["Map/UICanvas/MapMail:MapMailView.m_mailCount_Options"] = "Map/UICanvas/MapMail/OptionsBadge/Count:Text",
         ["Map/UICanvas/WorldMap:WorldMapView.m_btnCustomServie"] = "Map/UICanvas/WorldMap/Service/Box/CustomService",
         ["Map/UICanvas/WorldMap:WorldMapView.m_btnVideo"] = "Map/UICanvas/WorldMap/Video/Box/Video",
         ["Map/UICanvas/WorldMap:WorldMapView.m_dayPackageButton"] = "Map/UICanvas/WorldMap/DayPackage/Button",
@@ -96,6 +98,8 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection/Next"] = "Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.OnNextButtonClicked",
         ["Map/UICanvas/WorldMap/CarSelection/Next"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowRaceShop",
         ["Map/UICanvas/WorldMap/RaceShop/m_button_normal_race"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
+        ["Map/UICanvas/WorldMap/Activity"] = "Map/UICanvas:MapHudView.ShowActivity",
+        ["Map/UICanvas/WorldMap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
     };
 
     // "path" = the clip name its Animation must hold.
@@ -232,7 +236,6 @@ static class Scenes
         foreach (var view in new[] { "RaceSelection", "CarSelection", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
         var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
-        made["Map/UICanvas/WorldMap/Activity"].GetComponent<Button>().onClick.AddListener(made["Map/UICanvas"].GetComponent<MapHudView>().ShowActivity);
     }
 
     // An object of the table, or one that filling the serialized fields made under it.
