@@ -43,7 +43,8 @@ static class Scenes
             "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
             "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
-            "Map/UICanvas/Broadcast: BroadcastView" },
+            "Map/UICanvas/Broadcast: BroadcastView",
+            "Map/UICanvas/WorldMap/CoinShop: Button", "Map/UICanvas/WorldMap/DiamondShop: Button" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -174,7 +175,7 @@ static class Scenes
 
     // The map's wiring that the table cannot hold: one page per cup under the cup scroller, named after the cup
     // and holding one city button per city (UI/CityButton), with its snap target; the snap events' persistent
-    // listeners; the car list asset of the garage views; the views the map opens start hidden; and the map
+    // listeners; the coin and diamond shop buttons (WorldMapView.ShowCoinShopPanel/ShowDiamondShopPanel); the car list asset of the garage views; the views the map opens start hidden; and the map
     // animator's transition clip, whose end event calls FinishedTransition on the animator's object.
     static void WireMap(Dictionary<string, GameObject> made)
     {
@@ -200,6 +201,8 @@ static class Scenes
         snap.OnSnapEnter.AddListener(activator.OnSnapEnter);
         snap.OnSnapEnter.AddListener(map.OnSnapEnter);
         snap.OnSnapExit.AddListener(map.OnSnapExit);
+        made["Map/UICanvas/WorldMap/CoinShop"].GetComponent<Button>().onClick.AddListener(map.ShowCoinShopPanel);
+        made["Map/UICanvas/WorldMap/DiamondShop"].GetComponent<Button>().onClick.AddListener(map.ShowDiamondShopPanel);
         var carList = Resources.Load<CarModelDataList>("Cars/CarModelDataList");
         made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>().CarList = carList;
         Set(made["Map/UICanvas/WorldMap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);
