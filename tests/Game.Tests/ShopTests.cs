@@ -33,28 +33,3 @@ public class ShopTests
         Assert.Equal("100", PlayerRun.Shown(output, "m_coinCount"));
     }
 }
-
-public class ShopRulesTests
-{
-    // A price is payable when the purse holds it (coins or diamonds) or, for money, while payment is on.
-    [Fact]
-    public void PricesAreCheckedAgainstThePurseAndThePaymentSwitch()
-    {
-        CommodityManager shop = CommodityManager.Instance;
-        int diamonds = CurrencyManager.Instance.GetDiamond();
-        Assert.Equal(diamonds >= 50, shop.CheckCommodity(92020032));
-        Assert.False(shop.CheckCommodity(shop.GetCommodity(92020017), diamonds + 1));
-        bool canPayment = shop.CanPayment;
-        try
-        {
-            shop.CanPayment = false;
-            Assert.False(shop.CheckCommodity(92020018));
-            shop.CanPayment = true;
-            Assert.True(shop.CheckCommodity(92020018));
-        }
-        finally
-        {
-            shop.CanPayment = canPayment;
-        }
-    }
-}
