@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -7,8 +8,16 @@ using UnityEngine;
 /// </summary>
 public class PopupDelayHelper : MonoBehaviour
 {
+    private const float POPUP_DELAY = 0.5f;
+
     public void ShowPopup(string giftType, Action closeCallback)
     {
-        throw new NotImplementedException();
+        StartCoroutine(ShowPopupCR(giftType, closeCallback));
+    }
+
+    private IEnumerator ShowPopupCR(string giftType, Action closeCallback)
+    {
+        yield return new WaitForSeconds(POPUP_DELAY);
+        ActivityManager.instance.ShowPackagePopupView(giftType, closeCallback);
     }
 }

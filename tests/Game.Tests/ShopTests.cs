@@ -33,3 +33,21 @@ public class ShopTests
         Assert.Equal("100", PlayerRun.Shown(output, "m_coinCount"));
     }
 }
+
+public class PackageTests
+{
+    // The server offers a coin package pop-up on the map (Seed/shop.json), priced at 1280 coins for 50 diamonds
+    // (92020032); it is shown once a day, so a second start the same day does not show it again.
+    [Fact]
+    public void CoinPackagePopupIsBoughtWithDiamondsAndShownOnceADay()
+    {
+        string data = PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Coin\":100,\"Diamond\":60}");
+        string output = PlayerRun.Run(data, "wait 30", "tree Map/UICanvas/UI_CoinPackage", "click Map/UICanvas/UI_CoinPackage/m_buyBtn", "wait 2",
+            "tree Map/UICanvas/WorldMap/m_coinCount", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+        Assert.Equal("1280 coins for 50 diamonds", PlayerRun.Shown(output, "m_buyText"));
+        Assert.Equal(("1380", "10"), (PlayerRun.Shown(output, "m_coinCount"), PlayerRun.Shown(output, "m_diamondsCount")));
+
+        string again = PlayerRun.Run(data, "wait 30", "tree Map/UICanvas/UI_CoinPackage");
+        Assert.Contains("[Player] no active object at Map/UICanvas/UI_CoinPackage", again);
+    }
+}
