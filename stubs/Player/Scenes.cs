@@ -51,7 +51,8 @@ static class Scenes
             "Map/UICanvas/Broadcast: BroadcastView",
             "Map/UICanvas/WorldMap/Activity: Button",
             "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
-            "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:" },
+            "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:",
+            "Map/UICanvas/WorldMap/CoinShop: Button", "Map/UICanvas/WorldMap/DiamondShop: Button" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -100,6 +101,8 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceShop/m_button_normal_race"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
         ["Map/UICanvas/WorldMap/Activity"] = "Map/UICanvas:MapHudView.ShowActivity",
         ["Map/UICanvas/WorldMap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
+        ["Map/UICanvas/WorldMap/CoinShop"] = "Map/UICanvas/WorldMap:WorldMapView.ShowCoinShopPanel",
+        ["Map/UICanvas/WorldMap/DiamondShop"] = "Map/UICanvas/WorldMap:WorldMapView.ShowDiamondShopPanel",
     };
 
     // "path" = the clip name its Animation must hold.

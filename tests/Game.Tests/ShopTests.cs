@@ -1,0 +1,53 @@
+using Xunit;
+
+// The shop as the Player shows it, for a saved profile past the tutorial.
+public class ShopTests
+{
+    static string Profile(int coin, int diamond)
+    {
+        return "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Coin\":" + coin + ",\"Diamond\":" + diamond + "}";
+    }
+
+    // 20 coins for 1 diamond (CommodityConfig 92020017); with no diamond left the same slot opens the diamond shop.
+    [Fact]
+    public void ShopBuysCoinsWithDiamondsAndOpensTheDiamondShopWhenShort()
+    {
+        string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile(100, 1)), "wait 30", "click Map/UICanvas/WorldMap/CoinShop", "wait 1",
+            "click Map/UICanvas/shopCommodity/Scroll/Content/92020017/m_button", "wait 2", "tree Map/UICanvas/WorldMap/m_coinCount",
+            "tree Map/UICanvas/WorldMap/m_diamondsCount", "click Map/UICanvas/shopCommodity/Scroll/Content/92020017/m_button", "wait 2",
+            "tree Map/UICanvas/shopCommodity", "tree Map/UICanvas/WorldMap/m_coinCount");
+        Assert.Equal("0", PlayerRun.Shown(output, "m_diamondsCount"));
+        Assert.Equal("120", PlayerRun.Shown(output, "m_coinCount"));
+        Assert.NotNull(PlayerRun.Shown(output, "92030009"));
+        Assert.Null(PlayerRun.Shown(output, "92020017"));
+    }
+
+    // 200 coins for money (92020018): the device's Pay is asked and answers unpaid, so nothing is given.
+    [Fact]
+    public void MoneyItemAsksTheDeviceAndGivesNothingUnpaid()
+    {
+        string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile(100, 0)), "wait 30", "click Map/UICanvas/WorldMap/CoinShop", "wait 1",
+            "click Map/UICanvas/shopCommodity/Scroll/Content/92020018/m_button", "wait 2", "tree Map/UICanvas/WorldMap/m_coinCount");
+        Assert.Contains("[Device] Pay ", output);
+        Assert.Contains("\"cancelBuy\"", output);
+        Assert.Equal("100", PlayerRun.Shown(output, "m_coinCount"));
+    }
+}
+
+public class PackageTests
+{
+    // The server offers a coin package pop-up on the map (Seed/shop.json), priced at 1280 coins for 50 diamonds
+    // (92020032); it is shown once a day, so a second start the same day does not show it again.
+    [Fact]
+    public void CoinPackagePopupIsBoughtWithDiamondsAndShownOnceADay()
+    {
+        string data = PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Coin\":100,\"Diamond\":60}");
+        string output = PlayerRun.Run(data, "wait 30", "tree Map/UICanvas/UI_CoinPackage", "click Map/UICanvas/UI_CoinPackage/m_buyBtn", "wait 2",
+            "tree Map/UICanvas/WorldMap/m_coinCount", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+        Assert.Equal("1280 coins for 50 diamonds", PlayerRun.Shown(output, "m_buyText"));
+        Assert.Equal(("1380", "10"), (PlayerRun.Shown(output, "m_coinCount"), PlayerRun.Shown(output, "m_diamondsCount")));
+
+        string again = PlayerRun.Run(data, "wait 30", "tree Map/UICanvas/UI_CoinPackage");
+        Assert.Contains("[Player] no active object at Map/UICanvas/UI_CoinPackage", again);
+    }
+}
