@@ -84,34 +84,82 @@ public class CarConfigManager
         return !string.IsNullOrEmpty(l_strId) && PlayerItemContainer.Instance.HasPlayerItem(l_strId);
     }
 
+    /// <summary>
+    /// Pays the car's coin and diamond price and gives the car; an unknown or owned car is left alone.
+    /// </summary>
     public void BuyCar(string p_carId, bool p_save)
     {
-        throw new NotImplementedException();
+        CarConfig l_config = GetCarConfig(p_carId);
+        if (l_config == null || HasCar(l_config.IntID))
+        {
+            return;
+        }
+        if (l_config.Coin > 0)
+        {
+            CurrencyManager.Instance.AddCoin(-l_config.Coin, false, true);
+        }
+        if (l_config.Diamond > 0)
+        {
+            CurrencyManager.Instance.AddDiamond(-l_config.Diamond, false, true);
+        }
+        PlayerItemValidator.GiveCar(p_carId, p_save);
     }
 
+    /// <summary>
+    /// For a car the player already owns, gives its exchange instead and returns true; false when
+    /// the car is still to be given.
+    /// </summary>
     public bool CheckHasCarAndExchange(string p_carId, bool p_save = false)
     {
-        throw new NotImplementedException();
+        CarConfig l_config = GetCarConfig(p_carId);
+        if (l_config == null || !HasCar(l_config.IntID))
+        {
+            return false;
+        }
+        ItemManager.Instance.AddItems(GetCarExchange(p_carId), DlogMoneyFlowReason.None, DlogItemFlowReason.None, p_save);
+        return true;
     }
 
+    /// <summary>
+    /// What a car that is had twice turns into: its price.
+    /// </summary>
     public FreeGiftResource GetCarExchange(string p_carId)
     {
-        throw new NotImplementedException();
+        CarConfig l_config = GetCarConfig(p_carId);
+        FreeGiftResource l_exchange = new FreeGiftResource();
+        if (l_config != null)
+        {
+            l_exchange.coin = l_config.Coin;
+            l_exchange.diamond = l_config.Diamond;
+        }
+        return l_exchange;
     }
 
+    /// <summary>
+    /// The car's skill (Data/SkillConfig), 0 for none.
+    /// </summary>
     public int GetCarSkillId(string p_carId)
     {
-        throw new NotImplementedException();
+        CarConfig l_config = GetCarConfig(p_carId);
+        return l_config == null ? 0 : l_config.SkillId;
     }
 
+    /// <summary>
+    /// Every car of the table, in garage order.
+    /// </summary>
     public List<string> GetGarageCarStrIds()
     {
-        throw new NotImplementedException();
+        List<CarConfig> l_configs = new List<CarConfig>(m_configs);
+        l_configs.Sort((a, b) => { return a.Order.CompareTo(b.Order); });
+        return l_configs.ConvertAll((p) => { return p.StringID; });
     }
 
+    /// <summary>
+    /// The cars the garage lists besides the owned ones: the cars of the table.
+    /// </summary>
     public List<string> GetShowCarIds()
     {
-        throw new NotImplementedException();
+        return GetGarageCarStrIds();
     }
 
     /// <summary>The player's rating: the shown top speed of every car owned, at its level.</summary>
@@ -126,8 +174,20 @@ public class CarConfigManager
         return combat;
     }
 
+    /// <summary>
+    /// Puts the car's own effect (Prefabs/CarEffects/&lt;carId&gt;), for the cars that have one, on the
+    /// model's root at the given scale; null when the car has none.
+    /// </summary>
     public GameObject AddCarEffect(string p_carId, GameObject p_carModel, float p_scale)
     {
-        throw new NotImplementedException();
+        GameObject l_prefab = Resources.Load<GameObject>("Prefabs/CarEffects/" + p_carId);
+        if (l_prefab == null || p_carModel == null)
+        {
+            return null;
+        }
+        GameObject l_effect = (GameObject)UnityEngine.Object.Instantiate(l_prefab);
+        CommonFunction.SetCarEffect(p_carModel.transform, l_effect.transform);
+        l_effect.transform.localScale = Vector3.one * p_scale;
+        return l_effect;
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,9 +28,26 @@ public class CarStatsElement : MonoBehaviour
 	protected float m_selectedUpgradeValue;
 	protected float m_maxUpgradeValue;
 
+	/// <summary>
+	/// The bars show the car's value with its upgrade, the next level's and the max level's; the
+	/// text is the value and the next level's gain.
+	/// </summary>
 	public virtual void SetElement(List<float> p_carValues, List<float> p_upgradeValues, List<float> p_nextUpgradeValues, List<float> p_maxUpgradeValues)
 	{
-		throw new NotImplementedException();
+		int l_index = (int)Type;
+		m_carValue = p_carValues[l_index];
+		m_combinedUpgradeValue = m_carValue + p_upgradeValues[l_index];
+		m_selectedUpgradeValue = m_carValue + p_nextUpgradeValues[l_index];
+		m_maxUpgradeValue = m_carValue + p_maxUpgradeValues[l_index];
+
+		m_imgBarCar.fillAmount = GetPercentage(m_carValue, MinMax.x, MinMax.y);
+		m_imgBarUpgrade.fillAmount = GetPercentage(m_combinedUpgradeValue, MinMax.x, MinMax.y);
+		m_imgBarSelectedUpgrade.fillAmount = GetPercentage(m_selectedUpgradeValue, MinMax.x, MinMax.y);
+
+		float l_gain = m_selectedUpgradeValue - m_combinedUpgradeValue;
+		m_txtInfo.text = m_combinedUpgradeValue.ToString("0.##");
+		m_txtSelectedUpgradePercentage.gameObject.SetActive(l_gain > 0f);
+		m_txtSelectedUpgradePercentage.text = "+" + l_gain.ToString("0.##");
 	}
 
 	/// <summary>

@@ -28,7 +28,7 @@ static class Scenes
         ["Scenes/preload"] = new[] { "ResourceMapper = ResourceMapper" },
         ["loading"] = new string[0],
         ["map"] = new[] {
-            "ResourceMapper = ResourceMapper", "Map: RRMap, EnvironmentManager, UINavContextManager",
+            "ResourceMapper = ResourceMapper", "GlobalConfiguration = GlobalConfiguration", "Map: RRMap, EnvironmentManager, UINavContextManager",
             "AudioManager: AudioManager",
             "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/Mail: MapMailView", "Map/UICanvas/Mail/Badge:",
             "Map/UICanvas/Mail/Badge/Count: Text", "Map/UICanvas/Mail/OptionsBadge:", "Map/UICanvas/Mail/OptionsBadge/Count: Text",
@@ -41,9 +41,18 @@ static class Scenes
             "Map/UICanvas/WorldMap/VideoCar:", "Map/UICanvas/WorldMap/VideoCar/Button: Button",
             "Map/UICanvas/WorldMap/Transition: Animator, MapTransitionAnimatorEventListener",
             "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
-            "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
+            "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView, UIAnimationComponent",
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
-            "Map/UICanvas/Broadcast: BroadcastView" },
+            "Map/UICanvas/Broadcast: BroadcastView" ,
+            "Map/UICanvas/WorldMap/Garage: Button",
+            "Map/UICanvas/WorldMap/CarSelection/Cars: ScrollRect, ScrollRectSnap", "Map/UICanvas/WorldMap/CarSelection/Cars/cars:", "Map/UICanvas/WorldMap/CarSelection/ArrowLeft: EventTrigger", "Map/UICanvas/WorldMap/CarSelection/ArrowRight: EventTrigger",
+            "Map/UICanvas/WorldMap/CarSelection/Title:", "Map/UICanvas/WorldMap/CarSelection/Title/Name: Text", "Map/UICanvas/WorldMap/CarSelection/Title/Level: Text", "Map/UICanvas/WorldMap/CarSelection/Back: Button", "Map/UICanvas/WorldMap/CarSelection/Race: Button",
+            "Map/UICanvas/WorldMap/CarSelection/Upgrade:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image:",
+            "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image/text/icon: Image",
+            "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade:", "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button:", "Map/UICanvas/WorldMap/CarSelection/Share:", "Map/UICanvas/WorldMap/CarSelection/Share/Button:", "Map/UICanvas/WorldMap/CarSelection/Blocked:", "Map/UICanvas/WorldMap/CarSelection/Blocked/Text: Text", "Map/UICanvas/WorldMap/CarSelection/Blocked/Anim: Animation",
+            "Map/UICanvas/WorldMap/CarSelection/Buy:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text/icon: Image",
+            "Map/UICanvas/WorldMap/CarSelection/ToGet:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text: Text",
+            "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/ToGet/under_text: Text" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -79,12 +88,28 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carsParent"] = "Map/UICanvas/WorldMap/CarSelection/Cars/cars:RectTransform",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_goArrowLeft"] = "Map/UICanvas/WorldMap/CarSelection/ArrowLeft",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_goArrowRight"] = "Map/UICanvas/WorldMap/CarSelection/ArrowRight",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_title"] = "Map/UICanvas/WorldMap/CarSelection/Title/Name:Text",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_titleLevel"] = "Map/UICanvas/WorldMap/CarSelection/Title/Level:Text",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_raceButtonGO"] = "Map/UICanvas/WorldMap/CarSelection/Race",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_upgradeButton"] = "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_maxUpgradeButton"] = "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_shareButton"] = "Map/UICanvas/WorldMap/CarSelection/Share/Button",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carBlockedGO"] = "Map/UICanvas/WorldMap/CarSelection/Blocked",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carBlocked_anim"] = "Map/UICanvas/WorldMap/CarSelection/Blocked/Anim:Animation",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_buyButton"] = "Map/UICanvas/WorldMap/CarSelection/Buy",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_toGetButton"] = "Map/UICanvas/WorldMap/CarSelection/ToGet",
+        ["Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/CarSelection/Cars/cars:RectTransform",
     };
 
     // "path" = the clip name its Animation must hold.
     static readonly Dictionary<string, string> Clips = new Dictionary<string, string>
     {
         ["UICanvas/ResourceDownload/Name/Tween"] = "scale_tween",
+        ["Map/UICanvas/WorldMap/CarSelection/Blocked/Anim"] = "unlock_car",
     };
 
     static Assembly[] _assemblies;
@@ -204,8 +229,24 @@ static class Scenes
         made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>().CarList = carList;
         Set(made["Map/UICanvas/WorldMap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);
         foreach (var view in new[] { "RaceSelection", "CarSelection", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
+        var garage = made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>();
+        var carSnap = made["Map/UICanvas/WorldMap/CarSelection/Cars"].GetComponent<ScrollRectSnap>();
+        made["Map/UICanvas/WorldMap/Garage"].GetComponent<Button>().onClick.AddListener(map.OnShowGarage);
+        carSnap.OnSnapTargetChange.AddListener(garage.OnSnapChange);
+        OnClick(made["Map/UICanvas/WorldMap/CarSelection/ArrowLeft"], carSnap.SnapLeft);
+        OnClick(made["Map/UICanvas/WorldMap/CarSelection/ArrowRight"], carSnap.SnapRight);
+        made["Map/UICanvas/WorldMap/CarSelection/Back"].GetComponent<Button>().onClick.AddListener(garage.OnBackButtonClicked);
+        made["Map/UICanvas/WorldMap/CarSelection/Race"].GetComponent<Button>().onClick.AddListener(map.OnShowRaceShop);
         var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
+    }
+
+    // An EventTrigger's pointer-click entry, as the Inspector sets it.
+    static void OnClick(GameObject go, Action action)
+    {
+        var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerClick };
+        entry.callback.AddListener(_ => action());
+        go.GetComponent<UnityEngine.EventSystems.EventTrigger>().triggers.Add(entry);
     }
 
     static void Set(object owner, string field, object value)

@@ -11,6 +11,9 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance) { return EngineHost.LoadResource(path, systemTypeInstance); }
 
+        // Every resource of that type in the folder (not below it): one for each file there, none for a missing folder.
+        public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(EngineHost.LoadAllResources(path, typeof(T)), o => (T)o); }
+
         public static Object[] FindObjectsOfTypeAll(Type type) { return EngineHost.FindAllObjects(type); }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])EngineHost.FindAllObjects(typeof(T)); }
