@@ -54,7 +54,9 @@ static class Program
         if (go == null) { Console.WriteLine($"[Player] no active object at {path}"); return; }
         if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
         else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
-        else { Console.WriteLine($"[Player] {path} has no Button or Toggle"); return; }
+        else if (go.GetComponent<UnityEngine.EventSystems.EventTrigger>() is UnityEngine.EventSystems.EventTrigger trigger)
+            trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        else { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
         EngineHost.Step();
     }
 

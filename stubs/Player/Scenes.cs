@@ -43,7 +43,9 @@ static class Scenes
             "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
             "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
-            "Map/UICanvas/Broadcast: BroadcastView" },
+            "Map/UICanvas/Broadcast: BroadcastView",
+            "Map/UICanvas/WorldMap/m_arena_button: Button", "Map/UICanvas/WorldMap/m_ladder_button: Button",
+            "Map/UICanvas/WorldMap/m_rally_button: Button" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -79,6 +81,17 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_arena_button"] = "Map/UICanvas/WorldMap/m_arena_button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_ladder_button"] = "Map/UICanvas/WorldMap/m_ladder_button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_rally_button"] = "Map/UICanvas/WorldMap/m_rally_button",
+    };
+
+    // Inspector onClick wirings: "button path" = "path:Component.Method" (a method without arguments).
+    static readonly Dictionary<string, string> Clicks = new Dictionary<string, string>
+    {
+        ["Map/UICanvas/WorldMap/m_arena_button"] = "Map/UICanvas:MapHudView.OnArenaClick",
+        ["Map/UICanvas/WorldMap/m_ladder_button"] = "Map/UICanvas:MapHudView.ShowLadder",
+        ["Map/UICanvas/WorldMap/m_rally_button"] = "Map/UICanvas:MapHudView.ShowRally",
     };
 
     // "path" = the clip name its Animation must hold.
@@ -167,6 +180,15 @@ static class Scenes
             var functions = start.GetComponent(FindType("TitleScreenFunctions") ?? typeof(Transform));
             var method = functions?.GetType().GetMethod("LoadMapDelayed");
             if (method != null) button.onClick.AddListener(() => method.Invoke(functions, new object[] { 0f }));
+        }
+        foreach (var click in Clicks)
+        {
+            var target = click.Value.Split(':');
+            if (!made.ContainsKey(click.Key) || !made.ContainsKey(target[0])) continue;
+            var member = target[1].Split('.');
+            var owner = made[target[0]].GetComponent(FindType(member[0]));
+            var method = owner.GetType().GetMethod(member[1], Type.EmptyTypes);
+            made[click.Key].GetComponent<Button>().onClick.AddListener(() => method.Invoke(owner, null));
         }
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
         foreach (var root in roots) root.SetActive(true);
