@@ -52,11 +52,16 @@ static class Program
     {
         var go = path == null ? null : GameObject.Find(path);
         if (go == null) { Console.WriteLine($"[Player] no active object at {path}"); return; }
-        if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
-        else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
-        else if (go.GetComponent<UnityEngine.EventSystems.EventTrigger>() is UnityEngine.EventSystems.EventTrigger trigger)
-            trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-        else { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
+        // As in Unity, an exception of a click handler is logged and the player goes on.
+        try
+        {
+            if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
+            else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
+            else if (go.GetComponent<UnityEngine.EventSystems.EventTrigger>() is UnityEngine.EventSystems.EventTrigger trigger)
+                trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+            else { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
+        }
+        catch (Exception e) { Console.WriteLine(e); }
         EngineHost.Step();
     }
 
