@@ -41,11 +41,6 @@ static class Scenes
             "Map/UICanvas/WorldMap/VideoCar:", "Map/UICanvas/WorldMap/VideoCar/Button: Button",
             "Map/UICanvas/WorldMap/Transition: Animator, MapTransitionAnimatorEventListener",
             "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
-            "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
-            "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
-            "Map/UICanvas/Broadcast: BroadcastView",
-            "Map/UICanvas/WorldMap/m_arena_button: Button", "Map/UICanvas/WorldMap/m_ladder_button: Button",
-            "Map/UICanvas/WorldMap/m_rally_button: Button" },
             "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView, UIAnimationComponent", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView, UIAnimationComponent",
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView, UIAnimationComponent",
             "Map/UICanvas/WorldMap/RaceSelection/Races3: RaceSelectionComponent, ToggleGroup",
@@ -53,7 +48,8 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceSelection/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Next: Button",
             "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
             "Map/UICanvas/WorldMap/CarSelection/Next: Button",
-            "Map/UICanvas/Broadcast: BroadcastView" },
+            "Map/UICanvas/Broadcast: BroadcastView",
+            "Map/UICanvas/WorldMap/m_arena_button:", "Map/UICanvas/WorldMap/m_ladder_button:", "Map/UICanvas/WorldMap/m_rally_button:" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -96,20 +92,15 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_rally_button"] = "Map/UICanvas/WorldMap/m_rally_button",
     };
 
-    // Inspector onClick wirings: "button path" = "path:Component.Method" (a method without arguments).
-    static readonly Dictionary<string, string> Clicks = new Dictionary<string, string>
-    {
-        ["Map/UICanvas/WorldMap/m_arena_button"] = "Map/UICanvas:MapHudView.OnArenaClick",
-        ["Map/UICanvas/WorldMap/m_ladder_button"] = "Map/UICanvas:MapHudView.ShowLadder",
-        ["Map/UICanvas/WorldMap/m_rally_button"] = "Map/UICanvas:MapHudView.ShowRally",
-    };
-
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments).
     static readonly Dictionary<string, string> Listeners = new Dictionary<string, string>
     {
         ["Map/UICanvas/WorldMap/RaceSelection/Next"] = "Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.OnNextButtonClicked",
         ["Map/UICanvas/WorldMap/CarSelection/Next"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowRaceShop",
         ["Map/UICanvas/WorldMap/RaceShop/m_button_normal_race"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
+        ["Map/UICanvas/WorldMap/m_arena_button"] = "Map/UICanvas:MapHudView.OnArenaClick",
+        ["Map/UICanvas/WorldMap/m_ladder_button"] = "Map/UICanvas:MapHudView.ShowLadder",
+        ["Map/UICanvas/WorldMap/m_rally_button"] = "Map/UICanvas:MapHudView.ShowRally",
     };
 
     // "path" = the clip name its Animation must hold.
@@ -198,14 +189,6 @@ static class Scenes
             var method = functions?.GetType().GetMethod("LoadMapDelayed");
             if (method != null) button.onClick.AddListener(() => method.Invoke(functions, new object[] { 0f }));
         }
-        foreach (var click in Clicks)
-        {
-            var target = click.Value.Split(':');
-            if (!made.ContainsKey(click.Key) || !made.ContainsKey(target[0])) continue;
-            var member = target[1].Split('.');
-            var owner = made[target[0]].GetComponent(FindType(member[0]));
-            var method = owner.GetType().GetMethod(member[1], Type.EmptyTypes);
-            made[click.Key].GetComponent<Button>().onClick.AddListener(() => method.Invoke(owner, null));
         foreach (var listener in Listeners)
         {
             var clicked = FindMade(made, listener.Key);
