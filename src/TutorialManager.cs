@@ -59,12 +59,26 @@ public class TutorialManager
 
     public void TryShowTutorial(HTutorialType type)
     {
+        if (IsTutorialPassed(type))
+        {
+            return;
+        }
         throw new NotImplementedException();
     }
 
+    /// <summary>   Ends a step: isRecord marks it passed in the profile, isClear also closes the tutorial view.   **/
     public void OverTutorial(HTutorialType type, bool isClear, bool isRecord)
     {
-        throw new NotImplementedException();
+        if (isRecord && !IsTutorialPassed(type))
+        {
+            UserProfilePersistence.Instance.UserProfile.CompleteTutorials.Add(type);
+            UserProfilePersistence.Instance.CommitProfile(false);
+        }
+        if (isClear)
+        {
+            HideTutorial();
+        }
+        OnTutorialOver.SafeCall();
     }
 
     public void ReOpenTutorial(HTutorialType type)
