@@ -238,10 +238,13 @@ public static partial class GameServer
         return Runs(a);
     }
 
-    /// <summary>position: the award of a finished run, taken once.</summary>
+    /// <summary>
+    /// position: the award of a run whose races were all started (a race started and never committed counts
+    /// as a last place, as the client closes it), taken once.
+    /// </summary>
     private static JObject AwardLeague(Form f, Account a, JObject run)
     {
-        if ((bool)run["awardState"] || run["rallyData"].Any(r => !(bool)r["state"])) return Reply(ERR_WRONG_STATE, "no award to take", null);
+        if ((bool)run["awardState"] || run["rallyData"].Any(r => (int)r["carId"] <= 0)) return Reply(ERR_WRONG_STATE, "no award to take", null);
         run["awardState"] = true;
         return Runs(a);
     }

@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Arena, ladder (and its honor shop) and rally, each through the game's own managers and views after the
+// Player's start has reached the map, against the game server stand-in.
+[Collection("Player")]
+public class ModesTests : IDisposable
+{
+    // Past the tutorial race and the steps these modes would show, level 3 (ladder), 25 honor not yet synced.
+    private const string PROFILE = "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,103,104,105,116],"
+        + "\"Coin\":5000,\"Exp\":700,\"HonorData\":{\"MaxVersion\":2,\"data\":[{\"version\":2,\"value\":25}]}}";
+
+    public ModesTests()
+    {
+        EngineHost.Reset();
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "modes-test-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.SetInt("CacheVersionCode", 37);
+        PlayerPrefs.SetString("user_profile", PROFILE);
+        StartAfresh();
+        Program.StartServer();
+        Scenes.RegisterAll();
+        SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
+        EngineHost.Run(30);
+        Assert.Equal("map", SceneManager.GetActiveScene().name);
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Run(2);
+        GameServer.Stop();
+        EngineHost.Reset();
+        StartAfresh();
+    }
+
+    // As a new process would start: the title plays again, logs in to the (new) server and loads its profile.
+    private static void StartAfresh()
+    {
+        const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+        typeof(SplashScreenManager).GetField("m_played", Any).SetValue(null, false);
+        typeof(HAccountManager).GetField("m_isAuthenticated", Any).SetValue(HAccountManager.Instance, false);
+        object provider = typeof(UserProfilePersistence).GetField("m_provider", Any).GetValue(UserProfilePersistence.Instance);
+        object remote = typeof(HUserProfilePersistenceManager).GetField("m_remoteProvider", Any).GetValue(provider);
+        typeof(HPersistenceProvider).GetField("m_profile", Any).SetValue(remote, null);
+    }
+
+    // A callback reference held by the map (one with no live owner is dropped, as the game does).
+    private static HDelegateReference Ref<T>(Action<T> callback)
+    {
+        return HDelegateReference.Build(callback, GameObject.Find("Map/UICanvas").GetComponent<MapHudView>());
+    }
+
+    private static HDelegateReference Ref(Action callback)
+    {
+        return HDelegateReference.Build(callback, GameObject.Find("Map/UICanvas").GetComponent<MapHudView>());
+    }
+
+    private static GameServer.Account Account()
+    {
+        lock (GameServer.State.Lock) return GameServer.State.Accounts.Values.Single();
+    }
+
+    private static void Click(string path)
+    {
+        var go = GameObject.Find(path);
+        Assert.True(go != null, path);
+        if (go.GetComponent<UnityEngine.UI.Button>() is UnityEngine.UI.Button button) button.onClick.Invoke();
+        else go.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        EngineHost.Run(2);
+    }
+
+    // The map's ladder button opens the ladder (the profile's honor synced first), its shop sells for honor
+    // as long as the server holds enough, and refuses once it is short.
+    [Fact]
+    public void HonorShopSellsForHonorAndRefusesWhenShort()
+    {
+        Click("Map/UICanvas/WorldMap/m_ladder_button");
+        Click("Map/UICanvas/LadderPanel/m_shopButton");
+        const string item = "Map/UICanvas/UI_LadderShop/Honor/Item(Clone)";
+        Assert.Equal("25", GameObject.Find("Map/UICanvas/UI_LadderShop/m_honorCount").GetComponent<UnityEngine.UI.Text>().text);
+        for (int i = 0; i < 3; i++)
+        {
+            Click(item + "/m_buyBtn");
+            Click("Map/UICanvas/UI_ConfirmBuyLadderShop/m_confirmBtn");
+        }
+        Assert.Equal(5, Account().honor);
+        Assert.Equal(5, LadderManager.Instance.MyInfo.honor);
+        Assert.Equal(6000, CurrencyManager.Instance.GetCoin());
+        Assert.Empty(UserProfilePersistence.Instance.UserProfile.HonorData.data);
+    }
+
+    // A match takes its loss at the start; the win sent at the race end takes it back, adds the win's
+    // integral and honor, and the honor is then the server's (and the shop's) balance.
+    [Fact]
+    public void LadderWinChangesIntegralAndHonorLossIsTakenAtStart()
+    {
+        bool ok = false;
+        LadderManager.Instance.SendGetInfo(s => ok = s);
+        EngineHost.Run(2);
+        Assert.True(ok);
+        Assert.Equal((1, 0, 25), (LadderManager.Instance.MyInfo.phase, LadderManager.Instance.MyInfo.integral, LadderManager.Instance.MyInfo.honor));
+
+        LadderManager.Instance.SendStartGame(s => ok = s);
+        EngineHost.Run(2);
+        LadderStartDown start = LadderManager.Instance.StartInfo;
+        Assert.NotNull(RaceManager.instance.GetRaceByID(start.raceId));
+        Assert.NotEmpty(LadderManager.Instance.GetLadderAiCarId(start.aiId));
+        Assert.Equal(20, start.aiIntegralChange);
+        LadderManager.Instance.SendEndGame(61000, (s, code) => ok = s);
+        EngineHost.Run(2);
+        Assert.True(ok);
+        Assert.Equal((20, 35, 10), (LadderManager.Instance.MyInfo.integral, LadderManager.Instance.MyInfo.honor, LadderManager.Instance.MyInfo.weekHonor));
+
+        // The next match's loss is paid at its start; ending without a started match is refused.
+        LadderManager.Instance.SendStartGame(s => ok = s);
+        EngineHost.Run(2);
+        Assert.Equal((-15, 5), (LadderManager.Instance.StartInfo.userIntegralChange, LadderManager.Instance.MyInfo.integral));
+        LadderManager.Instance.SendEndGame(60000, (s, code) => ok = s);
+        EngineHost.Run(2);
+        LadderManager.Instance.SendEndGame(60000, (s, code) => ok = s);
+        EngineHost.Run(2);
+        Assert.False(ok);
+        Assert.Equal((45, 45), (Account().honor, LadderManager.Instance.MyInfo.honor));
+    }
+
+    // The arena's stages come from its table, the opponent from the server; a committed time ranks the player
+    // in the stage's week rank, and a better time replaces a worse one.
+    [Fact]
+    public void ArenaResultIsCommittedAndRanksThePlayer()
+    {
+        bool ok = false;
+        ArenaManager.Instance.SendGetAllInfo(Ref<bool>(s => ok = s));
+        EngineHost.Run(2);
+        Assert.True(ok);
+        Assert.Equal(new[] { 2001, 2002 }, ArenaManager.Instance.GetConfigAll().Select(c => c.RallyId));
+        Assert.Equal(0, ArenaManager.Instance.GetServerArenaInfo(2001).myRank);
+        ArenaManager.Instance.SendGetAI(s => ok = s);
+        EngineHost.Run(2);
+        Assert.False(string.IsNullOrEmpty(ArenaManager.Instance.GetCurrentAi().nickname));
+
+        StaticData.RallyId = 2001;
+        StaticData.RallyRaceId = ArenaManager.Instance.GetConfig(2001).RacesIntIds[0];
+        foreach (int time in new[] { 64000, 62500, 70000 })
+        {
+            ArenaManager.Instance.SendEndArena(time, (s, code) => ok = s);
+            EngineHost.Run(2);
+            Assert.True(ok);
+        }
+        RankInfo rank = null;
+        ArenaManager.Instance.SendGetArenaRank(2001, Ref<RankInfo>(r => rank = r));
+        EngineHost.Run(2);
+        Assert.Equal((1, 62500), (rank.myRank, rank.myTotalTime));
+        Assert.Equal(HAccountManager.Instance.UserId, rank.rankList.Single().userId);
+    }
+
+    // Free entry: a stage never entered for free is free; a free entry restarts its FreeTime cooldown, a paid
+    // one does not; the stage is started this week either way.
+    [Fact]
+    public void ArenaFreeEntryComesBackEveryFreeTime()
+    {
+        Assert.True(ArenaManager.Instance.HasFreeCount());
+        Assert.Equal(0, ArenaManager.Instance.GetFreeTimeSeconds(2001));
+        ArenaManager.Instance.SaveArenaInfo(2001, true);
+        ArenaManager.Instance.SaveArenaInfo(2002, false);
+        Assert.InRange(ArenaManager.Instance.GetFreeTimeSeconds(2001), 3599, 3600);
+        Assert.Equal(0, ArenaManager.Instance.GetFreeTimeSeconds(2002));
+        Assert.True(ArenaManager.Instance.IsStartArena(2002));
+        UserProfilePersistence.Instance.UserProfile.PlayerArenaInfo.ForEach(a => a.lastFreeTime -= 3600);
+        Assert.Equal(0, ArenaManager.Instance.GetMinFreeTimeSeconds());
+        ArenaManager.Instance.SaveArenaWin(2001);
+        Assert.True(ArenaManager.Instance.HasArenaWin(2001));
+    }
+
+    // A league bought, its 19 rivals drawn, its race started and committed: the score counts in the week rank
+    // and the run's award is taken once. A race started and left is closed last, with no score, its 19 rivals
+    // placed 1 to 19.
+    [Fact]
+    public void RallyRaceScoresAndTheAwardIsTakenOnce()
+    {
+        bool ok = false;
+        RallyManager.Instance.SendGetRally(() => ok = true, null, false);
+        EngineHost.Run(2);
+        Assert.True(ok);
+        Assert.False(RallyManager.Instance.CheckRallyHasBuy(3001));
+        foreach (int id in new[] { 3001, 3002 })
+        {
+            RallyManager.Instance.SendBuyRally(id, Ref(() => { }));
+            RallyManager.Instance.SendGetAIRally(id, s => ok = s);
+            EngineHost.Run(2);
+            Assert.True(ok && RallyManager.Instance.CheckRallyHasBuy(id));
+            Assert.Equal(20, RallyManager.Instance.RallyPlayers[id].Select(p => p.userId).Distinct().Count());
+        }
+
+        StaticData.RallyId = 3001;
+        StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3001);
+        StaticData.CarId = "legend";
+        RallyManager.Instance.SendStartRally(Ref(() => { }));
+        EngineHost.Run(2);
+        var result = new RallyRaceInfo { raceId = StaticData.RallyRaceId, carId = 10010, position = 2, time = 61000, score = RallyManager.Instance.GetRallyScore(2) };
+        RallyManager.Instance.SendEndRally(result, s => ok = s);
+        EngineHost.Run(2);
+        Assert.True(ok && RallyManager.Instance.CheckRallyHasFinished(3001));
+        int awards = 0;
+        for (int i = 0; i < 2; i++)
+        {
+            RallyManager.Instance.SendGetRallyAward(3001, 2, Ref(() => { }), Ref(() => awards++));
+            EngineHost.Run(2);
+        }
+        Assert.Equal(1, awards);
+        RankInfo rank = null;
+        RallyManager.Instance.SendGetRallyRank(3001, r => rank = r);
+        EngineHost.Run(2);
+        Assert.Equal((1, 8), (rank.myRank, rank.myTotalTime));
+
+        StaticData.RallyId = 3002;
+        StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3002);
+        RallyManager.Instance.SendStartRally(Ref(() => { }));
+        EngineHost.Run(2);
+        RallyManager.Instance.EndRallyLocal(3002, StaticData.RallyRaceId);
+        RallyRaceInfo left = RallyManager.Instance.GetRaceInfo(3002, StaticData.RallyRaceId);
+        Assert.Equal((true, 20, 0), (left.state, left.position, left.score));
+        RallyLocalRank local = RallyManager.Instance.GetResultInfo(3002);
+        Assert.Equal((1, 20, 39), (local.EndCount, local.PlayerList.Count, local.PlayerList.Sum(p => p.TotalScore)));
+        Assert.Equal(0, local.PlayerList.Single(p => p.BaseInfo.userId == HAccountManager.Instance.UserId).TotalScore);
+    }
+
+    // Points by place: 10, 8, 6, 5, 4, 3, 2, 1 for the first eight, none below; scores compare by their best
+    // places first, and weigh by their squares.
+    [Fact]
+    public void RallyScoringRules()
+    {
+        Assert.Equal(new[] { 10, 8, 6, 5, 4, 3, 2, 1, 0, 0 }, Enumerable.Range(1, 10).Select(RallyManager.Instance.GetRallyScore));
+        Assert.Equal(0, RallyManager.Instance.GetRallyScore(20));
+        Assert.True(RallyManager.Instance.CompareScore("10,1", "8,8") < 0);
+        Assert.True(RallyManager.Instance.CompareScore("8,8", "10") > 0);
+        Assert.Equal(165, RallyManager.Instance.GetRallyScoreQuadraticSum("10,8,1"));
+    }
+}
