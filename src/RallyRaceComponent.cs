@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using com.branevia.retroracers.model.item.game.race;
 using UnityEngine;
@@ -9,24 +8,36 @@ using UnityEngine;
 /// </summary>
 public abstract class RallyRaceComponent : RaceComponent
 {
+    [SerializeField]
+    protected RaceComponent.FacebookInformation m_facebookInfo;
+
+    [SerializeField]
+    protected RectTransform m_raceButton;
+
     protected override RaceComponent.FacebookInformation FacebookInfo
     {
-        get { throw new NotImplementedException(); }
+        get { return m_facebookInfo; }
     }
 
     protected override RectTransform RaceButton
     {
-        get { throw new NotImplementedException(); }
+        get { return m_raceButton; }
     }
 
+    /// <summary>
+    /// A rally tile takes no part in a RaceSelectionComponent's selection: its owner, rally and race
+    /// come from RallyRaceSelectionView, so there is nothing to keep from that owner.
+    /// </summary>
     public override void Initialize(RaceSelectionComponent p_owner)
     {
-        throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// A race alone cannot set a rally tile up (it needs the rally, the race's place in it and its
+    /// result); RallyRaceSelectionView sets the tiles up with all of them.
+    /// </summary>
     public override void SetupRace(Race p_race)
     {
-        throw new NotImplementedException();
     }
 
     /// <summary>

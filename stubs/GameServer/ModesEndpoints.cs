@@ -186,7 +186,11 @@ public static partial class GameServer
         return run;
     }
 
-    private static JObject Runs(Account a) { return Ok(new JArray(s_state.Rallies.Select(l => Run(a, l).DeepClone()))); }
+    /// <summary>RallyInfoDown per league, the player's current one (bought, award not taken) first.</summary>
+    private static JObject Runs(Account a)
+    {
+        return Ok(new JArray(s_state.Rallies.Select(l => Run(a, l)).OrderBy(r => (bool)r["buyState"] && !(bool)r["awardState"] ? 0 : 1).Select(r => r.DeepClone())));
+    }
 
     /// <summary>Wraps a league handler: the league named by rallyId must be offered.</summary>
     private static Func<Form, Account, JObject> WithLeague(Func<Form, Account, JObject, JObject> handler)
