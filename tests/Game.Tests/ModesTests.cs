@@ -13,7 +13,7 @@ public class ModesTests : IDisposable
 {
     // Past the tutorial race and the steps these modes would show, level 3 (ladder), 25 honor not yet synced.
     private const string PROFILE = "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,103,104,105,116],"
-        + "\"Coin\":5000,\"Exp\":700,\"HonorData\":{\"MaxVersion\":2,\"data\":[{\"version\":2,\"value\":25}]}}";
+        + "\"Coin\":5000,\"Diamond\":50,\"Exp\":700,\"HonorData\":{\"MaxVersion\":2,\"data\":[{\"version\":2,\"value\":25}]}}";
 
     public ModesTests()
     {
@@ -194,6 +194,7 @@ public class ModesTests : IDisposable
             Assert.True(ok && RallyManager.Instance.CheckRallyHasBuy(id));
             Assert.Equal(20, RallyManager.Instance.RallyPlayers[id].Select(p => p.userId).Distinct().Count());
         }
+        Assert.Equal((4800, 40), (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond()));
 
         StaticData.RallyId = 3001;
         StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3001);
