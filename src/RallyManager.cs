@@ -846,9 +846,6 @@ public class RallyManager
             HUIManager.Instance.ShowLoadingMask(false, true);
             if (isSuccess && data.code == 0)
             {
-                // The entry fee the selection view checked is paid once the server has the run.
-                CurrencyManager.Instance.AddCoin(-GetConfig(p_rallyId).EntryCoins, false, true);
-                CurrencyManager.Instance.AddDiamond(-GetConfig(p_rallyId).EntryDiamonds, true, true);
                 InitServerData(data.data);
                 ActionExtensionMethods.SafeCall(BuySuccess);
                 DeleteRallyLocalResult(p_rallyId);

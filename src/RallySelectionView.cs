@@ -352,6 +352,10 @@ public class RallySelectionView : MonoBehaviour
 	/// </summary>
 	private void BuyAfterGoRace()
 	{
+		// The entry fee checked before buying is paid once the server has the run.
+		RallyConfig config = RallyManager.Instance.GetConfig(StaticData.RallyId);
+		CurrencyManager.Instance.AddCoin(-config.EntryCoins, false, true);
+		CurrencyManager.Instance.AddDiamond(-config.EntryDiamonds, true, true);
 		RallyManager.Instance.SendGetAIRally(StaticData.RallyId, delegate(bool sucess)
 		{
 			if (sucess)

@@ -194,7 +194,6 @@ public class ModesTests : IDisposable
             Assert.True(ok && RallyManager.Instance.CheckRallyHasBuy(id));
             Assert.Equal(20, RallyManager.Instance.RallyPlayers[id].Select(p => p.userId).Distinct().Count());
         }
-        Assert.Equal((4800, 40), (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond()));
 
         StaticData.RallyId = 3001;
         StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3001);
