@@ -61,7 +61,8 @@ static class Scenes
             "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade:", "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button:", "Map/UICanvas/WorldMap/CarSelection/Share:", "Map/UICanvas/WorldMap/CarSelection/Share/Button:", "Map/UICanvas/WorldMap/CarSelection/Blocked:", "Map/UICanvas/WorldMap/CarSelection/Blocked/Text: Text", "Map/UICanvas/WorldMap/CarSelection/Blocked/Anim: Animation",
             "Map/UICanvas/WorldMap/CarSelection/Buy:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text/icon: Image",
             "Map/UICanvas/WorldMap/CarSelection/ToGet:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text: Text",
-            "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/ToGet/under_text: Text" },
+            "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/ToGet/under_text: Text",
+            "Map/UICanvas/WorldMap/m_arena_button:", "Map/UICanvas/WorldMap/m_ladder_button:", "Map/UICanvas/WorldMap/m_rally_button:" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -115,6 +116,9 @@ static class Scenes
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_buyButton"] = "Map/UICanvas/WorldMap/CarSelection/Buy",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_toGetButton"] = "Map/UICanvas/WorldMap/CarSelection/ToGet",
         ["Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/CarSelection/Cars/cars:RectTransform",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_arena_button"] = "Map/UICanvas/WorldMap/m_arena_button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_ladder_button"] = "Map/UICanvas/WorldMap/m_ladder_button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_rally_button"] = "Map/UICanvas/WorldMap/m_rally_button",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments).
@@ -127,6 +131,9 @@ static class Scenes
         ["Map/UICanvas/WorldMap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
         ["Map/UICanvas/WorldMap/CoinShop"] = "Map/UICanvas/WorldMap:WorldMapView.ShowCoinShopPanel",
         ["Map/UICanvas/WorldMap/DiamondShop"] = "Map/UICanvas/WorldMap:WorldMapView.ShowDiamondShopPanel",
+        ["Map/UICanvas/WorldMap/m_arena_button"] = "Map/UICanvas:MapHudView.OnArenaClick",
+        ["Map/UICanvas/WorldMap/m_ladder_button"] = "Map/UICanvas:MapHudView.ShowLadder",
+        ["Map/UICanvas/WorldMap/m_rally_button"] = "Map/UICanvas:MapHudView.ShowRally",
     };
 
     // "path" = the clip name its Animation must hold.
