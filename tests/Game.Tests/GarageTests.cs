@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Xunit;
 
 // The garage and the car economy, through the Player's map scene as the player meets them.
-[Collection("Player")]
 public class GarageTests : IDisposable
 {
     const string Garage = "Map/UICanvas/WorldMap/CarSelection";
@@ -14,6 +13,8 @@ public class GarageTests : IDisposable
     // Boots with a profile past the tutorials (the buy-car and upgrade steps too) and runs to the map.
     static void StartAtMap(string profile)
     {
+        EngineHost.Reset();
+        Restart();
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "garage-test-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.SetInt("CacheVersionCode", 37);
         PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,131,141,142]," + profile + "}");
@@ -24,12 +25,20 @@ public class GarageTests : IDisposable
         Assert.Equal("map", SceneManager.GetActiveScene().name);
     }
 
-    // The next test starts the app afresh: the title plays again and loads its profile.
     public void Dispose()
     {
         GameServer.Stop();
         EngineHost.Reset();
-        typeof(SplashScreenManager).GetField("m_played", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        Restart();
+    }
+
+    // The next start is a fresh start of the app: the title plays again, signs in and loads its profile.
+    static void Restart()
+    {
+        const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+        typeof(SplashScreenManager).GetField("m_played", Private).SetValue(null, false);
+        typeof(UserProfilePersistence).GetField("instance", Private).SetValue(null, null);
+        typeof(HAccountManager).GetField("m_isAuthenticated", Private).SetValue(HAccountManager.Instance, false);
     }
 
     static void Click(string path)
