@@ -26,11 +26,11 @@ public class BuffManager
 
     public int GetBuffNitro(BuffConfig p_buff)
     {
-        throw new NotImplementedException();
+        return p_buff != null && p_buff.Type == BuffType.Nitro ? (int)p_buff.Value : 0;
     }
 
     public int GetBuffFuel(BuffConfig p_buff)
     {
-        throw new NotImplementedException();
+        return p_buff != null && p_buff.Type == BuffType.Fuel ? (int)p_buff.Value : 0;
     }
 }

@@ -104,9 +104,10 @@ public class CarConfigManager
         throw new NotImplementedException();
     }
 
+    /// <summary>   The string ids of the cars the player holds in the garage.   **/
     public List<string> GetGarageCarStrIds()
     {
-        throw new NotImplementedException();
+        return m_configs.FindAll(p => PlayerItemContainer.Instance.HasPlayerItem(p.StringID)).ConvertAll(p => p.StringID);
     }
 
     public List<string> GetShowCarIds()

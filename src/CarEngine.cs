@@ -13,6 +13,7 @@ public class CarEngine : Engine
 	private SlopeEngineData m_slopeData;
 	private float m_brakingSpeedThreshold;
 	private float m_lesserBrakingForce;
+	private float m_nitroMaxSpeedKPH;
 
 	public CarEngine(float p_maxSpeed, float p_zeroToMax, AnimationCurve p_gearCurve, float p_brakeForce) :
 		base(p_maxSpeed, p_zeroToMax, p_gearCurve, p_brakeForce)
@@ -30,9 +31,12 @@ public class CarEngine : Engine
 	public float SteeringAccelFactor { get; set; }
 	public float DriftingAccelFactor { get; set; }
 
+	/// <summary>
+	/// The brake lights show while the car rolls without accelerating.
+	/// </summary>
 	public bool IsBrakeLightOn
 	{
-		get { throw new NotImplementedException(); }
+		get { return !IsAccelerating && m_currentSpeed > 0f; }
 	}
 
 	public void SetController(BaseCar p_controller)
@@ -56,18 +60,41 @@ public class CarEngine : Engine
 		m_slopeData = m_controller.PropertyManager.SlopeData;
 	}
 
+	/// <summary>
+	/// Reads the nitro boost of the car's nitro data: the top speed it adds.
+	/// </summary>
 	public void UpdateNitroData()
 	{
-		throw new NotImplementedException();
+		m_nitroMaxSpeedKPH = m_controller.PropertyManager.GetNitroMaxSpeedKPH();
 	}
 
+	/// <summary>
+	/// A lasting contact cuts a running nitro short.
+	/// </summary>
 	public void BreakNitro()
 	{
-		throw new NotImplementedException();
+		if (IsNitroOn)
+		{
+			m_controller.IsNitroOn = false;
+			m_controller.OnNitroEnd.SafeCall(m_controller.PropertyManager.RemainingNitroUses);
+		}
 	}
 
+	/// <summary>
+	/// One frame of the engine: nitro raises the top speed, steering and drifting scale the
+	/// acceleration, dirt (the reverse engine) brakes, and an empty tank stops accelerating.
+	/// </summary>
 	public void UpdateEngine()
 	{
-		throw new NotImplementedException();
+		bool accelerating = (IsAccelerating || IsNitroOn) && !OutOfFuel;
+		float maxSpeedKPH = m_maxSpeedKPH + (IsNitroOn ? m_nitroMaxSpeedKPH : 0f);
+		float factor = 1f;
+		if (IsDrifting && DriftingAccelFactor > 0f)
+			factor = DriftingAccelFactor;
+		else if (IsSteering && SteeringAccelFactor > 0f)
+			factor = SteeringAccelFactor;
+		if (m_reverseEngine.IsAccelerating)
+			maxSpeedKPH = Mathf.Min(maxSpeedKPH, m_brakingSpeedThreshold);
+		UpdateSpeed(TimeManager.deltaTime, accelerating, maxSpeedKPH, factor);
 	}
 }

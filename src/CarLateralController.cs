@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Lateral position of a car across the track. CurrentOffsetDelta holds only the current frame's
@@ -10,6 +11,17 @@ public class CarLateralController
 
 	public Action OnImpulseFinish;
 
+	// Half the road width, in meters from its middle.
+	private const float MAX_OFFSET = 4f;
+	// The tutorial keeps the car nearer the middle.
+	private const float MINIMUM_MAX_OFFSET = 3f;
+	// Seconds a lateral impulse lasts.
+	private const float IMPULSE_DURATION = 0.5f;
+
+	private float m_maxOffset = MAX_OFFSET;
+	private float m_impulse;
+	private float m_impulseTimer;
+
 	public CarLateralController()
 	{
 	}
@@ -20,26 +32,38 @@ public class CarLateralController
 
 	public void SetCurrentOffset(float p_offset)
 	{
-		throw new NotImplementedException();
+		IncrementOffset(p_offset - m_currentOffset);
 	}
 
+	/// <summary>   Moves the car across the road, never past its edges.   **/
 	public void IncrementOffset(float p_amount)
 	{
-		throw new NotImplementedException();
+		float offset = Mathf.Clamp(m_currentOffset + p_amount, -m_maxOffset, m_maxOffset);
+		CurrentOffsetDelta += offset - m_currentOffset;
+		m_currentOffset = offset;
 	}
 
+	/// <summary>   A push of p_force meters, spread over the impulse time.   **/
 	public void ApplyForce(float p_force)
 	{
-		throw new NotImplementedException();
+		m_impulse = p_force;
+		m_impulseTimer = IMPULSE_DURATION;
 	}
 
 	public void ForceMinimumMaxOffset()
 	{
-		throw new NotImplementedException();
+		m_maxOffset = MINIMUM_MAX_OFFSET;
+		IncrementOffset(0f);
 	}
 
 	public void Update()
 	{
-		throw new NotImplementedException();
+		if (m_impulseTimer <= 0f)
+			return;
+		float step = Mathf.Min(TimeManager.deltaTime, m_impulseTimer);
+		m_impulseTimer -= step;
+		IncrementOffset(m_impulse * step / IMPULSE_DURATION);
+		if (m_impulseTimer <= 0f)
+			OnImpulseFinish.SafeCall();
 	}
 }

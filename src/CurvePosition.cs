@@ -16,49 +16,75 @@ public class CurvePosition : MonoBehaviour, ICurveEvaluator
     public float CurrentPercent { get; private set; }
     public int CurrentLap { get; private set; }
 
-    public static float LoopDistance(float p_from, float p_to)
+    private BakedCurve Curve
     {
-        throw new NotImplementedException();
+        get { return RRApplication.Instance.Spline.LastBakedCurve; }
     }
 
+    private float FinishLine
+    {
+        get { return RRApplication.Instance.RaceDataManager.Data.FinishLinePercentage; }
+    }
+
+    /// <summary>
+    /// Distance between two curve percentages the short way round the loop, so 0.95 and 0.05 are
+    /// 0.1 apart.
+    /// </summary>
+    public static float LoopDistance(float p_from, float p_to)
+    {
+        float distance = Mathf.Repeat(Mathf.Abs(p_to - p_from), 1f);
+        return Mathf.Min(distance, 1f - distance);
+    }
+
+    /// <summary>
+    /// Places the car at a curve percentage. The travelled percentage counts from the finish line:
+    /// a car on the grid behind the line starts just below 0 and has done no lap yet.
+    /// </summary>
     public void Initialize(float p_startPercentage, GameObject p_minimapPrefab)
     {
-        throw new NotImplementedException();
+        StartingOffset = Mathf.Repeat(p_startPercentage, 1f);
+        float fromLine = Mathf.Repeat(StartingOffset - FinishLine, 1f);
+        TravelledPercentage = fromLine >= 0.5f ? fromLine - 1f : fromLine;
+        CurrentPercent = StartingOffset;
+        CurrentLap = 0;
+        IsInitialized = true;
+        FollowCurve();
     }
 
     public float DistanceInMeters(float p_percentage)
     {
-        throw new NotImplementedException();
+        return p_percentage * Curve.CalculateLinearLength();
     }
 
     public void ForceMirrorTravelled(float p_travelledPercentage)
     {
-        throw new NotImplementedException();
+        TravelledPercentage = p_travelledPercentage;
+        UpdatePercent();
     }
 
     public float GetCurrentCurvatureHorizontal()
     {
-        throw new NotImplementedException();
+        return Curve.GetCurvatureAt(CurrentPercent);
     }
 
     public float GetCurrentSlope()
     {
-        throw new NotImplementedException();
+        return Curve.GetSlopeAt(CurrentPercent);
     }
 
     public float GetSlopeAt(float p_percentage)
     {
-        throw new NotImplementedException();
+        return Curve.GetSlopeAt(p_percentage);
     }
 
     public Vector3 GetPointAtCurvePercentOffset(float p_offset)
     {
-        throw new NotImplementedException();
+        return Curve.GetPositionAt(CurrentPercent + p_offset);
     }
 
     public Vector3 GetTangentAtCurvePercentOffset(float p_offset)
     {
-        throw new NotImplementedException();
+        return Curve.GetTangentAt(CurrentPercent + p_offset);
     }
 
     public Transform GetTransform()
@@ -69,5 +95,37 @@ public class CurvePosition : MonoBehaviour, ICurveEvaluator
     public float GetCurrentPercent()
     {
         return CurrentPercent;
+    }
+
+    /// <summary>
+    /// Moves the car along the curve by its speed. The lap count is the number of times the car
+    /// crossed the finish line after the start, and each new lap is announced once.
+    /// </summary>
+    private void Update()
+    {
+        if (!IsInitialized || ReferenceCar == null || ReferenceCar.CarEngine == null)
+            return;
+        float length = Curve.CalculateLinearLength();
+        if (length <= 0f)
+            return;
+        TravelledPercentage += ReferenceCar.CurrentSpeed * TimeManager.deltaTime / length;
+        UpdatePercent();
+    }
+
+    private void UpdatePercent()
+    {
+        CurrentPercent = Mathf.Repeat(FinishLine + TravelledPercentage, 1f);
+        FollowCurve();
+        int lap = Mathf.Max(0, Mathf.FloorToInt(TravelledPercentage));
+        if (lap != CurrentLap)
+        {
+            CurrentLap = lap;
+            onLapChange.SafeCall(lap);
+        }
+    }
+
+    private void FollowCurve()
+    {
+        transform.position = Curve.GetPositionAt(CurrentPercent);
     }
 }

@@ -49,28 +49,74 @@ public class Engine
 		}
 	}
 
+	// Seconds into the acceleration curve that match the current speed.
+	protected float m_gearTime;
+
 	public void OverrideSpeed(float p_speed)
 	{
-		throw new NotImplementedException();
+		m_currentSpeed = Mathf.Max(0f, p_speed);
 	}
 
 	public void OverrideSpeedKPH(float p_speedKPH)
 	{
-		throw new NotImplementedException();
+		OverrideSpeed(p_speedKPH * KPH_TO_MS);
 	}
 
 	public void ApplySpeedBostKPH(float p_boostKPH)
 	{
-		throw new NotImplementedException();
+		OverrideSpeed(m_currentSpeed + p_boostKPH * KPH_TO_MS);
 	}
 
+	/// <summary>
+	/// Finds where on the acceleration curve the current speed sits, so accelerating goes on from
+	/// this speed instead of from zero.
+	/// </summary>
 	public void RefreshGears()
 	{
-		throw new NotImplementedException();
+		float max = m_maxSpeedKPH * KPH_TO_MS;
+		float fraction = max > 0f ? Mathf.Clamp01(m_currentSpeed / max) : 0f;
+		const int samples = 50;
+		int i = 0;
+		while (i < samples && GearValue((float)i / samples) < fraction)
+		{
+			i++;
+		}
+		m_gearTime = (float)i / samples * m_zeroToMax;
 	}
 
+	/// <summary>
+	/// Called after RefreshGears when the accelerator is pressed; engines with more state than the
+	/// gear time override it.
+	/// </summary>
 	protected virtual void OnStartAccelerating()
 	{
-		throw new NotImplementedException();
+	}
+
+	/// <summary>
+	/// Accelerating follows the gear curve (speed fraction over time fraction, linear without one)
+	/// up to p_maxSpeedKPH, reached in zero-to-max seconds; above that maximum, or without
+	/// accelerating, the brake force (km/h per second) slows the car.
+	/// </summary>
+	protected void UpdateSpeed(float p_deltaTime, bool p_accelerating, float p_maxSpeedKPH, float p_accelFactor)
+	{
+		float max = p_maxSpeedKPH * KPH_TO_MS;
+		if (p_accelerating && m_currentSpeed <= max)
+		{
+			m_gearTime = Mathf.Min(m_gearTime + p_deltaTime * p_accelFactor, m_zeroToMax);
+			float target = m_maxSpeedKPH * KPH_TO_MS * GearValue(m_zeroToMax > 0f ? m_gearTime / m_zeroToMax : 1f);
+			m_currentSpeed = Mathf.Min(Mathf.Max(m_currentSpeed, target), max);
+		}
+		else
+		{
+			float floor = p_accelerating ? max : 0f;
+			m_currentSpeed = Mathf.Max(floor, m_currentSpeed - m_brakeForce * KPH_TO_MS * p_deltaTime);
+			if (!p_accelerating)
+				RefreshGears();
+		}
+	}
+
+	private float GearValue(float p_time)
+	{
+		return m_gearCurve != null && m_gearCurve.length > 0 ? m_gearCurve.Evaluate(p_time) : p_time;
 	}
 }

@@ -6,8 +6,11 @@ using UnityEngine;
 /// </summary>
 public class FuelFxAutoFitComponent : MonoBehaviour
 {
+    public int FuelUnits { get; private set; }
+
+    /// <summary>   The refuel effect spans as many gauge units as the tank shows.   **/
     public void UpdateContent(int p_fuelUnits)
     {
-        throw new NotImplementedException();
+        FuelUnits = p_fuelUnits;
     }
 }

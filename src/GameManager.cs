@@ -69,34 +69,107 @@ public class GameManager : MonoBehaviour
     public int BeforLevel { get; private set; }
     public int AfterLevel { get; private set; }
 
+    // Seconds of the countdown before the start.
+    private const int COUNTDOWN_SECONDS = 3;
+
+    /// <summary>   The countdown's number on screen (3, 2, 1), 0 once the race runs.   **/
+    public int Countdown { get; private set; }
+
     public BaseCar GetCarAtPosition(int p_position)
     {
         return m_cars[p_position];
     }
 
+    /// <summary>
+    /// A car passed the one ahead of it: they trade places in the race order. The player hears of
+    /// its new position and of each overtake, given or taken.
+    /// </summary>
     public void SwitchCarPosition(BaseCar p_car, BaseCar p_other)
     {
-        throw new NotImplementedException();
+        int carPosition = p_car.RacePosition;
+        p_car.RacePosition = p_other.RacePosition;
+        p_other.RacePosition = carPosition;
+        m_cars[p_car.RacePosition] = p_car;
+        m_cars[p_other.RacePosition] = p_other;
+        p_car.OnPositionChange.SafeCall(p_car.RacePosition);
+        p_other.OnPositionChange.SafeCall(p_other.RacePosition);
+        onCarChangePosition.SafeCall(m_cars, p_car.RacePosition);
+        if (p_car.IsPlayer)
+            OnOvertake.SafeCall(p_other);
+        else if (p_other.IsPlayer)
+            OnOvertakeByOther.SafeCall(p_car);
+        if (p_car.RacePosition == 0 && !p_car.IsPlayer)
+            OnEnemyFirstPlace.SafeCall(p_car);
+        if (p_car.IsPlayer || p_other.IsPlayer)
+        {
+            PlayerPosition = PlayerCar.RacePosition + 1;
+            onPlayerChangePosition.SafeCall(PlayerPosition);
+        }
     }
 
+    /// <summary>   The grid row (from 1) of a grid position, two cars a row.   **/
     public int GetLine(int p_gridPosition)
     {
-        throw new NotImplementedException();
+        return (p_gridPosition + 1) / 2;
     }
 
+    /// <summary>   The lane of a grid position when p_carCount cars share the rows: odd positions left, even right.   **/
     public int GetLane(int p_gridPosition, int p_carCount)
     {
-        throw new NotImplementedException();
+        return p_carCount <= 1 ? 1 : (p_gridPosition - 1) % 2 + 1;
     }
 
+    /// <summary>
+    /// The player's car of the scene gets the chosen car (StaticData.CarId) and takes the grid
+    /// place behind the opponents.
+    /// </summary>
     public void InitializePlayerCar()
     {
-        throw new NotImplementedException();
+        RRApplication app = RRApplication.Instance;
+        TotalLaps = app.RaceDataManager.Data.NumberOfLaps;
+        PlayerCarTrackView view = FindObjectOfType<PlayerCarTrackView>();
+        CurvePosition evaluator = view.GetComponent<CurvePosition>();
+        CarModel model = app.Resources.CarModelList.GetNamedModel(StaticData.CarId);
+        PlayerCar = new PlayerCar(evaluator);
+        PlayerCar.SetBaseData(app.Resources.BasePlayerData);
+        PlayerCar.View = view;
+        PlayerCar.SetCarModel(model);
+        PlayerCar.InitializeEngine();
+        PlayerCar.InitializeModel(model.ModelPrefab);
+        int gridPosition = app.EnemyCars.EnemyCarCount + 1;
+        evaluator.Initialize(app.GridPositioner.GetSplinePercentageForPosition(gridPosition), app.Resources.MinimapPrefabs.FirstPlacePrefab);
+        PlayerCar.ForceLateralOffset(app.GridPositioner.GetLateralOffsetForPosition(gridPosition));
+        PlayerCar.InitHUDValues();
+        PlayerCarCamera = view.GetComponentInChildren<Camera>();
     }
 
+    /// <summary>
+    /// Orders the cars by how far they have come (the player last on the grid), then counts down
+    /// and starts the race.
+    /// </summary>
     public void StartGame()
     {
-        throw new NotImplementedException();
+        m_cars = new List<BaseCar>();
+        if (RRApplication.Instance.EnemyCars.EnemyCars != null)
+            m_cars.AddRange(RRApplication.Instance.EnemyCars.EnemyCars.ConvertAll(c => (BaseCar)c));
+        m_cars.Add(PlayerCar);
+        m_cars.Sort((a, b) => b.CurrentTravelled.CompareTo(a.CurrentTravelled));
+        for (int i = 0; i < m_cars.Count; i++)
+            m_cars[i].RacePosition = i;
+        PlayerPosition = PlayerCar.RacePosition + 1;
+        StartCoroutine(CountdownCR());
+    }
+
+    private System.Collections.IEnumerator CountdownCR()
+    {
+        for (Countdown = COUNTDOWN_SECONDS; Countdown > 0; Countdown--)
+        {
+            yield return new WaitForSeconds(1f);
+        }
+        TimeManager.Reset();
+        HasGameStarted = true;
+        PlayerCar.IsActive = true;
+        onGameStart.SafeCall();
     }
 
     public void StartPVPGame()
@@ -106,17 +179,45 @@ public class GameManager : MonoBehaviour
 
     public void RegisterCollectedCoin()
     {
-        throw new NotImplementedException();
+        NumberOfCoinsCollected++;
+        if (StaticData.Race != null && NumberOfCoinsCollected == StaticData.Race.NumberOfCoins)
+            OnAllCoinCollect.SafeCall();
     }
 
     public void RegisterCollectedGift()
     {
-        throw new NotImplementedException();
+        PlayerCar.OnGiftCollect.SafeCall();
     }
 
     public int AwardDoubleCoin()
     {
         throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// The race ends when the player completes the last lap, or stands still with an empty tank.
+    /// </summary>
+    private void Update()
+    {
+        if (!HasGameStarted || HasGameFinished || PlayerCar == null)
+            return;
+        if (PlayerCar.Evaluator.CurrentLap >= TotalLaps)
+            FinishGame();
+        else if (PlayerCar.CarEngine.OutOfFuel && PlayerCar.CurrentSpeed <= 0f)
+            FinishGame();
+    }
+
+    /// <summary>
+    /// The player's place is kept and the car stops being driven; the results screen opens.
+    /// </summary>
+    private void FinishGame()
+    {
+        HasGameFinished = true;
+        EndPlayerPosition = PlayerPosition;
+        RemainingFuel = PlayerCar.FuelTank.CurrentTotalFuelLevel;
+        PlayerCar.IsActive = false;
+        RRApplication.Instance.UI.HUD.Hide();
+        RRApplication.Instance.UI.ResultsRewards.Show();
     }
 
     /// <summary>
@@ -130,12 +231,12 @@ public class GameManager : MonoBehaviour
 
     public void RetryGame()
     {
-        throw new NotImplementedException();
+        IsQuiting = true;
     }
 
     public void QuitGame()
     {
-        throw new NotImplementedException();
+        IsQuiting = true;
     }
 
     public void EndlessQuitGame()

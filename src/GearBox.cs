@@ -15,13 +15,25 @@ public class GearBox
 		m_car = p_car;
 	}
 
+	private const int GEAR_COUNT = 5;
+
+	public int CurrentGear { get; private set; }
+
+	/// <summary>
+	/// The RPM inside the current gear: the car's speed fraction is split into equal gears and the
+	/// RPM curve (linear without one) maps the place inside the gear.
+	/// </summary>
 	public float NormalizedRPM
 	{
-		get { throw new NotImplementedException(); }
+		get
+		{
+			float inGear = Mathf.Clamp01(m_car.NormalizedSpeed * GEAR_COUNT - (CurrentGear - 1));
+			return m_rpmCurve != null && m_rpmCurve.length > 0 ? m_rpmCurve.Evaluate(inGear) : inGear;
+		}
 	}
 
 	public void Update()
 	{
-		throw new NotImplementedException();
+		CurrentGear = Mathf.Clamp(Mathf.FloorToInt(m_car.NormalizedSpeed * GEAR_COUNT) + 1, 1, GEAR_COUNT);
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -119,14 +120,49 @@ public class HudController : BaseController
         throw new NotImplementedException();
     }
 
+    /// <summary>   Pauses the race and shows the pause screen.   **/
     public void OnPauseClick()
     {
-        throw new NotImplementedException();
+        if (RRApplication.Instance.Game.HasGameFinished)
+            return;
+        TimeManager.Pause(true);
+        RRApplication.Instance.UI.Pause.Show();
     }
 
+    /// <summary>   The race goes on after p_waitTime seconds (the resume countdown).   **/
     public void OnResumeClick(float p_waitTime)
     {
-        throw new NotImplementedException();
+        StartCoroutine(ResumeCR(p_waitTime));
+    }
+
+    private IEnumerator ResumeCR(float p_waitTime)
+    {
+        if (p_waitTime > 0f)
+            yield return new WaitForSeconds(p_waitTime);
+        TimeManager.Unpause();
+    }
+
+    /// <summary>
+    /// The race values each frame: the countdown before the start, then lap, position, race
+    /// time, speed and fuel of the player's car.
+    /// </summary>
+    private void Update()
+    {
+        GameManager game = RRApplication.Instance.Game;
+        if (m_view == null || game.PlayerCar == null || game.HasGameFinished)
+            return;
+        if (!game.HasGameStarted)
+        {
+            m_view.SetLapInfoMessage(game.Countdown > 0 ? game.Countdown.ToString() : string.Empty);
+            return;
+        }
+        m_view.SetLapInfoMessage(string.Empty);
+        m_view.SetLaps(Mathf.Min(game.PlayerCar.Evaluator.CurrentLap + 1, game.TotalLaps), game.TotalLaps);
+        m_view.SetHUDPosition(game.PlayerPosition, GetOrdinal(game.PlayerPosition));
+        TimeSpan time = TimeSpan.FromSeconds(game.PlayerCar.LapTimes.CurrentTime);
+        m_view.SetCurrentTime((int)time.TotalMinutes, time.Seconds, time.Milliseconds);
+        m_view.SetSpeed(Mathf.RoundToInt(game.PlayerCar.CurrentSpeedKPH).ToString(), "kph");
+        game.PlayerCar.UpdateHUDValues();
     }
 
     public void OnRetryClick()

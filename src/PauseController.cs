@@ -15,33 +15,39 @@ public class PauseController : BaseController
         get { return base.m_view as PauseView; }
     }
 
+    // Seconds of the resume countdown.
+    private const float RESUME_WAIT = 3f;
+
+    /// <summary>   Hides the pause screen; the race goes on after the resume countdown.   **/
     public void OnResumeClick()
     {
-        throw new NotImplementedException();
+        Hide();
+        RRApplication.Instance.UI.HUD.OnResumeClick(RESUME_WAIT);
     }
 
     public void OnRetryClick()
     {
-        throw new NotImplementedException();
+        RRApplication.Instance.UI.Confirmation.Show();
+        RRApplication.Instance.RetryGame();
     }
 
     public void OnControlsClick()
     {
-        throw new NotImplementedException();
+        ComponentFactory<ControlsController>.Get(transform.parent).Show();
     }
 
     public void OnQuitClick()
     {
-        throw new NotImplementedException();
+        RRApplication.Instance.QuitGame();
     }
 
     public void OnToggleSound(bool p_isOn)
     {
-        throw new NotImplementedException();
+        UserProfilePersistence.Instance.UserProfile.MusicOn = p_isOn;
     }
 
     public void OnToggleEffects(bool p_isOn)
     {
-        throw new NotImplementedException();
+        UserProfilePersistence.Instance.UserProfile.SFXOn = p_isOn;
     }
 }

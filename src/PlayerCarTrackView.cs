@@ -41,58 +41,117 @@ public class PlayerCarTrackView : MonoBehaviour, ICarTrackView
         set { m_controller.ForceLateralOffset(value); }
     }
 
+    public float TurningDirection { get; private set; }
+    public bool IsBrakeLightOn { get; private set; }
+    public bool IsNitroOn { get; private set; }
+    public bool IsBlinking { get; private set; }
+    public float VerticalOffset { get; private set; }
+
+    private void Awake()
+    {
+        m_collider = GetComponent<Collider>();
+        AnimController = GetComponent<CarAnimationController>();
+        ModelCollidable = GetComponent<CarCollidable>();
+        TireListener = GetComponent<TireBoundsListener>();
+    }
+
+    /// <summary>
+    /// The car's model goes under this object (a car without art has none); the collidable is told
+    /// whose car it is.
+    /// </summary>
     public void InitializeModel(GameObject p_modelPrefab)
     {
-        throw new NotImplementedException();
+        CarModelId = StaticData.CarId;
+        if (p_modelPrefab != null)
+        {
+            m_modelInstanceTransform = Instantiate(p_modelPrefab, transform).transform;
+        }
+        ModelCollidable.Initialize(this);
+        TireListener.Initialize();
     }
 
     public void ApplyLateralImpact(float p_force, float p_sign)
     {
-        throw new NotImplementedException();
+        m_controller.ApplyLateralImpact(p_force, p_sign);
     }
 
     public void SetTurningDirection(float p_direction)
     {
-        throw new NotImplementedException();
+        TurningDirection = p_direction;
     }
 
     public void SetBrakeLightOn(bool p_on)
     {
-        throw new NotImplementedException();
+        IsBrakeLightOn = p_on;
     }
 
     public void SetNitroOn(bool p_on)
     {
-        throw new NotImplementedException();
+        IsNitroOn = p_on;
     }
 
+    /// <summary>   Nitro pressed with none left: a puff of smoke, no boost.   **/
     public void PlayNitroSmoke()
     {
-        throw new NotImplementedException();
+        AnimController.OverridePlay(ECarAnimation.ShakeWeak);
     }
 
     public void DisableColliders()
     {
-        throw new NotImplementedException();
+        ModelCollidable.SetColliderState(false);
     }
 
     public void SetVerticalOffset(float p_offset)
     {
-        throw new NotImplementedException();
+        VerticalOffset = p_offset;
     }
 
+    /// <summary>   Puts the car back in the middle of the road after p_time seconds.   **/
     public void ResetPosition(float p_time)
     {
-        throw new NotImplementedException();
+        StartCoroutine(ResetPositionCR(p_time));
     }
 
+    private System.Collections.IEnumerator ResetPositionCR(float p_time)
+    {
+        if (p_time > 0f)
+            yield return new WaitForSeconds(p_time);
+        m_controller.ForceLateralOffset(0f);
+    }
+
+    /// <summary>   The car blinks for p_time seconds, or until StopBlink when p_time is 0.   **/
     public void PlayBlink(float p_time)
     {
-        throw new NotImplementedException();
+        IsBlinking = true;
+        if (p_time > 0f)
+            Invoke("StopBlink", p_time);
     }
 
     public void StopBlink()
     {
-        throw new NotImplementedException();
+        IsBlinking = false;
+    }
+
+    /// <summary>
+    /// Drives the player car each frame and places the view: on the curve, moved sideways by the
+    /// lateral offset; the tires follow the offset to tell grass from road.
+    /// </summary>
+    private void Update()
+    {
+        if (m_controller == null)
+            return;
+        LastFramePosition = transform.position;
+        LastFrameBounds = m_collider.bounds;
+        m_controller.Update();
+        if (m_modelInstanceTransform != null)
+            m_modelInstanceTransform.localPosition = new Vector3(m_controller.LateralOffset, VerticalOffset, 0f);
+        TireListener.LeftTireNotifier.Offset = m_controller.LateralOffset - Width * 0.5f;
+        TireListener.RightTireNotifier.Offset = m_controller.LateralOffset + Width * 0.5f;
+    }
+
+    private void LateUpdate()
+    {
+        if (m_controller != null)
+            m_controller.LateUpdate();
     }
 }

@@ -14,6 +14,6 @@ public class RPMHelper
 
 	public float GetRPM()
 	{
-		throw new NotImplementedException();
+		return m_car.GearBox.NormalizedRPM;
 	}
 }

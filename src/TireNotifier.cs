@@ -6,8 +6,14 @@ using UnityEngine;
 /// </summary>
 public class TireNotifier : MonoBehaviour
 {
+	// Half the road width: a tire further out than this from the middle is on the dirt.
+	public const float ROAD_HALF_WIDTH = 4.5f;
+
+	/// <summary>   Lateral offset of this tire from the middle of the road, set by the car's view.   **/
+	public float Offset { get; set; }
+
 	public bool IsAtDirt
 	{
-		get { throw new NotImplementedException(); }
+		get { return Mathf.Abs(Offset) > ROAD_HALF_WIDTH; }
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Colours a UIGradient after a percentage (the HUD fuel gauge).
@@ -12,8 +13,10 @@ public class UIGradient_Percent
         m_gradient = p_gradient;
     }
 
+    /// <summary>   Tints the gauge from red (empty) to white (full).   **/
     public void SetPercentColor(float p_percent)
     {
-        throw new NotImplementedException();
+        if (m_gradient != null)
+            m_gradient.topColor = Color.Lerp(Color.red, Color.white, p_percent);
     }
 }

@@ -49,10 +49,17 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
             "Map/UICanvas/WorldMap/CarSelection/Next: Button",
             "Map/UICanvas/Broadcast: BroadcastView" },
-        ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
+        ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
     };
+
+    // Every race scene: the managers RRApplication finds in the scene (the others it makes), the player's car and
+    // the in-game UI. The race's own level (LevelData/<scene>_level) is wired in by WireRace.
+    static string[] RaceScene => new[] {
+        "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager",
+        "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI",
+        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager", "Race/UI: UIManager" };
 
     // Inspector wirings: "path:Component.field" = "path" (an object, or the named component on it).
     static readonly Dictionary<string, string> Fields = new Dictionary<string, string>
@@ -85,6 +92,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/RaceSelection/RaceName:Text",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/RaceSelection/CupName:Text",
+        ["Race/UI:UIManager.m_ingameUITransform"] = "IngameUI:Transform",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
     };
 
@@ -125,13 +133,14 @@ static class Scenes
         foreach (var scene in Table)
         {
             var objects = scene.Value;
-            EngineHost.RegisterScene(scene.Key, () => Build(objects));
+            string name = scene.Key;
+            EngineHost.RegisterScene(name, () => Build(objects, name));
         }
     }
 
     // Builds the objects inactive, wires and fills them, then activates the roots (so Awake sees a filled
     // object, as after a scene load in Unity).
-    static void Build(string[] objects)
+    static void Build(string[] objects, string sceneName)
     {
         var made = new Dictionary<string, GameObject>();
         var roots = new List<GameObject>();
@@ -193,6 +202,7 @@ static class Scenes
             if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, null));
         }
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
+        if (made.ContainsKey("Race/Level")) WireRace(made, sceneName);
         foreach (var root in roots) root.SetActive(true);
     }
 
@@ -253,6 +263,18 @@ static class Scenes
             value = inner;
         }
         field.SetValue(owner, value);
+    }
+
+    // The level of the race scene, as its Inspector holds it: the LevelManager's data, the race data and the
+    // track's spline (a copy of the level's spline object, whose children are the control points).
+    static void WireRace(Dictionary<string, GameObject> made, string sceneName)
+    {
+        var level = Resources.Load<LevelData>("LevelData/" + sceneName + "_level");
+        var holder = made["Race/Level"];
+        holder.GetComponent<LevelManager>().SetLevelData(level);
+        holder.GetComponent<RaceDataManager>().Data = level.GameplayData;
+        var spline = UnityEngine.Object.Instantiate(level.Spline, holder.transform);
+        Set(holder.GetComponent<LanlaLin.SplineManager>(), "m_trackToBake", spline.transform);
     }
 
     static void Set(object owner, string field, object value)

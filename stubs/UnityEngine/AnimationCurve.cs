@@ -11,16 +11,19 @@ namespace UnityEngine
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
         }
 
-        public float time { get; set; }
-        public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
+        // Serialized as Unity names them, so a data asset can hold a curve.
+        [SerializeField] private float m_Time, m_Value, m_InSlope, m_OutSlope;
+
+        public float time { get => m_Time; set => m_Time = value; }
+        public float value { get => m_Value; set => m_Value = value; }
+        public float inTangent { get => m_InSlope; set => m_InSlope = value; }
+        public float outTangent { get => m_OutSlope; set => m_OutSlope = value; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
-        private Keyframe[] m_Keys = new Keyframe[0];
+        [SerializeField] private Keyframe[] m_Keys = new Keyframe[0];
 
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }

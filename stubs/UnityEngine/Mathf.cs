@@ -86,6 +86,15 @@ namespace UnityEngine
             return a + delta * Clamp01(t);
         }
 
+        public const float Rad2Deg = 57.29578f;
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            return delta > 180f ? delta - 360f : delta;
+        }
+
         public static bool Approximately(float a, float b) =>
             Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
     }
