@@ -16,7 +16,7 @@ public class GarageTests : IDisposable
         EngineHost.Reset();
         Restart();
         PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,131,141,142]," + profile + "}");
+        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,131,141,142]," + profile + "}");
         Program.StartServer();
         Scenes.RegisterAll();
         SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
@@ -83,12 +83,12 @@ public class GarageTests : IDisposable
         Click("Map/UICanvas/WorldMap/Garage");
         string speed = Garage + "/m_carStatsComponent/m_maxSpeedElement/m_txtInfo";
         Assert.Equal(" Lv1", Shown(Garage + "/Title/Level"));
-        Assert.Equal("95 km/h", Shown(speed));
+        Assert.Equal("172 km/h", Shown(speed));
 
         Click(Garage + "/Upgrade/Button");
         Assert.Equal(2, CarUpgradeManager.Instance.GetPlayerCarLevel("legend"));
         Assert.Equal(150, CurrencyManager.Instance.GetCoin());
         Assert.Equal(" Lv2", Shown(Garage + "/Title/Level"));
-        Assert.Equal("98 km/h", Shown(speed));
+        Assert.Equal("178 km/h", Shown(speed));
     }
 }
