@@ -144,22 +144,18 @@ public class CarConfigManager
         return l_config == null ? 0 : l_config.SkillId;
     }
 
-    /// <summary>
-    /// Every car of the table, in garage order.
-    /// </summary>
+    /// <summary>   The string ids of the cars the player holds in the garage.   **/
     public List<string> GetGarageCarStrIds()
     {
-        List<CarConfig> l_configs = new List<CarConfig>(m_configs);
-        l_configs.Sort((a, b) => { return a.Order.CompareTo(b.Order); });
-        return l_configs.ConvertAll((p) => { return p.StringID; });
+        return m_configs.FindAll(p => PlayerItemContainer.Instance.HasPlayerItem(p.StringID)).ConvertAll(p => p.StringID);
     }
 
     /// <summary>
-    /// The cars the garage lists besides the owned ones: the cars of the table.
+    /// The cars the garage lists besides the owned ones: every car of the table.
     /// </summary>
     public List<string> GetShowCarIds()
     {
-        return GetGarageCarStrIds();
+        return m_configs.ConvertAll((p) => { return p.StringID; });
     }
 
     /// <summary>The player's rating: the shown top speed of every car owned, at its level.</summary>

@@ -28,7 +28,7 @@ static class Scenes
         ["Scenes/preload"] = new[] { "ResourceMapper = ResourceMapper" },
         ["loading"] = new string[0],
         ["map"] = new[] {
-            "ResourceMapper = ResourceMapper", "GlobalConfiguration = GlobalConfiguration", "Map: RRMap, EnvironmentManager, UINavContextManager",
+            "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "Map: RRMap, EnvironmentManager, UINavContextManager",
             "AudioManager: AudioManager",
             "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/MapMail: MapMailView", "Map/UICanvas/MapMail/Badge:",
             "Map/UICanvas/MapMail/Badge/Count: Text", "Map/UICanvas/MapMail/OptionsBadge:", "Map/UICanvas/MapMail/OptionsBadge/Count: Text",
@@ -55,7 +55,7 @@ static class Scenes
             "Map/UICanvas/WorldMap/CoinShop: Button", "Map/UICanvas/WorldMap/DiamondShop: Button",
             "Map/UICanvas/WorldMap/Garage: Button",
             "Map/UICanvas/WorldMap/CarSelection/Cars: ScrollRect, ScrollRectSnap", "Map/UICanvas/WorldMap/CarSelection/Cars/cars:", "Map/UICanvas/WorldMap/CarSelection/ArrowLeft: EventTrigger", "Map/UICanvas/WorldMap/CarSelection/ArrowRight: EventTrigger",
-            "Map/UICanvas/WorldMap/CarSelection/Title:", "Map/UICanvas/WorldMap/CarSelection/Title/Name: Text", "Map/UICanvas/WorldMap/CarSelection/Title/Level: Text", "Map/UICanvas/WorldMap/CarSelection/Back: Button", "Map/UICanvas/WorldMap/CarSelection/Race: Button",
+            "Map/UICanvas/WorldMap/CarSelection/Title:", "Map/UICanvas/WorldMap/CarSelection/Title/Name: Text", "Map/UICanvas/WorldMap/CarSelection/Title/Level: Text", "Map/UICanvas/WorldMap/CarSelection/Back: Button",
             "Map/UICanvas/WorldMap/CarSelection/Upgrade:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image:",
             "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image/text/icon: Image",
             "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade:", "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button:", "Map/UICanvas/WorldMap/CarSelection/Share:", "Map/UICanvas/WorldMap/CarSelection/Share/Button:", "Map/UICanvas/WorldMap/CarSelection/Blocked:", "Map/UICanvas/WorldMap/CarSelection/Blocked/Text: Text", "Map/UICanvas/WorldMap/CarSelection/Blocked/Anim: Animation",
@@ -63,10 +63,17 @@ static class Scenes
             "Map/UICanvas/WorldMap/CarSelection/ToGet:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text: Text",
             "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/ToGet/under_text: Text",
             "Map/UICanvas/WorldMap/m_arena_button:", "Map/UICanvas/WorldMap/m_ladder_button:", "Map/UICanvas/WorldMap/m_rally_button:" },
-        ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
+        ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
     };
+
+    // Every race scene: the managers RRApplication finds in the scene (the others it makes), the player's car and
+    // the in-game UI. The race's own level (LevelData/<scene>_level) is wired in by WireRace.
+    static string[] RaceScene => new[] {
+        "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager",
+        "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI",
+        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager", "Race/UI: UIManager" };
 
     // Inspector wirings: "path:Component.field" = "path" (an object, or the named component on it).
     static readonly Dictionary<string, string> Fields = new Dictionary<string, string>
@@ -99,6 +106,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/RaceSelection/RaceName:Text",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/RaceSelection/CupName:Text",
+        ["Race/UI:UIManager.m_ingameUITransform"] = "IngameUI:Transform",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
         ["Map/UICanvas/WorldMap:WorldMapView.m_activityButton"] = "Map/UICanvas/WorldMap/Activity",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect",
@@ -107,7 +115,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_goArrowRight"] = "Map/UICanvas/WorldMap/CarSelection/ArrowRight",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_title"] = "Map/UICanvas/WorldMap/CarSelection/Title/Name:Text",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_titleLevel"] = "Map/UICanvas/WorldMap/CarSelection/Title/Level:Text",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_raceButtonGO"] = "Map/UICanvas/WorldMap/CarSelection/Race",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_raceButtonGO"] = "Map/UICanvas/WorldMap/CarSelection/Next",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_upgradeButton"] = "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_maxUpgradeButton"] = "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_shareButton"] = "Map/UICanvas/WorldMap/CarSelection/Share/Button",
@@ -166,13 +174,14 @@ static class Scenes
         foreach (var scene in Table)
         {
             var objects = scene.Value;
-            EngineHost.RegisterScene(scene.Key, () => Build(objects));
+            string name = scene.Key;
+            EngineHost.RegisterScene(name, () => Build(objects, name));
         }
     }
 
     // Builds the objects inactive, wires and fills them, then activates the roots (so Awake sees a filled
     // object, as after a scene load in Unity).
-    static void Build(string[] objects)
+    static void Build(string[] objects, string sceneName)
     {
         var made = new Dictionary<string, GameObject>();
         var roots = new List<GameObject>();
@@ -234,6 +243,7 @@ static class Scenes
             if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, null));
         }
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
+        if (made.ContainsKey("Race/Level")) WireRace(made, sceneName);
         foreach (var root in roots) root.SetActive(true);
     }
 
@@ -276,7 +286,6 @@ static class Scenes
         OnClick(made["Map/UICanvas/WorldMap/CarSelection/ArrowLeft"], carSnap.SnapLeft);
         OnClick(made["Map/UICanvas/WorldMap/CarSelection/ArrowRight"], carSnap.SnapRight);
         made["Map/UICanvas/WorldMap/CarSelection/Back"].GetComponent<Button>().onClick.AddListener(garage.OnBackButtonClicked);
-        made["Map/UICanvas/WorldMap/CarSelection/Race"].GetComponent<Button>().onClick.AddListener(map.OnShowRaceShop);
         var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
     }
@@ -310,6 +319,18 @@ static class Scenes
         var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerClick };
         entry.callback.AddListener(_ => action());
         go.GetComponent<UnityEngine.EventSystems.EventTrigger>().triggers.Add(entry);
+    }
+
+    // The level of the race scene, as its Inspector holds it: the LevelManager's data, the race data and the
+    // track's spline (a copy of the level's spline object, whose children are the control points).
+    static void WireRace(Dictionary<string, GameObject> made, string sceneName)
+    {
+        var level = Resources.Load<LevelData>("LevelData/" + sceneName + "_level");
+        var holder = made["Race/Level"];
+        holder.GetComponent<LevelManager>().SetLevelData(level);
+        holder.GetComponent<RaceDataManager>().Data = level.GameplayData;
+        var spline = UnityEngine.Object.Instantiate(level.Spline, holder.transform);
+        Set(holder.GetComponent<LanlaLin.SplineManager>(), "m_trackToBake", spline.transform);
     }
 
     static void Set(object owner, string field, object value)

@@ -36,9 +36,9 @@ public class GarageTests
         string output = RunAtMap("\"Coin\":250", "tree " + Garage + "/Title/Level", "tree " + speed,
             "click " + Garage + "/Upgrade/Button", "tree Map/UICanvas/WorldMap/m_coinCount", "tree " + Garage + "/Title/Level", "tree " + speed);
         Assert.Contains("Level \" Lv1\"", output);
-        Assert.Contains("m_txtInfo \"95 km/h\"", output);
+        Assert.Contains("m_txtInfo \"172 km/h\"", output);
         Assert.Equal("150", PlayerRun.Shown(output, "m_coinCount"));
         Assert.Equal(" Lv2", PlayerRun.Shown(output, "Level"));
-        Assert.Equal("98 km/h", PlayerRun.Shown(output, "m_txtInfo"));
+        Assert.Equal("178 km/h", PlayerRun.Shown(output, "m_txtInfo"));
     }
 }

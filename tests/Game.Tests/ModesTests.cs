@@ -17,6 +17,7 @@ public class ModesTests : IDisposable
 
     public ModesTests()
     {
+        if (!Isolated.InChild) return;
         EngineHost.Reset();
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "modes-test-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.SetInt("CacheVersionCode", 37);
@@ -31,6 +32,7 @@ public class ModesTests : IDisposable
 
     public void Dispose()
     {
+        if (!Isolated.InChild) return;
         EngineHost.Run(2);
         GameServer.Stop();
         EngineHost.Reset();
@@ -78,6 +80,7 @@ public class ModesTests : IDisposable
     [Fact]
     public void HonorShopSellsForHonorAndRefusesWhenShort()
     {
+        if (Isolated.Elsewhere(this)) return;
         Click("Map/UICanvas/WorldMap/m_ladder_button");
         Click("Map/UICanvas/LadderPanel/m_shopButton");
         const string item = "Map/UICanvas/UI_LadderShop/Honor/Item(Clone)";
@@ -98,6 +101,7 @@ public class ModesTests : IDisposable
     [Fact]
     public void LadderWinChangesIntegralAndHonorLossIsTakenAtStart()
     {
+        if (Isolated.Elsewhere(this)) return;
         bool ok = false;
         LadderManager.Instance.SendGetInfo(s => ok = s);
         EngineHost.Run(2);
@@ -132,6 +136,7 @@ public class ModesTests : IDisposable
     [Fact]
     public void ArenaResultIsCommittedAndRanksThePlayer()
     {
+        if (Isolated.Elsewhere(this)) return;
         bool ok = false;
         ArenaManager.Instance.SendGetAllInfo(Ref<bool>(s => ok = s));
         EngineHost.Run(2);
@@ -162,6 +167,7 @@ public class ModesTests : IDisposable
     [Fact]
     public void ArenaFreeEntryComesBackEveryFreeTime()
     {
+        if (Isolated.Elsewhere(this)) return;
         Assert.True(ArenaManager.Instance.HasFreeCount());
         Assert.Equal(0, ArenaManager.Instance.GetFreeTimeSeconds(2001));
         ArenaManager.Instance.SaveArenaInfo(2001, true);
@@ -181,6 +187,7 @@ public class ModesTests : IDisposable
     [Fact]
     public void RallyRaceScoresAndTheAwardIsTakenOnce()
     {
+        if (Isolated.Elsewhere(this)) return;
         bool ok = false;
         RallyManager.Instance.SendGetRally(() => ok = true, null, false);
         EngineHost.Run(2);
@@ -233,6 +240,7 @@ public class ModesTests : IDisposable
     [Fact]
     public void RallyScoringRules()
     {
+        if (Isolated.Elsewhere(this)) return;
         Assert.Equal(new[] { 10, 8, 6, 5, 4, 3, 2, 1, 0, 0 }, Enumerable.Range(1, 10).Select(RallyManager.Instance.GetRallyScore));
         Assert.Equal(0, RallyManager.Instance.GetRallyScore(20));
         Assert.True(RallyManager.Instance.CompareScore("10,1", "8,8") < 0);

@@ -14,6 +14,7 @@ public class StartTests
     [Fact]
     public void StartRunsThroughLoginAndProfileSyncToTheMap()
     {
+        if (Isolated.Elsewhere(this)) return;
         EngineHost.Reset();
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.SetInt("CacheVersionCode", 37);
