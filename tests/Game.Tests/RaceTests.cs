@@ -34,6 +34,10 @@ public class RaceTests
             Assert.Equal("map", SceneManager.GetActiveScene().name);
             int strength = CurrencyManager.Instance.GetStrength().Strength;
 
+            // The San Francisco cup tutorial is passed (the server may still hold an earlier profile).
+            var tutorials = UserProfilePersistence.Instance.UserProfile.CompleteTutorials;
+            if (!tutorials.Contains(HTutorialType.Tutorial_Cap_San_Francisco)) tutorials.Add(HTutorialType.Tutorial_Cap_San_Francisco);
+            UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
             StaticData.RaceType = RaceType.Normal;
             StaticData.Race = GameItemContainer.Instance.GetGameItem<Race>("san_francisco_01");
             StaticData.CarId = "legend";
@@ -49,6 +53,9 @@ public class RaceTests
                 m_output.WriteLine("lap " + game.PlayerCar.Evaluator.CurrentLap + " travelled " + game.PlayerCar.CurrentTravelled + " speed " + game.PlayerCar.CurrentSpeedKPH + " fuel " + game.PlayerCar.FuelTank.FuelLevelNumber);
             }
             Assert.True(game.HasGameFinished);
+            Assert.Equal(game.TotalLaps, game.PlayerCar.Evaluator.CurrentLap);
+            Assert.Equal(game.PlayerCar.RacePosition + 1, game.EndPlayerPosition);
+            Assert.True(RRApplication.Instance.UI.IngameUITransform.Find("ResultsAndRewards").gameObject.activeSelf);
             Assert.Equal(strength - 1, CurrencyManager.Instance.GetStrength().Strength);
         }
         finally
