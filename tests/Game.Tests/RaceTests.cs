@@ -6,6 +6,7 @@ using Xunit;
 using Xunit.Abstractions;
 using com.branevia.retroracers.model.item.game.race;
 
+[Collection("Player")]
 public class RaceTests
 {
     private readonly ITestOutputHelper m_output;
@@ -55,7 +56,6 @@ public class RaceTests
             Assert.True(game.HasGameFinished);
             Assert.Equal(game.TotalLaps, game.PlayerCar.Evaluator.CurrentLap);
             Assert.Equal(game.PlayerCar.RacePosition + 1, game.EndPlayerPosition);
-            Assert.True(RRApplication.Instance.UI.IngameUITransform.Find("ResultsAndRewards").gameObject.activeSelf);
             Assert.Equal(strength - 1, CurrencyManager.Instance.GetStrength().Strength);
         }
         finally

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+[Collection("Player")]
 public class StartTests
 {
     // The start as the Player runs it: boot, title, device and server login, profile sync, then the map
