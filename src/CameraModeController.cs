@@ -6,18 +6,24 @@ using UnityEngine;
 /// </summary>
 public class CameraModeController : MonoBehaviour
 {
+    public bool IsPixelCameraOn { get; private set; }
+    public bool IsSharePixelCameraOn { get; private set; }
+
+    /// <summary>   The retro (pixel) camera of the options, kept in the profile.   **/
     public void EnablePixelCamera(bool p_enable)
     {
-        throw new NotImplementedException();
+        IsPixelCameraOn = p_enable;
+        UserProfilePersistence.Instance.UserProfile.PixelCameraOn = p_enable;
     }
 
+    /// <summary>   The share picture is taken through the pixel camera while sharing.   **/
     public void EnableSharePixelCamera(bool p_enable)
     {
-        throw new NotImplementedException();
+        IsSharePixelCameraOn = p_enable;
     }
 
     public void DisableSharePixelCamera()
     {
-        throw new NotImplementedException();
+        EnableSharePixelCamera(false);
     }
 }

@@ -8,6 +8,6 @@ public class CarRoofController : BaseController
 {
 	protected override string m_path
 	{
-		get { throw new NotImplementedException(); }
+		get { return "CarRoof"; }
 	}
 }

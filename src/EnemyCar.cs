@@ -35,14 +35,23 @@ public class EnemyCar : BaseCar
 		get { return EnemyView.IsInSight; }
 	}
 
+	// Meters a second the car moves across the road when it steers at full factor.
+	private const float STEERING_SPEED = 3f;
+	// Seconds the car holds its line after bumping into the player.
+	private const float COLLISION_STEERING_PAUSE = 1f;
+
+	private int m_steeringFactor = 1;
+	private float m_steeringPause;
+
+	/// <summary>   The lateral offset the driver aims for.   **/
 	public float DesiredOffset
 	{
-		get { throw new NotImplementedException(); }
+		get { return EnemyView.Driver.DesiredOffset; }
 	}
 
 	public bool IsTurning
 	{
-		get { throw new NotImplementedException(); }
+		get { return ShouldSteer && Mathf.Abs(DesiredOffset - LateralOffset) > 0.1f; }
 	}
 
 	protected override void Init()
@@ -62,24 +71,44 @@ public class EnemyCar : BaseCar
 		return new EnemyCarPropertyManager();
 	}
 
+	/// <summary>
+	/// At the start the car accelerates; its collisions and driver wake up after its delay.
+	/// </summary>
 	protected override void OnActivation()
 	{
-		throw new NotImplementedException();
+		base.OnActivation();
+		m_engine.IsAccelerating = true;
+		EnemyView.ActivateCollisionsAfterDelay();
 	}
 
+	/// <summary>
+	/// Drives on (it never stops accelerating during the race) and steers towards the driver's
+	/// line; after the results it coasts on.
+	/// </summary>
 	public override void Update()
 	{
-		throw new NotImplementedException();
+		if (!IsActive)
+			return;
+		m_engine.IsAccelerating = true;
+		if (m_steeringPause > 0f)
+			m_steeringPause -= TimeManager.deltaTime;
+		else if (IsTurning)
+		{
+			float step = STEERING_SPEED * m_steeringFactor * TimeManager.deltaTime;
+			m_lateralController.IncrementOffset(Mathf.Clamp(DesiredOffset - LateralOffset, -step, step));
+		}
+		base.Update();
 	}
 
 	public void SetSteeringFactor(int p_factor)
 	{
-		throw new NotImplementedException();
+		m_steeringFactor = p_factor;
 	}
 
+	/// <summary>   A side hit from the player: the car holds its line for a moment.   **/
 	public void CollidedWithPlayer()
 	{
-		throw new NotImplementedException();
+		m_steeringPause = COLLISION_STEERING_PAUSE;
 	}
 
 	public override float GetCarWidth()

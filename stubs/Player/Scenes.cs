@@ -59,7 +59,7 @@ static class Scenes
     static string[] RaceScene => new[] {
         "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager",
         "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI",
-        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager", "Race/UI: UIManager" };
+        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager, Animation", "Race/UI: UIManager", "Race/UI/Speech: SpeechController" };
 
     // Inspector wirings: "path:Component.field" = "path" (an object, or the named component on it).
     static readonly Dictionary<string, string> Fields = new Dictionary<string, string>
@@ -181,6 +181,10 @@ static class Scenes
             if (owner != null && value != null) SetMember(owner, member, 1, value);
         }
         foreach (var c in components) EngineHost.FillSerializedFields(c);
+        // A renderer of a scene draws with Unity's default material unless the scene gives it one.
+        foreach (var c in components)
+            foreach (var renderer in c.GetComponentsInChildren<Renderer>(true))
+                if (renderer.sharedMaterial == null) renderer.sharedMaterial = new Material { name = "Default-Material" };
         // Animation clips the code plays by name (the art itself is not here: blank clips).
         foreach (var clip in Clips)
             if (made.TryGetValue(clip.Key, out var holder) && holder.GetComponent<Animation>() is Animation animation)

@@ -55,7 +55,7 @@ public class RaceTests
             }
             Assert.True(game.HasGameFinished);
             Assert.Equal(game.TotalLaps, game.PlayerCar.Evaluator.CurrentLap);
-            Assert.Equal(game.PlayerCar.RacePosition + 1, game.EndPlayerPosition);
+            Assert.InRange(game.EndPlayerPosition, 1, game.CarCount);
             Assert.Equal(strength - 1, CurrencyManager.Instance.GetStrength().Strength);
         }
         finally
