@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 // The shop as the Player shows it, for a saved profile past the tutorial.
@@ -36,18 +37,48 @@ public class ShopTests
 
 public class PackageTests
 {
-    // The server offers a coin package pop-up on the map (Seed/shop.json), priced at 1280 coins for 50 diamonds
-    // (92020032); it is shown once a day, so a second start the same day does not show it again.
+    const string Profile = "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Coin\":100,\"Diamond\":60";
+
+    // The server offers a coin package pop-up on the map (Seed/shop.json), priced at 1280 coins for 50 diamonds (92020032).
     [Fact]
-    public void CoinPackagePopupIsBoughtWithDiamondsAndShownOnceADay()
+    public void CoinPackagePopupOnTheMapIsBoughtWithDiamonds()
     {
-        string data = PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Coin\":100,\"Diamond\":60}");
-        string output = PlayerRun.Run(data, "wait 30", "tree Map/UICanvas/UI_CoinPackage", "click Map/UICanvas/UI_CoinPackage/m_buyBtn", "wait 2",
-            "tree Map/UICanvas/WorldMap/m_coinCount", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+        string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile + "}"), "wait 30", "tree Map/UICanvas/UI_CoinPackage",
+            "click Map/UICanvas/UI_CoinPackage/m_buyBtn", "wait 2", "tree Map/UICanvas/WorldMap/m_coinCount", "tree Map/UICanvas/WorldMap/m_diamondsCount");
         Assert.Equal("1280 coins for 50 diamonds", PlayerRun.Shown(output, "m_buyText"));
         Assert.Equal(("1380", "10"), (PlayerRun.Shown(output, "m_coinCount"), PlayerRun.Shown(output, "m_diamondsCount")));
+    }
 
-        string again = PlayerRun.Run(data, "wait 30", "tree Map/UICanvas/UI_CoinPackage");
-        Assert.Contains("[Player] no active object at Map/UICanvas/UI_CoinPackage", again);
+    // The pop-up is shown PopupNum (1) times a day: the profile's PackageOpenList counts today's showings, and
+    // a count from an earlier day no longer holds it back.
+    [Fact]
+    public void PackagePopupCountResetsOnANewDay()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        string Shown(long lastOpen)
+        {
+            string opened = ",\"PackageOpenList\":[{\"GiftType\":\"coin\",\"PopupPlace\":1,\"PopupType\":1,\"PopupNum\":1,\"lastOpenTime\":" + lastOpen + "}]}";
+            return PlayerRun.Shown(PlayerRun.Run(PlayerRun.NewDataPath(Profile + opened), "wait 30", "tree Map/UICanvas/UI_CoinPackage"), "m_buyText");
+        }
+        Assert.Null(Shown(now));
+        Assert.NotNull(Shown(now - 2 * 86400));
+    }
+}
+
+public class MembershipTests
+{
+    // A profile holding a month card (expiring in 10 days, last drawn yesterday) claims the card's daily
+    // diamonds (switch month_card_day_diamond) in the VIP panel once: then the claim button is gone.
+    [Fact]
+    public void MonthCardDailyDiamondsAreClaimedOnceADay()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        string data = PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Diamond\":60,\"MonthCardExpireTime\":"
+            + (now + 10 * 86400) + ",\"MonthCardDrawTime\":" + (now - 86400) + "}");
+        string output = PlayerRun.Run(data, "wait 30", "click Map/UICanvas/WorldMap/m_vip_btn", "wait 2", "click Map/UICanvas/UI_Vip/m_drawMonthCardBtn",
+            "wait 2", "click Map/UICanvas/UI_Vip/m_drawMonthCardBtn", "wait 2", "tree Map/UICanvas/UI_Vip", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+        Assert.Equal("70", PlayerRun.Shown(output, "m_diamondsCount"));
+        Assert.Contains("[Player] no active object at Map/UICanvas/UI_Vip/m_drawMonthCardBtn", output);
+        Assert.NotNull(PlayerRun.Shown(output, "m_drawedMonthCardBtn"));
     }
 }
