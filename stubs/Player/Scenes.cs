@@ -44,7 +44,8 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
             "Map/UICanvas/Broadcast: BroadcastView",
-            "Map/UICanvas/WorldMap/CoinShop: Button", "Map/UICanvas/WorldMap/DiamondShop: Button" },
+            "Map/UICanvas/WorldMap/CoinShop: Button", "Map/UICanvas/WorldMap/DiamondShop: Button",
+            "Map/UICanvas/Options: OptionsView", "Map/UICanvas/Options/Redeem: Button", "Map/UICanvas/Options/Restore: Button" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -63,6 +64,8 @@ static class Scenes
         ["UICanvas/SnsLoginBar:SnsLoginBar._splashScreenManager"] = "UICanvas/Splash:SplashScreenManager",
         ["UICanvas:RRUIManager.mainCanvas"] = "UICanvas",
         ["Map/UICanvas/Mail:MapMailView.m_mailCount"] = "Map/UICanvas/Mail/Badge/Count:Text",
+        ["Map/UICanvas/Options:OptionsView.m_redeemButton"] = "Map/UICanvas/Options/Redeem",
+        ["Map/UICanvas/Options:OptionsView.m_restorePurchaseButton"] = "Map/UICanvas/Options/Restore",
         ["Map/UICanvas/Mail:MapMailView.m_mailCount_Options"] = "Map/UICanvas/Mail/OptionsBadge/Count:Text",
         ["Map/UICanvas/WorldMap:WorldMapView.m_btnCustomServie"] = "Map/UICanvas/WorldMap/Service/Box/CustomService",
         ["Map/UICanvas/WorldMap:WorldMapView.m_btnVideo"] = "Map/UICanvas/WorldMap/Video/Box/Video",
@@ -175,7 +178,7 @@ static class Scenes
 
     // The map's wiring that the table cannot hold: one page per cup under the cup scroller, named after the cup
     // and holding one city button per city (UI/CityButton), with its snap target; the snap events' persistent
-    // listeners; the coin and diamond shop buttons (WorldMapView.ShowCoinShopPanel/ShowDiamondShopPanel); the car list asset of the garage views; the views the map opens start hidden; and the map
+    // listeners; the coin and diamond shop buttons (WorldMapView.ShowCoinShopPanel/ShowDiamondShopPanel), the options' redeem and restore buttons; the car list asset of the garage views; the views the map opens start hidden; and the map
     // animator's transition clip, whose end event calls FinishedTransition on the animator's object.
     static void WireMap(Dictionary<string, GameObject> made)
     {
@@ -203,6 +206,9 @@ static class Scenes
         snap.OnSnapExit.AddListener(map.OnSnapExit);
         made["Map/UICanvas/WorldMap/CoinShop"].GetComponent<Button>().onClick.AddListener(map.ShowCoinShopPanel);
         made["Map/UICanvas/WorldMap/DiamondShop"].GetComponent<Button>().onClick.AddListener(map.ShowDiamondShopPanel);
+        var options = made["Map/UICanvas/Options"].GetComponent<OptionsView>();
+        made["Map/UICanvas/Options/Redeem"].GetComponent<Button>().onClick.AddListener(options.OnShowRedeem);
+        made["Map/UICanvas/Options/Restore"].GetComponent<Button>().onClick.AddListener(options.RestorePurchase);
         var carList = Resources.Load<CarModelDataList>("Cars/CarModelDataList");
         made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>().CarList = carList;
         Set(made["Map/UICanvas/WorldMap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);

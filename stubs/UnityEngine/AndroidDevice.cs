@@ -21,6 +21,11 @@ namespace UnityEngine
         public static string LoginAnswer { get; set; } = "OK";
         public static string PayAnswer { get; set; } = "Error";
 
+        // For tests only: the redeem codes the device's redeem service holds (code -> commodity id; none unless a
+        // test adds one) and the code the player types into the native redeem view.
+        public static readonly Dictionary<string, string> RedeemCodes = new Dictionary<string, string>();
+        public static string RedeemInput { get; set; } = "";
+
         // The SIM card in the device (0 none, 1 China Mobile, ... as GAME_OPERATOR counts): none.
         public static int SimOperator { get; set; }
 
@@ -125,9 +130,13 @@ namespace UnityEngine
                     Log(method, args);
                     return Answer(args[0], new JObject { ["STATUS"] = "Error", ["REASON"] = "NotInstalled" });
                 case "ShowExit":
-                case "ShowRedeemView":
                     Log(method, args);
                     return Answer(args[0], new JObject { ["STATUS"] = "Error", ["REASON"] = "Cancel" });
+                case "ShowRedeemView":
+                    Log(method, args);
+                    return Answer(args[0], RedeemCodes.TryGetValue(RedeemInput, out string commodityId)
+                        ? new JObject { ["STATUS"] = "OK", ["ID"] = commodityId }
+                        : new JObject { ["STATUS"] = "Error", ["REASON"] = "InvalidCode" });
             }
             return Unknown(Activity + "." + method, args);
         }
@@ -209,6 +218,8 @@ namespace UnityEngine
             s_Outbox.Clear();
             LoginAnswer = "OK";
             PayAnswer = "Error";
+            RedeemCodes.Clear();
+            RedeemInput = "";
             SimOperator = 0;
         }
 

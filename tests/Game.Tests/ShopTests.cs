@@ -82,3 +82,18 @@ public class MembershipTests
         Assert.NotNull(PlayerRun.Shown(output, "m_drawedMonthCardBtn"));
     }
 }
+
+public class RedeemTests
+{
+    // The device's redeem view holds no code, so the code typed is refused: the game shows its redeem failure
+    // and gives nothing.
+    [Fact]
+    public void RedeemCodeTheDeviceDoesNotHoldIsRefused()
+    {
+        string output = PlayerRun.Run(PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Diamond\":60}"),
+            "wait 30", "click Map/UICanvas/Options/Redeem", "wait 1", "tree Map/UICanvas/UI_HintPanel(Clone)", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+        Assert.Contains("[Device] ShowRedeemView", output);
+        Assert.Equal(TextLocalization.Localize("redeem_fail"), PlayerRun.Shown(output, "_content"));
+        Assert.Equal("60", PlayerRun.Shown(output, "m_diamondsCount"));
+    }
+}
