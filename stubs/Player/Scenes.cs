@@ -178,7 +178,7 @@ static class Scenes
 
     // The map's wiring that the table cannot hold: one page per cup under the cup scroller, named after the cup
     // and holding one city button per city (UI/CityButton), with its snap target; the snap events' persistent
-    // listeners; the coin and diamond shop buttons (WorldMapView.ShowCoinShopPanel/ShowDiamondShopPanel), the options' redeem and restore buttons; the car list asset of the garage views; the views the map opens start hidden; and the map
+    // listeners; the coin and diamond shop buttons (WorldMapView.ShowCoinShopPanel/ShowDiamondShopPanel), the day package button, the options' redeem and restore buttons; the car list asset of the garage views; the views the map opens start hidden; and the map
     // animator's transition clip, whose end event calls FinishedTransition on the animator's object.
     static void WireMap(Dictionary<string, GameObject> made)
     {
@@ -206,6 +206,7 @@ static class Scenes
         snap.OnSnapExit.AddListener(map.OnSnapExit);
         made["Map/UICanvas/WorldMap/CoinShop"].GetComponent<Button>().onClick.AddListener(map.ShowCoinShopPanel);
         made["Map/UICanvas/WorldMap/DiamondShop"].GetComponent<Button>().onClick.AddListener(map.ShowDiamondShopPanel);
+        made["Map/UICanvas/WorldMap/DayPackage/Button"].GetComponent<Button>().onClick.AddListener(map.ShowDayPackage);
         var options = made["Map/UICanvas/Options"].GetComponent<OptionsView>();
         made["Map/UICanvas/Options/Redeem"].GetComponent<Button>().onClick.AddListener(options.OnShowRedeem);
         made["Map/UICanvas/Options/Restore"].GetComponent<Button>().onClick.AddListener(options.RestorePurchase);
