@@ -6,18 +6,30 @@ using UnityEngine;
 /// </summary>
 public class CameraModeController : MonoBehaviour
 {
+    [SerializeField]
+    private GameObject m_pixelCamera;
+
+    [SerializeField]
+    private GameObject m_sharePixelCamera;
+
+    /// <summary>The retro mode follows the profile from the start of each scene.</summary>
+    private void Start()
+    {
+        EnablePixelCamera(UserProfilePersistence.Instance.UserProfile.PixelCameraOn);
+    }
+
     public void EnablePixelCamera(bool p_enable)
     {
-        throw new NotImplementedException();
+        m_pixelCamera.SetActive(p_enable);
     }
 
     public void EnableSharePixelCamera(bool p_enable)
     {
-        throw new NotImplementedException();
+        m_sharePixelCamera.SetActive(p_enable);
     }
 
     public void DisableSharePixelCamera()
     {
-        throw new NotImplementedException();
+        m_sharePixelCamera.SetActive(false);
     }
 }

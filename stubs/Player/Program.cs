@@ -28,7 +28,7 @@ static class Program
             string arg = words.Length > 1 ? words[1].Trim() : null;
             switch (words[0])
             {
-                case "quit": EngineHost.SendApplicationQuit(); GameServer.Stop(); return 0;
+                case "quit": EngineHost.SendApplicationQuit(); StopServer(); return 0;
                 case "wait": EngineHost.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "click": Click(arg); break;
                 case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); EngineHost.Step(); break;
@@ -38,7 +38,7 @@ static class Program
             }
         }
         EngineHost.SendApplicationQuit();
-        GameServer.Stop();
+        StopServer();
         return 0;
     }
 
@@ -47,6 +47,16 @@ static class Program
     {
         var settings = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(EngineHost.ResourcesRoot, "GameConfig.json")));
         GameServer.Start(new Uri((string)settings["constantsConfig"]["gameHost"]).Port);
+        GameServer.LoadAccounts(ServerFile);
+    }
+
+    // The server's accounts are kept beside the device's data, so a restart finds them again.
+    static string ServerFile { get { return Path.Combine(EngineHost.PersistentDataPath, "game-server.json"); } }
+
+    static void StopServer()
+    {
+        GameServer.SaveAccounts(ServerFile);
+        GameServer.Stop();
     }
 
     static void Click(string path)

@@ -28,7 +28,7 @@ static class Scenes
         ["Scenes/preload"] = new[] { "ResourceMapper = ResourceMapper" },
         ["loading"] = new string[0],
         ["map"] = new[] {
-            "ResourceMapper = ResourceMapper", "Map: RRMap, EnvironmentManager, UINavContextManager",
+            "ResourceMapper = ResourceMapper", "Map: RRMap, EnvironmentManager, UINavContextManager, UIHNavContextManager",
             "AudioManager: AudioManager",
             "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/MapMail: MapMailView", "Map/UICanvas/MapMail/Badge:",
             "Map/UICanvas/MapMail/Badge/Count: Text", "Map/UICanvas/MapMail/OptionsBadge:", "Map/UICanvas/MapMail/OptionsBadge/Count: Text",
@@ -45,7 +45,9 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
             "Map/UICanvas/Broadcast: BroadcastView",
             "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
-            "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:" },
+            "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:",
+            "Map/UICanvas/WorldMap/m_ui_tween_optionMenu: UITweenPosition", "Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options: Button",
+            "Map/UICanvas/Options = UI/Options", "Map/UICanvas/WorldMap/m_mapNavContext: UINavContext", "Map/CameraModeController: CameraModeController" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -83,10 +85,21 @@ static class Scenes
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
     };
 
-    // The persistent onClick calls of the scenes' Buttons: "path" = "path:Component.Method" (no arguments).
+    // The persistent onClick calls of the scenes' Buttons: "path" = "path:Component.Method" (no arguments);
+    // "path:GameObject.SetActive" shows that object.
     static readonly Dictionary<string, string> Clicks = new Dictionary<string, string>
     {
         ["Map/UICanvas/WorldMap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
+        ["Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options"] = "Map/UICanvas/Options:GameObject.SetActive",
+    };
+
+    // Panels that are active when their scene loads (their first OnEnable runs then) and hidden right after.
+    static readonly string[] HiddenAfterLoad = { "Map/UICanvas/Options" };
+
+    // Inspector values: "path:Component.field" = the value (an enum member's name, a number or a string).
+    static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+    {
+        ["Map/UICanvas/WorldMap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
     };
 
     // "path" = the clip name its Animation must hold.
@@ -134,9 +147,12 @@ static class Scenes
             if (spec.Contains('='))
             {
                 var prefab = spec.Split('=');
-                var copy = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab[1].Trim()));
-                copy.name = prefab[0].Trim();
-                made[copy.name] = copy;
+                string at = prefab[0].Trim();
+                int cut = at.LastIndexOf('/');
+                var copy = (GameObject)(cut < 0 ? UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab[1].Trim()))
+                    : UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab[1].Trim()), made[at.Substring(0, cut)].transform));
+                copy.name = at.Substring(cut + 1);
+                made[at] = copy;
                 continue;
             }
             var parts = spec.Split(':');
@@ -165,11 +181,20 @@ static class Scenes
             var field = owner?.GetType().GetField(member[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (field != null && value != null) field.SetValue(owner, value);
         }
+        foreach (var value in Values)
+        {
+            var target = value.Key.Split(':', '.');
+            if (!made.TryGetValue(target[0], out var holder)) continue;
+            var component = holder.GetComponent(FindType(target[1]));
+            var field = component.GetType().GetField(target[2], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            field.SetValue(component, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value.Value) : Convert.ChangeType(value.Value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+        }
         foreach (var c in components) EngineHost.FillSerializedFields(c);
         foreach (var click in Clicks)
         {
             var target = click.Value.Split(':', '.');
             if (!made.TryGetValue(click.Key, out var source) || !made.TryGetValue(target[0], out var holder)) continue;
+            if (target[1] == "GameObject") { source.GetComponent<Button>().onClick.AddListener(() => holder.SetActive(true)); continue; }
             var component = holder.GetComponent(FindType(target[1]));
             var method = component.GetType().GetMethod(target[2], Type.EmptyTypes);
             source.GetComponent<Button>().onClick.AddListener(() => method.Invoke(component, null));
@@ -186,6 +211,8 @@ static class Scenes
         }
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
         foreach (var root in roots) root.SetActive(true);
+        foreach (var path in HiddenAfterLoad)
+            if (made.TryGetValue(path, out var panel)) panel.SetActive(false);
     }
 
     // The map's wiring that the table cannot hold: one page per cup under the cup scroller, named after the cup

@@ -214,7 +214,8 @@ namespace UnityEngine
             if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
             Type t = v.GetType();
             // A game's [Serializable] struct is copied field by field, so the references it holds are remapped too.
-            if ((t.IsValueType && !(Marked(t) && t.Assembly != typeof(Object).Assembly)) || v is string || v is Delegate) return v;
+            bool gameStruct = t.IsValueType && !t.IsPrimitive && !t.IsEnum && Marked(t) && t.Assembly != typeof(Object).Assembly && t.Assembly != typeof(object).Assembly;
+            if ((t.IsValueType && !gameStruct) || v is string || v is Delegate) return v;
             if (v is Array a)
             {
                 if (a.Rank != 1) return v;

@@ -17,5 +17,11 @@ namespace UnityEngine.UI
             get { return m_OnClick; }
             set { m_OnClick = value; }
         }
+
+        // A submit (a navigation confirm) presses the button, as a click does.
+        public virtual void OnSubmit(EventSystems.BaseEventData eventData)
+        {
+            if (IsActive()) m_OnClick.Invoke();
+        }
     }
 }
