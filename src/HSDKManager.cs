@@ -484,7 +484,7 @@ public class HSDKManager
     // 获取公告栏里未读的公告条数
     public static void BBS_GetBbsNoticeCount(BFCallback callback)
     {
-        sdk.BBS_StartBbsSdkMain();
+        sdk.BBS_GetBbsNoticeCount(callback);
     }
 
     // 试剂剩余关中吐槽

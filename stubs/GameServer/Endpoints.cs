@@ -36,6 +36,8 @@ public static partial class GameServer
         { "/mail/getMailList", User(GetMailList) },
         { "/mail/attachmentSingle", User(AttachmentSingle) },
         { "/mail/attachmentMulti", User(AttachmentMulti) },
+        { "/log/set_msg", User(SetMsg) },
+        { "/record/phone", User(RecordPhone) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>

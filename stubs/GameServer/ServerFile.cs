@@ -1,7 +1,6 @@
 // The game server stand-in: its accounts kept in a file between runs of the host (a real server outlives the
 // app), so what a player committed (profile, nickname, mails left) is there again after a restart.
 using System.Collections.Generic;
-using System.Linq;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -30,9 +29,8 @@ public static partial class GameServer
             s_state.LastMailId = (int)saved["LastMailId"];
             foreach (KeyValuePair<string, JToken> a in (JObject)saved["Accounts"])
             {
-                Account account = a.Value.ToObject<Account>();
-                account.Mails.AddRange(((JArray)a.Value["Mails"]).Cast<JObject>());
-                s_state.Accounts[a.Key] = account;
+                // Newtonsoft fills the account's read-only lists (mails, messages) in place.
+                s_state.Accounts[a.Key] = a.Value.ToObject<Account>();
             }
         }
     }

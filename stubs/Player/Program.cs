@@ -63,21 +63,25 @@ static class Program
     {
         var go = path == null ? null : GameObject.Find(path);
         if (go == null) { Console.WriteLine($"[Player] no active object at {path}"); return; }
+        // A click reaches the object's Button (or Toggle) and its click trigger alike.
+        var trigger = go.GetComponent<UnityEngine.EventSystems.EventTrigger>();
         if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
         else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
-        else if (go.GetComponent<UnityEngine.EventSystems.EventTrigger>() is UnityEngine.EventSystems.EventTrigger trigger)
-            trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-        else { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
+        else if (trigger == null) { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
+        if (trigger != null) trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
         EngineHost.Step();
     }
 
-    // Types text into the InputField at path, as the player would.
+    // Types text into the InputField at path (or the Text an input field shows), as the player would.
     static void Type(string arg)
     {
         var words = (arg ?? "").Split(' ', 2);
-        var field = GameObject.Find(words[0])?.GetComponent<InputField>();
-        if (field == null) { Console.WriteLine($"[Player] no InputField at {words[0]}"); return; }
-        field.text = words.Length > 1 ? words[1] : "";
+        var go = GameObject.Find(words[0]);
+        var field = go?.GetComponent<InputField>();
+        var label = go?.GetComponent<Text>();
+        if (field == null && label == null) { Console.WriteLine($"[Player] no InputField or Text at {words[0]}"); return; }
+        if (field != null) field.text = words.Length > 1 ? words[1] : "";
+        else label.text = words.Length > 1 ? words[1] : "";
         EngineHost.Step();
     }
 

@@ -47,6 +47,7 @@ static class Scenes
             "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
             "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:",
             "Map/UICanvas/WorldMap/m_ui_tween_optionMenu: UITweenPosition", "Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options: Button",
+            "Map/UICanvas/WorldMap/m_feedbackBtn: Button",
             "Map/UICanvas/Options = UI/Options", "Map/UICanvas/WorldMap/m_mapNavContext: UINavContext", "Map/CameraModeController: CameraModeController" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
@@ -91,6 +92,7 @@ static class Scenes
     {
         ["Map/UICanvas/WorldMap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
         ["Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options"] = "Map/UICanvas/Options:GameObject.SetActive",
+        ["Map/UICanvas/WorldMap/m_feedbackBtn"] = "Map/UICanvas/WorldMap:WorldMapView.ShowFeedback",
     };
 
     // Panels that are active when their scene loads (their first OnEnable runs then) and hidden right after.
