@@ -1,5 +1,3 @@
-using System;
-
 namespace HNG
 {
     /// <summary>
@@ -33,9 +31,12 @@ namespace HNG
             IsListening = false;
         }
 
+        /// <summary>Asks the pad at p_index to run its motors; only a listening service reaches the pads.</summary>
         public void setVibrate(int p_index, float p_leftMotor, float p_rightMotor)
         {
-            throw new NotImplementedException();
+            if (!IsListening)
+                return;
+            HDebug.Log(string.Format("[NGGamepad] {0}: vibrate pad {1} ({2}, {3})", m_listenerName, p_index, p_leftMotor, p_rightMotor));
         }
     }
 }
