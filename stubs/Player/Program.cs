@@ -63,12 +63,17 @@ static class Program
     {
         var go = path == null ? null : GameObject.Find(path);
         if (go == null) { Console.WriteLine($"[Player] no active object at {path}"); return; }
-        // A click reaches the object's Button (or Toggle) and its click trigger alike.
+        // A click reaches the object's Button (or Toggle) and its click trigger alike; as in Unity, an exception
+        // of a click handler is logged and the player goes on.
         var trigger = go.GetComponent<UnityEngine.EventSystems.EventTrigger>();
-        if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
-        else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
-        else if (trigger == null) { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
-        if (trigger != null) trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        try
+        {
+            if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
+            else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
+            else if (trigger == null) { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
+            if (trigger != null) trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        }
+        catch (Exception e) { Console.WriteLine(e); }
         EngineHost.Step();
     }
 

@@ -41,18 +41,30 @@ static class Scenes
             "Map/UICanvas/WorldMap/VideoCar:", "Map/UICanvas/WorldMap/VideoCar/Button: Button",
             "Map/UICanvas/WorldMap/Transition: Animator, MapTransitionAnimatorEventListener",
             "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
-            "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
-            "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
+            "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView, UIAnimationComponent", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView, UIAnimationComponent",
+            "Map/UICanvas/WorldMap/RaceShop: RaceShopView, UIAnimationComponent",
+            "Map/UICanvas/WorldMap/RaceSelection/Races3: RaceSelectionComponent, ToggleGroup",
+            "Map/UICanvas/WorldMap/RaceSelection/Races3/Race1: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Races3/Race2: NormalRaceComponent",
+            "Map/UICanvas/WorldMap/RaceSelection/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Next: Button",
+            "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
+            "Map/UICanvas/WorldMap/CarSelection/Next: Button",
             "Map/UICanvas/Broadcast: BroadcastView",
             "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
             "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:",
             "Map/UICanvas/WorldMap/m_ui_tween_optionMenu: UITweenPosition", "Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options: Button",
             "Map/UICanvas/WorldMap/m_feedbackBtn: Button",
             "Map/UICanvas/Options = UI/Options", "Map/UICanvas/WorldMap/m_mapNavContext: UINavContext", "Map/CameraModeController: CameraModeController" },
-        ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
+        ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
     };
+
+    // Every race scene: the managers RRApplication finds in the scene (the others it makes), the player's car and
+    // the in-game UI. The race's own level (LevelData/<scene>_level) is wired in by WireRace.
+    static string[] RaceScene => new[] {
+        "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager",
+        "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI",
+        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager", "Race/UI: UIManager" };
 
     // Inspector wirings: "path:Component.field" = "path" (an object, or the named component on it).
     static readonly Dictionary<string, string> Fields = new Dictionary<string, string>
@@ -83,13 +95,19 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.BroadcastView"] = "Map/UICanvas/Broadcast:BroadcastView",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
+        ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/RaceSelection/RaceName:Text",
+        ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/RaceSelection/CupName:Text",
+        ["Race/UI:UIManager.m_ingameUITransform"] = "IngameUI:Transform",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
     };
 
-    // The persistent onClick calls of the scenes' Buttons: "path" = "path:Component.Method" (no arguments);
+    // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
     // "path:GameObject.SetActive" shows that object.
-    static readonly Dictionary<string, string> Clicks = new Dictionary<string, string>
+    static readonly Dictionary<string, string> Listeners = new Dictionary<string, string>
     {
+        ["Map/UICanvas/WorldMap/RaceSelection/Next"] = "Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.OnNextButtonClicked",
+        ["Map/UICanvas/WorldMap/CarSelection/Next"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowRaceShop",
+        ["Map/UICanvas/WorldMap/RaceShop/m_button_normal_race"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
         ["Map/UICanvas/WorldMap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
         ["Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options"] = "Map/UICanvas/Options:GameObject.SetActive",
         ["Map/UICanvas/WorldMap/m_feedbackBtn"] = "Map/UICanvas/WorldMap:WorldMapView.ShowFeedback",
@@ -133,13 +151,14 @@ static class Scenes
         foreach (var scene in Table)
         {
             var objects = scene.Value;
-            EngineHost.RegisterScene(scene.Key, () => Build(objects));
+            string name = scene.Key;
+            EngineHost.RegisterScene(name, () => Build(objects, name));
         }
     }
 
     // Builds the objects inactive, wires and fills them, then activates the roots (so Awake sees a filled
     // object, as after a scene load in Unity).
-    static void Build(string[] objects)
+    static void Build(string[] objects, string sceneName)
     {
         var made = new Dictionary<string, GameObject>();
         var roots = new List<GameObject>();
@@ -180,8 +199,7 @@ static class Scenes
             var valuePath = wire.Value.Split(':');
             object value = made.TryGetValue(valuePath[0], out var vo) ? vo : null;
             if (value != null && valuePath.Length > 1) value = FindType(valuePath[1]) is Type vt ? vo.GetComponent(vt) : null;
-            var field = owner?.GetType().GetField(member[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (field != null && value != null) field.SetValue(owner, value);
+            if (owner != null && value != null) SetMember(owner, member, 1, value);
         }
         foreach (var value in Values)
         {
@@ -192,15 +210,6 @@ static class Scenes
             field.SetValue(component, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value.Value) : Convert.ChangeType(value.Value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
         foreach (var c in components) EngineHost.FillSerializedFields(c);
-        foreach (var click in Clicks)
-        {
-            var target = click.Value.Split(':', '.');
-            if (!made.TryGetValue(click.Key, out var source) || !made.TryGetValue(target[0], out var holder)) continue;
-            if (target[1] == "GameObject") { source.GetComponent<Button>().onClick.AddListener(() => holder.SetActive(true)); continue; }
-            var component = holder.GetComponent(FindType(target[1]));
-            var method = component.GetType().GetMethod(target[2], Type.EmptyTypes);
-            source.GetComponent<Button>().onClick.AddListener(() => method.Invoke(component, null));
-        }
         // Animation clips the code plays by name (the art itself is not here: blank clips).
         foreach (var clip in Clips)
             if (made.TryGetValue(clip.Key, out var holder) && holder.GetComponent<Animation>() is Animation animation)
@@ -211,7 +220,19 @@ static class Scenes
             var method = functions?.GetType().GetMethod("LoadMapDelayed");
             if (method != null) button.onClick.AddListener(() => method.Invoke(functions, new object[] { 0f }));
         }
+        foreach (var listener in Listeners)
+        {
+            var clicked = FindMade(made, listener.Key);
+            var onClick = clicked == null ? null : (clicked.GetComponent<Button>() ?? clicked.AddComponent<Button>()).onClick;
+            var target = listener.Value.Split(':');
+            var call = target[1].Split('.');
+            if (call[0] == "GameObject" && FindMade(made, target[0]) is GameObject shown && onClick != null) { onClick.AddListener(() => shown.SetActive(true)); continue; }
+            var owner = FindMade(made, target[0])?.GetComponent(FindType(call[0]));
+            var method = owner?.GetType().GetMethod(call[1], Type.EmptyTypes);
+            if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, null));
+        }
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
+        if (made.ContainsKey("Race/Level")) WireRace(made, sceneName);
         foreach (var root in roots) root.SetActive(true);
         foreach (var path in HiddenAfterLoad)
             if (made.TryGetValue(path, out var panel)) panel.SetActive(false);
@@ -251,6 +272,41 @@ static class Scenes
         foreach (var view in new[] { "RaceSelection", "CarSelection", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
         var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
+    }
+
+    // An object of the table, or one that filling the serialized fields made under it.
+    static GameObject FindMade(Dictionary<string, GameObject> made, string path)
+    {
+        if (made.TryGetValue(path, out var go)) return go;
+        int slash = path.LastIndexOf('/');
+        var parent = slash < 0 ? null : FindMade(made, path.Substring(0, slash));
+        return parent?.transform.Find(path.Substring(slash + 1))?.gameObject;
+    }
+
+    // Sets owner.a.b... (members[i..]); a struct or class in between is written back.
+    static void SetMember(object owner, string[] members, int i, object value)
+    {
+        var field = owner.GetType().GetField(members[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (field == null) return;
+        if (i < members.Length - 1)
+        {
+            var inner = field.GetValue(owner) ?? Activator.CreateInstance(field.FieldType);
+            SetMember(inner, members, i + 1, value);
+            value = inner;
+        }
+        field.SetValue(owner, value);
+    }
+
+    // The level of the race scene, as its Inspector holds it: the LevelManager's data, the race data and the
+    // track's spline (a copy of the level's spline object, whose children are the control points).
+    static void WireRace(Dictionary<string, GameObject> made, string sceneName)
+    {
+        var level = Resources.Load<LevelData>("LevelData/" + sceneName + "_level");
+        var holder = made["Race/Level"];
+        holder.GetComponent<LevelManager>().SetLevelData(level);
+        holder.GetComponent<RaceDataManager>().Data = level.GameplayData;
+        var spline = UnityEngine.Object.Instantiate(level.Spline, holder.transform);
+        Set(holder.GetComponent<LanlaLin.SplineManager>(), "m_trackToBake", spline.transform);
     }
 
     static void Set(object owner, string field, object value)
