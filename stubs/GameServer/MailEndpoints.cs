@@ -1,6 +1,8 @@
 // The game server stand-in: the mailbox. Each account holds its mails (MailData JSON); a new account gets the
 // welcome mails of the seed (Seed/mail.json, WelcomeMails: {title, source, days, award}). Taking a mail's
-// attachment removes the mail and answers its award (FreeGiftResource).
+// attachment removes the mail and answers its award (FreeGiftResource); when its items would pass a cap of the
+// seed (ItemCaps: {id, max}) over the player's last committed stock, the answer is the overflow code and the
+// mail stays until the client reports it granted (mailIdStr).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +14,9 @@ public static partial class GameServer
     {
         /// <summary>The mails each new account finds in its mailbox: {title, source, days (to expiry), award}.</summary>
         public readonly JArray WelcomeMails = new JArray();
+
+        /// <summary>The most of an item a player may hold: {id, max}.</summary>
+        public readonly JArray ItemCaps = new JArray();
 
         public int LastMailId;
     }
@@ -54,6 +59,7 @@ public static partial class GameServer
     {
         JObject mail = a.Mails.FirstOrDefault(m => (string)m["mailId"] == f["mailId"]);
         if (mail == null) return Reply(ERR_BAD_REQUEST, "no such mail", null);
+        if (Overflows(a, new[] { mail })) return Reply(ERR_ITEM_OVERFLOW, "item overflow", null);
         a.Mails.Remove(mail);
         return Ok(mail["award"].DeepClone());
     }
@@ -64,6 +70,7 @@ public static partial class GameServer
         HashSet<string> ids = new HashSet<string>((f["mailIdAry"] ?? "").Split(',').Select(s => s.Trim()));
         List<JObject> mails = a.Mails.Where(m => ids.Contains((string)m["mailId"])).ToList();
         if (mails.Count == 0) return Reply(ERR_BAD_REQUEST, "no such mail", null);
+        if (Overflows(a, mails)) return Reply(ERR_ITEM_OVERFLOW, "item overflow", null);
         JObject sum = new JObject();
         foreach (JObject mail in mails)
         {
@@ -75,5 +82,29 @@ public static partial class GameServer
             }
         }
         return Ok(sum);
+    }
+
+    /// <summary>The client's code for "item overflow" (MailManager).</summary>
+    public const int ERR_ITEM_OVERFLOW = -4;
+
+    /// <summary>Whether the mails' items added to the stock of the last committed profile pass a cap.</summary>
+    private static bool Overflows(Account a, IEnumerable<JObject> mails)
+    {
+        Dictionary<int, int> stock = new Dictionary<int, int>();
+        if (a.alldata != null)
+        {
+            byte[] zipped = Convert.FromBase64String(a.alldata);
+            using (var gzip = new System.IO.Compression.GZipStream(new System.IO.MemoryStream(zipped), System.IO.Compression.CompressionMode.Decompress))
+            using (var reader = new System.IO.StreamReader(gzip))
+                foreach (JToken item in (JArray)JObject.Parse(reader.ReadToEnd())["Items"] ?? new JArray())
+                    stock[(int)item["ID"]] = (int)item["Count"];
+        }
+        foreach (JToken item in mails.SelectMany(m => (JArray)m["award"]["items"] ?? new JArray()))
+        {
+            int id = (int)item["id"], have;
+            stock.TryGetValue(id, out have);
+            stock[id] = have + (int)item["num"];
+        }
+        return s_state.ItemCaps.Any(c => stock.TryGetValue((int)c["id"], out int n) && n > (int)c["max"]);
     }
 }

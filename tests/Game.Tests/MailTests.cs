@@ -1,3 +1,6 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 public class MailTests
@@ -19,5 +22,28 @@ public class MailTests
         Assert.Null(PlayerRun.Shown(parts[1], "slot1"));
         Assert.Equal("1", PlayerRun.Shown(parts[1], "Count"));
         Assert.Equal("600", PlayerRun.Shown(parts[1], "m_coinCount"));
+    }
+}
+
+public class MailOverflowTests
+{
+    // A mail whose items would pass the cap (99 nitro) is refused by the server with the overflow code:
+    // the client grants the award it holds and queues the mail id, and the next count request reports it,
+    // so the server drops the mail.
+    [Fact]
+    public void AnOverflowingMailIsGrantedLocallyAndReportedLater()
+    {
+        string data = PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Items\":[{\"ID\":40010001,\"Count\":98}]}");
+        PlayerRun.Run(data, "wait 20", "click Map/UICanvas/MapMail/m_mail_button", "wait 1", "click Map/UICanvas/Mail/Grid/slot1/m_button", "wait 1");
+        string Prefs(string key) => (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")))[key];
+        int ServerMails() => ((JObject)JObject.Parse(File.ReadAllText(Path.Combine(data, "game-server.json")))["Accounts"]).Properties().Single().Value["Mails"].Count();
+
+        Assert.Equal("2", Prefs("m_notSendedMailId"));
+        Assert.Contains("{\"ID\":40010001,\"Count\":100}", Prefs("user_profile"));
+        Assert.Equal(2, ServerMails());
+
+        PlayerRun.Run(data, "wait 20");
+        Assert.Equal("", Prefs("m_notSendedMailId"));
+        Assert.Equal(1, ServerMails());
     }
 }
