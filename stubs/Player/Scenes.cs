@@ -18,7 +18,7 @@ static class Scenes
         ["boot"] = new[] {
             "Bootstrap: Bootstrap", "Bootstrap/Logo: SpriteRenderer",
             "HTimeManager: HTimeManager", "HTimeManager/HUnityCallbacks: HUnityCallbacks",
-            "DoctorAudio: DoctorAudio", "HNGGamepadController: HNGGamepadController" },
+            "DoctorAudio: DoctorAudio", "HNGGamepadController: HNGGamepadController", "HImageCacheManager: HImageCacheManager" },
         ["Scenes/title"] = new[] {
             "UICanvas: Canvas, RRUIManager, RRScene", "UICanvas/Splash: SplashScreenManager",
             "UICanvas/ResourceDownload: ResourceDownloadView", "UICanvas/ResourceDownload/Name: Image",
