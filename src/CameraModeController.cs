@@ -6,24 +6,31 @@ using UnityEngine;
 /// </summary>
 public class CameraModeController : MonoBehaviour
 {
-    public bool IsPixelCameraOn { get; private set; }
-    public bool IsSharePixelCameraOn { get; private set; }
+    [SerializeField]
+    private GameObject m_pixelCamera;
 
-    /// <summary>   The retro (pixel) camera of the options, kept in the profile.   **/
+    [SerializeField]
+    private GameObject m_sharePixelCamera;
+
+    /// <summary>The retro mode follows the profile from the start of each scene.</summary>
+    private void Start()
+    {
+        EnablePixelCamera(UserProfilePersistence.Instance.UserProfile.PixelCameraOn);
+    }
+
     public void EnablePixelCamera(bool p_enable)
     {
-        IsPixelCameraOn = p_enable;
-        UserProfilePersistence.Instance.UserProfile.PixelCameraOn = p_enable;
+        m_pixelCamera.SetActive(p_enable);
     }
 
     /// <summary>   The share picture is taken through the pixel camera while sharing.   **/
     public void EnableSharePixelCamera(bool p_enable)
     {
-        IsSharePixelCameraOn = p_enable;
+        m_sharePixelCamera.SetActive(p_enable);
     }
 
     public void DisableSharePixelCamera()
     {
-        EnableSharePixelCamera(false);
+        m_sharePixelCamera.SetActive(false);
     }
 }

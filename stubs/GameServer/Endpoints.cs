@@ -57,6 +57,8 @@ public static partial class GameServer
         { "/drag_race/ai_rally", User(WithLeague(AiRally)) },
         { "/drag_race/rank_rally", User(WithLeague(RankRally)) },
         { "/drag_race/rally_online", User(RallyOnline) },
+        { "/log/set_msg", User(SetMsg) },
+        { "/record/phone", User(RecordPhone) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>

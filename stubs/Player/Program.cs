@@ -29,7 +29,7 @@ static class Program
             string arg = words.Length > 1 ? words[1].Trim() : null;
             switch (words[0])
             {
-                case "quit": EngineHost.SendApplicationQuit(); GameServer.Stop(); return 0;
+                case "quit": EngineHost.SendApplicationQuit(); StopServer(); return 0;
                 case "wait": EngineHost.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "click": Click(arg); break;
                 case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); EngineHost.Step(); break;
@@ -39,7 +39,7 @@ static class Program
             }
         }
         EngineHost.SendApplicationQuit();
-        GameServer.Stop();
+        StopServer();
         return 0;
     }
 
@@ -48,31 +48,46 @@ static class Program
     {
         var settings = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(EngineHost.ResourcesRoot, "GameConfig.json")));
         GameServer.Start(new Uri((string)settings["constantsConfig"]["gameHost"]).Port);
+        GameServer.LoadAccounts(ServerFile);
+    }
+
+    // The server's accounts are kept beside the device's data, so a restart finds them again.
+    static string ServerFile { get { return Path.Combine(EngineHost.PersistentDataPath, "game-server.json"); } }
+
+    static void StopServer()
+    {
+        GameServer.SaveAccounts(ServerFile);
+        GameServer.Stop();
     }
 
     static void Click(string path)
     {
         var go = path == null ? null : Find(path);
         if (go == null) { Console.WriteLine($"[Player] no active object at {path}"); return; }
-        // As in Unity, an exception of a click handler is logged and the player goes on.
+        // A click reaches the object's Button (or Toggle) and its click trigger alike; as in Unity, an exception
+        // of a click handler is logged and the player goes on.
+        var trigger = go.GetComponent<UnityEngine.EventSystems.EventTrigger>();
         try
         {
             if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
             else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
-            else if (go.GetComponent<EventTrigger>() is EventTrigger trigger) trigger.OnPointerClick(new PointerEventData(EventSystem.current));
-            else { Console.WriteLine($"[Player] {path} has no Button or Toggle"); return; }
+            else if (trigger == null) { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
+            if (trigger != null) trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
         }
         catch (Exception e) { Console.WriteLine(e); }
         EngineHost.Step();
     }
 
-    // Types text into the InputField at path, as the player would.
+    // Types text into the InputField at path (or the Text an input field shows), as the player would.
     static void Type(string arg)
     {
         var words = (arg ?? "").Split(' ', 2);
-        var field = Find(words[0])?.GetComponent<InputField>();
-        if (field == null) { Console.WriteLine($"[Player] no InputField at {words[0]}"); return; }
-        field.text = words.Length > 1 ? words[1] : "";
+        var go = Find(words[0]);
+        var field = go?.GetComponent<InputField>();
+        var label = go?.GetComponent<Text>();
+        if (field == null && label == null) { Console.WriteLine($"[Player] no InputField or Text at {words[0]}"); return; }
+        if (field != null) field.text = words.Length > 1 ? words[1] : "";
+        else label.text = words.Length > 1 ? words[1] : "";
         EngineHost.Step();
     }
 

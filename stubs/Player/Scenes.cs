@@ -18,7 +18,7 @@ static class Scenes
         ["boot"] = new[] {
             "Bootstrap: Bootstrap", "Bootstrap/Logo: SpriteRenderer",
             "HTimeManager: HTimeManager", "HTimeManager/HUnityCallbacks: HUnityCallbacks",
-            "DoctorAudio: DoctorAudio" },
+            "DoctorAudio: DoctorAudio", "HNGGamepadController: HNGGamepadController", "HImageCacheManager: HImageCacheManager" },
         ["Scenes/title"] = new[] {
             "UICanvas: Canvas, RRUIManager, RRScene", "UICanvas/Splash: SplashScreenManager",
             "UICanvas/ResourceDownload: ResourceDownloadView", "UICanvas/ResourceDownload/Name: Image",
@@ -28,7 +28,7 @@ static class Scenes
         ["Scenes/preload"] = new[] { "ResourceMapper = ResourceMapper" },
         ["loading"] = new string[0],
         ["map"] = new[] {
-            "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "Map: RRMap, EnvironmentManager, UINavContextManager",
+            "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "Map: RRMap, EnvironmentManager, UINavContextManager, UIHNavContextManager",
             "AudioManager: AudioManager",
             "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/MapMail: MapMailView", "Map/UICanvas/MapMail/Badge:",
             "Map/UICanvas/MapMail/Badge/Count: Text", "Map/UICanvas/MapMail/OptionsBadge:", "Map/UICanvas/MapMail/OptionsBadge/Count: Text",
@@ -63,7 +63,9 @@ static class Scenes
             "Map/UICanvas/WorldMap/CarSelection/ToGet:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text: Text",
             "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/ToGet/under_text: Text",
             "Map/UICanvas/WorldMap/m_arena_button:", "Map/UICanvas/WorldMap/m_ladder_button:", "Map/UICanvas/WorldMap/m_rally_button:",
-            "Map/UICanvas/Options: OptionsView", "Map/UICanvas/Options/Redeem: Button", "Map/UICanvas/Options/Restore: Button" },
+            "Map/UICanvas/WorldMap/m_ui_tween_optionMenu: UITweenPosition", "Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options: Button",
+            "Map/UICanvas/WorldMap/m_feedbackBtn: Button",
+            "Map/UICanvas/Options = UI/Options", "Map/UICanvas/WorldMap/m_mapNavContext: UINavContext", "Map/CameraModeController: CameraModeController" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -126,13 +128,12 @@ static class Scenes
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_toGetButton"] = "Map/UICanvas/WorldMap/CarSelection/ToGet",
         ["Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/CarSelection/Cars/cars:RectTransform",
         ["Map/UICanvas/WorldMap:WorldMapView.m_arena_button"] = "Map/UICanvas/WorldMap/m_arena_button",
-        ["Map/UICanvas/Options:OptionsView.m_redeemButton"] = "Map/UICanvas/Options/Redeem",
-        ["Map/UICanvas/Options:OptionsView.m_restorePurchaseButton"] = "Map/UICanvas/Options/Restore",
         ["Map/UICanvas/WorldMap:WorldMapView.m_ladder_button"] = "Map/UICanvas/WorldMap/m_ladder_button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_rally_button"] = "Map/UICanvas/WorldMap/m_rally_button",
     };
 
-    // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments).
+    // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
+    // "path:GameObject.SetActive" shows that object.
     static readonly Dictionary<string, string> Listeners = new Dictionary<string, string>
     {
         ["Map/UICanvas/WorldMap/RaceSelection/Next"] = "Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.OnNextButtonClicked",
@@ -143,11 +144,22 @@ static class Scenes
         ["Map/UICanvas/WorldMap/CoinShop"] = "Map/UICanvas/WorldMap:WorldMapView.ShowCoinShopPanel",
         ["Map/UICanvas/WorldMap/DiamondShop"] = "Map/UICanvas/WorldMap:WorldMapView.ShowDiamondShopPanel",
         ["Map/UICanvas/WorldMap/DayPackage/Button"] = "Map/UICanvas/WorldMap:WorldMapView.ShowDayPackage",
-        ["Map/UICanvas/Options/Redeem"] = "Map/UICanvas/Options:OptionsView.OnShowRedeem",
-        ["Map/UICanvas/Options/Restore"] = "Map/UICanvas/Options:OptionsView.RestorePurchase",
+        ["Map/UICanvas/Options/m_redeemButton"] = "Map/UICanvas/Options:OptionsView.OnShowRedeem",
+        ["Map/UICanvas/Options/m_restorePurchaseButton"] = "Map/UICanvas/Options:OptionsView.RestorePurchase",
         ["Map/UICanvas/WorldMap/m_arena_button"] = "Map/UICanvas:MapHudView.OnArenaClick",
         ["Map/UICanvas/WorldMap/m_ladder_button"] = "Map/UICanvas:MapHudView.ShowLadder",
         ["Map/UICanvas/WorldMap/m_rally_button"] = "Map/UICanvas:MapHudView.ShowRally",
+        ["Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options"] = "Map/UICanvas/Options:GameObject.SetActive",
+        ["Map/UICanvas/WorldMap/m_feedbackBtn"] = "Map/UICanvas/WorldMap:WorldMapView.ShowFeedback",
+    };
+
+    // Panels that are active when their scene loads (their first OnEnable runs then) and hidden right after.
+    static readonly string[] HiddenAfterLoad = { "Map/UICanvas/Options" };
+
+    // Inspector values: "path:Component.field" = the value (an enum member's name, a number or a string).
+    static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+    {
+        ["Map/UICanvas/WorldMap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
     };
 
     // "path" = the clip name its Animation must hold.
@@ -197,9 +209,12 @@ static class Scenes
             if (spec.Contains('='))
             {
                 var prefab = spec.Split('=');
-                var copy = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab[1].Trim()));
-                copy.name = prefab[0].Trim();
-                made[copy.name] = copy;
+                string at = prefab[0].Trim();
+                int cut = at.LastIndexOf('/');
+                var copy = (GameObject)(cut < 0 ? UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab[1].Trim()))
+                    : UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab[1].Trim()), made[at.Substring(0, cut)].transform));
+                copy.name = at.Substring(cut + 1);
+                made[at] = copy;
                 continue;
             }
             var parts = spec.Split(':');
@@ -227,6 +242,14 @@ static class Scenes
             if (value != null && valuePath.Length > 1) value = FindType(valuePath[1]) is Type vt ? vo.GetComponent(vt) : null;
             if (owner != null && value != null) SetMember(owner, member, 1, value);
         }
+        foreach (var value in Values)
+        {
+            var target = value.Key.Split(':', '.');
+            if (!made.TryGetValue(target[0], out var holder)) continue;
+            var component = holder.GetComponent(FindType(target[1]));
+            var field = component.GetType().GetField(target[2], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            field.SetValue(component, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value.Value) : Convert.ChangeType(value.Value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+        }
         foreach (var c in components) EngineHost.FillSerializedFields(c);
         // A renderer of a scene draws with Unity's default material unless the scene gives it one.
         foreach (var c in components)
@@ -248,6 +271,7 @@ static class Scenes
             var onClick = clicked == null ? null : (clicked.GetComponent<Button>() ?? clicked.AddComponent<Button>()).onClick;
             var target = listener.Value.Split(':');
             var call = target[1].Split('.');
+            if (call[0] == "GameObject" && FindMade(made, target[0]) is GameObject shown && onClick != null) { onClick.AddListener(() => shown.SetActive(true)); continue; }
             var owner = FindMade(made, target[0])?.GetComponent(FindType(call[0]));
             var method = owner?.GetType().GetMethod(call[1], Type.EmptyTypes);
             if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, null));
@@ -255,6 +279,8 @@ static class Scenes
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
         if (made.ContainsKey("Race/Level")) WireRace(made, sceneName);
         foreach (var root in roots) root.SetActive(true);
+        foreach (var path in HiddenAfterLoad)
+            if (made.TryGetValue(path, out var panel)) panel.SetActive(false);
     }
 
     // The map's wiring that the table cannot hold: one page per cup under the cup scroller, named after the cup

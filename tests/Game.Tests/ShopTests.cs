@@ -103,7 +103,7 @@ public class RedeemTests
     public void RedeemCodeTheDeviceDoesNotHoldIsRefused()
     {
         string output = PlayerRun.Run(PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Diamond\":60}"),
-            "wait 30", "click Map/UICanvas/Options/Redeem", "wait 1", "tree Map/UICanvas/UI_HintPanel(Clone)", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+            "wait 30", "click Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options", "click Map/UICanvas/Options/m_redeemButton", "wait 1", "tree Map/UICanvas/UI_HintPanel(Clone)", "tree Map/UICanvas/WorldMap/m_diamondsCount");
         Assert.Contains("[Device] ShowRedeemView", output);
         Assert.Equal(TextLocalization.Localize("redeem_fail"), PlayerRun.Shown(output, "_content"));
         Assert.Equal("60", PlayerRun.Shown(output, "m_diamondsCount"));
