@@ -44,7 +44,8 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView",
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView",
             "Map/UICanvas/Broadcast: BroadcastView",
-            "Map/UICanvas/WorldMap/Activity: Button" },
+            "Map/UICanvas/WorldMap/Activity: Button",
+            "Map/UICanvas/WorldMap/RedEnvelope: RedEnvelopeView" },
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -81,6 +82,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
         ["Map/UICanvas/WorldMap:WorldMapView.m_activityButton"] = "Map/UICanvas/WorldMap/Activity",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_redEnvelope"] = "Map/UICanvas/WorldMap/RedEnvelope",
     };
 
     // "path" = the clip name its Animation must hold.
