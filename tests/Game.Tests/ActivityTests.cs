@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The activities as the Player runs them: the map of a profile past the tutorial opens the daily gift,
+// then the news; the activity tabs claim through the server stand-in, which keeps each user's claims.
+public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
+{
+    const string Activity = "Map/UICanvas/Activity_UI_Activity";
+
+    // One server for the class: the client keeps its login across the tests.
+    public sealed class Server : IDisposable
+    {
+        public Server() { Program.StartServer(); }
+        public void Dispose()
+        {
+            GameServer.Stop();
+            NewProgramStart();
+        }
+    }
+
+    public ActivityTests()
+    {
+        EngineHost.Reset();
+        Scenes.RegisterAll();
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+    }
+
+    // What a new start of the program forgets: the title scene's first run, the login, the profile sync.
+    static void NewProgramStart()
+    {
+        const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+        typeof(SplashScreenManager).GetField("m_played", Flags).SetValue(null, false);
+        typeof(HAccountManager).GetField("m_isAuthenticated", Flags).SetValue(HAccountManager.Instance, false);
+        typeof(UserProfilePersistence).GetField("m_provider", Flags).SetValue(UserProfilePersistence.Instance, new HUserProfilePersistenceManager());
+    }
+
+    // Boots a new device (its own persistent data path) to the map with the profile's extra JSON fields.
+    static void BootToMap(string extra = "")
+    {
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "activity-test-" + Guid.NewGuid().ToString("N"));
+        NewProgramStart();
+        PlayerPrefs.SetInt("CacheVersionCode", 37);
+        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,111,112]" + extra + "}");
+        SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
+        EngineHost.Run(25);
+        Assert.Equal("map", SceneManager.GetActiveScene().name);
+    }
+
+    static void Post(string path, string form)
+    {
+        using (var http = new System.Net.Http.HttpClient())
+            http.PostAsync("http://127.0.0.1:" + GameServer.Port + path,
+                new System.Net.Http.StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
+    }
+
+    // Opens the activity view from the map's button on the tab of that name.
+    static void OpenTab(string name)
+    {
+        Click("Map/UICanvas/WorldMap/Activity");
+        Transform tabs = GameObject.Find(Activity + "/Tabs").transform;
+        Click(Enumerable.Range(0, tabs.childCount).Select(i => tabs.GetChild(i).gameObject)
+            .First(t => t.activeSelf && t.transform.Find("m_name").GetComponent<Text>().text == name));
+    }
+
+    static void Click(string path) { Click(GameObject.Find(path)); }
+
+    static void Click(GameObject go)
+    {
+        Button button = go.GetComponent<Button>();
+        if (button != null) button.onClick.Invoke();
+        else go.GetComponent<EventTrigger>().OnPointerClick(new PointerEventData(EventSystem.current));
+        EngineHost.Run(3);
+    }
+
+    static string Shown(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+    static GameServer.Account Account()
+    {
+        lock (GameServer.State.Lock) return GameServer.State.Accounts[HAccountManager.Instance.UserId];
+    }
+
+    static ActivityData Reload(int templateId)
+    {
+        ActivityManager.instance.SendGetActivityList();
+        EngineHost.Run(1);
+        return ActivityManager.instance.GetActivityData(templateId);
+    }
+
+    [Fact]
+    public void DailyGiftGivesTheDaysRewardOnceADayAndOpensTheNextDayTomorrow()
+    {
+        BootToMap();
+        OpenTab("Daily gift");
+        Click(Activity + "/Panels/DayGift(Clone)/Days/slot0");
+        Assert.Equal("200", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Click(Activity + "/Panels/DayGift(Clone)/Days/slot0");
+        Click(Activity + "/Panels/DayGift(Clone)/Days/slot1");
+        Assert.Equal("200", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Assert.Equal(new[] { 3, 2 }, Reload(1).data.Take(2).Select(d => d.status));
+
+        // The next day (the claim a day older) opens day 2 and only day 2.
+        lock (GameServer.State.Lock) Account().ClaimsOf(1)[0].time = DateTime.Now.AddDays(-1);
+        Assert.Equal(new[] { 3, 1, 2 }, Reload(1).data.Take(3).Select(d => d.status));
+    }
+
+    [Fact]
+    public void FreeGiftTabIsClaimedOnceThenNewsShowsTheServersPages()
+    {
+        BootToMap();
+        OpenTab("Free gift");
+        Click(Activity + "/Panels/FreeGift(Clone)/m_drawBtn");
+        Assert.Equal("20", Shown("Map/UICanvas/WorldMap/m_diamondsCount"));
+        Assert.Equal(3, Reload(7).status);
+        bool again = false;
+        ActivityManager.instance.SendGetActivityAward(HDelegateReference.Build(() => again = true), 7);
+        EngineHost.Run(1);
+        Assert.False(again);
+
+        ActivityManager.instance.ShowNews();
+        EngineHost.Run(2);
+        Assert.Equal("Season start", Shown("Map/UICanvas/NewsPanel/Pages/slot0/m_title"));
+    }
+
+    [Fact]
+    public void TreasureHuntRollSpendsPointsForAServerPickedSlotAndAsksToBuyWithoutPoints()
+    {
+        BootToMap(",\"Items\":[{\"ID\":40090001,\"Count\":12}]");
+        OpenTab("Treasure hunt");
+        string panel = Activity + "/Panels/TreasureHunt(Clone)";
+        Click(panel + "/m_huntBtn");
+        EngineHost.Run(12);
+        Assert.Equal("7", Shown(panel + "/m_pointCount"));
+        int won = Account().ClaimsOf(4).Single().awardId;
+        Assert.Equal(3, Reload(4).data[0].content.Single(c => c.place == won).status);
+        Click(panel + "/m_huntBtn");
+        Assert.NotNull(GameObject.Find("Map/UICanvas/Activity_UI_BuyTreasureHuntPoint"));
+        Assert.Single(Account().ClaimsOf(4));
+    }
+
+    [Fact]
+    public void TurntableGivesOneFreeSpinThenAsksTheCostAndTheServerStopsAtTheDailyMax()
+    {
+        BootToMap();
+        OpenTab("Lucky wheel");
+        string panel = Activity + "/Panels/TurnTable(Clone)";
+        Click(panel + "/m_button_click");
+        EngineHost.Run(12);
+        Assert.Equal("Spins left today: 2", Shown(panel + "/m_text_times"));
+        Assert.Equal("x50", Shown(panel + "/m_text_price"));
+
+        int answers = 0;
+        for (int i = 0; i < 3; i++) ActivityManager.instance.SendStartTurntable((ok, down, awards) => answers += ok ? 1 : 100);
+        EngineHost.Run(2);
+        Assert.Equal(2 + 100, answers);
+    }
+
+    [Fact]
+    public void BroadcastPostedByOneAccountShowsOnAnothersMap()
+    {
+        Post("/user/login", "userId=alice&platform=np");
+        Post("/radio/set_data", "userId=alice&platform=np&type=" + (int)BroadcastType.Get_Car + "&data=" + Uri.EscapeDataString(
+            "{\"player\":\"Alice\",\"car_star\":\"3\",\"car_name\":\"Legend\",\"get_car_way\":\"the daily gift\"}"));
+        BootToMap();
+        BroadcastManager.Instance.SendBroadcastGetData();
+        EngineHost.Run(2);
+        Assert.Equal("Alice got the 3-star Legend from the daily gift!", Shown("Map/UICanvas/Broadcast/m_text"));
+    }
+}
