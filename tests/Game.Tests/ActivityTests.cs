@@ -175,4 +175,16 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
         EngineHost.Run(2);
         Assert.Equal("Alice got the 3-star Legend from the daily gift!", Shown("Map/UICanvas/Broadcast/m_text"));
     }
+
+    [Fact]
+    public void SharePanelSharesThroughTheDeviceAndReportsItShared()
+    {
+        BootToMap();
+        bool? shared = null;
+        HUIManager.Instance.ShowSharePanel(ShareUIType.ShareHappyTime, ok => shared = ok);
+        EngineHost.Run(1);
+        Click("Map/UICanvas/ShareSelectPanel/m_button_qq");
+        Assert.True(shared);
+        Assert.Null(GameObject.Find("Map/UICanvas/ShareSelectPanel"));
+    }
 }
