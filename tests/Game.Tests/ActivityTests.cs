@@ -187,4 +187,24 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
         Assert.True(shared);
         Assert.Null(GameObject.Find("Map/UICanvas/ShareSelectPanel"));
     }
+
+    // The map's firecracker gives a coin a tap (or, on the code's own chance, an envelope) up to the
+    // day's caps: 1000 coins, 3 envelopes; the next day starts again.
+    [Fact]
+    public void RedEnvelopeGivesCoinsUpToTheDailyCap()
+    {
+        BootToMap();
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        profile.RedEnvelopeGetCoinCount = 999;
+        profile.RedEnvelopeGetCoinTime = profile.RedEnvelopeGetRedEnvelopeTime = HTimeManager.Now;
+        profile.RedEnvelopeGetRedEnvelopeCount = 3;
+        Click("Map/UICanvas/WorldMap/RedEnvelope/m_button");
+        Assert.Equal("101", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Assert.True(RedEnvelopeManager.Instance.IsGotCoinMax());
+        Click("Map/UICanvas/WorldMap/RedEnvelope/m_button");
+        Assert.Equal("101", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+
+        profile.RedEnvelopeGetCoinTime = HTimeManager.Now.AddDays(-1);
+        Assert.False(RedEnvelopeManager.Instance.IsGotCoinMax());
+    }
 }
