@@ -207,4 +207,25 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
         profile.RedEnvelopeGetCoinTime = HTimeManager.Now.AddDays(-1);
         Assert.False(RedEnvelopeManager.Instance.IsGotCoinMax());
     }
+
+    // The timed gift: the play time counted since login (and kept from the last session) opens the
+    // first gift of the day after its CD; a collected gift starts the next one's CD from zero.
+    [Fact]
+    public void RandomGiftOpensAfterItsPlayTimeAndCollectingStartsTheNextOne()
+    {
+        BootToMap();
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        profile.RandomGiftStartCDTime = HTimeManager.Now.AddSeconds(-500);
+        profile.RandomGiftEndCDTime = profile.RandomGiftStartCDTime.AddSeconds(250);
+        profile.RandomGiftCDCount = 0;
+        RandomGiftManager.Instance.LoginInitRandomGiftTime();
+        Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
+        profile.RandomGiftStartCDTime = profile.RandomGiftStartCDTime.AddSeconds(-60);
+        Assert.Equal(1, RandomGiftManager.Instance.GetCurrentGift().Id);
+
+        RandomGiftManager.Instance.CollectRandomGift(1);
+        Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
+        profile.RandomGiftStartCDTime = profile.RandomGiftStartCDTime.AddSeconds(-601);
+        Assert.Equal(2, RandomGiftManager.Instance.GetCurrentGift().Id);
+    }
 }
