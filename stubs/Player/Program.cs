@@ -53,10 +53,15 @@ static class Program
     {
         var go = path == null ? null : Find(path);
         if (go == null) { Console.WriteLine($"[Player] no active object at {path}"); return; }
-        if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
-        else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
-        else if (go.GetComponent<EventTrigger>() is EventTrigger trigger) trigger.OnPointerClick(new PointerEventData(EventSystem.current));
-        else { Console.WriteLine($"[Player] {path} has no Button or Toggle"); return; }
+        // As in Unity, an exception of a click handler is logged and the player goes on.
+        try
+        {
+            if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
+            else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
+            else if (go.GetComponent<EventTrigger>() is EventTrigger trigger) trigger.OnPointerClick(new PointerEventData(EventSystem.current));
+            else { Console.WriteLine($"[Player] {path} has no Button or Toggle"); return; }
+        }
+        catch (Exception e) { Console.WriteLine(e); }
         EngineHost.Step();
     }
 
