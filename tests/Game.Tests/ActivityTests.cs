@@ -13,7 +13,7 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
 {
     const string Activity = "Map/UICanvas/Activity_UI_Activity";
 
-    // One server for the class: the client keeps its login across the tests.
+    // One server for the class; each boot is a new start of the program on a new device.
     public sealed class Server : IDisposable
     {
         public Server() { Program.StartServer(); }
@@ -54,13 +54,6 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
         SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
         EngineHost.Run(25);
         Assert.Equal("map", SceneManager.GetActiveScene().name);
-    }
-
-    static void Post(string path, string form)
-    {
-        using (var http = new System.Net.Http.HttpClient())
-            http.PostAsync("http://127.0.0.1:" + GameServer.Port + path,
-                new System.Net.Http.StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
     }
 
     // Opens the activity view from the map's button on the tab of that name.
@@ -167,25 +160,27 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
     [Fact]
     public void BroadcastPostedByOneAccountShowsOnAnothersMap()
     {
-        Post("/user/login", "userId=alice&platform=np");
-        Post("/radio/set_data", "userId=alice&platform=np&type=" + (int)BroadcastType.Get_Car + "&data=" + Uri.EscapeDataString(
-            "{\"player\":\"Alice\",\"car_star\":\"3\",\"car_name\":\"Legend\",\"get_car_way\":\"the daily gift\"}"));
         BootToMap();
-        BroadcastManager.Instance.SendBroadcastGetData();
-        EngineHost.Run(2);
+        BroadcastManager.Instance.SendBroadcastSetData(BroadcastType.Get_Car, new System.Collections.Generic.Dictionary<string, string> {
+            { "player", "Alice" }, { "car_star", "3" }, { "car_name", "Legend" }, { "get_car_way", "the daily gift" } });
+        EngineHost.Run(1);
+        EngineHost.Reset();
+        Scenes.RegisterAll();
+        BootToMap();
         Assert.Equal("Alice got the 3-star Legend from the daily gift!", Shown("Map/UICanvas/Broadcast/m_text"));
     }
 
+    // A share point (the invite tab) opens the share panel; the device answers the WeChat share,
+    // and the game records the share in the profile.
     [Fact]
-    public void SharePanelSharesThroughTheDeviceAndReportsItShared()
+    public void ShareFromTheInviteTabGoesThroughTheDeviceAndMarksTheProfileShared()
     {
         BootToMap();
-        bool? shared = null;
-        HUIManager.Instance.ShowSharePanel(ShareUIType.ShareHappyTime, ok => shared = ok);
-        EngineHost.Run(1);
-        Click("Map/UICanvas/ShareSelectPanel/m_button_qq");
-        Assert.True(shared);
+        OpenTab("Invite a friend");
+        Click(Activity + "/Panels/InviteGiveCar(Clone)/m_shareBtn");
+        Click("Map/UICanvas/ShareSelectPanel/m_button_wechat");
         Assert.Null(GameObject.Find("Map/UICanvas/ShareSelectPanel"));
+        Assert.Equal(1, UserProfilePersistence.Instance.UserProfile.share);
     }
 
     // The map's firecracker gives a coin a tap (or, on the code's own chance, an envelope) up to the
