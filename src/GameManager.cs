@@ -184,9 +184,14 @@ public class GameManager : MonoBehaviour
             OnAllCoinCollect.SafeCall();
     }
 
+    /// <summary>   The timed gift picked up on the track: kept for the results (GotGift), and its CD restarts.   **/
     public void RegisterCollectedGift()
     {
-        PlayerCar.OnGiftCollect.SafeCall();
+        GotGift = RandomGiftManager.Instance.GetCurrentGift();
+        if (GotGift != null)
+        {
+            RandomGiftManager.Instance.CollectRandomGift(GotGift.Id);
+        }
     }
 
     public int AwardDoubleCoin()

@@ -71,6 +71,11 @@ public class RaceDataManager : MonoBehaviour
             {
                 RRApplication.Instance.Environment.SetAnimation(Data.EnvironmentAnimation);
                 RRApplication.Instance.Environment.SetBackground(Data.DayTexture, Data.NightTexture, Data.AlphaTexture);
+                // A timed gift that is due rides the track of a career race.
+                if (StaticData.RaceType == RaceType.Normal && RandomGiftManager.Instance.GetCurrentGift() != null)
+                {
+                    RandomGiftManager.Instance.InsertGift(Data.PropData);
+                }
             }else{
                 _lapMaintainer = new EndlessLapMaintainer();
                 _groupMaintainer = new List<EndlessGroupSpawnerMaintainer>();

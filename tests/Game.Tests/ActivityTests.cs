@@ -223,4 +223,34 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
         profile.RandomGiftStartCDTime = profile.RandomGiftStartCDTime.AddSeconds(-601);
         Assert.Equal(2, RandomGiftManager.Instance.GetCurrentGift().Id);
     }
+
+    // A due timed gift rides the track of a career race; hitting it keeps it for the results and
+    // restarts its CD.
+    [Fact]
+    public void DueRandomGiftIsOnTheRaceTrackAndCollectedOnTheWay()
+    {
+        BootToMap(",\"InputType\":2");
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        profile.CompleteTutorials.AddRange(new[] { HTutorialType.BuyCar, HTutorialType.BuyCar_2 });
+        profile.RandomGiftStartCDTime = HTimeManager.Now.AddSeconds(-400);
+        StaticData.RaceType = RaceType.Normal;
+        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>("san_francisco_01");
+        StaticData.CarId = "legend";
+        UserProfilePersistence.Instance.SetLastChosenCar("legend");
+        RRMap.Instance.WorldMap.OnRaceClick();
+        EngineHost.Run(10);
+        Assert.Contains(RRApplication.Instance.RaceDataManager.Data.PropData, p => p.Prefab != null && p.Prefab.name == "gift_fu_coin");
+        // The road brings the gift up; the car hits it (the collision the car's detector reports).
+        GameManager game = RRApplication.Instance.Game;
+        RaceGift gift = null;
+        for (int i = 0; i < 400 && gift == null && !game.HasGameFinished; i++)
+        {
+            EngineHost.Run(0.5f);
+            gift = UnityEngine.Object.FindObjectOfType<RaceGift>();
+        }
+        game.PlayerCar.Collided(gift.GetComponent<Collider>());
+        Assert.Equal(1, profile.RandomGiftId);
+        Assert.Equal(1, game.GotGift.Id);
+        Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
+    }
 }
