@@ -12,4 +12,5 @@ public class CarConfig
     public int pieceID;             // item id of the car's pieces
     public int pieceCount;          // pieces needed for the car
     public int Order;               // position in the car selection
+    public int SkillId;             // the car's skill (Data/SkillConfig), 0 for none
 }

@@ -99,9 +99,11 @@ public class CarConfigManager
         throw new NotImplementedException();
     }
 
+    /// <summary>   The skill (Data/SkillConfig id) of the car; 0 for a car without one.   **/
     public int GetCarSkillId(string p_carId)
     {
-        throw new NotImplementedException();
+        CarConfig config = GetCarConfig(p_carId);
+        return config == null ? 0 : config.SkillId;
     }
 
     /// <summary>   The string ids of the cars the player holds in the garage.   **/
@@ -110,9 +112,10 @@ public class CarConfigManager
         return m_configs.FindAll(p => PlayerItemContainer.Instance.HasPlayerItem(p.StringID)).ConvertAll(p => p.StringID);
     }
 
+    /// <summary>   The string ids of the cars the garage offers: those that can be bought.   **/
     public List<string> GetShowCarIds()
     {
-        throw new NotImplementedException();
+        return m_configs.FindAll(p => p.CanBuy).ConvertAll(p => p.StringID);
     }
 
     /// <summary>The player's rating: the shown top speed of every car owned, at its level.</summary>
@@ -127,8 +130,17 @@ public class CarConfigManager
         return combat;
     }
 
+    /// <summary>
+    /// Puts the car's own effect (Resources "Prefabs/CarEffects/&lt;car id&gt;") on its model, scaled
+    /// with it; null for a car without one.
+    /// </summary>
     public GameObject AddCarEffect(string p_carId, GameObject p_carModel, float p_scale)
     {
-        throw new NotImplementedException();
+        GameObject prefab = Resources.Load<GameObject>("Prefabs/CarEffects/" + p_carId);
+        if (prefab == null)
+            return null;
+        GameObject effect = UnityEngine.Object.Instantiate(prefab, p_carModel.transform);
+        effect.transform.localScale = Vector3.one * p_scale;
+        return effect;
     }
 }

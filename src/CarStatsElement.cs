@@ -29,9 +29,23 @@ public class CarStatsElement : MonoBehaviour
 	protected float m_selectedUpgradeValue;
 	protected float m_maxUpgradeValue;
 
+	/// <summary>
+	/// The bars fill by where this stat's value lies in MinMax: the car's own, with its upgrades,
+	/// and with the next upgrade; the text shows the value and the gain of the next upgrade.
+	/// </summary>
 	public virtual void SetElement(List<float> p_carValues, List<float> p_upgradeValues, List<float> p_nextUpgradeValues, List<float> p_maxUpgradeValues)
 	{
-		throw new NotImplementedException();
+		m_carValue = p_carValues[(int)Type];
+		m_combinedUpgradeValue = p_upgradeValues[(int)Type];
+		m_selectedUpgradeValue = p_nextUpgradeValues[(int)Type];
+		m_maxUpgradeValue = p_maxUpgradeValues[(int)Type];
+		m_imgBarCar.fillAmount = GetPercentage(m_carValue, MinMax.x, MinMax.y);
+		m_imgBarUpgrade.fillAmount = GetPercentage(m_combinedUpgradeValue, MinMax.x, MinMax.y);
+		m_imgBarSelectedUpgrade.fillAmount = GetPercentage(m_selectedUpgradeValue, MinMax.x, MinMax.y);
+		m_txtInfo.text = m_combinedUpgradeValue.ToString("0.#");
+		float gain = m_selectedUpgradeValue - m_combinedUpgradeValue;
+		m_txtSelectedUpgradePercentage.gameObject.SetActive(gain > 0f);
+		m_txtSelectedUpgradePercentage.text = "+" + gain.ToString("0.#");
 	}
 
 	/// <summary>

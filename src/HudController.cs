@@ -161,7 +161,9 @@ public class HudController : BaseController
         m_view.SetHUDPosition(game.PlayerPosition, GetOrdinal(game.PlayerPosition));
         TimeSpan time = TimeSpan.FromSeconds(game.PlayerCar.LapTimes.CurrentTime);
         m_view.SetCurrentTime((int)time.TotalMinutes, time.Seconds, time.Milliseconds);
-        m_view.SetSpeed(Mathf.RoundToInt(game.PlayerCar.CurrentSpeedKPH).ToString(), "kph");
+        SpeedConverterUtils.SpeedUnity unit = UserProfilePersistence.Instance.UserProfile.FavoriteSpeedUnity;
+        float speed = SpeedConverterUtils.ConvertSpeed(SpeedConverterUtils.SpeedUnity.KilometersPerHour, unit, game.PlayerCar.CurrentSpeedKPHMasked);
+        m_view.SetSpeed(Mathf.RoundToInt(speed).ToString(), unit.ToString().ToLower());
         game.PlayerCar.UpdateHUDValues();
     }
 

@@ -83,6 +83,6 @@ public static class Resourcer
     /// <summary>Every sprite under the Resources folder p_path.</summary>
     public static Sprite[] LoadSprites(string p_path)
     {
-        throw new NotImplementedException();
+        return Resources.LoadAll<Sprite>(p_path);
     }
 }

@@ -47,7 +47,14 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceSelection/Races3/Race1: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Races3/Race2: NormalRaceComponent",
             "Map/UICanvas/WorldMap/RaceSelection/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Next: Button",
             "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
-            "Map/UICanvas/WorldMap/CarSelection/Next: Button",
+            "Map/UICanvas/WorldMap/CarSelection/Next: Button", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent",
+            "Map/UICanvas/WorldMap/CarSelection/Cars: ScrollRect, ScrollRectSnap", "Map/UICanvas/WorldMap/CarSelection/Upgrade:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button:",
+            "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image:",
+            "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image/text/icon: Image",
+            "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade:", "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button:",
+            "Map/UICanvas/WorldMap/CarSelection/Share:", "Map/UICanvas/WorldMap/CarSelection/Share/Button:",
+            "Map/UICanvas/WorldMap/CarSelection/m_buyButton:", "Map/UICanvas/WorldMap/CarSelection/m_buyButton/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/m_buyButton/imagePanel/image:",
+            "Map/UICanvas/WorldMap/CarSelection/m_buyButton/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/m_buyButton/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/Cars/Content:",
             "Map/UICanvas/Broadcast: BroadcastView" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
@@ -93,6 +100,14 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/RaceSelection/RaceName:Text",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/RaceSelection/CupName:Text",
         ["Race/UI:UIManager.m_ingameUITransform"] = "IngameUI:Transform",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carsParent"] = "Map/UICanvas/WorldMap/CarSelection/Cars/Content:RectTransform",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_upgradeButton"] = "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_maxUpgradeButton"] = "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_shareButton"] = "Map/UICanvas/WorldMap/CarSelection/Share/Button",
+        ["Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/CarSelection/Cars/Content:RectTransform",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_slot"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot",
+        ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_View"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
     };
 
@@ -238,6 +253,8 @@ static class Scenes
         snap.OnSnapEnter.AddListener(activator.OnSnapEnter);
         snap.OnSnapEnter.AddListener(map.OnSnapEnter);
         snap.OnSnapExit.AddListener(map.OnSnapExit);
+        var carSelection = made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>();
+        made["Map/UICanvas/WorldMap/CarSelection/Cars"].GetComponent<ScrollRectSnap>().OnSnapTargetChange.AddListener(carSelection.OnSnapChange);
         var carList = Resources.Load<CarModelDataList>("Cars/CarModelDataList");
         made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>().CarList = carList;
         Set(made["Map/UICanvas/WorldMap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);
