@@ -42,6 +42,8 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
         typeof(SplashScreenManager).GetField("m_played", Flags).SetValue(null, false);
         typeof(HAccountManager).GetField("m_isAuthenticated", Flags).SetValue(HAccountManager.Instance, false);
         typeof(UserProfilePersistence).GetField("m_provider", Flags).SetValue(UserProfilePersistence.Instance, new HUserProfilePersistenceManager());
+        typeof(ActivityManager).GetField("m_hasShowDayGift", Flags).SetValue(ActivityManager.instance, false);
+        ActivityManager.instance.HasShowNews = false;
     }
 
     // Boots a new device (its own persistent data path) to the map with the profile's extra JSON fields.
@@ -107,7 +109,7 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
     }
 
     [Fact]
-    public void FreeGiftTabIsClaimedOnceThenNewsShowsTheServersPages()
+    public void FreeGiftTabIsClaimedOnce()
     {
         BootToMap();
         OpenTab("Free gift");
@@ -118,10 +120,18 @@ public class ActivityTests : IDisposable, IClassFixture<ActivityTests.Server>
         ActivityManager.instance.SendGetActivityAward(HDelegateReference.Build(() => again = true), 7);
         EngineHost.Run(1);
         Assert.False(again);
+    }
 
-        ActivityManager.instance.ShowNews();
-        EngineHost.Run(2);
+    // The map's start shows the day's gift, and once it is closed the server's news.
+    [Fact]
+    public void MapOpensTheDailyGiftThenTheServersNews()
+    {
+        BootToMap();
+        Assert.Equal("Daily gift", Shown(Activity + "/m_title"));
+        Assert.Null(GameObject.Find("Map/UICanvas/NewsPanel"));
+        Click(Activity + "/m_closeBtn");
         Assert.Equal("Season start", Shown("Map/UICanvas/NewsPanel/Pages/slot0/m_title"));
+        Assert.Equal("Lucky wheel", Shown("Map/UICanvas/NewsPanel/Pages/slot1/m_title"));
     }
 
     [Fact]
