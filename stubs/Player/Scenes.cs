@@ -47,7 +47,7 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceSelection/Races3/Race1: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Races3/Race2: NormalRaceComponent",
             "Map/UICanvas/WorldMap/RaceSelection/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Next: Button",
             "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
-            "Map/UICanvas/WorldMap/CarSelection/Next: Button",
+            "Map/UICanvas/WorldMap/CarSelection/Next: Button", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent",
             "Map/UICanvas/Broadcast: BroadcastView",
             "Map/UICanvas/WorldMap/Activity: Button",
             "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
@@ -65,7 +65,10 @@ static class Scenes
             "Map/UICanvas/WorldMap/m_arena_button:", "Map/UICanvas/WorldMap/m_ladder_button:", "Map/UICanvas/WorldMap/m_rally_button:",
             "Map/UICanvas/WorldMap/m_ui_tween_optionMenu: UITweenPosition", "Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options: Button",
             "Map/UICanvas/WorldMap/m_feedbackBtn: Button",
-            "Map/UICanvas/Options = UI/Options", "Map/UICanvas/WorldMap/m_mapNavContext: UINavContext", "Map/CameraModeController: CameraModeController" },
+            "Map/UICanvas/Options = UI/Options", "Map/UICanvas/WorldMap/m_mapNavContext: UINavContext", "Map/CameraModeController: CameraModeController",
+            "Map/UICanvas/WorldMap/RedEnvelope: RedEnvelopeView",
+            "Map/Sounds:", "Map/Sounds/sfx_ui_firecrackers: SoundGroup", "Map/Sounds/sfx_ui_firecrackers/Variation: AudioSource, SoundVariation",
+            "Map/Sounds/sfx_ui_boom_redenvelope: SoundGroup", "Map/Sounds/sfx_ui_boom_redenvelope/Variation: AudioSource, SoundVariation" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -110,6 +113,8 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/RaceSelection/RaceName:Text",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/RaceSelection/CupName:Text",
         ["Race/UI:UIManager.m_ingameUITransform"] = "IngameUI:Transform",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_slot"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot",
+        ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_View"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
         ["Map/UICanvas/WorldMap:WorldMapView.m_activityButton"] = "Map/UICanvas/WorldMap/Activity",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect",
@@ -130,6 +135,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_arena_button"] = "Map/UICanvas/WorldMap/m_arena_button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_ladder_button"] = "Map/UICanvas/WorldMap/m_ladder_button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_rally_button"] = "Map/UICanvas/WorldMap/m_rally_button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_redEnvelope"] = "Map/UICanvas/WorldMap/RedEnvelope",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
@@ -311,6 +317,8 @@ static class Scenes
         snap.OnSnapEnter.AddListener(activator.OnSnapEnter);
         snap.OnSnapEnter.AddListener(map.OnSnapEnter);
         snap.OnSnapExit.AddListener(map.OnSnapExit);
+        var carSelection = made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>();
+        made["Map/UICanvas/WorldMap/CarSelection/Cars"].GetComponent<ScrollRectSnap>().OnSnapTargetChange.AddListener(carSelection.OnSnapChange);
         var carList = Resources.Load<CarModelDataList>("Cars/CarModelDataList");
         made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>().CarList = carList;
         Set(made["Map/UICanvas/WorldMap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);

@@ -1,0 +1,273 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The activities as the Player runs them: the map of a profile past the tutorial opens the daily gift,
+// then the news; the activity tabs claim through the server stand-in, which keeps each user's claims.
+public class ActivityTests : IDisposable
+{
+    const string Activity = "Map/UICanvas/Activity_UI_Activity";
+
+    // Each test runs in a process of its own (Isolated), with one server; each boot is a new start of the
+    // program on a new device.
+    public ActivityTests()
+    {
+        if (!Isolated.InChild) return;
+        EngineHost.Reset();
+        Program.StartServer();
+        Scenes.RegisterAll();
+    }
+
+    public void Dispose()
+    {
+        if (!Isolated.InChild) return;
+        GameServer.Stop();
+        EngineHost.Reset();
+    }
+
+    // What a new start of the program forgets: the title scene's first run, the login, the profile sync.
+    static void NewProgramStart()
+    {
+        const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+        typeof(SplashScreenManager).GetField("m_played", Flags).SetValue(null, false);
+        typeof(HAccountManager).GetField("m_isAuthenticated", Flags).SetValue(HAccountManager.Instance, false);
+        typeof(UserProfilePersistence).GetField("m_provider", Flags).SetValue(UserProfilePersistence.Instance, new HUserProfilePersistenceManager());
+        typeof(ActivityManager).GetField("m_hasShowDayGift", Flags).SetValue(ActivityManager.instance, false);
+        ActivityManager.instance.HasShowNews = false;
+    }
+
+    // Boots a new device (its own persistent data path) to the map with the profile's extra JSON fields.
+    static void BootToMap(string extra = "")
+    {
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "activity-test-" + Guid.NewGuid().ToString("N"));
+        NewProgramStart();
+        PlayerPrefs.SetInt("CacheVersionCode", 37);
+        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,111,112]" + extra + "}");
+        SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
+        EngineHost.Run(25);
+        Assert.Equal("map", SceneManager.GetActiveScene().name);
+    }
+
+    // Opens the activity view from the map's button on the tab of that name.
+    static void OpenTab(string name)
+    {
+        Click("Map/UICanvas/WorldMap/Activity");
+        Transform tabs = GameObject.Find(Activity + "/Tabs").transform;
+        Click(Enumerable.Range(0, tabs.childCount).Select(i => tabs.GetChild(i).gameObject)
+            .First(t => t.activeSelf && t.transform.Find("m_name").GetComponent<Text>().text == name));
+    }
+
+    static void Click(string path) { Click(GameObject.Find(path)); }
+
+    static void Click(GameObject go)
+    {
+        Button button = go.GetComponent<Button>();
+        if (button != null) button.onClick.Invoke();
+        else go.GetComponent<EventTrigger>().OnPointerClick(new PointerEventData(EventSystem.current));
+        EngineHost.Run(3);
+    }
+
+    static string Shown(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+    static GameServer.Account Account()
+    {
+        lock (GameServer.State.Lock) return GameServer.State.Accounts[HAccountManager.Instance.UserId];
+    }
+
+    static ActivityData Reload(int templateId)
+    {
+        ActivityManager.instance.SendGetActivityList();
+        EngineHost.Run(1);
+        return ActivityManager.instance.GetActivityData(templateId);
+    }
+
+    [Fact]
+    public void DailyGiftGivesTheDaysRewardOnceADayAndOpensTheNextDayTomorrow()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap();
+        OpenTab("Daily gift");
+        Click(Activity + "/Panels/DayGift(Clone)/Days/slot0");
+        Assert.Equal("200", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Click(Activity + "/Panels/DayGift(Clone)/Days/slot0");
+        Click(Activity + "/Panels/DayGift(Clone)/Days/slot1");
+        Assert.Equal("200", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Assert.Equal(new[] { 3, 2 }, Reload(1).data.Take(2).Select(d => d.status));
+
+        // The next day (the claim a day older) opens day 2 and only day 2.
+        lock (GameServer.State.Lock) Account().ClaimsOf(1)[0].time = DateTime.Now.AddDays(-1);
+        Assert.Equal(new[] { 3, 1, 2 }, Reload(1).data.Take(3).Select(d => d.status));
+    }
+
+    [Fact]
+    public void FreeGiftTabIsClaimedOnce()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap();
+        OpenTab("Free gift");
+        Click(Activity + "/Panels/FreeGift(Clone)/m_drawBtn");
+        Assert.Equal("20", Shown("Map/UICanvas/WorldMap/m_diamondsCount"));
+        Assert.Equal(3, Reload(7).status);
+        bool again = false;
+        ActivityManager.instance.SendGetActivityAward(HDelegateReference.Build(() => again = true), 7);
+        EngineHost.Run(1);
+        Assert.False(again);
+    }
+
+    // The map's start shows the day's gift, and once it is closed the server's news.
+    [Fact]
+    public void MapOpensTheDailyGiftThenTheServersNews()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap();
+        // The server's package pop-up (Seed/shop.json) comes first; the daily gift follows once it is closed.
+        Click("Map/UICanvas/UI_CoinPackage/m_closeBtn");
+        Assert.Equal("Daily gift", Shown(Activity + "/m_title"));
+        Assert.Null(GameObject.Find("Map/UICanvas/NewsPanel"));
+        Click(Activity + "/m_closeBtn");
+        Assert.Equal("Season start", Shown("Map/UICanvas/NewsPanel/Pages/slot0/m_title"));
+        Assert.Equal("Lucky wheel", Shown("Map/UICanvas/NewsPanel/Pages/slot1/m_title"));
+    }
+
+    [Fact]
+    public void TreasureHuntRollSpendsPointsForAServerPickedSlotAndAsksToBuyWithoutPoints()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap(",\"Items\":[{\"ID\":40090001,\"Count\":12}]");
+        OpenTab("Treasure hunt");
+        string panel = Activity + "/Panels/TreasureHunt(Clone)";
+        Click(panel + "/m_huntBtn");
+        EngineHost.Run(12);
+        Assert.Equal("7", Shown(panel + "/m_pointCount"));
+        int won = Account().ClaimsOf(4).Single().awardId;
+        Assert.Equal(3, Reload(4).data[0].content.Single(c => c.place == won).status);
+        Click(panel + "/m_huntBtn");
+        Assert.NotNull(GameObject.Find("Map/UICanvas/Activity_UI_BuyTreasureHuntPoint"));
+        Assert.Single(Account().ClaimsOf(4));
+    }
+
+    [Fact]
+    public void TurntableGivesOneFreeSpinThenAsksTheCostAndTheServerStopsAtTheDailyMax()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap();
+        OpenTab("Lucky wheel");
+        string panel = Activity + "/Panels/TurnTable(Clone)";
+        Click(panel + "/m_button_click");
+        EngineHost.Run(12);
+        Assert.Equal("Spins left today: 2", Shown(panel + "/m_text_times"));
+        Assert.Equal("x50", Shown(panel + "/m_text_price"));
+
+        int answers = 0;
+        for (int i = 0; i < 3; i++) ActivityManager.instance.SendStartTurntable((ok, down, awards) => answers += ok ? 1 : 100);
+        EngineHost.Run(2);
+        Assert.Equal(2 + 100, answers);
+    }
+
+    [Fact]
+    public void BroadcastPostedByOneAccountShowsOnAnothersMap()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap();
+        BroadcastManager.Instance.SendBroadcastSetData(BroadcastType.Get_Car, new System.Collections.Generic.Dictionary<string, string> {
+            { "player", "Alice" }, { "car_star", "3" }, { "car_name", "Legend" }, { "get_car_way", "the daily gift" } });
+        EngineHost.Run(1);
+        EngineHost.Reset();
+        Scenes.RegisterAll();
+        BootToMap();
+        Assert.Equal("Alice got the 3-star Legend from the daily gift!", Shown("Map/UICanvas/Broadcast/m_text"));
+    }
+
+    // A share point (the invite tab) opens the share panel; the device answers the WeChat share,
+    // and the game records the share in the profile.
+    [Fact]
+    public void ShareFromTheInviteTabGoesThroughTheDeviceAndMarksTheProfileShared()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap();
+        OpenTab("Invite a friend");
+        Click(Activity + "/Panels/InviteGiveCar(Clone)/m_shareBtn");
+        Click("Map/UICanvas/ShareSelectPanel/m_button_wechat");
+        Assert.Null(GameObject.Find("Map/UICanvas/ShareSelectPanel"));
+        Assert.Equal(1, UserProfilePersistence.Instance.UserProfile.share);
+    }
+
+    // The map's firecracker gives a coin a tap (or, on the code's own chance, an envelope) up to the
+    // day's caps: 1000 coins, 3 envelopes; the next day starts again.
+    [Fact]
+    public void RedEnvelopeGivesCoinsUpToTheDailyCap()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap();
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        profile.RedEnvelopeGetCoinCount = 999;
+        profile.RedEnvelopeGetCoinTime = profile.RedEnvelopeGetRedEnvelopeTime = HTimeManager.Now;
+        profile.RedEnvelopeGetRedEnvelopeCount = 3;
+        Click("Map/UICanvas/WorldMap/RedEnvelope/m_button");
+        Assert.Equal("101", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Assert.True(RedEnvelopeManager.Instance.IsGotCoinMax());
+        Click("Map/UICanvas/WorldMap/RedEnvelope/m_button");
+        Assert.Equal("101", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+
+        profile.RedEnvelopeGetCoinTime = HTimeManager.Now.AddDays(-1);
+        Assert.False(RedEnvelopeManager.Instance.IsGotCoinMax());
+    }
+
+    // The timed gift: the play time counted since login (and kept from the last session) opens the
+    // first gift of the day after its CD; a collected gift starts the next one's CD from zero.
+    [Fact]
+    public void RandomGiftOpensAfterItsPlayTimeAndCollectingStartsTheNextOne()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap();
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        profile.RandomGiftStartCDTime = HTimeManager.Now.AddSeconds(-500);
+        profile.RandomGiftEndCDTime = profile.RandomGiftStartCDTime.AddSeconds(250);
+        profile.RandomGiftCDCount = 0;
+        RandomGiftManager.Instance.LoginInitRandomGiftTime();
+        Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
+        profile.RandomGiftStartCDTime = profile.RandomGiftStartCDTime.AddSeconds(-60);
+        Assert.Equal(1, RandomGiftManager.Instance.GetCurrentGift().Id);
+
+        RandomGiftManager.Instance.CollectRandomGift(1);
+        Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
+        profile.RandomGiftStartCDTime = profile.RandomGiftStartCDTime.AddSeconds(-601);
+        Assert.Equal(2, RandomGiftManager.Instance.GetCurrentGift().Id);
+    }
+
+    // A due timed gift rides the track of a career race; hitting it keeps it for the results and
+    // restarts its CD.
+    [Fact]
+    public void DueRandomGiftIsOnTheRaceTrackAndCollectedOnTheWay()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap(",\"InputType\":2");
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        profile.CompleteTutorials.AddRange(new[] { HTutorialType.BuyCar, HTutorialType.BuyCar_2 });
+        profile.RandomGiftStartCDTime = HTimeManager.Now.AddSeconds(-400);
+        StaticData.RaceType = RaceType.Normal;
+        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>("san_francisco_01");
+        StaticData.CarId = "legend";
+        UserProfilePersistence.Instance.SetLastChosenCar("legend");
+        RRMap.Instance.WorldMap.OnRaceClick();
+        EngineHost.Run(10);
+        Assert.Contains(RRApplication.Instance.RaceDataManager.Data.PropData, p => p.Prefab != null && p.Prefab.name == "gift_fu_coin");
+        // The road brings the gift up; the car hits it (the collision the car's detector reports).
+        GameManager game = RRApplication.Instance.Game;
+        RaceGift gift = null;
+        for (int i = 0; i < 400 && gift == null && !game.HasGameFinished; i++)
+        {
+            EngineHost.Run(0.5f);
+            gift = UnityEngine.Object.FindObjectOfType<RaceGift>();
+        }
+        game.PlayerCar.Collided(gift.GetComponent<Collider>());
+        Assert.Equal(1, profile.RandomGiftId);
+        Assert.Equal(1, game.GotGift.Id);
+        Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
+    }
+}
