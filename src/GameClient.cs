@@ -8,7 +8,9 @@ using Protocols;
 /// <summary>
 /// TCP client of the PK socket server. Connecting and reading run off the main thread; the
 /// connection events and the received bytes are handed to the main thread in Update, where
-/// ProcessCommand cuts them into frames for HMessageManager's PacketParser.
+/// ProcessCommand cuts them into frames for HMessageManager's PacketParser. A connection that the
+/// server drops raises onConnectClose and still counts as connected until Close: HSendWatcher's
+/// receive timeout notices the silence and hands it to the game.
 /// </summary>
 public class GameClient : MonoBehaviour
 {
@@ -24,6 +26,7 @@ public class GameClient : MonoBehaviour
     private TcpClient m_client;
     private NetworkStream m_stream;
     private volatile bool m_isConnected;
+    private bool m_isLost;
     // Bumped by Close, so that what an old connection still reports is dropped.
     private int m_session;
 
@@ -72,6 +75,7 @@ public class GameClient : MonoBehaviour
                 stream = client.GetStream();
                 m_stream = stream;
                 m_isConnected = true;
+                m_isLost = false;
             }
             Post(session, () => { if (onConnectSuccess != null) onConnectSuccess(); });
             ReadLoop(stream, session);
@@ -112,8 +116,7 @@ public class GameClient : MonoBehaviour
         catch (Exception e)
         {
             HDebug.LogError("socket data error: " + e.Message);
-            Close();
-            if (onConnectClose != null) onConnectClose();
+            Lost(session);
         }
     }
 
@@ -132,7 +135,7 @@ public class GameClient : MonoBehaviour
         int session;
         lock (m_lock)
         {
-            stream = m_stream;
+            stream = m_isLost ? null : m_stream;
             session = m_session;
         }
         if (!m_isConnected || stream == null)
@@ -159,11 +162,12 @@ public class GameClient : MonoBehaviour
     {
         lock (m_lock)
         {
-            if (session != m_session || !m_isConnected)
+            if (session != m_session || !m_isConnected || m_isLost)
             {
                 return;
             }
-            m_isConnected = false;
+            m_isLost = true;
+            m_stream.Close();
         }
         Post(session, () => { if (onConnectClose != null) onConnectClose(); });
     }

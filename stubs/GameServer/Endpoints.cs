@@ -33,6 +33,11 @@ public static partial class GameServer
         { "/radio/set_data", User(SetBroadcast) },
         { "/radio/get_data", User(GetBroadcasts) },
         { "/attr/setRes", User(SetRes) },
+        { "/pk/get_pk_status", User(PkStatus) },
+        { "/pk/pk_signup", User(PkSignup) },
+        { "/pk/pk_startgame", User(PkStartGame) },
+        { "/pk/pk_ld_settlement", User(PkLadderSettlement) },
+        { "/pk/pk_dd_settlement", User(PkGambleSettlement) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>

@@ -35,6 +35,7 @@ public static partial class GameServer
         s_listener = listener;
         s_thread = new Thread(() => Accept(listener)) { IsBackground = true, Name = "GameServer" };
         s_thread.Start();
+        StartPk();
     }
 
     public static void Stop()
@@ -42,6 +43,7 @@ public static partial class GameServer
         HttpListener listener = s_listener;
         s_listener = null;
         if (listener == null) return;
+        StopPk();
         listener.Close();
         s_thread.Join(2000);
         s_thread = null;
