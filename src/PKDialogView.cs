@@ -22,6 +22,14 @@ public class PKDialogView : MonoBehaviour
 
     void Start()
     {
+        HPKManager.instance.GetPKStatus(Setup, OnClickBtnBack);
+    }
+
+    /// <summary>
+    /// Runs once the player's PK status has arrived (a failed read closes the dialog).
+    /// </summary>
+    void Setup()
+    {
         // The ladder toggle must be the first entry so that m_itemList lines up index for index
         // with m_configList, where the ladder config is inserted at 0.
         m_itemList.Add(m_ladderToggle);

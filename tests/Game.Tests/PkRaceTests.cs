@@ -90,6 +90,14 @@ public class PkRaceTests
         RunUntil(() => loggedIn == true);
     }
 
+    // The server stops; the next start logs in again, as in a new process.
+    private static void Stop()
+    {
+        GameServer.Stop();
+        EngineHost.Reset();
+        typeof(HAccountManager).GetField("m_isAuthenticated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(HAccountManager.Instance, false);
+    }
+
     // The PK dialog's status read, then the PK room's chain (PKRoomView): sign-up, connect, login, join; the
     // callbacks' answers in order.
     private static List<bool> SignupAndJoin(PKType type, int level)
@@ -165,8 +173,7 @@ public class PkRaceTests
         }
         finally
         {
-            GameServer.Stop();
-            EngineHost.Reset();
+            Stop();
         }
     }
 
@@ -198,8 +205,7 @@ public class PkRaceTests
         }
         finally
         {
-            GameServer.Stop();
-            EngineHost.Reset();
+            Stop();
         }
     }
 }
