@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Protocols;
 using UnityEngine;
@@ -78,9 +79,7 @@ public class PkRaceTests
     // A player logged in to the game server through the game's own login (the device answers to HUnityCallbacks).
     private static void StartLoggedIn()
     {
-        EngineHost.Reset();
-        // The socket components live on a DontDestroyOnLoad object that the engine reset destroyed: made anew.
-        typeof(HMessageManager).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        NewProcess();
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "pk-test-" + Guid.NewGuid().ToString("N"));
         Program.StartServer();
         new GameObject("HUnityCallbacks").AddComponent<HUnityCallbacks>();
@@ -90,12 +89,22 @@ public class PkRaceTests
         RunUntil(() => loggedIn == true);
     }
 
-    // The server stops; the next start logs in again, as in a new process.
+    // As a new process: no scene, the splash not played, not logged in, the socket components (on a
+    // DontDestroyOnLoad object that an engine reset destroys) made anew.
+    private static void NewProcess()
+    {
+        const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+        EngineHost.Reset();
+        typeof(SplashScreenManager).GetField("m_played", hidden).SetValue(null, false);
+        typeof(HAccountManager).GetField("m_isAuthenticated", hidden).SetValue(HAccountManager.Instance, false);
+        typeof(HMessageManager).GetField("m_instance", hidden).SetValue(null, null);
+    }
+
+    // The server stops; the next start finds a new process.
     private static void Stop()
     {
         GameServer.Stop();
-        EngineHost.Reset();
-        typeof(HAccountManager).GetField("m_isAuthenticated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(HAccountManager.Instance, false);
+        NewProcess();
     }
 
     // The PK dialog's status read, then the PK room's chain (PKRoomView): sign-up, connect, login, join; the
@@ -201,6 +210,59 @@ public class PkRaceTests
             Assert.Empty(reconnects);
             EngineHost.Run(2);
             Assert.Equal(new[] { false }, reconnects);
+            net.Clear();
+        }
+        finally
+        {
+            Stop();
+        }
+    }
+
+    // The room as the game enters it (the race shop's PK button opens UI_PKRoom on the map): it signs up, joins and
+    // meets the second member, gets the room's race from the server, confirms, and loads that race as an online race.
+    [Fact]
+    public void PkRoomMeetsTheSecondMemberAndLoadsTheRoomsRace()
+    {
+        NewProcess();
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "pk-room-test-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.SetInt("CacheVersionCode", 37);
+        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142]}");
+        Program.StartServer();
+        try
+        {
+            Scenes.RegisterAll();
+            SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
+            EngineHost.Run(30);
+            Assert.Equal("map", SceneManager.GetActiveScene().name);
+            var net = HNetGameManager.Instance;
+            bool statusRead = false;
+            HPKManager.instance.GetPKStatus(() => statusRead = true, null);
+            RunUntil(() => statusRead);
+            StaticData.RaceType = RaceType.PVP;
+            StaticData.PKType = PKType.Ladder;
+            StaticData.PKLevel = 1;
+            StaticData.CarId = "legend";
+            GameObject room = HUIManager.Instance.ShowPanel("UI_PKRoom");
+            RunUntil(() => net.Players != null);
+            string Shown(string path) => room.transform.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+            Assert.Equal("00:30", Shown("m_cdText"));
+
+            using var member = new Member(GameServer.PkPort);
+            long other = long.Parse(HAccountManager.Instance.UserId) + 1;
+            member.Send(new LoginUp { userID = other, name = "B", carID = "legend" });
+            member.Next<LoginDown>();
+            member.Send(new JoinRoomUp { userID = other, type = (byte)PKType.Ladder, pointLevel = 1 });
+            member.Next<JoinRoomDown>();
+            RunUntil(() => room.transform.Find("m_race").gameObject.activeSelf);
+            int raceId = GameServer.State.PkRooms[net.RoomID].raceId;
+            Assert.Equal(RaceManager.instance.GetNameByID(raceId), StaticData.Race.ItemId);
+            Assert.Equal(TextLocalization.Localize(StaticData.Race.ItemName), Shown("m_race/m_raceName"));
+            Assert.False(room.transform.Find("m_cdText").gameObject.activeSelf);
+            member.Send(new ComfirmRoomUp { userID = other });
+            member.Next<HProtocol>();
+            RunUntil(() => SceneManager.GetActiveScene().name == StaticData.Race.ItemId);
+            Assert.Equal(RaceType.PVP, StaticData.RaceType);
+            Assert.NotNull(RRApplication.Instance.OtherCars);
             net.Clear();
         }
         finally
