@@ -172,9 +172,10 @@ public class GameManager : MonoBehaviour
         onGameStart.SafeCall();
     }
 
+    /// <summary>   An online race counts down once the PK server has every member loaded.   **/
     public void StartPVPGame()
     {
-        throw new NotImplementedException();
+        StartCoroutine(CountdownCR());
     }
 
     public void RegisterCollectedCoin()

@@ -89,7 +89,7 @@ public class PkRaceTests
         RunUntil(() => loggedIn == true);
     }
 
-    // As a new process: no scene, the splash not played, not logged in, the socket components (on a
+    // As a new process: no scene, no race type, the splash not played, not logged in, the socket components (on a
     // DontDestroyOnLoad object that an engine reset destroys) made anew.
     private static void NewProcess()
     {
@@ -98,6 +98,7 @@ public class PkRaceTests
         typeof(SplashScreenManager).GetField("m_played", hidden).SetValue(null, false);
         typeof(HAccountManager).GetField("m_isAuthenticated", hidden).SetValue(HAccountManager.Instance, false);
         typeof(HMessageManager).GetField("m_instance", hidden).SetValue(null, null);
+        StaticData.RaceType = RaceType.None;
     }
 
     // The server stops; the next start finds a new process.
@@ -219,9 +220,10 @@ public class PkRaceTests
     }
 
     // The room as the game enters it (the race shop's PK button opens UI_PKRoom on the map): it signs up, joins and
-    // meets the second member, gets the room's race from the server, confirms, and loads that race as an online race.
+    // meets the second member, gets the room's race from the server, confirms, and loads that race as an online race;
+    // the server's result then brings the ladder settlement, the win view and the result list.
     [Fact]
-    public void PkRoomMeetsTheSecondMemberAndLoadsTheRoomsRace()
+    public void PkRoomMeetsTheSecondMemberLoadsTheRaceAndShowsTheSettledResult()
     {
         NewProcess();
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "pk-room-test-" + Guid.NewGuid().ToString("N"));
@@ -249,6 +251,7 @@ public class PkRaceTests
 
             using var member = new Member(GameServer.PkPort);
             long other = long.Parse(HAccountManager.Instance.UserId) + 1;
+            new HttpClient().PostAsync("http://127.0.0.1:" + GameServer.Port + "/user/login", new FormUrlEncodedContent(new Dictionary<string, string> { { "userId", other.ToString() } })).Wait();
             member.Send(new LoginUp { userID = other, name = "B", carID = "legend" });
             member.Next<LoginDown>();
             member.Send(new JoinRoomUp { userID = other, type = (byte)PKType.Ladder, pointLevel = 1 });
@@ -263,6 +266,24 @@ public class PkRaceTests
             RunUntil(() => SceneManager.GetActiveScene().name == StaticData.Race.ItemId);
             Assert.Equal(RaceType.PVP, StaticData.RaceType);
             Assert.NotNull(RRApplication.Instance.OtherCars);
+
+            // The race scene does not place the other member's car yet (no opponent cars in the race), so it
+            // neither starts nor ends the online race: the test sends the start and the finish it would send.
+            net.ReqStartGame();
+            member.Send(new StartGameUp { userID = other });
+            member.Next<StartGameDown>();
+            RunUntil(() => RRApplication.Instance.Game.HasGameStarted);
+            net.ReqCompleteGame(PKCompleteReason.Finish);
+            RunUntil(() => net.PlayersResult != null);
+            member.Send(new CompleteGameUp { userID = other, reason = (byte)PKCompleteReason.Finish });
+            member.Next<GameResultDown>();
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<PKWinView>() != null);
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<PKResultRank>() != null);
+            Frame();
+            var rows = UnityEngine.Object.FindObjectOfType<PKResultRank>().GetComponentsInChildren<PKResultPlayerItem>();
+            Assert.Equal(new[] { ("1", HAccountManager.Instance.Nickname), ("2", "") },
+                rows.Select(r => (r.transform.Find("m_rank").GetComponent<UnityEngine.UI.Text>().text, r.transform.Find("m_name").GetComponent<UnityEngine.UI.Text>().text)));
+            Assert.Equal((1, 1), (HPKManager.instance.pkLadderResult.data[0].star, HPKManager.instance.pkLadderResult.data[0].newStar));
             net.Clear();
         }
         finally
