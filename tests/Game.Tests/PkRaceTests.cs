@@ -126,6 +126,9 @@ public class PkRaceTests
         return answers;
     }
 
+    // The game's HNetGameManager/GameClient and a second member against the PK server: both log in and share one
+    // room, confirm and start, each one's car status reaches the other, and the first to finish wins; the ladder
+    // settlement gives the winner a star.
     [Fact]
     public void TwoMembersAreRoomedRaceRelayTheirCarsAndGetResultsAndSettlement()
     {
@@ -187,6 +190,8 @@ public class PkRaceTests
         }
     }
 
+    // The server goes away while the player waits in a room: HSendWatcher's receive timeout (7 s) ends the match
+    // with the game's failure answer; a new connection then fails only after HSocketWatcher's three retries (12 s).
     [Fact]
     public void DroppedConnectionEndsTheMatchAndReconnectsFailAfterTheWatcherRetries()
     {
