@@ -157,7 +157,11 @@ public class GameManager : MonoBehaviour
         for (int i = 0; i < m_cars.Count; i++)
             m_cars[i].RacePosition = i;
         PlayerPosition = PlayerCar.RacePosition + 1;
-        StartCoroutine(CountdownCR());
+        // An online race counts down once the PK server has every member loaded (StartPVPGame).
+        if (StaticData.RaceType == RaceType.PVP)
+            HNetGameManager.Instance.ReqStartGame();
+        else
+            StartCoroutine(CountdownCR());
     }
 
     private System.Collections.IEnumerator CountdownCR()
@@ -218,7 +222,11 @@ public class GameManager : MonoBehaviour
         RemainingFuel = PlayerCar.FuelTank.CurrentTotalFuelLevel;
         PlayerCar.IsActive = false;
         RRApplication.Instance.UI.HUD.Hide();
-        RRApplication.Instance.UI.ResultsRewards.Show();
+        // An online race's results come with the PK server's GameResult (PKNetResultHelper).
+        if (StaticData.RaceType == RaceType.PVP)
+            HNetGameManager.Instance.ReqCompleteGame(PlayerCar.CarEngine.OutOfFuel ? PKCompleteReason.OutOfFuel : PKCompleteReason.Finish);
+        else
+            RRApplication.Instance.UI.ResultsRewards.Show();
     }
 
     /// <summary>

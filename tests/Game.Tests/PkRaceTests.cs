@@ -79,8 +79,7 @@ public class PkRaceTests
     // A player logged in to the game server through the game's own login (the device answers to HUnityCallbacks).
     private static void StartLoggedIn()
     {
-        NewProcess();
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "pk-test-" + Guid.NewGuid().ToString("N"));
+        NewProcess("pk-test");
         Program.StartServer();
         new GameObject("HUnityCallbacks").AddComponent<HUnityCallbacks>();
         HClientManager.instance.Init();
@@ -89,15 +88,20 @@ public class PkRaceTests
         RunUntil(() => loggedIn == true);
     }
 
-    // As a new process: no scene, no race type, the splash not played, not logged in, the socket components (on a
-    // DontDestroyOnLoad object that an engine reset destroys) made anew.
-    private static void NewProcess()
+    // As a new process with its own data folder: no scene, no race type, the splash not played; the account manager
+    // (not logged in), the profile persistence and the socket components (on a DontDestroyOnLoad object that an
+    // engine reset destroys) made anew.
+    private static void NewProcess(string name)
     {
         const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
         EngineHost.Reset();
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
         typeof(SplashScreenManager).GetField("m_played", hidden).SetValue(null, false);
-        typeof(HAccountManager).GetField("m_isAuthenticated", hidden).SetValue(HAccountManager.Instance, false);
+        FieldInfo account = typeof(HAccountManager).GetField("m_instance", hidden);
+        account.SetValue(null, null);
+        account.SetValue(null, Activator.CreateInstance(typeof(HAccountManager), true));
         typeof(HMessageManager).GetField("m_instance", hidden).SetValue(null, null);
+        typeof(UserProfilePersistence).GetField("instance", hidden).SetValue(null, null);
         StaticData.RaceType = RaceType.None;
     }
 
@@ -105,7 +109,7 @@ public class PkRaceTests
     private static void Stop()
     {
         GameServer.Stop();
-        NewProcess();
+        NewProcess("pk-after");
     }
 
     // The PK dialog's status read, then the PK room's chain (PKRoomView): sign-up, connect, login, join; the
@@ -230,10 +234,9 @@ public class PkRaceTests
     [Fact]
     public void PkRoomMeetsTheSecondMemberLoadsTheRaceAndShowsTheSettledResult()
     {
-        NewProcess();
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "pk-room-test-" + Guid.NewGuid().ToString("N"));
+        NewProcess("pk-room-test");
         PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142]}");
+        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142],\"InputType\":2}");
         Program.StartServer();
         try
         {
@@ -272,13 +275,21 @@ public class PkRaceTests
             Assert.Equal(RaceType.PVP, StaticData.RaceType);
             Assert.NotNull(RRApplication.Instance.OtherCars);
 
-            // The race scene does not place the other member's car yet (no opponent cars in the race), so it
-            // neither starts nor ends the online race: the test sends the start and the finish it would send.
+            // The race scene does not place the other member's car yet (no opponent cars in the race), so its
+            // setup stops before the race start that tells the server: the test sends that start. The finish line
+            // then tells the server the race is over.
             net.ReqStartGame();
             member.Send(new StartGameUp { userID = other });
             member.Next<StartGameDown>();
-            RunUntil(() => RRApplication.Instance.Game.HasGameStarted);
-            net.ReqCompleteGame(PKCompleteReason.Finish);
+            GameManager game = RRApplication.Instance.Game;
+            RunUntil(() => game.HasGameStarted);
+            // The other member drives too: its car status, relayed every server frame, keeps the connection alive.
+            for (int i = 1; i < 400 && !game.HasGameFinished; i++)
+            {
+                member.Send(new CommitCarStatusUp { userID = other, speed = 1, percentageTravelled = i, lateralOffset = 0 });
+                for (int f = 0; f < 30; f++) Frame();
+            }
+            Assert.Equal(PKCompleteReason.Finish, net.CompleteReason);
             RunUntil(() => net.PlayersResult != null);
             member.Send(new CompleteGameUp { userID = other, reason = (byte)PKCompleteReason.Finish });
             member.Next<GameResultDown>();
