@@ -3,7 +3,7 @@
 // endian; a string is a byte count and UTF-8, an array a count and its items) with the bodies of the client's message
 // classes, field by field. It logs players in, puts them in rooms by type and level (PK_ROOM_SIZE a room), starts a
 // full room when its members confirm (or the confirm countdown ends), starts the race when they have loaded (or the
-// start countdown ends), relays each member's car status to the others every server frame, and sends each member the
+// start countdown ends), relays the members' car status to each of them every server frame, and sends each member the
 // result in finishing order when they complete or leave. Rooms stay in ServerState for the settlement endpoints.
 using System;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ public static partial class GameServer
         public long userId;
         public string name, avatar, carId;
         public PkSession session;
-        public bool confirmed, loaded, completed, settled, statusChanged;
+        public bool confirmed, loaded, completed, settled;
         public int speed, travelled, lateral;
     }
 
@@ -163,7 +163,6 @@ public static partial class GameServer
                 m.speed = r.ReadInt32();
                 m.travelled = r.ReadInt32();
                 m.lateral = r.ReadInt32();
-                m.statusChanged = true;
                 break;
             case PK_COMPLETEGAME:
                 r.ReadInt64();
@@ -297,7 +296,7 @@ public static partial class GameServer
         if (room.members.Count == 0) s_state.PkRooms.Remove(room.id);
     }
 
-    /// <summary>Each server frame: ends countdowns and relays the car status committed since the last frame.</summary>
+    /// <summary>Each server frame: ends countdowns and relays the car status of a racing room's members.</summary>
     private static void PkFrames(TcpListener listener)
     {
         while (s_pkListener == listener)
@@ -313,21 +312,15 @@ public static partial class GameServer
         }
     }
 
+    /// <summary>Every member in the race gets every member's latest car status (all zero before the first one).</summary>
     private static void PkRelay(PkRoom room)
     {
-        List<PkMember> changed = room.members.Where(it => it.statusChanged).ToList();
-        if (changed.Count == 0) return;
-        foreach (PkMember m in changed) m.statusChanged = false;
         foreach (PkMember to in room.members)
-        {
-            List<PkMember> others = changed.Where(it => it != to).ToList();
-            if (others.Count == 0 || to.completed) continue;
             PkSend(to.session, PK_UPDATECARSTATUS, 0, w =>
             {
-                w.Write(others.Count);
-                foreach (PkMember m in others) { w.Write(m.userId); w.Write(m.speed); w.Write(m.travelled); w.Write(m.lateral); }
+                w.Write(room.members.Count);
+                foreach (PkMember m in room.members) { w.Write(m.userId); w.Write(m.speed); w.Write(m.travelled); w.Write(m.lateral); }
             });
-        }
     }
 
     /// <summary>Writes one frame to the session; a session that is gone or fails is skipped (its reader drops it).</summary>

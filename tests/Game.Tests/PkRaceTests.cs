@@ -167,11 +167,11 @@ public class PkRaceTests
             RunUntil(() => seen.OfType<StartGameDown>().Any());
 
             net.ReqCarStatus(30f, 0.25f, -0.5f);
-            var mine = member.Next<UpdateCarStatusDown>().membersCarStatus.Single();
-            Assert.Equal((me, 30000000, 250000, -500000), (mine.userID, mine.speed, mine.percentageTravelled, mine.lateralOffset));
+            MembersCarStatus mine = null;
+            while (mine == null || mine.speed == 0) mine = member.Next<UpdateCarStatusDown>().membersCarStatus.Single(s => s.userID == me);
+            Assert.Equal((30000000, 250000, -500000), (mine.speed, mine.percentageTravelled, mine.lateralOffset));
             member.Send(new CommitCarStatusUp { userID = other, speed = 1, percentageTravelled = 2, lateralOffset = 3 });
-            RunUntil(() => seen.OfType<UpdateCarStatusDown>().Any());
-            Assert.Equal(other, seen.OfType<UpdateCarStatusDown>().Single().membersCarStatus.Single().userID);
+            RunUntil(() => seen.OfType<UpdateCarStatusDown>().Any(u => u.membersCarStatus.Any(s => s.userID == other && s.percentageTravelled == 2)));
 
             net.ReqCompleteGame(PKCompleteReason.Finish);
             RunUntil(() => net.PlayersResult != null);
