@@ -27,7 +27,6 @@ public class PauseController : BaseController
 
     public void OnRetryClick()
     {
-        RRApplication.Instance.UI.Confirmation.Show();
         RRApplication.Instance.RetryGame();
     }
 

@@ -1,6 +1,7 @@
 // The start: the host program that does the Unity player's part. It registers the scenes, loads the first
 // one and runs the player loop, reading one command a line from standard input:
-//   wait <seconds> | click <path> | key <KeyCode> | tree [path] | quit
+//   wait <seconds> | click <path> | key <KeyCode> | hold <KeyCode> | release <KeyCode> | tree [path] | quit
+// (tree prints each active object with the text of its Text, and the width of a bar the game sized)
 using System;
 using System.Globalization;
 using System.IO;
@@ -32,6 +33,8 @@ static class Program
                 case "wait": EngineHost.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "click": Click(arg); break;
                 case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); EngineHost.Step(); break;
+                case "hold": EngineHost.HoldKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
+                case "release": EngineHost.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
                 case "tree": Tree(arg); break;
                 default: Console.WriteLine($"[Player] unknown command: {words[0]}"); break;
             }
@@ -80,7 +83,9 @@ static class Program
     static void Print(Transform t, int depth)
     {
         var text = t.GetComponent<Text>();
-        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? $" \"{text.text}\"" : ""));
+        // A bar (an Image whose width the game set, such as the fuel gauge) shows its width.
+        string bar = t.GetComponent<Image>() != null && t is RectTransform rt && rt.sizeDelta.x != 100f ? $" [width {rt.sizeDelta.x.ToString("0.#", CultureInfo.InvariantCulture)}]" : "";
+        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? $" \"{text.text}\"" : "") + bar);
         for (int i = 0; i < t.childCount; i++)
             if (t.GetChild(i).gameObject.activeSelf) Print(t.GetChild(i), depth + 1);
     }

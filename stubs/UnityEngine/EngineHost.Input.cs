@@ -5,5 +5,9 @@ namespace UnityEngine
     {
         // The key reads as pressed (Input.GetKeyDown) during the next frame only; call it between frames.
         public static void PressKey(KeyCode key) => Input.PressKey(key);
+
+        // The key reads as held (Input.GetKey, the axes) from the next frame until ReleaseKey.
+        public static void HoldKey(KeyCode key) => Input.HoldKey(key);
+        public static void ReleaseKey(KeyCode key) => Input.ReleaseKey(key);
     }
 }

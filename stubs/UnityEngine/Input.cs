@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: UnityEngine.Input (keys pressed through EngineHost.PressKey; no accelerometer, no pointer).
+// Part of the Unity engine stand-in: UnityEngine.Input (keys pressed through EngineHost.PressKey for one frame, or held
+// down through EngineHost.HoldKey until ReleaseKey; no accelerometer, no pointer).
 using System;
 using System.Collections.Generic;
 
@@ -7,6 +8,7 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
         internal static readonly HashSet<int> s_MouseDown = new HashSet<int>();
         internal static readonly HashSet<int> s_MouseUp = new HashSet<int>();
         internal static Vector3 s_MousePosition = Vector3.zero;
@@ -16,6 +18,7 @@ namespace UnityEngine
         public static Vector3 mousePosition => s_MousePosition;
 
         public static bool GetKeyDown(KeyCode key) => s_KeysDown.Contains(key);
+        public static bool GetKey(KeyCode key) => s_KeysDown.Contains(key) || s_KeysHeld.Contains(key);
         public static bool GetMouseButtonDown(int button) => s_MouseDown.Contains(button);
         public static bool GetMouseButtonUp(int button) => s_MouseUp.Contains(button);
 
@@ -33,12 +36,20 @@ namespace UnityEngine
         private static float Axis(KeyCode neg, KeyCode altNeg, KeyCode pos, KeyCode altPos)
         {
             float v = 0f;
-            if (s_KeysDown.Contains(pos) || s_KeysDown.Contains(altPos)) v += 1f;
-            if (s_KeysDown.Contains(neg) || s_KeysDown.Contains(altNeg)) v -= 1f;
+            if (GetKey(pos) || GetKey(altPos)) v += 1f;
+            if (GetKey(neg) || GetKey(altNeg)) v -= 1f;
             return v;
         }
 
         internal static void PressKey(KeyCode key) => s_KeysDown.Add(key);
+
+        // A held key goes down on the next frame and stays down until released.
+        internal static void HoldKey(KeyCode key)
+        {
+            if (s_KeysHeld.Add(key)) s_KeysDown.Add(key);
+        }
+
+        internal static void ReleaseKey(KeyCode key) => s_KeysHeld.Remove(key);
 
         // Called by the player loop at the end of each frame: presses last one frame.
         internal static void EndFrame()

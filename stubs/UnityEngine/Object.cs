@@ -213,6 +213,13 @@ namespace UnityEngine
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
             Type t = v.GetType();
+            // A [Serializable] struct is copied field by field, so its references point into the copy too.
+            if (t.IsValueType && Marked(t) && !t.IsPrimitive && !t.IsEnum && depth < 10)
+            {
+                object copy = Activator.CreateInstance(t);
+                CopyFields(v, copy, map, depth + 1);
+                return copy;
+            }
             if (t.IsValueType || v is string || v is Delegate) return v;
             if (v is Array a)
             {
