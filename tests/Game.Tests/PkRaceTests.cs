@@ -173,8 +173,9 @@ public class PkRaceTests
             member.Send(new CommitCarStatusUp { userID = other, speed = 1, percentageTravelled = 2, lateralOffset = 3 });
             RunUntil(() => seen.OfType<UpdateCarStatusDown>().Any(u => u.membersCarStatus.Any(s => s.userID == other && s.percentageTravelled == 2)));
 
+            MembersResult[] earlier = net.PlayersResult;
             net.ReqCompleteGame(PKCompleteReason.Finish);
-            RunUntil(() => net.PlayersResult != null);
+            RunUntil(() => net.PlayersResult != earlier);
             Assert.True(net.IsWin);
             member.Send(new CompleteGameUp { userID = other, reason = (byte)PKCompleteReason.Finish });
             var theirs = member.Next<GameResultDown>().membersResult;
@@ -229,8 +230,9 @@ public class PkRaceTests
     }
 
     // The room as the game enters it (the race shop's PK button opens UI_PKRoom on the map): it signs up, joins and
-    // meets the second member, gets the room's race from the server, confirms, and loads that race as an online race;
-    // the server's result then brings the ladder settlement, the win view and the result list.
+    // meets the second member, gets the room's race from the server, confirms, and loads that race as an online race
+    // with the other member's mirror car; at the finish the server's result brings the ladder settlement, the win view
+    // and the result list.
     [Fact]
     public void PkRoomMeetsTheSecondMemberLoadsTheRaceAndShowsTheSettledResult()
     {
@@ -245,6 +247,7 @@ public class PkRaceTests
             EngineHost.Run(30);
             Assert.Equal("map", SceneManager.GetActiveScene().name);
             var net = HNetGameManager.Instance;
+            MembersResult[] earlier = net.PlayersResult;
             bool statusRead = false;
             HPKManager.instance.GetPKStatus(() => statusRead = true, null);
             RunUntil(() => statusRead);
@@ -275,22 +278,22 @@ public class PkRaceTests
             Assert.Equal(RaceType.PVP, StaticData.RaceType);
             Assert.NotNull(RRApplication.Instance.OtherCars);
 
-            // The race scene does not place the other member's car yet (no opponent cars in the race), so its
-            // setup stops before the race start that tells the server: the test sends that start. The finish line
-            // then tells the server the race is over.
-            net.ReqStartGame();
+            // The race scene puts the other member on the grid as a mirror car and asks the server to start; the
+            // race counts down once both have loaded. The other member's relayed car status moves its mirror car.
             member.Send(new StartGameUp { userID = other });
             member.Next<StartGameDown>();
             GameManager game = RRApplication.Instance.Game;
             RunUntil(() => game.HasGameStarted);
-            // The other member drives too: its car status, relayed every server frame, keeps the connection alive.
+            MirrorCar mirror = RRApplication.Instance.OtherCars.GetPlayerCar(other.ToString());
+            member.Send(new CommitCarStatusUp { userID = other, speed = 1000000, percentageTravelled = 250000, lateralOffset = 0 });
+            RunUntil(() => Math.Abs(mirror.Evaluator.TravelledPercentage - 0.25f) < 0.001f);
             for (int i = 1; i < 400 && !game.HasGameFinished; i++)
             {
-                member.Send(new CommitCarStatusUp { userID = other, speed = 1, percentageTravelled = i, lateralOffset = 0 });
+                member.Send(new CommitCarStatusUp { userID = other, speed = 1000000, percentageTravelled = 250000 + i, lateralOffset = 0 });
                 for (int f = 0; f < 30; f++) Frame();
             }
             Assert.Equal(PKCompleteReason.Finish, net.CompleteReason);
-            RunUntil(() => net.PlayersResult != null);
+            RunUntil(() => net.PlayersResult != earlier);
             member.Send(new CompleteGameUp { userID = other, reason = (byte)PKCompleteReason.Finish });
             member.Next<GameResultDown>();
             RunUntil(() => UnityEngine.Object.FindObjectOfType<PKWinView>() != null);
