@@ -56,6 +56,7 @@ public class RaceTests
             Assert.True(game.HasGameFinished);
             Assert.Equal(game.TotalLaps, game.PlayerCar.Evaluator.CurrentLap);
             Assert.InRange(game.EndPlayerPosition, 1, game.CarCount);
+            Assert.True(GameObject.Find("IngameUI/ResultsAndRewards") != null);
             Assert.Equal(strength - 1, CurrencyManager.Instance.GetStrength().Strength);
         }
         finally
