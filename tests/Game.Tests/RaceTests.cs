@@ -3,66 +3,112 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 using com.branevia.retroracers.model.item.game.race;
 
 [Collection("Player")]
-public class RaceTests
+public class RaceTests : IDisposable
 {
-    private readonly ITestOutputHelper m_output;
+    private int m_strengthBefore;
 
-    public RaceTests(ITestOutputHelper p_output)
-    {
-        m_output = p_output;
-    }
-
-    // A career race as the Player runs it: from the map the start button of the race shop loads
-    // san_francisco_01 (spending one strength); the race counts down, runs its laps and ends at the
-    // finish line with the player's position known and the results screen open.
-    [Fact]
-    public void CareerRaceRunsFromTheMapToTheFinish()
+    // From the map (a profile past the tutorial, auto-accelerate input) the race shop's start
+    // handler loads san_francisco_01, spending one strength.
+    private GameManager StartRace()
     {
         EngineHost.Reset();
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "race-test-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142],\"InputType\":2}");
+        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142]}");
         Program.StartServer();
-        try
-        {
-            Scenes.RegisterAll();
-            SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
-            EngineHost.Run(30);
-            Assert.Equal("map", SceneManager.GetActiveScene().name);
-            int strength = CurrencyManager.Instance.GetStrength().Strength;
+        Scenes.RegisterAll();
+        SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
+        EngineHost.Run(30);
+        Assert.Equal("map", SceneManager.GetActiveScene().name);
+        // The server may still hold the profile of an earlier test of this process.
+        var tutorials = UserProfilePersistence.Instance.UserProfile.CompleteTutorials;
+        if (!tutorials.Contains(HTutorialType.Tutorial_Cap_San_Francisco)) tutorials.Add(HTutorialType.Tutorial_Cap_San_Francisco);
+        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
+        m_strengthBefore = CurrencyManager.Instance.GetStrength().Strength;
+        StaticData.RaceType = RaceType.Normal;
+        StaticData.Race = GameItemContainer.Instance.GetGameItem<Race>("san_francisco_01");
+        StaticData.CarId = "legend";
+        UserProfilePersistence.Instance.SetLastChosenCar("legend");
+        RRMap.Instance.WorldMap.OnRaceClick();
+        EngineHost.Run(3);
+        Assert.Equal("san_francisco_01", SceneManager.GetActiveScene().name);
+        return RRApplication.Instance.Game;
+    }
 
-            // The San Francisco cup tutorial is passed (the server may still hold an earlier profile).
-            var tutorials = UserProfilePersistence.Instance.UserProfile.CompleteTutorials;
-            if (!tutorials.Contains(HTutorialType.Tutorial_Cap_San_Francisco)) tutorials.Add(HTutorialType.Tutorial_Cap_San_Francisco);
-            UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
-            StaticData.RaceType = RaceType.Normal;
-            StaticData.Race = GameItemContainer.Instance.GetGameItem<Race>("san_francisco_01");
-            StaticData.CarId = "legend";
-            UserProfilePersistence.Instance.SetLastChosenCar("legend");
-            RRMap.Instance.WorldMap.OnRaceClick();
-            EngineHost.Run(10);
-            Assert.Equal("san_francisco_01", SceneManager.GetActiveScene().name);
-            GameManager game = RRApplication.Instance.Game;
-            Assert.True(game.HasGameStarted);
-            for (int i = 0; i < 40 && !game.HasGameFinished; i++)
-            {
-                EngineHost.Run(10);
-                m_output.WriteLine("lap " + game.PlayerCar.Evaluator.CurrentLap + " travelled " + game.PlayerCar.CurrentTravelled + " speed " + game.PlayerCar.CurrentSpeedKPH + " fuel " + game.PlayerCar.FuelTank.FuelLevelNumber);
-            }
-            Assert.True(game.HasGameFinished);
-            Assert.Equal(game.TotalLaps, game.PlayerCar.Evaluator.CurrentLap);
-            Assert.InRange(game.EndPlayerPosition, 1, game.CarCount);
-            Assert.True(GameObject.Find("IngameUI/ResultsAndRewards") != null);
-            Assert.Equal(strength - 1, CurrencyManager.Instance.GetStrength().Strength);
-        }
-        finally
+    public void Dispose()
+    {
+        GameServer.Stop();
+        EngineHost.Reset();
+    }
+
+    // The race runs its laps to the finish line; the player's place is known and the results
+    // screen is open.
+    [Fact]
+    public void CareerRaceRunsFromTheMapToTheFinish()
+    {
+        GameManager game = StartRace();
+        for (int i = 0; i < 40 && !game.HasGameFinished; i++) EngineHost.Run(10);
+        Assert.True(game.HasGameFinished);
+        Assert.Equal(game.TotalLaps, game.PlayerCar.Evaluator.CurrentLap);
+        Assert.InRange(game.EndPlayerPosition, 1, game.CarCount);
+        Assert.NotNull(GameObject.Find("IngameUI/ResultsAndRewards"));
+        Assert.Equal(m_strengthBefore - 1, CurrencyManager.Instance.GetStrength().Strength);
+    }
+
+    // The countdown holds the cars; then the race order follows the distance driven, the lap is
+    // the number of finish-line crossings, and the tank empties by the distance driven.
+    [Fact]
+    public void RaceOrderLapsAndFuelFollowTheDistanceDriven()
+    {
+        GameManager game = StartRace();
+        Assert.False(game.HasGameStarted);
+        Assert.True(game.Countdown > 0);
+        EngineHost.Run(3);
+        Assert.True(game.HasGameStarted);
+
+        float fuel = game.PlayerCar.FuelTank.FuelLevelNumber;
+        float travelled = game.PlayerCar.Evaluator.TravelledPercentage;
+        EngineHost.Run(40);
+        float meters = game.PlayerCar.Evaluator.DistanceInMeters(game.PlayerCar.Evaluator.TravelledPercentage - travelled);
+        Assert.Equal(fuel - meters / 80f / 10f, game.PlayerCar.FuelTank.FuelLevelNumber, 1);
+        Assert.Equal(Mathf.FloorToInt(game.PlayerCar.Evaluator.TravelledPercentage), game.PlayerCar.Evaluator.CurrentLap);
+
+        for (int i = 0; i < game.CarCount; i++)
         {
-            GameServer.Stop();
-            EngineHost.Reset();
+            Assert.Equal(i, game.GetCarAtPosition(i).RacePosition);
+            if (i > 0) Assert.True(game.GetCarAtPosition(i - 1).CurrentTravelled >= game.GetCarAtPosition(i).CurrentTravelled);
         }
+        Assert.Equal(game.PlayerCar.RacePosition + 1, game.PlayerPosition);
+        Assert.Equal(game.PlayerPosition.ToString(), GameObject.Find("IngameUI/HUD/Position").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    // Collisions cost fuel; an empty tank takes the extra units (buff units first) before the car
+    // runs out, with one low-fuel and one out-of-fuel warning; a pickup fills the tank again.
+    [Fact]
+    public void FuelTankUsesExtraUnitsBeforeRunningOut()
+    {
+        var tank = new CarFuelTank(100f);
+        tank.SetExtraFuel(1, 1);
+        int low = 0, outOfFuel = 0;
+        tank.OnFuelLow += () => low++;
+        tank.OnOutOfFuel += () => outOfFuel++;
+
+        tank.LoseCarCollisionFuel();
+        Assert.Equal(9.8f, tank.FuelLevelNumber, 3);
+        tank.EndlessLoseDistanceFuel(8000f);
+        Assert.Equal((0.8f, 1), (tank.FuelLevelNumber, tank.ExtraFuelLevelNumber));
+        Assert.Equal(0, low);
+        tank.EndlessLoseDistanceFuel(800f);
+        Assert.Equal((0.8f, 0, 1), (tank.FuelLevelNumber, tank.ExtraFuelLevelNumber, low));
+        tank.LosePropCollisionFuel();
+        tank.LosePropCollisionFuel();
+        tank.LoseCarCollisionFuel();
+        Assert.Equal((0, 1), (tank.CurrentTotalFuelLevel, outOfFuel));
+
+        tank.RegainFuel();
+        Assert.Equal(10f, tank.FuelLevelNumber);
     }
 }
