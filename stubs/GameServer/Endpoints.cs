@@ -59,6 +59,11 @@ public static partial class GameServer
         { "/drag_race/rally_online", User(RallyOnline) },
         { "/log/set_msg", User(SetMsg) },
         { "/record/phone", User(RecordPhone) },
+        { "/pk/get_pk_status", User(PkStatus) },
+        { "/pk/pk_signup", User(PkSignup) },
+        { "/pk/pk_startgame", User(PkStartGame) },
+        { "/pk/pk_ld_settlement", User(PkLadderSettlement) },
+        { "/pk/pk_dd_settlement", User(PkGambleSettlement) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>
