@@ -21,10 +21,6 @@ public class CarFuelTank
 	// Points lost on each kind of hit.
 	private const float CAR_COLLISION_FUEL = 2f;
 	private const float PROP_COLLISION_FUEL = 5f;
-	private const float ENDLESS_BACK_COLLISION_FUEL = 1f;
-	private const float ENDLESS_LATERAL_COLLISION_FUEL = 2f;
-	private const float ENDLESS_FRONT_COLLISION_FUEL = 3f;
-	private const float ENDLESS_TOWARD_COLLISION_FUEL = 10f;
 	// Below this share of the tank the low-fuel warning is raised.
 	private const float LOW_FUEL_SHARE = 0.2f;
 
@@ -74,11 +70,12 @@ public class CarFuelTank
 	}
 
 	/// <summary>
-	/// The car burns fuel by the distance it drives this frame, once the race has started.
+	/// The car burns fuel by the distance it drives this frame, once the race has started; in the
+	/// endless race EndlessProcess burns it by the scored distance instead.
 	/// </summary>
 	public void UpdateFuel()
 	{
-		if (!RRApplication.Instance.Game.HasGameStarted || m_engine == null)
+		if (!RRApplication.Instance.Game.HasGameStarted || m_engine == null || StaticData.RaceType == RaceType.Endless)
 			return;
 		LoseFuel(m_engine.CurrentSpeed * TimeManager.deltaTime / METERS_PER_FUEL);
 	}
@@ -123,32 +120,32 @@ public class CarFuelTank
 
 	public void EndlessLoseDistanceFuel(float p_meters)
 	{
-		LoseFuel(p_meters / METERS_PER_FUEL);
+		LoseFuel(p_meters * EndlessConfig.MeterFuelLoss);
 	}
 
 	public void EndlessLosePropCollisionFuel()
 	{
-		LoseFuel(PROP_COLLISION_FUEL);
+		LoseFuel(EndlessConfig.PropCollisionFuelLoss);
 	}
 
 	public void EndlessLoseCarBackCollisionFuel()
 	{
-		LoseFuel(ENDLESS_BACK_COLLISION_FUEL);
+		LoseFuel(EndlessConfig.CarBackCollisionFuelLoss);
 	}
 
 	public void EndlessLoseCarFrontCollisionFuel()
 	{
-		LoseFuel(ENDLESS_FRONT_COLLISION_FUEL);
+		LoseFuel(EndlessConfig.CarFrontCollisionFuelLoss);
 	}
 
 	public void EndlessLoseCarLateralCollisionFuel()
 	{
-		LoseFuel(ENDLESS_LATERAL_COLLISION_FUEL);
+		LoseFuel(EndlessConfig.CarLateralCollisionFuelLoss);
 	}
 
 	public void EndlessLoseCarTowardCollisionFuel()
 	{
-		LoseFuel(ENDLESS_TOWARD_COLLISION_FUEL);
+		LoseFuel(EndlessConfig.CarTowardCollisionFuelLoss);
 	}
 
 	/// <summary>

@@ -42,10 +42,12 @@ public class CurvePosition : MonoBehaviour, ICurveEvaluator
     /// </summary>
     public void Initialize(float p_startPercentage, GameObject p_minimapPrefab)
     {
-        StartingOffset = Mathf.Repeat(p_startPercentage, 1f);
-        float fromLine = Mathf.Repeat(StartingOffset - FinishLine, 1f);
+        float start = Mathf.Repeat(p_startPercentage, 1f);
+        float fromLine = Mathf.Repeat(start - FinishLine, 1f);
         TravelledPercentage = fromLine >= 0.5f ? fromLine - 1f : fromLine;
-        CurrentPercent = StartingOffset;
+        // The travelled percentage at the start: what the car has driven is counted from it.
+        StartingOffset = TravelledPercentage;
+        CurrentPercent = start;
         CurrentLap = 0;
         IsInitialized = true;
         FollowCurve();

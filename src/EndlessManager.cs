@@ -25,7 +25,7 @@ public class EndlessManager {
 
     public void SendSetData(int score, System.Action<EndlessRankInfo> success, System.Action fail)
     {
-        CmdUp cmdUp = new CmdUp();
+        CmdUp cmdUp = new CmdUp(true);
         cmdUp.Add("integral", score);
 
         HClientManager.instance.SendByAuthenticate<EndlessRankInfo>(HClientManager.URL_ENDLESS_SET_DATA, cmdUp,
@@ -44,7 +44,7 @@ public class EndlessManager {
 
     public void SendGetMyRank(System.Action<EndlessRankInfo> success, System.Action fail)
     {
-        CmdUp cmdUp = new CmdUp();
+        CmdUp cmdUp = new CmdUp(true);
 
         HClientManager.instance.SendByAuthenticate<EndlessRankInfo>(HClientManager.URL_ENDLESS_MY_RANK, cmdUp,
              (bool isSuccess, CmdDown<EndlessRankInfo> data) =>
@@ -62,7 +62,7 @@ public class EndlessManager {
 
     public void SendGetRankList(int minRank, int maxRank, System.Action<EndlessRankData[]> success, System.Action fail = null)
     {
-        CmdUp cmdUp = new CmdUp();
+        CmdUp cmdUp = new CmdUp(true);
         cmdUp.Add("minRank", minRank);
         cmdUp.Add("maxRank", maxRank);
 

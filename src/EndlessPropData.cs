@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// A prop of an endless group; SplinePercentage is relative to the start of the group.
@@ -6,5 +7,8 @@ using System;
 [Serializable]
 public class EndlessPropData
 {
+    public GameObject Prefab;
     public float SplinePercentage;
+    public PropPosition Position;
+    public float TrackOffset;
 }

@@ -134,6 +134,7 @@ public class GameManager : MonoBehaviour
         PlayerCar.SetBaseData(app.Resources.BasePlayerData);
         PlayerCar.View = view;
         PlayerCar.SetCarModel(model);
+        PlayerCar.SetCarLevel(UserProfilePersistence.Instance.GetCarCurLevel(CarConfigManager.Instance.GetIntId(StaticData.CarId)));
         PlayerCar.InitializeEngine();
         PlayerCar.InitializeModel(model.ModelPrefab);
         int gridPosition = app.EnemyCars.EnemyCarCount + 1;
@@ -195,13 +196,14 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The race ends when the player completes the last lap, or stands still with an empty tank.
+    /// The race ends when the player completes the last lap (the endless race has no last lap), or
+    /// stands still with an empty tank.
     /// </summary>
     private void Update()
     {
         if (!HasGameStarted || HasGameFinished || PlayerCar == null)
             return;
-        if (PlayerCar.Evaluator.CurrentLap >= TotalLaps)
+        if (StaticData.RaceType != RaceType.Endless && PlayerCar.Evaluator.CurrentLap >= TotalLaps)
             FinishGame();
         else if (PlayerCar.CarEngine.OutOfFuel && PlayerCar.CurrentSpeed <= 0f)
             FinishGame();
@@ -217,7 +219,28 @@ public class GameManager : MonoBehaviour
         RemainingFuel = PlayerCar.FuelTank.CurrentTotalFuelLevel;
         PlayerCar.IsActive = false;
         RRApplication.Instance.UI.HUD.Hide();
+        if (StaticData.RaceType == RaceType.Endless)
+        {
+            FinishEndless();
+            return;
+        }
         RRApplication.Instance.UI.ResultsRewards.Show();
+    }
+
+    /// <summary>
+    /// The endless run's score becomes the profile's best score when it beats it; the result view
+    /// reports the best score to the server.
+    /// </summary>
+    private void FinishEndless()
+    {
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        HasNewScoreRecord = EndlessProcess.instance.Score > profile.EndlessBestScore;
+        if (HasNewScoreRecord)
+        {
+            profile.EndlessBestScore = EndlessProcess.instance.Score;
+            UserProfilePersistence.Instance.CommitProfile();
+        }
+        HUIManager.Instance.ShowEndlessResultView(HasNewScoreRecord);
     }
 
     /// <summary>
@@ -239,9 +262,11 @@ public class GameManager : MonoBehaviour
         IsQuiting = true;
     }
 
+    /// <summary>   Quitting the endless race ends the run where it is, with its result.   **/
     public void EndlessQuitGame()
     {
-        throw new NotImplementedException();
+        if (!HasGameFinished)
+            FinishGame();
     }
 
     public void RallyQuitGame()

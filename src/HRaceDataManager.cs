@@ -22,49 +22,154 @@ public class HRaceDataManager
     // A group started by a pickup; while its group is set, other groups and props are held back.
     public EndlessGroupSpawnerMaintainer triggerGroupMaintainer = new EndlessGroupSpawnerMaintainer();
 
+    // The laps of the endless race, raced in this order and then again from the first.
+    private const string LAPS_PATH = "Endless/Laps";
+    private EndlessLap[] m_laps;
+    private int m_nextLapIndex;
+    // Built group props back from the track, reused by BuildEndlessPropDataToPropData.
+    private List<OtherPropData> m_propPool = new List<OtherPropData>();
+    // Props the code asked for on the way (a trigger group's remaining props past the view), by percentage.
+    private List<PropData> m_dynamicProps = new List<PropData>();
+
+    /// <summary>
+    /// Starts the race at the end of the first lap: the car drives into the second lap at
+    /// percentage 0 (currentLapCount is where the current lap ends). The baker of the race's
+    /// track measures a normal lap.
+    /// </summary>
     public void GetFirstLap(EndlessLapMaintainer p_maintainer)
     {
-        throw new NotImplementedException();
+        baker = UnityEngine.Object.FindObjectOfType<MaxCurveBaker>();
+        if (baker.normalLapLen <= 0f)
+        {
+            baker.normalLapLen = RRApplication.Instance.Spline.LastBakedCurve.CalculateLinearLength();
+        }
+        m_laps = Resources.LoadAll<EndlessLap>(LAPS_PATH);
+        bossCar = null;
+        bossCarCreatedNum = 0;
+        lastBossCarEndPercentage = 0f;
+        dropedBoxes = null;
+        triggerGroupMaintainer = new EndlessGroupSpawnerMaintainer();
+        m_dynamicProps.Clear();
+        m_nextLapIndex = 0;
+        p_maintainer.currentLap = TakeNextLap();
+        p_maintainer.nextLap = TakeNextLap();
+        p_maintainer.currentLapCount = 0f;
     }
 
     public void GetNextLap(EndlessLapMaintainer p_maintainer)
     {
-        throw new NotImplementedException();
+        p_maintainer.currentLap = p_maintainer.nextLap;
+        p_maintainer.nextLap = TakeNextLap();
+        p_maintainer.currentLapCount += 1f;
     }
 
+    private EndlessLap TakeNextLap()
+    {
+        EndlessLap lap = m_laps[m_nextLapIndex % m_laps.Length];
+        m_nextLapIndex++;
+        return lap;
+    }
+
+    /// <summary>   The lane transition texture of the race's own table (larger lane count first).   **/
     public Texture GetTransitionTexture(int p_from, int p_to)
     {
-        throw new NotImplementedException();
+        Dictionary<int, Dictionary<int, Texture>> transitions = RRApplication.Instance.RaceDataManager.Data.TransitionDictionary;
+        int maxValue = Mathf.Max(p_from, p_to);
+        int minValue = Mathf.Min(p_from, p_to);
+        if (!transitions.ContainsKey(maxValue) || !transitions[maxValue].ContainsKey(minValue))
+        {
+            return null;
+        }
+        return transitions[maxValue][minValue];
     }
 
+    /// <summary>   A spawner starts one of its groups, drawn at random, at the spawner's percentage.   **/
     public EndlessGroupSpawnerMaintainer BuildGroupSpawnerMaintainer(EndlessPropGroupSpawner p_spawner, float p_percentage)
     {
-        throw new NotImplementedException();
+        EndlessGroupSpawnerMaintainer maintainer = new EndlessGroupSpawnerMaintainer();
+        maintainer.group = p_spawner.Groups[UnityEngine.Random.Range(0, p_spawner.Groups.Count)];
+        maintainer.percentage = p_percentage;
+        maintainer.propIndex = 0;
+        return maintainer;
     }
 
+    /// <summary>   The track prop of a group's prop: placed from the group's start, named after its group.   **/
     public PropData BuildEndlessPropDataToPropData(EndlessPropData p_prop, float p_groupPercentage, string p_groupName, int p_propIndex)
     {
-        throw new NotImplementedException();
+        OtherPropData prop;
+        if (m_propPool.Count > 0)
+        {
+            prop = m_propPool[m_propPool.Count - 1];
+            m_propPool.RemoveAt(m_propPool.Count - 1);
+        }
+        else
+        {
+            prop = new OtherPropData();
+        }
+        prop.Prefab = p_prop.Prefab;
+        prop.SplinePercentage = p_groupPercentage + p_prop.SplinePercentage;
+        prop.Position = p_prop.Position;
+        prop.TrackOffset = p_prop.TrackOffset;
+        prop.Scale = 1f;
+        prop.ShouldSpawn = true;
+        prop.groupName = p_groupName;
+        prop.propIndex = p_propIndex;
+        return prop;
     }
 
+    /// <summary>   The next prop asked for on the way whose place the view reaches (p_endPercentage), once.   **/
     public PropData GetDynamicPropRaceData(float p_endPercentage)
     {
-        throw new NotImplementedException();
+        if (m_dynamicProps.Count == 0 || m_dynamicProps[0].SplinePercentage > p_endPercentage)
+        {
+            return null;
+        }
+        PropData prop = m_dynamicProps[0];
+        m_dynamicProps.RemoveAt(0);
+        return prop;
     }
 
+    /// <summary>   A group prop that left the track goes back to the pool.   **/
     public void RecyclePropData(PropData p_prop)
     {
-        throw new NotImplementedException();
+        OtherPropData prop = p_prop as OtherPropData;
+        if (prop != null && !string.IsNullOrEmpty(prop.groupName) && !m_propPool.Contains(prop))
+        {
+            m_propPool.Add(prop);
+        }
     }
 
+    /// <summary>   A pickup's group starts at the player's place; null ends it.   **/
     public void SetTriggerGroup(EndlessPropGroup p_group)
     {
-        throw new NotImplementedException();
+        triggerGroupMaintainer = new EndlessGroupSpawnerMaintainer();
+        if (p_group != null)
+        {
+            triggerGroupMaintainer.group = p_group;
+            triggerGroupMaintainer.percentage = RRApplication.Instance.Game.PlayerCar.Evaluator.TravelledPercentage;
+        }
     }
 
+    /// <summary>
+    /// The boss car drives in from behind the player (its start is the player's place) and races
+    /// one normal lap; the next boss may come once the player has passed its end.
+    /// </summary>
     public void SetBossCar(OtherPropData p_bossCar)
     {
-        throw new NotImplementedException();
+        bossCar = p_bossCar;
+        if (p_bossCar == null)
+        {
+            return;
+        }
+        PlayerCar playerCar = RRApplication.Instance.Game.PlayerCar;
+        float travelled = playerCar.Evaluator.TravelledPercentage;
+        p_bossCar.SplinePercentage = travelled;
+        p_bossCar.Position = PropPosition.Center;
+        p_bossCar.floats.Add(new FloatPair() { key = "playerCarMaxSpeed", value = playerCar.PropertyManager.GetCarMaxSpeed() });
+        p_bossCar.floats.Add(new FloatPair() { key = "lapLen", value = baker.normalLapLen });
+        p_bossCar.floats.Add(new FloatPair() { key = "startDistance", value = Mathf.Repeat(travelled, 1f) * baker.normalLapLen });
+        bossCarCreatedNum++;
+        lastBossCarEndPercentage = travelled + 1f;
     }
 
     public void SetDropBox(List<PropData> p_boxes)

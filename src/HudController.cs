@@ -163,6 +163,12 @@ public class HudController : BaseController
         m_view.SetCurrentTime((int)time.TotalMinutes, time.Seconds, time.Milliseconds);
         m_view.SetSpeed(Mathf.RoundToInt(game.PlayerCar.CurrentSpeedKPH).ToString(), "kph");
         game.PlayerCar.UpdateHUDValues();
+        // The endless race shows its distance and score in place of laps and time.
+        if (StaticData.RaceType == RaceType.Endless && EndlessProcess.instance != null)
+        {
+            m_view.SetMeters((int)EndlessProcess.instance.GetMeters());
+            m_view.SetScores(EndlessProcess.instance.Score);
+        }
     }
 
     public void OnRetryClick()

@@ -113,6 +113,10 @@ public class TrackManager : MonoBehaviour
         }
         float viewPercentage = VIEW_LENGTH / length;
         RRApplication.Instance.EnemyCars.GetCarsInSight(playerPercent, viewPercentage);
-        RRApplication.Instance.RaceDataManager.HandleTrackPositionChange(playerPercent, Mathf.Repeat(playerPercent + viewPercentage, 1f));
+        // Endless percentages keep growing from lap to lap.
+        if (StaticData.RaceType == RaceType.Endless)
+            RRApplication.Instance.RaceDataManager.HandleTrackPositionChange(travelled, travelled + viewPercentage);
+        else
+            RRApplication.Instance.RaceDataManager.HandleTrackPositionChange(playerPercent, Mathf.Repeat(playerPercent + viewPercentage, 1f));
     }
 }

@@ -57,6 +57,9 @@ public static partial class GameServer
         { "/drag_race/ai_rally", User(WithLeague(AiRally)) },
         { "/drag_race/rank_rally", User(WithLeague(RankRally)) },
         { "/drag_race/rally_online", User(RallyOnline) },
+        { "/endless/setData", User(EndlessSetData) },
+        { "/endless/myRank", User((f, a) => Ok(EndlessRankInfo(a, null))) },
+        { "/endless/intervalRank", User(EndlessIntervalRank) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>

@@ -62,10 +62,12 @@ static class Scenes
             "Map/UICanvas/WorldMap/CarSelection/Buy:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text/icon: Image",
             "Map/UICanvas/WorldMap/CarSelection/ToGet:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text: Text",
             "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/ToGet/under_text: Text",
-            "Map/UICanvas/WorldMap/m_arena_button:", "Map/UICanvas/WorldMap/m_ladder_button:", "Map/UICanvas/WorldMap/m_rally_button:" },
+            "Map/UICanvas/WorldMap/m_arena_button:", "Map/UICanvas/WorldMap/m_ladder_button:", "Map/UICanvas/WorldMap/m_rally_button:",
+            "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/CarSelection/StartGame:" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
+        ["endless_01"] = EndlessScene,
     };
 
     // Every race scene: the managers RRApplication finds in the scene (the others it makes), the player's car and
@@ -74,6 +76,11 @@ static class Scenes
         "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager",
         "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI",
         "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager, Animation", "Race/UI: UIManager", "Race/UI/Speech: SpeechController" };
+
+    // The endless race scene: a race scene whose environment holds its weather (laps change it) and the
+    // endless scoring.
+    static string[] EndlessScene => RaceScene.Select(o => o.StartsWith("Race/Level:") ? o + ", WeatherEventDispatcher" : o)
+        .Concat(new[] { "Race/Level/rain:", "Race/Level/snow:", "Race/Endless: EndlessProcess" }).ToArray();
 
     // Inspector wirings: "path:Component.field" = "path" (an object, or the named component on it).
     static readonly Dictionary<string, string> Fields = new Dictionary<string, string>
@@ -127,6 +134,8 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_arena_button"] = "Map/UICanvas/WorldMap/m_arena_button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_ladder_button"] = "Map/UICanvas/WorldMap/m_ladder_button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_rally_button"] = "Map/UICanvas/WorldMap/m_rally_button",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_btnEndless"] = "Map/UICanvas/WorldMap/m_btnEndless",
+        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_startGameButton"] = "Map/UICanvas/WorldMap/CarSelection/StartGame",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments).
@@ -142,6 +151,9 @@ static class Scenes
         ["Map/UICanvas/WorldMap/m_arena_button"] = "Map/UICanvas:MapHudView.OnArenaClick",
         ["Map/UICanvas/WorldMap/m_ladder_button"] = "Map/UICanvas:MapHudView.ShowLadder",
         ["Map/UICanvas/WorldMap/m_rally_button"] = "Map/UICanvas:MapHudView.ShowRally",
+        ["Map/UICanvas/WorldMap/m_btnEndless"] = "Map/UICanvas:MapHudView.ShowEndless",
+        ["Map/UICanvas/WorldMap/EndlessGarage"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowEndlessGarage",
+        ["Map/UICanvas/WorldMap/CarSelection/StartGame"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
     };
 
     // "path" = the clip name its Animation must hold.
