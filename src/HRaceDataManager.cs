@@ -28,8 +28,6 @@ public class HRaceDataManager
     private int m_nextLapIndex;
     // Built group props back from the track, reused by BuildEndlessPropDataToPropData.
     private List<OtherPropData> m_propPool = new List<OtherPropData>();
-    // Props the code asked for on the way (a trigger group's remaining props past the view), by percentage.
-    private List<PropData> m_dynamicProps = new List<PropData>();
 
     /// <summary>
     /// Starts the race at the end of the first lap: the car drives into the second lap at
@@ -49,7 +47,6 @@ public class HRaceDataManager
         lastBossCarEndPercentage = 0f;
         dropedBoxes = null;
         triggerGroupMaintainer = new EndlessGroupSpawnerMaintainer();
-        m_dynamicProps.Clear();
         m_nextLapIndex = 0;
         p_maintainer.currentLap = TakeNextLap();
         p_maintainer.nextLap = TakeNextLap();
@@ -117,16 +114,13 @@ public class HRaceDataManager
         return prop;
     }
 
-    /// <summary>   The next prop asked for on the way whose place the view reaches (p_endPercentage), once.   **/
+    /// <summary>
+    /// A prop placed while racing rather than by the laps. Boss cars, dropped boxes and trigger
+    /// groups have their own slots, and no caller places any other, so there is none to hand out.
+    /// </summary>
     public PropData GetDynamicPropRaceData(float p_endPercentage)
     {
-        if (m_dynamicProps.Count == 0 || m_dynamicProps[0].SplinePercentage > p_endPercentage)
-        {
-            return null;
-        }
-        PropData prop = m_dynamicProps[0];
-        m_dynamicProps.RemoveAt(0);
-        return prop;
+        return null;
     }
 
     /// <summary>   A group prop that left the track goes back to the pool.   **/
