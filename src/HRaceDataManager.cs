@@ -26,7 +26,8 @@ public class HRaceDataManager
     private const string LAPS_PATH = "Endless/Laps";
     private EndlessLap[] m_laps;
     private int m_nextLapIndex;
-    // Built group props back from the track, reused by BuildEndlessPropDataToPropData.
+    // The group props BuildEndlessPropDataToPropData made, and those back from the track for reuse.
+    private HashSet<OtherPropData> m_builtProps = new HashSet<OtherPropData>();
     private List<OtherPropData> m_propPool = new List<OtherPropData>();
 
     /// <summary>
@@ -102,6 +103,7 @@ public class HRaceDataManager
         else
         {
             prop = new OtherPropData();
+            m_builtProps.Add(prop);
         }
         prop.Prefab = p_prop.Prefab;
         prop.SplinePercentage = p_groupPercentage + p_prop.SplinePercentage;
@@ -127,7 +129,7 @@ public class HRaceDataManager
     public void RecyclePropData(PropData p_prop)
     {
         OtherPropData prop = p_prop as OtherPropData;
-        if (prop != null && !string.IsNullOrEmpty(prop.groupName) && !m_propPool.Contains(prop))
+        if (prop != null && m_builtProps.Contains(prop) && !m_propPool.Contains(prop))
         {
             m_propPool.Add(prop);
         }
@@ -145,8 +147,8 @@ public class HRaceDataManager
     }
 
     /// <summary>
-    /// The boss car drives in from behind the player (its start is the player's place) and races
-    /// one normal lap; the next boss may come once the player has passed its end.
+    /// The boss car starts just ahead of the player (as dropped boxes do, so the next window
+    /// holds it) and races one normal lap; the next boss may come once the player has passed its end.
     /// </summary>
     public void SetBossCar(OtherPropData p_bossCar)
     {
@@ -156,7 +158,7 @@ public class HRaceDataManager
             return;
         }
         PlayerCar playerCar = RRApplication.Instance.Game.PlayerCar;
-        float travelled = playerCar.Evaluator.TravelledPercentage;
+        float travelled = playerCar.Evaluator.TravelledPercentage + 0.7f / RRApplication.Instance.Spline.LastBakedCurve.CalculateLinearLength();
         p_bossCar.SplinePercentage = travelled;
         p_bossCar.Position = PropPosition.Center;
         p_bossCar.floats.Add(new FloatPair() { key = "playerCarMaxSpeed", value = playerCar.PropertyManager.GetCarMaxSpeed() });
