@@ -165,6 +165,12 @@ public class HudController : BaseController
         float speed = SpeedConverterUtils.ConvertSpeed(SpeedConverterUtils.SpeedUnity.KilometersPerHour, unit, game.PlayerCar.CurrentSpeedKPHMasked);
         m_view.SetSpeed(Mathf.RoundToInt(speed).ToString(), unit.ToString().ToLower());
         game.PlayerCar.UpdateHUDValues();
+        // The endless race shows its distance and score in place of laps and time.
+        if (StaticData.RaceType == RaceType.Endless && EndlessProcess.instance != null)
+        {
+            m_view.SetMeters((int)EndlessProcess.instance.GetMeters());
+            m_view.SetScores(EndlessProcess.instance.Score);
+        }
     }
 
     public void OnRetryClick()

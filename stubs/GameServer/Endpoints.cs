@@ -64,6 +64,9 @@ public static partial class GameServer
         { "/pk/pk_startgame", User(PkStartGame) },
         { "/pk/pk_ld_settlement", User(PkLadderSettlement) },
         { "/pk/pk_dd_settlement", User(PkGambleSettlement) },
+        { "/endless/setData", User(EndlessSetData) },
+        { "/endless/myRank", User((f, a) => Ok(EndlessRankInfo(a, null))) },
+        { "/endless/intervalRank", User(EndlessIntervalRank) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>

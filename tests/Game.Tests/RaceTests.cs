@@ -102,10 +102,10 @@ public class RaceTests : IDisposable
 
         tank.LoseCarCollisionFuel();
         Assert.Equal(9.8f, tank.FuelLevelNumber, 3);
-        tank.EndlessLoseDistanceFuel(8000f);
+        tank.EndlessLoseDistanceFuel(100f / EndlessConfig.MeterFuelLoss);
         Assert.Equal((0.8f, 1), (tank.FuelLevelNumber, tank.ExtraFuelLevelNumber));
         Assert.Equal(0, low);
-        tank.EndlessLoseDistanceFuel(800f);
+        tank.EndlessLoseDistanceFuel(10f / EndlessConfig.MeterFuelLoss);
         Assert.Equal((0.8f, 0, 1), (tank.FuelLevelNumber, tank.ExtraFuelLevelNumber, low));
         tank.LosePropCollisionFuel();
         tank.LosePropCollisionFuel();
