@@ -19,9 +19,22 @@ public class BuffManager
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// With a car buff, the car it lends (its Value is the car's int id) at that car's top level.
+    /// </summary>
     public bool GetBuffCar(out string p_carId, out int p_carLevel)
     {
-        throw new NotImplementedException();
+        p_carId = null;
+        p_carLevel = 0;
+        BuffConfig l_buff = CurrentBuff;
+        if (l_buff == null || l_buff.Type != BuffType.Car)
+        {
+            return false;
+        }
+        p_carId = CarConfigManager.Instance.GetStrId((int)l_buff.Value);
+        CarUpgradeConfig l_levelOne = CarUpgradeManager.Instance.GetUpgradeConfig(p_carId, 1);
+        p_carLevel = l_levelOne == null ? 1 : l_levelOne.MaxLevel;
+        return !string.IsNullOrEmpty(p_carId);
     }
 
     public int GetBuffNitro(BuffConfig p_buff)

@@ -127,8 +127,20 @@ public class CarConfigManager
         return combat;
     }
 
+    /// <summary>
+    /// Puts the car's own effect (Prefabs/CarEffects/&lt;carId&gt;), for the cars that have one, on the
+    /// model's root at the given scale; null when the car has none.
+    /// </summary>
     public GameObject AddCarEffect(string p_carId, GameObject p_carModel, float p_scale)
     {
-        throw new NotImplementedException();
+        GameObject l_prefab = Resources.Load<GameObject>("Prefabs/CarEffects/" + p_carId);
+        if (l_prefab == null || p_carModel == null)
+        {
+            return null;
+        }
+        GameObject l_effect = (GameObject)UnityEngine.Object.Instantiate(l_prefab);
+        CommonFunction.SetCarEffect(p_carModel.transform, l_effect.transform);
+        l_effect.transform.localScale = Vector3.one * p_scale;
+        return l_effect;
     }
 }

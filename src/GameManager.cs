@@ -217,7 +217,70 @@ public class GameManager : MonoBehaviour
         RemainingFuel = PlayerCar.FuelTank.CurrentTotalFuelLevel;
         PlayerCar.IsActive = false;
         RRApplication.Instance.UI.HUD.Hide();
-        RRApplication.Instance.UI.ResultsRewards.Show();
+        int timeMs = (int)(PlayerCar.LapTimes.TotalTime * 1000f);
+        if (StaticData.RaceType == RaceType.Arena)
+            EndArena(timeMs);
+        else if (StaticData.RaceType == RaceType.Ladder)
+            EndLadder(timeMs);
+        else
+        {
+            if (StaticData.RaceType == RaceType.Rally)
+                EndRally(timeMs);
+            RRApplication.Instance.UI.ResultsRewards.Show();
+        }
+    }
+
+    /// <summary>
+    /// The arena round: the entry fee is paid unless the stage's free entry has come back (which restarts its
+    /// cooldown), the winner of the duel takes the stage's prize, and the time is committed to the week rank.
+    /// </summary>
+    private void EndArena(int p_timeMs)
+    {
+        RallyConfig config = ArenaManager.Instance.GetConfig(StaticData.RallyId);
+        bool isFree = ArenaManager.Instance.GetFreeTimeSeconds(config.RallyId) <= 0;
+        bool win = EndPlayerPosition == 1;
+        CurrencyManager.Instance.AddCoin((win ? config.MaxCoins : 0) - (isFree ? 0 : config.EntryCoins), false);
+        CurrencyManager.Instance.AddDiamond((win ? config.MaxDiamonds : 0) - (isFree ? 0 : config.EntryDiamonds), false);
+        ArenaManager.Instance.SaveArenaInfo(config.RallyId, isFree);
+        if (win)
+            ArenaManager.Instance.SaveArenaWin(config.RallyId);
+        ArenaManager.Instance.SendEndArena(p_timeMs);
+        HUIManager.Instance.ShowPanel<ArenaResultView>("ArenaResultPanel").Init(win);
+    }
+
+    /// <summary>
+    /// The ladder duel: its loss was taken when the match started, so only a win is sent, and the result
+    /// shows once the server has answered.
+    /// </summary>
+    private void EndLadder(int p_timeMs)
+    {
+        if (EndPlayerPosition != 1)
+        {
+            HUIManager.Instance.ShowPanel<LadderResultView>("LadderResultPanel").Init(false);
+            return;
+        }
+        LadderManager.Instance.SendEndGame(p_timeMs, (success, code) => HUIManager.Instance.ShowPanel<LadderResultView>("LadderResultPanel").Init(success));
+    }
+
+    /// <summary>
+    /// The rally race: every car's place (the rivals are the rally's players) scores in the rally's local
+    /// standings, and the player's result is committed.
+    /// </summary>
+    private void EndRally(int p_timeMs)
+    {
+        List<PlayerBaceInfo> players = RallyManager.Instance.RallyPlayers[StaticData.RallyId];
+        List<RallyPlayerInfo> results = new List<RallyPlayerInfo>();
+        foreach (BaseCar car in new List<BaseCar>(RRApplication.Instance.EnemyCars.EnemyCars) { PlayerCar })
+        {
+            PlayerBaceInfo info = players.Find(p => p.userId == car.UserID);
+            if (info != null)
+                results.Add(new RallyPlayerInfo(info, car.RacePosition + 1, car.LapTimes.TotalTime, RallyManager.Instance.GetRallyScore(car.RacePosition + 1), car == PlayerCar ? StaticData.CarId : string.Empty));
+        }
+        results.Sort((a, b) => a.Positon.CompareTo(b.Positon));
+        RallyManager.Instance.CurrentRallyRaceResult = results;
+        RallyManager.Instance.SaveRallyResultToUserProfile(StaticData.RallyId, StaticData.RallyRaceId, results);
+        RallyRaceInfo mine = new RallyRaceInfo { raceId = StaticData.RallyRaceId, carId = CarConfigManager.Instance.GetIntId(StaticData.CarId), position = EndPlayerPosition, time = p_timeMs, score = RallyManager.Instance.GetRallyScore(EndPlayerPosition) };
+        RallyManager.Instance.SendEndRally(mine, null);
     }
 
     /// <summary>

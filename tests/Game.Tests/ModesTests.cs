@@ -48,15 +48,15 @@ public class ModesTests : IDisposable
         typeof(HPersistenceProvider).GetField("m_profile", Any).SetValue(remote, null);
     }
 
-    // A callback reference held by the map (one with no live owner is dropped, as the game does).
+    // A callback reference held by a live object (one with no live owner is dropped, as the game does).
     private static HDelegateReference Ref<T>(Action<T> callback)
     {
-        return HDelegateReference.Build(callback, GameObject.Find("Map/UICanvas").GetComponent<MapHudView>());
+        return HDelegateReference.Build(callback, GameObject.Find("HTimeManager").GetComponent<HTimeManager>());
     }
 
     private static HDelegateReference Ref(Action callback)
     {
-        return HDelegateReference.Build(callback, GameObject.Find("Map/UICanvas").GetComponent<MapHudView>());
+        return HDelegateReference.Build(callback, GameObject.Find("HTimeManager").GetComponent<HTimeManager>());
     }
 
     private static GameServer.Account Account()
@@ -127,33 +127,50 @@ public class ModesTests : IDisposable
         Assert.Equal((45, 45), (Account().honor, LadderManager.Instance.MyInfo.honor));
     }
 
-    // The arena's stages come from its table, the opponent from the server; a committed time ranks the player
-    // in the stage's week rank, and a better time replaces a worse one.
+    // Runs the race the match view loaded to its end (the duel's or the rally's round end runs there).
+    private static GameManager RaceToTheEnd()
+    {
+        Assert.Equal(StaticData.Race.ItemId, SceneManager.GetActiveScene().name);
+        GameManager game = RRApplication.Instance.Game;
+        for (int i = 0; i < 40 && !game.HasGameFinished; i++) EngineHost.Run(10);
+        Assert.True(game.HasGameFinished);
+        EngineHost.Run(3);
+        return game;
+    }
+
+    // An arena duel from its match view: the opponent drawn by the server, the race against it, and at the
+    // round end the entry paid (the stage's free entry was used), the time committed to the stage's week rank,
+    // which lists the player, and the result shown.
     [Fact]
-    public void ArenaResultIsCommittedAndRanksThePlayer()
+    public void ArenaDuelIsPaidRacedAndRanksThePlayer()
     {
         bool ok = false;
         ArenaManager.Instance.SendGetAllInfo(Ref<bool>(s => ok = s));
         EngineHost.Run(2);
         Assert.True(ok);
         Assert.Equal(new[] { 2001, 2002 }, ArenaManager.Instance.GetConfigAll().Select(c => c.RallyId));
-        Assert.Equal(0, ArenaManager.Instance.GetServerArenaInfo(2001).myRank);
-        ArenaManager.Instance.SendGetAI(s => ok = s);
-        EngineHost.Run(2);
-        Assert.False(string.IsNullOrEmpty(ArenaManager.Instance.GetCurrentAi().nickname));
-
+        UserProfilePersistence.Instance.UserProfile.PlayerArenaInfo.Add(new PlayerArena { rallyId = 2001, lastFreeTime = HTimeManager.instance.nativeNow });
+        StaticData.RaceType = RaceType.Arena;
         StaticData.RallyId = 2001;
         StaticData.RallyRaceId = ArenaManager.Instance.GetConfig(2001).RacesIntIds[0];
-        foreach (int time in new[] { 64000, 62500, 70000 })
-        {
-            ArenaManager.Instance.SendEndArena(time, (s, code) => ok = s);
-            EngineHost.Run(2);
-            Assert.True(ok);
-        }
+        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>(ArenaManager.Instance.GetRallyRaceStrId(StaticData.RallyRaceId));
+        StaticData.CarId = "legend";
+        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
+
+        HUIManager.Instance.ShowPanel<ArenaMatchView>("ArenaMatchPanel").Init(false);
+        EngineHost.Run(20);
+        Assert.False(string.IsNullOrEmpty(ArenaManager.Instance.GetCurrentAi().nickname));
+        GameManager game = RaceToTheEnd();
+        bool win = game.EndPlayerPosition == 1;
+        Assert.Equal(5000 - 100 + (win ? 180 : 0), CurrencyManager.Instance.GetCoin());
+        Assert.Equal(win, ArenaManager.Instance.HasArenaWin(2001));
+        Assert.True(GameObject.Find("IngameUI/ArenaResultPanel") != null);
+
         RankInfo rank = null;
         ArenaManager.Instance.SendGetArenaRank(2001, Ref<RankInfo>(r => rank = r));
         EngineHost.Run(2);
-        Assert.Equal((1, 62500), (rank.myRank, rank.myTotalTime));
+        Assert.Equal(1, rank.myRank);
+        Assert.Equal((int)(game.PlayerCar.LapTimes.TotalTime * 1000f), rank.myTotalTime);
         Assert.Equal(HAccountManager.Instance.UserId, rank.rankList.Single().userId);
     }
 
