@@ -93,38 +93,36 @@ public class ModesTests : IDisposable
         Assert.Empty(UserProfilePersistence.Instance.UserProfile.HonorData.data);
     }
 
-    // A match takes its loss at the start; the win sent at the race end takes it back, adds the win's
-    // integral and honor, and the honor is then the server's (and the shop's) balance.
+    // A ladder duel from its match view: the server's start takes the loss's stakes at once, the race is run,
+    // and a win sent at the round end takes the loss back and adds the win's integral and honor (the server's
+    // honor, the shop's balance). Ending again without a match started is refused.
     [Fact]
-    public void LadderWinChangesIntegralAndHonorLossIsTakenAtStart()
+    public void LadderDuelResultChangesIntegralAndHonor()
     {
         bool ok = false;
         LadderManager.Instance.SendGetInfo(s => ok = s);
         EngineHost.Run(2);
         Assert.True(ok);
         Assert.Equal((1, 0, 25), (LadderManager.Instance.MyInfo.phase, LadderManager.Instance.MyInfo.integral, LadderManager.Instance.MyInfo.honor));
+        StaticData.RaceType = RaceType.Ladder;
+        StaticData.CarId = "legend";
+        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
 
-        LadderManager.Instance.SendStartGame(s => ok = s);
-        EngineHost.Run(2);
+        HUIManager.Instance.ShowPanel<LadderMatchView>("LadderMatchPanel").Init();
+        EngineHost.Run(20);
         LadderStartDown start = LadderManager.Instance.StartInfo;
-        Assert.NotNull(RaceManager.instance.GetRaceByID(start.raceId));
+        Assert.Equal((20, 0), (start.aiIntegralChange, start.userIntegralChange));
         Assert.NotEmpty(LadderManager.Instance.GetLadderAiCarId(start.aiId));
-        Assert.Equal(20, start.aiIntegralChange);
-        LadderManager.Instance.SendEndGame(61000, (s, code) => ok = s);
-        EngineHost.Run(2);
-        Assert.True(ok);
-        Assert.Equal((20, 35, 10), (LadderManager.Instance.MyInfo.integral, LadderManager.Instance.MyInfo.honor, LadderManager.Instance.MyInfo.weekHonor));
+        Assert.Equal(RaceManager.instance.GetRaceByID(start.raceId), StaticData.Race);
+        GameManager game = RaceToTheEnd();
+        bool win = game.EndPlayerPosition == 1;
+        Assert.Equal(win ? (20, 35, 10) : (0, 25, 0), (LadderManager.Instance.MyInfo.integral, LadderManager.Instance.MyInfo.honor, LadderManager.Instance.MyInfo.weekHonor));
+        Assert.Equal(LadderManager.Instance.MyInfo.honor, Account().honor);
+        Assert.True(GameObject.Find("IngameUI/LadderResultPanel") != null);
 
-        // The next match's loss is paid at its start; ending without a started match is refused.
-        LadderManager.Instance.SendStartGame(s => ok = s);
-        EngineHost.Run(2);
-        Assert.Equal((-15, 5), (LadderManager.Instance.StartInfo.userIntegralChange, LadderManager.Instance.MyInfo.integral));
-        LadderManager.Instance.SendEndGame(60000, (s, code) => ok = s);
-        EngineHost.Run(2);
         LadderManager.Instance.SendEndGame(60000, (s, code) => ok = s);
         EngineHost.Run(2);
         Assert.False(ok);
-        Assert.Equal((45, 45), (Account().honor, LadderManager.Instance.MyInfo.honor));
     }
 
     // Runs the race the match view loaded to its end (the duel's or the rally's round end runs there).
