@@ -190,9 +190,10 @@ public class ModesTests : IDisposable
         Assert.True(ArenaManager.Instance.HasArenaWin(2001));
     }
 
-    // A league bought, its 19 rivals drawn, its race started and committed: the score counts in the week rank
-    // and the run's award is taken once. A race started and left is closed last, with no score, its 19 rivals
-    // placed 1 to 19.
+    // A league bought and its 19 rivals drawn; its race started from the map's race button and raced: every
+    // car's place scores in the league's standings, which RallyScoreRankView lists, and the player's result is
+    // committed (the week rank sums it). The run's award is taken once. In another league a race started and
+    // left is closed last, with no score, its 19 rivals placed 1 to 19.
     [Fact]
     public void RallyRaceScoresAndTheAwardIsTakenOnce()
     {
@@ -210,37 +211,52 @@ public class ModesTests : IDisposable
             Assert.Equal(20, RallyManager.Instance.RallyPlayers[id].Select(p => p.userId).Distinct().Count());
         }
 
-        StaticData.RallyId = 3001;
-        StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3001);
-        StaticData.CarId = "legend";
-        RallyManager.Instance.SendStartRally(Ref(() => { }));
-        EngineHost.Run(2);
-        var result = new RallyRaceInfo { raceId = StaticData.RallyRaceId, carId = 10010, position = 2, time = 61000, score = RallyManager.Instance.GetRallyScore(2) };
-        RallyManager.Instance.SendEndRally(result, s => ok = s);
-        EngineHost.Run(2);
-        Assert.True(ok && RallyManager.Instance.CheckRallyHasFinished(3001));
-        int awards = 0;
-        for (int i = 0; i < 2; i++)
-        {
-            RallyManager.Instance.SendGetRallyAward(3001, 2, Ref(() => { }), Ref(() => awards++));
-            EngineHost.Run(2);
-        }
-        Assert.Equal(1, awards);
-        RankInfo rank = null;
-        RallyManager.Instance.SendGetRallyRank(3001, r => rank = r);
-        EngineHost.Run(2);
-        Assert.Equal((1, 8), (rank.myRank, rank.myTotalTime));
-
+        StaticData.RaceType = RaceType.Rally;
         StaticData.RallyId = 3002;
         StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3002);
+        StaticData.CarId = "legend";
         RallyManager.Instance.SendStartRally(Ref(() => { }));
         EngineHost.Run(2);
         RallyManager.Instance.EndRallyLocal(3002, StaticData.RallyRaceId);
         RallyRaceInfo left = RallyManager.Instance.GetRaceInfo(3002, StaticData.RallyRaceId);
         Assert.Equal((true, 20, 0), (left.state, left.position, left.score));
-        RallyLocalRank local = RallyManager.Instance.GetResultInfo(3002);
-        Assert.Equal((1, 20, 39), (local.EndCount, local.PlayerList.Count, local.PlayerList.Sum(p => p.TotalScore)));
-        Assert.Equal(0, local.PlayerList.Single(p => p.BaseInfo.userId == HAccountManager.Instance.UserId).TotalScore);
+        RallyLocalRank closed = RallyManager.Instance.GetResultInfo(3002);
+        Assert.Equal((1, 20, 39), (closed.EndCount, closed.PlayerList.Count, closed.PlayerList.Sum(p => p.TotalScore)));
+        Assert.Equal(0, closed.PlayerList.Single(p => p.BaseInfo.userId == HAccountManager.Instance.UserId).TotalScore);
+
+        StaticData.RallyId = 3001;
+        StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3001);
+        StaticData.Race = RaceManager.instance.GetRaceByID(StaticData.RallyRaceId);
+        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
+        UserProfilePersistence.Instance.SetLastChosenCar("legend");
+        RRMap.Instance.WorldMap.OnRaceClick();
+        EngineHost.Run(10);
+        GameManager game = RaceToTheEnd();
+        int score = RallyManager.Instance.GetRallyScore(game.EndPlayerPosition);
+        Assert.True(RallyManager.Instance.CheckRallyHasFinished(3001));
+        RallyLocalRank standings = RallyManager.Instance.GetResultInfo(3001);
+        Assert.Equal(game.CarCount, standings.PlayerList.Count);
+        Assert.Equal(score, standings.PlayerList.Single(p => p.BaseInfo.userId == HAccountManager.Instance.UserId).TotalScore);
+
+        RallyScoreRankView view = HUIManager.Instance.ShowPanel<RallyScoreRankView>("rally_rank_score");
+        view.Init(3001);
+        EngineHost.Run(1);
+        int mine = standings.PlayerList.FindIndex(p => p.BaseInfo.userId == HAccountManager.Instance.UserId);
+        Transform row = view.transform.Find("Scores/Items").GetChild(mine);
+        Assert.Equal(score.ToString(), row.Find("m_txtTotal").GetComponent<UnityEngine.UI.Text>().text);
+        // The award of the place (diamonds for 1 to 3, coins below), once: asking again changes nothing.
+        (int, int) before = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
+        Click("IngameUI/rally_rank_score/m_awardButton");
+        (int, int) awarded = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
+        Assert.Equal(game.EndPlayerPosition <= 3 ? (before.Item1, before.Item2 + 5) : (before.Item1 + 200, before.Item2), awarded);
+        RallyManager.Instance.SendGetRallyAward(3001, mine + 1, Ref(() => { }), Ref(() => { }));
+        EngineHost.Run(2);
+        Assert.Equal(awarded, (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond()));
+        lock (GameServer.State.Lock) Assert.True((bool)Account().RallyRuns[3001]["awardState"]);
+        RankInfo rank = null;
+        RallyManager.Instance.SendGetRallyRank(3001, r => rank = r);
+        EngineHost.Run(2);
+        Assert.Equal(score, rank.myTotalTime);
     }
 
     // Points by place: 10, 8, 6, 5, 4, 3, 2, 1 for the first eight, none below; scores compare by their best
