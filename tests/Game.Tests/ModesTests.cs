@@ -95,7 +95,7 @@ public class ModesTests : IDisposable
 
     // A ladder duel from its match view: the server's start takes the loss's stakes at once, the race is run,
     // and a win sent at the round end takes the loss back and adds the win's integral and honor (the server's
-    // honor, the shop's balance). Ending again without a match started is refused.
+    // honor, the shop's balance).
     [Fact]
     public void LadderDuelResultChangesIntegralAndHonor()
     {
@@ -120,9 +120,10 @@ public class ModesTests : IDisposable
         Assert.Equal(LadderManager.Instance.MyInfo.honor, Account().honor);
         Assert.True(GameObject.Find("IngameUI/LadderResultPanel") != null);
 
+        // A won match is over; a lost one stays started (its loss already taken) until the next start.
         LadderManager.Instance.SendEndGame(60000, (s, code) => ok = s);
         EngineHost.Run(2);
-        Assert.False(ok);
+        Assert.Equal(!win, ok);
     }
 
     // Runs the race the match view loaded to its end (the duel's or the rally's round end runs there).
