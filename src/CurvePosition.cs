@@ -27,13 +27,12 @@ public class CurvePosition : MonoBehaviour, ICurveEvaluator
     }
 
     /// <summary>
-    /// Distance between two curve percentages the short way round the loop, so 0.95 and 0.05 are
-    /// 0.1 apart.
+    /// Distance forward from one curve percentage to another round the loop, so from 0.95 to 0.05
+    /// is 0.1.
     /// </summary>
     public static float LoopDistance(float p_from, float p_to)
     {
-        float distance = Mathf.Repeat(Mathf.Abs(p_to - p_from), 1f);
-        return Mathf.Min(distance, 1f - distance);
+        return Mathf.Repeat(p_to - p_from, 1f);
     }
 
     /// <summary>
@@ -48,7 +47,6 @@ public class CurvePosition : MonoBehaviour, ICurveEvaluator
         CurrentPercent = StartingOffset;
         CurrentLap = 0;
         IsInitialized = true;
-        FollowCurve();
     }
 
     public float DistanceInMeters(float p_percentage)
@@ -115,17 +113,11 @@ public class CurvePosition : MonoBehaviour, ICurveEvaluator
     private void UpdatePercent()
     {
         CurrentPercent = Mathf.Repeat(FinishLine + TravelledPercentage, 1f);
-        FollowCurve();
         int lap = Mathf.Max(0, Mathf.FloorToInt(TravelledPercentage));
         if (lap != CurrentLap)
         {
             CurrentLap = lap;
             onLapChange.SafeCall(lap);
         }
-    }
-
-    private void FollowCurve()
-    {
-        transform.position = Curve.GetPositionAt(CurrentPercent);
     }
 }

@@ -49,24 +49,26 @@ public class PlayerCarTrackView : MonoBehaviour, ICarTrackView
 
     private void Awake()
     {
-        m_collider = GetComponent<Collider>();
         AnimController = GetComponent<CarAnimationController>();
-        ModelCollidable = GetComponent<CarCollidable>();
         TireListener = GetComponent<TireBoundsListener>();
     }
 
     /// <summary>
-    /// The car's model goes under this object (a car without art has none); the collidable is told
-    /// whose car it is.
+    /// The car's model goes under this object; its collider is the car's, and its contacts go to
+    /// the player's car.
     /// </summary>
     public void InitializeModel(GameObject p_modelPrefab)
     {
         CarModelId = StaticData.CarId;
-        if (p_modelPrefab != null)
-        {
-            m_modelInstanceTransform = Instantiate(p_modelPrefab, transform).transform;
-        }
+        m_modelInstanceTransform = Instantiate(p_modelPrefab, transform).transform;
+        m_collider = m_modelInstanceTransform.GetComponentInChildren<Collider>();
+        ModelCollidable = m_modelInstanceTransform.GetComponent<CarCollidable>();
         ModelCollidable.Initialize(this);
+        CollisionDetector detector = m_collider.gameObject.GetComponent<CollisionDetector>() ?? m_collider.gameObject.AddComponent<CollisionDetector>();
+        detector.Owner = m_controller;
+        detector.onTriggerEnter += m_controller.Collided;
+        detector.onTriggerStay += m_controller.CollidedStay;
+        detector.onTriggerExit += m_controller.CollidedExit;
         TireListener.Initialize();
     }
 
@@ -133,8 +135,9 @@ public class PlayerCarTrackView : MonoBehaviour, ICarTrackView
     }
 
     /// <summary>
-    /// Drives the player car each frame and places the view: on the curve, moved sideways by the
-    /// lateral offset; the tires follow the offset to tell grass from road.
+    /// Drives the player car each frame and places the view at the near end of the road, moved
+    /// sideways by the lateral offset (the road scrolls past it); the tires follow the offset to
+    /// tell grass from road.
     /// </summary>
     private void Update()
     {
@@ -143,8 +146,7 @@ public class PlayerCarTrackView : MonoBehaviour, ICarTrackView
         LastFramePosition = transform.position;
         LastFrameBounds = m_collider.bounds;
         m_controller.Update();
-        if (m_modelInstanceTransform != null)
-            m_modelInstanceTransform.localPosition = new Vector3(m_controller.LateralOffset, VerticalOffset, 0f);
+        transform.localPosition = new Vector3(m_controller.LateralOffset, VerticalOffset, 0f);
         TireListener.LeftTireNotifier.Offset = m_controller.LateralOffset - Width * 0.5f;
         TireListener.RightTireNotifier.Offset = m_controller.LateralOffset + Width * 0.5f;
     }

@@ -44,15 +44,19 @@ public class TrackManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Spawns the prop's prefab at the far end of the road; its mover scrolls it towards the player.
+    /// Spawns the prop's prefab where it lies on the road in view (its TrackPercentage of the view),
+    /// on its side of the road; its mover scrolls it towards the player.
     /// </summary>
     public void ActivateProp(PropData p_prop, PropProperty p_property)
     {
-        GameObject prop = ObjectPool.Spawn(p_prop.Prefab, GetLastPathNodeTransform().position, Quaternion.identity);
+        GameObject prop = ObjectPool.Spawn(p_prop.Prefab, transform.position + new Vector3(0f, 0f, p_prop.TrackPercentage * VIEW_LENGTH), Quaternion.identity);
         prop.transform.SetParent(transform, true);
         PropAutoMover mover = prop.GetComponent<PropAutoMover>();
         if (mover != null)
+        {
             mover.ReactivateProp(p_prop, p_property);
+            mover.SetOffsetX(p_prop.Position, p_prop.TrackOffset);
+        }
     }
 
     /// <summary>   The track offset of a prop at lateral position p_offsetX, in lane units of its side.   **/

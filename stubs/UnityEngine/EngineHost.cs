@@ -78,6 +78,7 @@ namespace UnityEngine
             AndroidDevice.DeliverMessages();
             foreach (MonoBehaviour mb in s_Enabled.ToArray())
                 if (mb.m_EnableState && mb.Msg.FixedUpdate != null && EnsureStarted(mb)) Call(mb, mb.Msg.FixedUpdate, null);
+            StepTriggers();
             foreach (MonoBehaviour mb in s_Enabled.ToArray())
                 EnsureStarted(mb);
             foreach (MonoBehaviour mb in s_Enabled.ToArray())
@@ -97,6 +98,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            s_Contacts.Clear();
             foreach (GameObject go in new List<GameObject>(s_Roots)) DestroyNow(go);
             s_Roots.Clear();
             s_Enabled.Clear();

@@ -59,7 +59,8 @@ public class RaceTests : IDisposable
     }
 
     // The countdown holds the cars; then the race order follows the distance driven, the lap is
-    // the number of finish-line crossings, and the tank empties by the distance driven.
+    // the number of finish-line crossings, the tank empties by the distance driven and the coins
+    // the car drives through are collected.
     [Fact]
     public void RaceOrderLapsAndFuelFollowTheDistanceDriven()
     {
@@ -75,6 +76,7 @@ public class RaceTests : IDisposable
         float meters = game.PlayerCar.Evaluator.DistanceInMeters(game.PlayerCar.Evaluator.TravelledPercentage - travelled);
         Assert.Equal(fuel - meters / 80f / 10f, game.PlayerCar.FuelTank.FuelLevelNumber, 1);
         Assert.Equal(Mathf.FloorToInt(game.PlayerCar.Evaluator.TravelledPercentage), game.PlayerCar.Evaluator.CurrentLap);
+        Assert.True(game.NumberOfCoinsCollected > 0);
 
         for (int i = 0; i < game.CarCount; i++)
         {
