@@ -50,15 +50,15 @@ public class ModesTests : IDisposable
         typeof(HPersistenceProvider).GetField("m_profile", Any).SetValue(remote, null);
     }
 
-    // A callback reference held by the map (one with no live owner is dropped, as the game does).
+    // A callback reference held by a live object (one with no live owner is dropped, as the game does).
     private static HDelegateReference Ref<T>(Action<T> callback)
     {
-        return HDelegateReference.Build(callback, GameObject.Find("Map/UICanvas").GetComponent<MapHudView>());
+        return HDelegateReference.Build(callback, GameObject.Find("HTimeManager").GetComponent<HTimeManager>());
     }
 
     private static HDelegateReference Ref(Action callback)
     {
-        return HDelegateReference.Build(callback, GameObject.Find("Map/UICanvas").GetComponent<MapHudView>());
+        return HDelegateReference.Build(callback, GameObject.Find("HTimeManager").GetComponent<HTimeManager>());
     }
 
     private static GameServer.Account Account()
@@ -96,10 +96,11 @@ public class ModesTests : IDisposable
         Assert.Empty(UserProfilePersistence.Instance.UserProfile.HonorData.data);
     }
 
-    // A match takes its loss at the start; the win sent at the race end takes it back, adds the win's
-    // integral and honor, and the honor is then the server's (and the shop's) balance.
+    // A ladder duel from its match view: the server's start takes the loss's stakes at once, the race is run,
+    // and a win sent at the round end takes the loss back and adds the win's integral and honor (the server's
+    // honor, the shop's balance).
     [Fact]
-    public void LadderWinChangesIntegralAndHonorLossIsTakenAtStart()
+    public void LadderDuelResultChangesIntegralAndHonor()
     {
         if (Isolated.Elsewhere(this)) return;
         bool ok = false;
@@ -107,34 +108,44 @@ public class ModesTests : IDisposable
         EngineHost.Run(2);
         Assert.True(ok);
         Assert.Equal((1, 0, 25), (LadderManager.Instance.MyInfo.phase, LadderManager.Instance.MyInfo.integral, LadderManager.Instance.MyInfo.honor));
+        StaticData.RaceType = RaceType.Ladder;
+        StaticData.CarId = "legend";
+        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
 
-        LadderManager.Instance.SendStartGame(s => ok = s);
-        EngineHost.Run(2);
+        HUIManager.Instance.ShowPanel<LadderMatchView>("LadderMatchPanel").Init();
+        EngineHost.Run(20);
         LadderStartDown start = LadderManager.Instance.StartInfo;
-        Assert.NotNull(RaceManager.instance.GetRaceByID(start.raceId));
+        Assert.Equal((20, 0), (start.aiIntegralChange, start.userIntegralChange));
         Assert.NotEmpty(LadderManager.Instance.GetLadderAiCarId(start.aiId));
-        Assert.Equal(20, start.aiIntegralChange);
-        LadderManager.Instance.SendEndGame(61000, (s, code) => ok = s);
-        EngineHost.Run(2);
-        Assert.True(ok);
-        Assert.Equal((20, 35, 10), (LadderManager.Instance.MyInfo.integral, LadderManager.Instance.MyInfo.honor, LadderManager.Instance.MyInfo.weekHonor));
+        Assert.Equal(RaceManager.instance.GetRaceByID(start.raceId), StaticData.Race);
+        GameManager game = RaceToTheEnd();
+        bool win = game.EndPlayerPosition == 1;
+        Assert.Equal(win ? (20, 35, 10) : (0, 25, 0), (LadderManager.Instance.MyInfo.integral, LadderManager.Instance.MyInfo.honor, LadderManager.Instance.MyInfo.weekHonor));
+        Assert.Equal(LadderManager.Instance.MyInfo.honor, Account().honor);
+        Assert.True(GameObject.Find("IngameUI/LadderResultPanel") != null);
 
-        // The next match's loss is paid at its start; ending without a started match is refused.
-        LadderManager.Instance.SendStartGame(s => ok = s);
-        EngineHost.Run(2);
-        Assert.Equal((-15, 5), (LadderManager.Instance.StartInfo.userIntegralChange, LadderManager.Instance.MyInfo.integral));
+        // A won match is over; a lost one stays started (its loss already taken) until the next start.
         LadderManager.Instance.SendEndGame(60000, (s, code) => ok = s);
         EngineHost.Run(2);
-        LadderManager.Instance.SendEndGame(60000, (s, code) => ok = s);
-        EngineHost.Run(2);
-        Assert.False(ok);
-        Assert.Equal((45, 45), (Account().honor, LadderManager.Instance.MyInfo.honor));
+        Assert.Equal(!win, ok);
     }
 
-    // The arena's stages come from its table, the opponent from the server; a committed time ranks the player
-    // in the stage's week rank, and a better time replaces a worse one.
+    // Runs the race the match view loaded to its end (the duel's or the rally's round end runs there).
+    private static GameManager RaceToTheEnd()
+    {
+        Assert.Equal(StaticData.Race.ItemId, SceneManager.GetActiveScene().name);
+        GameManager game = RRApplication.Instance.Game;
+        for (int i = 0; i < 40 && !game.HasGameFinished; i++) EngineHost.Run(10);
+        Assert.True(game.HasGameFinished);
+        EngineHost.Run(3);
+        return game;
+    }
+
+    // An arena duel from its match view: the opponent drawn by the server, the race against it, and at the
+    // round end the entry paid (the stage's free entry was used), the time committed to the stage's week rank,
+    // which lists the player, and the result shown.
     [Fact]
-    public void ArenaResultIsCommittedAndRanksThePlayer()
+    public void ArenaDuelIsPaidRacedAndRanksThePlayer()
     {
         if (Isolated.Elsewhere(this)) return;
         bool ok = false;
@@ -142,23 +153,28 @@ public class ModesTests : IDisposable
         EngineHost.Run(2);
         Assert.True(ok);
         Assert.Equal(new[] { 2001, 2002 }, ArenaManager.Instance.GetConfigAll().Select(c => c.RallyId));
-        Assert.Equal(0, ArenaManager.Instance.GetServerArenaInfo(2001).myRank);
-        ArenaManager.Instance.SendGetAI(s => ok = s);
-        EngineHost.Run(2);
-        Assert.False(string.IsNullOrEmpty(ArenaManager.Instance.GetCurrentAi().nickname));
-
+        UserProfilePersistence.Instance.UserProfile.PlayerArenaInfo.Add(new PlayerArena { rallyId = 2001, lastFreeTime = HTimeManager.instance.nativeNow });
+        StaticData.RaceType = RaceType.Arena;
         StaticData.RallyId = 2001;
         StaticData.RallyRaceId = ArenaManager.Instance.GetConfig(2001).RacesIntIds[0];
-        foreach (int time in new[] { 64000, 62500, 70000 })
-        {
-            ArenaManager.Instance.SendEndArena(time, (s, code) => ok = s);
-            EngineHost.Run(2);
-            Assert.True(ok);
-        }
+        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>(ArenaManager.Instance.GetRallyRaceStrId(StaticData.RallyRaceId));
+        StaticData.CarId = "legend";
+        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
+
+        HUIManager.Instance.ShowPanel<ArenaMatchView>("ArenaMatchPanel").Init(false);
+        EngineHost.Run(20);
+        Assert.False(string.IsNullOrEmpty(ArenaManager.Instance.GetCurrentAi().nickname));
+        GameManager game = RaceToTheEnd();
+        bool win = game.EndPlayerPosition == 1;
+        Assert.Equal(5000 - 100 + (win ? 180 : 0), CurrencyManager.Instance.GetCoin());
+        Assert.Equal(win, ArenaManager.Instance.HasArenaWin(2001));
+        Assert.True(GameObject.Find("IngameUI/ArenaResultPanel") != null);
+
         RankInfo rank = null;
         ArenaManager.Instance.SendGetArenaRank(2001, Ref<RankInfo>(r => rank = r));
         EngineHost.Run(2);
-        Assert.Equal((1, 62500), (rank.myRank, rank.myTotalTime));
+        Assert.Equal(1, rank.myRank);
+        Assert.Equal((int)(game.PlayerCar.LapTimes.TotalTime * 1000f), rank.myTotalTime);
         Assert.Equal(HAccountManager.Instance.UserId, rank.rankList.Single().userId);
     }
 
@@ -181,9 +197,10 @@ public class ModesTests : IDisposable
         Assert.True(ArenaManager.Instance.HasArenaWin(2001));
     }
 
-    // A league bought, its 19 rivals drawn, its race started and committed: the score counts in the week rank
-    // and the run's award is taken once. A race started and left is closed last, with no score, its 19 rivals
-    // placed 1 to 19.
+    // A league bought and its 19 rivals drawn; its race started from the map's race button and raced: every
+    // car's place scores in the league's standings, which RallyScoreRankView lists, and the player's result is
+    // committed (the week rank sums it). The run's award is taken once. In another league a race started and
+    // left is closed last, with no score, its 19 rivals placed 1 to 19.
     [Fact]
     public void RallyRaceScoresAndTheAwardIsTakenOnce()
     {
@@ -202,37 +219,52 @@ public class ModesTests : IDisposable
             Assert.Equal(20, RallyManager.Instance.RallyPlayers[id].Select(p => p.userId).Distinct().Count());
         }
 
-        StaticData.RallyId = 3001;
-        StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3001);
-        StaticData.CarId = "legend";
-        RallyManager.Instance.SendStartRally(Ref(() => { }));
-        EngineHost.Run(2);
-        var result = new RallyRaceInfo { raceId = StaticData.RallyRaceId, carId = 10010, position = 2, time = 61000, score = RallyManager.Instance.GetRallyScore(2) };
-        RallyManager.Instance.SendEndRally(result, s => ok = s);
-        EngineHost.Run(2);
-        Assert.True(ok && RallyManager.Instance.CheckRallyHasFinished(3001));
-        int awards = 0;
-        for (int i = 0; i < 2; i++)
-        {
-            RallyManager.Instance.SendGetRallyAward(3001, 2, Ref(() => { }), Ref(() => awards++));
-            EngineHost.Run(2);
-        }
-        Assert.Equal(1, awards);
-        RankInfo rank = null;
-        RallyManager.Instance.SendGetRallyRank(3001, r => rank = r);
-        EngineHost.Run(2);
-        Assert.Equal((1, 8), (rank.myRank, rank.myTotalTime));
-
+        StaticData.RaceType = RaceType.Rally;
         StaticData.RallyId = 3002;
         StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3002);
+        StaticData.CarId = "legend";
         RallyManager.Instance.SendStartRally(Ref(() => { }));
         EngineHost.Run(2);
         RallyManager.Instance.EndRallyLocal(3002, StaticData.RallyRaceId);
         RallyRaceInfo left = RallyManager.Instance.GetRaceInfo(3002, StaticData.RallyRaceId);
         Assert.Equal((true, 20, 0), (left.state, left.position, left.score));
-        RallyLocalRank local = RallyManager.Instance.GetResultInfo(3002);
-        Assert.Equal((1, 20, 39), (local.EndCount, local.PlayerList.Count, local.PlayerList.Sum(p => p.TotalScore)));
-        Assert.Equal(0, local.PlayerList.Single(p => p.BaseInfo.userId == HAccountManager.Instance.UserId).TotalScore);
+        RallyLocalRank closed = RallyManager.Instance.GetResultInfo(3002);
+        Assert.Equal((1, 20, 39), (closed.EndCount, closed.PlayerList.Count, closed.PlayerList.Sum(p => p.TotalScore)));
+        Assert.Equal(0, closed.PlayerList.Single(p => p.BaseInfo.userId == HAccountManager.Instance.UserId).TotalScore);
+
+        StaticData.RallyId = 3001;
+        StaticData.RallyRaceId = RallyManager.Instance.GetFirstRaceId(3001);
+        StaticData.Race = RaceManager.instance.GetRaceByID(StaticData.RallyRaceId);
+        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
+        UserProfilePersistence.Instance.SetLastChosenCar("legend");
+        RRMap.Instance.WorldMap.OnRaceClick();
+        EngineHost.Run(10);
+        GameManager game = RaceToTheEnd();
+        int score = RallyManager.Instance.GetRallyScore(game.EndPlayerPosition);
+        Assert.True(RallyManager.Instance.CheckRallyHasFinished(3001));
+        RallyLocalRank standings = RallyManager.Instance.GetResultInfo(3001);
+        Assert.Equal(game.CarCount, standings.PlayerList.Count);
+        Assert.Equal(score, standings.PlayerList.Single(p => p.BaseInfo.userId == HAccountManager.Instance.UserId).TotalScore);
+
+        RallyScoreRankView view = HUIManager.Instance.ShowPanel<RallyScoreRankView>("rally_rank_score");
+        view.Init(3001);
+        EngineHost.Run(1);
+        int mine = standings.PlayerList.FindIndex(p => p.BaseInfo.userId == HAccountManager.Instance.UserId);
+        Transform row = view.transform.Find("Scores/Items").GetChild(mine);
+        Assert.Equal(score.ToString(), row.Find("m_txtTotal").GetComponent<UnityEngine.UI.Text>().text);
+        // The award of the place (diamonds for 1 to 3, coins below), once: asking again changes nothing.
+        (int, int) before = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
+        Click("IngameUI/rally_rank_score/m_awardButton");
+        (int, int) awarded = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
+        Assert.Equal(game.EndPlayerPosition <= 3 ? (before.Item1, before.Item2 + 5) : (before.Item1 + 200, before.Item2), awarded);
+        RallyManager.Instance.SendGetRallyAward(3001, mine + 1, Ref(() => { }), Ref(() => { }));
+        EngineHost.Run(2);
+        Assert.Equal(awarded, (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond()));
+        lock (GameServer.State.Lock) Assert.True((bool)Account().RallyRuns[3001]["awardState"]);
+        RankInfo rank = null;
+        RallyManager.Instance.SendGetRallyRank(3001, r => rank = r);
+        EngineHost.Run(2);
+        Assert.Equal(score, rank.myTotalTime);
     }
 
     // Points by place: 10, 8, 6, 5, 4, 3, 2, 1 for the first eight, none below; scores compare by their best
