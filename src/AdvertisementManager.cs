@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// Rewarded videos: which video ids may be shown now (data from /activity/get_new_video), playing
-/// them through the device ad SDK (HSDKManager.ShowVideo) and the reward each one gives; also the
-/// per-car count of videos watched towards a video car, kept in the profile.
+/// them through the device ad SDK (HSDKManager.ShowVideo) and the reward each one gives, with
+/// today's watches counted by the server (/activity/set_new_video); also the per-car count of
+/// videos watched towards a video car, kept in the profile.
 /// </summary>
 public class AdvertisementManager
 {
@@ -22,10 +23,6 @@ public class AdvertisementManager
     private bool m_hasGetNetData = false;
 
     private readonly List<VideoDataDown> m_lstVideoData = new List<VideoDataDown>();
-
-    // Today's watches of a video id are kept in PlayerPrefs: the day (yyyyMMdd) and the count.
-    private const string WATCH_DAY_KEY = "video_watch_day_";
-    private const string WATCH_NUM_KEY = "video_watch_num_";
 
     public bool HasGetNetData()
     {
@@ -89,12 +86,12 @@ public class AdvertisementManager
                 callback.SafeCall(false, null);
                 return;
             }
-            string day = HTimeManager.Now.ToString("yyyyMMdd");
-            PlayerPrefs.SetInt(WATCH_NUM_KEY + (int)videoId, GetTodayWatchTimes(videoId) + 1);
-            PlayerPrefs.SetString(WATCH_DAY_KEY + (int)videoId, day);
-            PlayerPrefs.Save();
-
             VideoDataDown video = GetVideoData(videoId);
+            if (video != null)
+            {
+                video.times++;
+            }
+            SendSetVideoData(videoId);
             FreeGiftResource award = video != null ? video.award : null;
             ItemManager.Instance.AddItems(award, DlogMoneyFlowReason.Ads, DlogItemFlowReason.Ads);
             callback.SafeCall(true, award);
@@ -150,11 +147,25 @@ public class AdvertisementManager
         return m_lstVideoData.Find(it => it.id == (int)videoId);
     }
 
+    /// <summary>   Today's watches: as the server counted them, and each completed one since.   **/
     private int GetTodayWatchTimes(VideoIdentifier videoId)
     {
-        if (PlayerPrefs.GetString(WATCH_DAY_KEY + (int)videoId, string.Empty) != HTimeManager.Now.ToString("yyyyMMdd"))
-            return 0;
-        return PlayerPrefs.GetInt(WATCH_NUM_KEY + (int)videoId, 0);
+        VideoDataDown video = GetVideoData(videoId);
+        return video != null ? video.times : 0;
+    }
+
+    /// <summary>   Has the server count a completed watch (/activity/set_new_video).   **/
+    private void SendSetVideoData(VideoIdentifier videoId)
+    {
+        CmdUp up = new CmdUp(true);
+        up.Add("id", (int)videoId);
+        HClientManager.instance.SendByAuthenticate<object>(HClientManager.URL_ADVERTISEMENT_SET_VIDEODATA, up, (isSuccess, data) =>
+        {
+            if (!isSuccess || data.code != 0)
+            {
+                HDebug.Log("----SendSetVideoData Fail----------");
+            }
+        });
     }
 
     /// <summary>   The ad block of a video id (HSDKFlag.AD_*), null for the ids that have none.   **/

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -7,8 +6,24 @@ using UnityEngine;
 /// </summary>
 public class NitroGroupBuff : MonoBehaviour
 {
+	private float m_endPercentage;
+	private bool m_running;
+
 	public void Init(float p_endPercentage)
 	{
-		throw new NotImplementedException();
+		m_endPercentage = p_endPercentage;
+		m_running = true;
+	}
+
+	private void Update()
+	{
+		if (!m_running)
+			return;
+		PlayerCar l_car = RRApplication.Instance.Game.PlayerCar;
+		if (l_car.CurrentTravelled >= m_endPercentage)
+		{
+			m_running = false;
+			l_car.FinishSuperNitro();
+		}
 	}
 }

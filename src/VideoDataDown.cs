@@ -18,4 +18,7 @@ public class VideoDataDown
 
     /// <summary>   Granted for each watch; null for none.   **/
     public FreeGiftResource award;
+
+    /// <summary>   How many times the player has watched it today, as the server counts them.   **/
+    public int times;
 }

@@ -26,13 +26,14 @@ public static partial class GameServer
         { "/activity/get_activity_switch", User((f, a) => Ok(s_state.Switches.DeepClone())) },
         { "/activity/get_activity_test_drive", User((f, a) => Ok(s_state.TrialCars.DeepClone())) },
         { "/activity/get_activity_peyment", User((f, a) => Ok(s_state.PayConfigs.DeepClone())) },
-        { "/activity/get_new_video", User((f, a) => Ok(s_state.Videos.DeepClone())) },
+        { "/activity/get_new_video", User(GetVideos) },
         // The ladder's weekly state is not kept yet (later issue), so there is nothing to reset.
         { "/qualifying/resetData", User((f, a) => Ok(null)) },
         { "/mail/getMailNum", User(GetMailNum) },
         { "/radio/set_data", User(SetBroadcast) },
         { "/radio/get_data", User(GetBroadcasts) },
         { "/attr/setRes", User(SetRes) },
+        { "/activity/set_new_video", User(SetVideo) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>

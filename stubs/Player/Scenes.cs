@@ -57,7 +57,9 @@ static class Scenes
             "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade:", "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button:", "Map/UICanvas/WorldMap/CarSelection/Share:", "Map/UICanvas/WorldMap/CarSelection/Share/Button:", "Map/UICanvas/WorldMap/CarSelection/Blocked:", "Map/UICanvas/WorldMap/CarSelection/Blocked/Text: Text", "Map/UICanvas/WorldMap/CarSelection/Blocked/Anim: Animation",
             "Map/UICanvas/WorldMap/CarSelection/Buy:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text/icon: Image",
             "Map/UICanvas/WorldMap/CarSelection/ToGet:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text: Text",
-            "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/ToGet/under_text: Text" },
+            "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/ToGet/under_text: Text",
+            "Map/UICanvas/WorldMap/RaceShop/Anim: Animation", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text: Text",
+            "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -117,6 +119,12 @@ static class Scenes
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carBlocked_anim"] = "Map/UICanvas/WorldMap/CarSelection/Blocked/Anim:Animation",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_buyButton"] = "Map/UICanvas/WorldMap/CarSelection/Buy",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_toGetButton"] = "Map/UICanvas/WorldMap/CarSelection/ToGet",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_animation"] = "Map/UICanvas/WorldMap/RaceShop/Anim:Animation",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_slot"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_car_pos"] = "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:Transform",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_popUp_rawImage"] = "Map/UICanvas/WorldMap/RaceShop/PopUp/Image:RawImage",
+        ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_text_count"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text:Text",
+        ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_View"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
         ["Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/CarSelection/Cars/cars:RectTransform",
     };
 
@@ -128,11 +136,12 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceShop/m_button_normal_race"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
     };
 
-    // "path" = the clip name its Animation must hold.
+    // "path" = the clip names its Animation must hold ("a, b").
     static readonly Dictionary<string, string> Clips = new Dictionary<string, string>
     {
         ["UICanvas/ResourceDownload/Name/Tween"] = "scale_tween",
         ["Map/UICanvas/WorldMap/CarSelection/Blocked/Anim"] = "unlock_car",
+        ["Map/UICanvas/WorldMap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
     };
 
     static Assembly[] _assemblies;
@@ -209,7 +218,8 @@ static class Scenes
         // Animation clips the code plays by name (the art itself is not here: blank clips).
         foreach (var clip in Clips)
             if (made.TryGetValue(clip.Key, out var holder) && holder.GetComponent<Animation>() is Animation animation)
-                animation.AddClip(new AnimationClip(), clip.Value);
+                foreach (var name in clip.Value.Split(", "))
+                    animation.AddClip(new AnimationClip(), name);
         if (made.TryGetValue("UICanvas/BtnTouchToStart", out var start) && start.GetComponent<Button>() is Button button)
         {
             var functions = start.GetComponent(FindType("TitleScreenFunctions") ?? typeof(Transform));
