@@ -13,8 +13,6 @@ public class GarageTests : IDisposable
     // Boots with a profile past the tutorials (the buy-car and upgrade steps too) and runs to the map.
     static void StartAtMap(string profile)
     {
-        EngineHost.Reset();
-        Restart();
         PlayerPrefs.SetInt("CacheVersionCode", 37);
         PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,131,141,142]," + profile + "}");
         Program.StartServer();
@@ -28,20 +26,6 @@ public class GarageTests : IDisposable
     {
         GameServer.Stop();
         EngineHost.Reset();
-        Restart();
-    }
-
-    // The next start is a fresh start of the app on a new device folder: the title plays again, signs in and
-    // loads its profile.
-    static void Restart()
-    {
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "garage-test-" + Guid.NewGuid().ToString("N"));
-        const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
-        typeof(SplashScreenManager).GetField("m_played", Private).SetValue(null, false);
-        typeof(UserProfilePersistence).GetField("instance", Private).SetValue(null, null);
-        var account = typeof(HAccountManager).GetField("m_instance", Private);
-        account.SetValue(null, null);
-        account.SetValue(null, Activator.CreateInstance(typeof(HAccountManager), true));
     }
 
     static void Click(string path)
