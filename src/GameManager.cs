@@ -120,8 +120,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The player's car of the scene gets the chosen car (StaticData.CarId) and takes the grid
-    /// place behind the opponents.
+    /// The player's car of the scene gets the chosen car (StaticData.CarId), the trial car or the buff's
+    /// car, with the upgrades of its level, and takes the grid place behind the opponents.
     /// </summary>
     public void InitializePlayerCar()
     {
@@ -129,10 +129,20 @@ public class GameManager : MonoBehaviour
         TotalLaps = app.RaceDataManager.Data.NumberOfLaps;
         PlayerCarTrackView view = FindObjectOfType<PlayerCarTrackView>();
         CurvePosition evaluator = view.GetComponent<CurvePosition>();
-        CarModel model = app.Resources.CarModelList.GetNamedModel(StaticData.CarId);
+        // A trial car, else a car buff's car, drives at its top level; else the chosen car at the player's level.
+        string carId = StaticData.CarId;
+        int level = CarUpgradeManager.Instance.GetPlayerCarLevel(carId);
+        if (StaticData.IsTrialCar || (CurrentGameBuff != null && CurrentGameBuff.Type == BuffType.Car))
+        {
+            carId = CarConfigManager.Instance.GetStrId(StaticData.IsTrialCar ? StaticData.TrialCarID : (int)CurrentGameBuff.Value);
+            level = CarUpgradeManager.Instance.GetUpgradeConfig(carId, 1).MaxLevel;
+        }
+        CarModel model = app.Resources.CarModelList.GetNamedModel(carId);
         PlayerCar = new PlayerCar(evaluator);
         PlayerCar.SetBaseData(app.Resources.BasePlayerData);
         PlayerCar.View = view;
+        PlayerCar.SetCarLevel(level);
+        PlayerCar.PropertyManager.SetUpgradeValues(CarUpgradeManager.Instance.GetCarUpgradeProperty(carId, level));
         PlayerCar.SetCarModel(model);
         PlayerCar.InitializeEngine();
         PlayerCar.InitializeModel(model.ModelPrefab);

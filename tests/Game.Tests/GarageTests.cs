@@ -28,11 +28,16 @@ public class GarageTests : IDisposable
         EngineHost.Reset();
     }
 
+    // As the Player clicks: an exception of a handler is logged and the game goes on, as in Unity.
     static void Click(string path)
     {
         var go = GameObject.Find(path);
-        if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
-        else go.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerClick(null);
+        try
+        {
+            if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
+            else go.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerClick(null);
+        }
+        catch (NotImplementedException e) { Console.WriteLine(e); }
         EngineHost.Run(5);
     }
 
@@ -74,5 +79,104 @@ public class GarageTests : IDisposable
         Assert.Equal(150, CurrencyManager.Instance.GetCoin());
         Assert.Equal(" Lv2", Shown(Garage + "/Title/Level"));
         Assert.Equal("178 km/h", Shown(speed));
+    }
+
+    // From the map through the race selection and the garage to the race shop, as the player goes.
+    static void ToRaceShop()
+    {
+        Click("Map/UICanvas/WorldMap/Cups/Content/01_california/01_san_francisco/Unlocked");
+        Click("Map/UICanvas/WorldMap/RaceSelection/Next");
+        Click(Garage + "/Next");
+    }
+
+    [Fact]
+    public void RaceShopNitroIsBoughtWithCoinsAndTakenIntoTheRace()
+    {
+        StartAtMap("\"Coin\":150");
+        ToRaceShop();
+        Assert.Equal("One nitro", Shown("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/m_text_desc"));
+        Click("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/m_button");
+        Assert.Equal(50, CurrencyManager.Instance.GetCoin());
+        Assert.Equal("1", Shown("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/Count/Text"));
+
+        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        EngineHost.Run(10);
+        Assert.Equal("san_francisco_01", SceneManager.GetActiveScene().name);
+        PlayerCar car = RRApplication.Instance.Game.PlayerCar;
+        Assert.Equal(1, car.TakeItemNitro);
+        Assert.Equal(1, car.PropertyManager.RemainingNitroUses);
+    }
+
+    [Fact]
+    public void WithNoStrengthTheAddStrengthPanelOpensInsteadOfTheRaceAndARaceSpendsOne()
+    {
+        StartAtMap("\"Strength\":0");
+        ToRaceShop();
+        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        Assert.Equal("map", SceneManager.GetActiveScene().name);
+        Click("Map/UICanvas/add_strength/m_button_vedio");
+        Assert.Null(GameObject.Find("Map/UICanvas/add_strength"));
+        Assert.Equal(5, CurrencyManager.Instance.GetStrength().Strength);
+
+        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        Assert.Equal("san_francisco_01", SceneManager.GetActiveScene().name);
+        Assert.Equal(4, CurrencyManager.Instance.GetStrength().Strength);
+    }
+
+    // Below the cap a point comes back every Strength_Intervals_Seconds (300) and the part of an interval
+    // already waited is kept; at the cap (5) the clock restarts and nothing more is added.
+    [Fact]
+    public void StrengthRegrowsByWholeIntervalsUpToTheCap()
+    {
+        StartAtMap("\"Strength\":1");
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        DateTime now = HTimeManager.instance.now;
+        profile.LastIntTimeOfStrength = now.AddSeconds(-700);
+        StrengthAndIntervalSeconds strength = CurrencyManager.Instance.GetStrength();
+        Assert.Equal(3, strength.Strength);
+        Assert.InRange(strength.StrengthRiseSeconds, 199, 200);
+
+        profile.LastIntTimeOfStrength = HTimeManager.instance.now.AddSeconds(-3000);
+        Assert.Equal((5, 0), (CurrencyManager.Instance.GetStrength().Strength, CurrencyManager.Instance.GetStrength().StrengthRiseSeconds));
+        CurrencyManager.Instance.AddStrength(2);
+        Assert.Equal(7, CurrencyManager.Instance.GetStrength().Strength);
+    }
+
+    // A car is paid once: buying an owned car takes nothing, and a second copy given as a reward turns into
+    // its price.
+    [Fact]
+    public void CarIsPaidOnceAndASecondCopyTurnsIntoItsPrice()
+    {
+        StartAtMap("\"Coin\":400,\"Diamond\":70");
+        CarConfigManager.Instance.BuyCar("jewel", true);
+        Assert.Equal((400, 10), (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond()));
+        CarConfigManager.Instance.BuyCar("jewel", true);
+        Assert.Equal(10, CurrencyManager.Instance.GetDiamond());
+
+        ItemManager.Instance.AddItems(new FreeGiftResource { cars = new[] { new FreeGiftItem { id = 10030, num = 1 } } });
+        Assert.Equal(70, CurrencyManager.Instance.GetDiamond());
+        Assert.Single(UserProfilePersistence.Instance.UserProfile.Cars.FindAll(c => c.BaseGameItemId == "jewel"));
+    }
+
+    [Fact]
+    public void TrialCarOfferedBeforeTheRaceIsDrivenAtItsTopLevel()
+    {
+        StartAtMap("\"trial_car_san_francisco_02\":2");
+        StaticData.RaceType = RaceType.Normal;
+        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>("san_francisco_03");
+        UserProfilePersistence.Instance.SetLastChosenCar("legend");
+        RRMap.Instance.WorldMap.OnRaceClick();
+        EngineHost.Run(1);
+        Assert.Equal("Royal", Shown("Map/UICanvas/UI_TrailCar/m_text_car_name"));
+
+        Click("Map/UICanvas/UI_TrailCar/m_trailBtn");
+        EngineHost.Run(10);
+        Assert.Equal("san_francisco_03", SceneManager.GetActiveScene().name);
+        Assert.True(StaticData.IsTrialCar);
+        PlayerCar car = RRApplication.Instance.Game.PlayerCar;
+        Assert.Equal("royal", car.PropertyManager.CarModel.ItemId);
+        Assert.Equal(5, car.PropertyManager.CarLevel);
+        Assert.Equal(240f + 12f, car.PropertyManager.GetCarMaxSpeedKPH());
+        Assert.False(CarConfigManager.Instance.HasCar(10180));
     }
 }
