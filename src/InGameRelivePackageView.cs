@@ -1,13 +1,7 @@
-using System;
-using UnityEngine;
-
 /// <summary>
-/// The revive package offered during a race when the fuel runs out.
+/// The revive package offered during a race when the fuel runs out: the revive package popup
+/// (commodity 89010012), opened over the race.
 /// </summary>
-public class InGameRelivePackageView : MonoBehaviour
+public class InGameRelivePackageView : RelivePackageView
 {
-    public void Open(Action closeCallback)
-    {
-        throw new NotImplementedException();
-    }
 }
