@@ -150,12 +150,10 @@ public class CarConfigManager
         return m_configs.FindAll(p => PlayerItemContainer.Instance.HasPlayerItem(p.StringID)).ConvertAll(p => p.StringID);
     }
 
-    /// <summary>
-    /// The cars the garage lists besides the owned ones: every car of the table.
-    /// </summary>
+    /// <summary>   The string ids of the cars the garage offers: those that can be bought.   **/
     public List<string> GetShowCarIds()
     {
-        return m_configs.ConvertAll((p) => { return p.StringID; });
+        return m_configs.FindAll(p => p.CanBuy).ConvertAll(p => p.StringID);
     }
 
     /// <summary>The player's rating: the shown top speed of every car owned, at its level.</summary>
