@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -178,5 +179,28 @@ public class GarageTests : IDisposable
         Assert.Equal(5, car.PropertyManager.CarLevel);
         Assert.Equal(240f + 12f, car.PropertyManager.GetCarMaxSpeedKPH());
         Assert.False(CarConfigManager.Instance.HasCar(10180));
+    }
+
+    // Out of fuel in the race, the panel offers fuel for diamonds and a video; the watched video refuels
+    // (watch_fuel_count 3 x fuel_unit 10) and the server counts the watch.
+    [Fact]
+    public void OutOfFuelOffersThePanelAndAWatchedVideoRefuels()
+    {
+        StartAtMap("\"Diamond\":0,\"InputType\":2");
+        ToRaceShop();
+        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        EngineHost.Run(15);
+        CarFuelTank tank = RRApplication.Instance.Game.PlayerCar.FuelTank;
+        while (tank.CurrentTotalFuelLevel > 0) tank.LoseCarCollisionFuel();
+        EngineHost.Run(1);
+        Assert.NotNull(GameObject.Find("IngameUI/OutOfFuel/_view"));
+        Assert.NotNull(GameObject.Find("IngameUI/OutOfFuel/_view/Watch"));
+
+        Click("IngameUI/OutOfFuel/_view/Watch");
+        Assert.InRange(tank.FuelLevelNumber, 1f, 30f);
+        Assert.Null(GameObject.Find("IngameUI/OutOfFuel/_view"));
+        GameServer.Account account;
+        lock (GameServer.State.Lock) account = GameServer.State.Accounts.Values.Single();
+        Assert.Equal(1, account.VideoWatches.Values.Single()[(int)VideoIdentifier.Revive_NormalGame]);
     }
 }
