@@ -28,7 +28,7 @@ static class Scenes
         ["Scenes/preload"] = new[] { "ResourceMapper = ResourceMapper" },
         ["loading"] = new string[0],
         ["map"] = new[] {
-            "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "Map: RRMap, EnvironmentManager, UINavContextManager",
+            "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "ModalManager = ModalManager", "Map: RRMap, EnvironmentManager, UINavContextManager",
             "AudioManager: AudioManager",
             "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/Mail: MapMailView", "Map/UICanvas/Mail/Badge:",
             "Map/UICanvas/Mail/Badge/Count: Text", "Map/UICanvas/Mail/OptionsBadge:", "Map/UICanvas/Mail/OptionsBadge/Count: Text",
