@@ -94,6 +94,8 @@ public class GarageTests : IDisposable
     public void RaceShopNitroIsBoughtWithCoinsAndTakenIntoTheRace()
     {
         StartAtMap("\"Coin\":150");
+        // The shop's gift video takes the place of one slot's buy button at random: this seed gives it to another.
+        UnityEngine.Random.seed = 4;
         ToRaceShop();
         Assert.Equal("One nitro", Shown("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/m_text_desc"));
         Click("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/m_button");
