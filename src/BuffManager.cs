@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// The race buff bought in the race shop (CurrentBuff) and what it gives the next race.
@@ -12,11 +12,48 @@ public class BuffManager
         get { return m_instance; }
     }
 
-    public BuffConfig CurrentBuff { get; set; }
+    private List<BuffConfig> m_configs;
 
+    private BuffConfig m_currentBuff;
+
+    private BuffManager()
+    {
+        BuffConfig[] l_configs = Resourcer.LoadConfig<BuffConfig>("Data/BuffConfig");
+        m_configs = l_configs == null ? new List<BuffConfig>() : new List<BuffConfig>(l_configs);
+    }
+
+    /// <summary>
+    /// Kept in the profile (BuffID) until the race that uses it starts, so a saved buff comes back
+    /// after a restart.
+    /// </summary>
+    public BuffConfig CurrentBuff
+    {
+        get
+        {
+            if (m_currentBuff == null && UserProfilePersistence.Instance.UserProfile != null && UserProfilePersistence.Instance.UserProfile.BuffID != 0)
+            {
+                m_currentBuff = m_configs.Find((p) => { return p.BuffId == UserProfilePersistence.Instance.UserProfile.BuffID; });
+            }
+            return m_currentBuff;
+        }
+        set
+        {
+            m_currentBuff = value;
+        }
+    }
+
+    /// <summary>
+    /// One buff of Data/BuffConfig at random becomes the current one, in place of any other.
+    /// </summary>
     public void SetRandomBuff()
     {
-        throw new NotImplementedException();
+        if (m_configs.Count == 0)
+        {
+            return;
+        }
+        CurrentBuff = m_configs[UnityEngine.Random.Range(0, m_configs.Count)];
+        UserProfilePersistence.Instance.UserProfile.BuffID = CurrentBuff.BuffId;
+        UserProfilePersistence.Instance.CommitProfile();
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ public static partial class GameServer
         { "/activity/get_activity_switch", User((f, a) => Ok(s_state.Switches.DeepClone())) },
         { "/activity/get_activity_test_drive", User((f, a) => Ok(s_state.TrialCars.DeepClone())) },
         { "/activity/get_activity_peyment", User((f, a) => Ok(s_state.PayConfigs.DeepClone())) },
-        { "/activity/get_new_video", User((f, a) => Ok(s_state.Videos.DeepClone())) },
+        { "/activity/get_new_video", User(GetVideos) },
         { "/mail/getMailNum", User(GetMailNum) },
         { "/radio/set_data", User(SetBroadcast) },
         { "/radio/get_data", User(GetBroadcasts) },
@@ -67,6 +67,7 @@ public static partial class GameServer
         { "/endless/setData", User(EndlessSetData) },
         { "/endless/myRank", User((f, a) => Ok(EndlessRankInfo(a, null))) },
         { "/endless/intervalRank", User(EndlessIntervalRank) },
+        { "/activity/set_new_video", User(SetVideo) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>

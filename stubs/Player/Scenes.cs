@@ -28,7 +28,7 @@ static class Scenes
         ["Scenes/preload"] = new[] { "ResourceMapper = ResourceMapper" },
         ["loading"] = new string[0],
         ["map"] = new[] {
-            "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "Map: RRMap, EnvironmentManager, UINavContextManager, UIHNavContextManager",
+            "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "ModalManager = ModalManager", "Map: RRMap, EnvironmentManager, UINavContextManager, UIHNavContextManager",
             "AudioManager: AudioManager",
             "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/MapMail: MapMailView", "Map/UICanvas/MapMail/Badge:",
             "Map/UICanvas/MapMail/Badge/Count: Text", "Map/UICanvas/MapMail/OptionsBadge:", "Map/UICanvas/MapMail/OptionsBadge/Count: Text",
@@ -47,7 +47,7 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceSelection/Races3/Race1: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Races3/Race2: NormalRaceComponent",
             "Map/UICanvas/WorldMap/RaceSelection/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Next: Button",
             "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
-            "Map/UICanvas/WorldMap/CarSelection/Next: Button", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent",
+            "Map/UICanvas/WorldMap/CarSelection/Next: Button",
             "Map/UICanvas/Broadcast: BroadcastView",
             "Map/UICanvas/WorldMap/Activity: Button",
             "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
@@ -69,7 +69,9 @@ static class Scenes
             "Map/UICanvas/WorldMap/RedEnvelope: RedEnvelopeView",
             "Map/Sounds:", "Map/Sounds/sfx_ui_firecrackers: SoundGroup", "Map/Sounds/sfx_ui_firecrackers/Variation: AudioSource, SoundVariation",
             "Map/Sounds/sfx_ui_boom_redenvelope: SoundGroup", "Map/Sounds/sfx_ui_boom_redenvelope/Variation: AudioSource, SoundVariation",
-            "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/CarSelection/StartGame:" },
+            "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/CarSelection/StartGame:",
+            "Map/UICanvas/WorldMap/RaceShop/Anim: Animation", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text: Text",
+            "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -120,8 +122,6 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/RaceSelection/RaceName:Text",
         ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/RaceSelection/CupName:Text",
         ["Race/UI:UIManager.m_ingameUITransform"] = "IngameUI:Transform",
-        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_slot"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot",
-        ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_View"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
         ["Map/UICanvas/WorldMap:WorldMapView.m_activityButton"] = "Map/UICanvas/WorldMap/Activity",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect",
@@ -138,6 +138,12 @@ static class Scenes
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carBlocked_anim"] = "Map/UICanvas/WorldMap/CarSelection/Blocked/Anim:Animation",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_buyButton"] = "Map/UICanvas/WorldMap/CarSelection/Buy",
         ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_toGetButton"] = "Map/UICanvas/WorldMap/CarSelection/ToGet",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_animation"] = "Map/UICanvas/WorldMap/RaceShop/Anim:Animation",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_slot"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_car_pos"] = "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:Transform",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_popUp_rawImage"] = "Map/UICanvas/WorldMap/RaceShop/PopUp/Image:RawImage",
+        ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_text_count"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text:Text",
+        ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_View"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
         ["Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/CarSelection/Cars/cars:RectTransform",
         ["Map/UICanvas/WorldMap:WorldMapView.m_arena_button"] = "Map/UICanvas/WorldMap/m_arena_button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_ladder_button"] = "Map/UICanvas/WorldMap/m_ladder_button",
@@ -180,11 +186,12 @@ static class Scenes
         ["Map/UICanvas/WorldMap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
     };
 
-    // "path" = the clip name its Animation must hold.
+    // "path" = the clip names its Animation must hold ("a, b").
     static readonly Dictionary<string, string> Clips = new Dictionary<string, string>
     {
         ["UICanvas/ResourceDownload/Name/Tween"] = "scale_tween",
         ["Map/UICanvas/WorldMap/CarSelection/Blocked/Anim"] = "unlock_car",
+        ["Map/UICanvas/WorldMap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
     };
 
     static Assembly[] _assemblies;
@@ -276,7 +283,8 @@ static class Scenes
         // Animation clips the code plays by name (the art itself is not here: blank clips).
         foreach (var clip in Clips)
             if (made.TryGetValue(clip.Key, out var holder) && holder.GetComponent<Animation>() is Animation animation)
-                animation.AddClip(new AnimationClip(), clip.Value);
+                foreach (var name in clip.Value.Split(", "))
+                    animation.AddClip(new AnimationClip(), name);
         if (made.TryGetValue("UICanvas/BtnTouchToStart", out var start) && start.GetComponent<Button>() is Button button)
         {
             var functions = start.GetComponent(FindType("TitleScreenFunctions") ?? typeof(Transform));
@@ -329,8 +337,6 @@ static class Scenes
         snap.OnSnapEnter.AddListener(activator.OnSnapEnter);
         snap.OnSnapEnter.AddListener(map.OnSnapEnter);
         snap.OnSnapExit.AddListener(map.OnSnapExit);
-        var carSelection = made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>();
-        made["Map/UICanvas/WorldMap/CarSelection/Cars"].GetComponent<ScrollRectSnap>().OnSnapTargetChange.AddListener(carSelection.OnSnapChange);
         var carList = Resources.Load<CarModelDataList>("Cars/CarModelDataList");
         made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>().CarList = carList;
         Set(made["Map/UICanvas/WorldMap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);

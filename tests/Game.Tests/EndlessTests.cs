@@ -46,8 +46,12 @@ public class EndlessTests
             Assert.True(game.HasGameStarted);
             Assert.Equal(Mathf.CeilToInt(EndlessProcess.instance.GetMeters()), EndlessProcess.instance.Score);
             Assert.True(EndlessProcess.instance.Score > 0);
+            // The empty tank offers fuel (switch can_buy_fuel_in_game); the player declines.
             for (int i = 0; i < 60 && !game.HasGameFinished; i++)
+            {
                 EngineHost.Run(10);
+                if (game.PlayerCar.FuelTank.CurrentTotalFuelLevel < 1) UnityEngine.Object.FindObjectOfType<OutOfFuelBuyPanel>()?.Close();
+            }
             Assert.True(game.HasGameFinished);
             Assert.True(game.PlayerCar.CarEngine.OutOfFuel);
             int score = EndlessProcess.instance.Score;

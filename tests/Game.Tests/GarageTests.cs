@@ -1,44 +1,219 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
-// The garage and the car economy, through the Player's map scene as the player meets them (each run its own
-// process: the game's singletons live for a whole process).
-public class GarageTests
+// The garage and the car economy, through the Player's map scene as the player meets them, each test in a
+// process of its own (Isolated).
+public class GarageTests : IDisposable
 {
     const string Garage = "Map/UICanvas/WorldMap/CarSelection";
 
-    // Boots with a profile past the tutorials (the buy-car and upgrade steps too), runs to the map, then the commands.
-    static string RunAtMap(string profile, params string[] commands)
+    // Boots with a profile past the tutorials (the buy-car and upgrade steps too) and runs to the map.
+    static void StartAtMap(string profile)
     {
-        string data = PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,131,141,142]," + profile + "}");
-        var all = new System.Collections.Generic.List<string> { "wait 30", "click Map/UICanvas/WorldMap/Garage", "wait 5" };
-        foreach (string c in commands) { all.Add(c); if (c.StartsWith("click")) all.Add("wait 5"); }
-        return PlayerRun.Run(data, all.ToArray());
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "garage-test-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.SetInt("CacheVersionCode", 37);
+        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,131,141,142]," + profile + "}");
+        Program.StartServer();
+        Scenes.RegisterAll();
+        SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
+        EngineHost.Run(30);
+        Assert.Equal("map", SceneManager.GetActiveScene().name);
     }
+
+    public void Dispose()
+    {
+        if (!Isolated.InChild) return;
+        GameServer.Stop();
+        EngineHost.Reset();
+    }
+
+    // As the Player clicks: an exception of a handler is logged and the game goes on, as in Unity.
+    static void Click(string path)
+    {
+        var go = GameObject.Find(path);
+        try
+        {
+            if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
+            else go.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerClick(null);
+        }
+        catch (NotImplementedException e) { Console.WriteLine(e); }
+        EngineHost.Run(5);
+    }
+
+    static string Shown(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
     [Fact]
     public void SecondCarIsBoughtWithCoinsAndTheNextOneRefusedWithTooFew()
     {
-        string output = RunAtMap("\"Coin\":350", "click " + Garage + "/ArrowRight", "tree " + Garage + "/Title/Name", "tree " + Garage + "/Buy",
-            "click " + Garage + "/Buy", "tree Map/UICanvas/WorldMap/m_coinCount", "tree " + Garage + "/Title/Name",
-            "click " + Garage + "/ArrowRight", "click " + Garage + "/Buy", "tree Map/UICanvas/WorldMap/m_coinCount", "tree " + Garage + "/Buy");
-        Assert.Contains("Name \"Falcon\"", output);
-        Assert.Contains("text \"300\"", output);
-        // Bought: coins fall by its price; the next car costs more than the 50 left: refused, still for sale.
-        Assert.Equal("50", PlayerRun.Shown(output, "m_coinCount"));
-        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(output, "m_coinCount \"50\"").Count);
-        Assert.Equal("", PlayerRun.Shown(output, "Buy"));
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"Coin\":350");
+        Click("Map/UICanvas/WorldMap/Garage");
+        Click(Garage + "/ArrowRight");
+        Assert.Equal("Falcon", Shown(Garage + "/Title/Name"));
+        Assert.Equal("300", Shown(Garage + "/Buy/imagePanel/image/text"));
+
+        Click(Garage + "/Buy");
+        Assert.True(CarConfigManager.Instance.HasCar(10020));
+        Assert.Equal(50, CurrencyManager.Instance.GetCoin());
+        Assert.Equal("50", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Assert.Equal("falcon", UserProfilePersistence.Instance.GetLastChosenCar());
+        Assert.False(GameObject.Find(Garage + "/Buy") != null);
+
+        Click(Garage + "/ArrowRight");
+        Click(Garage + "/Buy");
+        Assert.False(CarConfigManager.Instance.HasCar(10120));
+        Assert.Equal(50, CurrencyManager.Instance.GetCoin());
     }
 
     [Fact]
     public void UpgradeRaisesTheLevelAndTheShownTopSpeed()
     {
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"Coin\":250");
+        Click("Map/UICanvas/WorldMap/Garage");
         string speed = Garage + "/m_carStatsComponent/m_maxSpeedElement/m_txtInfo";
-        string output = RunAtMap("\"Coin\":250", "tree " + Garage + "/Title/Level", "tree " + speed,
-            "click " + Garage + "/Upgrade/Button", "tree Map/UICanvas/WorldMap/m_coinCount", "tree " + Garage + "/Title/Level", "tree " + speed);
-        Assert.Contains("Level \" Lv1\"", output);
-        Assert.Contains("m_txtInfo \"172 km/h\"", output);
-        Assert.Equal("150", PlayerRun.Shown(output, "m_coinCount"));
-        Assert.Equal(" Lv2", PlayerRun.Shown(output, "Level"));
-        Assert.Equal("178 km/h", PlayerRun.Shown(output, "m_txtInfo"));
+        Assert.Equal(" Lv1", Shown(Garage + "/Title/Level"));
+        Assert.Equal("172 km/h", Shown(speed));
+
+        Click(Garage + "/Upgrade/Button");
+        Assert.Equal(2, CarUpgradeManager.Instance.GetPlayerCarLevel("legend"));
+        Assert.Equal(150, CurrencyManager.Instance.GetCoin());
+        Assert.Equal(" Lv2", Shown(Garage + "/Title/Level"));
+        Assert.Equal("178 km/h", Shown(speed));
+    }
+
+    // From the map through the race selection and the garage to the race shop, as the player goes.
+    static void ToRaceShop()
+    {
+        Click("Map/UICanvas/WorldMap/Cups/Content/01_california/01_san_francisco/Unlocked");
+        Click("Map/UICanvas/WorldMap/RaceSelection/Next");
+        Click(Garage + "/Next");
+    }
+
+    [Fact]
+    public void RaceShopNitroIsBoughtWithCoinsAndTakenIntoTheRace()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"Coin\":150");
+        // The shop's gift video takes the place of one slot's buy button at random: this seed gives it to another.
+        UnityEngine.Random.seed = 4;
+        ToRaceShop();
+        Assert.Equal("One nitro", Shown("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/m_text_desc"));
+        Click("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/m_button");
+        Assert.Equal(50, CurrencyManager.Instance.GetCoin());
+        Assert.Equal("1", Shown("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/Count/Text"));
+
+        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        EngineHost.Run(10);
+        Assert.Equal("san_francisco_01", SceneManager.GetActiveScene().name);
+        PlayerCar car = RRApplication.Instance.Game.PlayerCar;
+        Assert.Equal(1, car.TakeItemNitro);
+        Assert.Equal(1, car.PropertyManager.RemainingNitroUses);
+    }
+
+    [Fact]
+    public void WithNoStrengthTheAddStrengthPanelOpensInsteadOfTheRaceAndARaceSpendsOne()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"Strength\":0");
+        ToRaceShop();
+        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        Assert.Equal("map", SceneManager.GetActiveScene().name);
+        Click("Map/UICanvas/add_strength/m_button_vedio");
+        Assert.Null(GameObject.Find("Map/UICanvas/add_strength"));
+        Assert.Equal(5, CurrencyManager.Instance.GetStrength().Strength);
+
+        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        Assert.Equal("san_francisco_01", SceneManager.GetActiveScene().name);
+        Assert.Equal(4, CurrencyManager.Instance.GetStrength().Strength);
+    }
+
+    // Below the cap a point comes back every Strength_Intervals_Seconds (300) and the part of an interval
+    // already waited is kept; at the cap (5) the clock restarts and nothing more is added.
+    [Fact]
+    public void StrengthRegrowsByWholeIntervalsUpToTheCap()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"Strength\":1");
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        DateTime now = HTimeManager.instance.now;
+        profile.LastIntTimeOfStrength = now.AddSeconds(-700);
+        StrengthAndIntervalSeconds strength = CurrencyManager.Instance.GetStrength();
+        Assert.Equal(3, strength.Strength);
+        Assert.InRange(strength.StrengthRiseSeconds, 199, 200);
+
+        profile.LastIntTimeOfStrength = HTimeManager.instance.now.AddSeconds(-3000);
+        Assert.Equal((5, 0), (CurrencyManager.Instance.GetStrength().Strength, CurrencyManager.Instance.GetStrength().StrengthRiseSeconds));
+        CurrencyManager.Instance.AddStrength(2);
+        Assert.Equal(7, CurrencyManager.Instance.GetStrength().Strength);
+    }
+
+    // A car is paid once: buying an owned car takes nothing, and a second copy given as a reward turns into
+    // its price.
+    [Fact]
+    public void CarIsPaidOnceAndASecondCopyTurnsIntoItsPrice()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"Coin\":400,\"Diamond\":70");
+        CarConfigManager.Instance.BuyCar("jewel", true);
+        Assert.Equal((400, 10), (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond()));
+        CarConfigManager.Instance.BuyCar("jewel", true);
+        Assert.Equal(10, CurrencyManager.Instance.GetDiamond());
+
+        ItemManager.Instance.AddItems(new FreeGiftResource { cars = new[] { new FreeGiftItem { id = 10030, num = 1 } } });
+        Assert.Equal(70, CurrencyManager.Instance.GetDiamond());
+        Assert.Single(UserProfilePersistence.Instance.UserProfile.Cars.FindAll(c => c.BaseGameItemId == "jewel"));
+    }
+
+    [Fact]
+    public void TrialCarOfferedBeforeTheRaceIsDrivenAtItsTopLevel()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"trial_car_san_francisco_02\":2");
+        StaticData.RaceType = RaceType.Normal;
+        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>("san_francisco_03");
+        UserProfilePersistence.Instance.SetLastChosenCar("legend");
+        RRMap.Instance.WorldMap.OnRaceClick();
+        EngineHost.Run(1);
+        Assert.Equal("Royal", Shown("Map/UICanvas/UI_TrailCar/m_text_car_name"));
+
+        Click("Map/UICanvas/UI_TrailCar/m_trailBtn");
+        EngineHost.Run(10);
+        Assert.Equal("san_francisco_03", SceneManager.GetActiveScene().name);
+        Assert.True(StaticData.IsTrialCar);
+        PlayerCar car = RRApplication.Instance.Game.PlayerCar;
+        Assert.Equal("royal", car.PropertyManager.CarModel.ItemId);
+        Assert.Equal(5, car.PropertyManager.CarLevel);
+        Assert.Equal(240f + 12f, car.PropertyManager.GetCarMaxSpeedKPH());
+        Assert.False(CarConfigManager.Instance.HasCar(10180));
+    }
+
+    // Out of fuel in the race, the panel offers fuel for diamonds and a video; the watched video refuels
+    // (watch_fuel_count 3 x fuel_unit 10) and the server counts the watch.
+    [Fact]
+    public void OutOfFuelOffersThePanelAndAWatchedVideoRefuels()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"Diamond\":0,\"InputType\":2");
+        ToRaceShop();
+        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        EngineHost.Run(15);
+        CarFuelTank tank = RRApplication.Instance.Game.PlayerCar.FuelTank;
+        while (tank.CurrentTotalFuelLevel > 0) tank.LoseCarCollisionFuel();
+        EngineHost.Run(1);
+        Assert.NotNull(GameObject.Find("IngameUI/OutOfFuel/_view"));
+        Assert.NotNull(GameObject.Find("IngameUI/OutOfFuel/_view/Watch"));
+
+        Click("IngameUI/OutOfFuel/_view/Watch");
+        Assert.InRange(tank.FuelLevelNumber, 1f, 30f);
+        Assert.Null(GameObject.Find("IngameUI/OutOfFuel/_view"));
+        GameServer.Account account;
+        lock (GameServer.State.Lock) account = GameServer.State.Accounts.Values.Single();
+        Assert.Equal(1, account.VideoWatches.Values.Single()[(int)VideoIdentifier.Revive_NormalGame]);
     }
 }
