@@ -54,14 +54,62 @@ public class RaceManager
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// Sends the race time (milliseconds) to the race's leaderboard, then reads the leaderboard
+    /// back; p_callback gets (RankInfo, success).
+    /// </summary>
     public void SendCommitPVEData(int p_raceId, int p_timeMs, HDelegateReference p_callback)
     {
-        throw new NotImplementedException();
+        CmdUp tempCmd = new CmdUp(true);
+        tempCmd.Add("raceId", p_raceId);
+        tempCmd.Add("totalTime", p_timeMs);
+        tempCmd.Add("nickname", HAccountManager.Instance.Nickname);
+        tempCmd.Add("avatar", HAccountManager.Instance.Avatar);
+        tempCmd.Add("IsVip", (int)UserProfilePersistence.Instance.UserProfile.IsVip);
+        HClientManager.instance.SendByAuthenticate<RankInfo>(HClientManager.URL_PVE_COMMIT_DATA, tempCmd, (isSuccess, data) =>
+        {
+            if (isSuccess && data.code == 0)
+            {
+                SendGetPVERank(p_raceId, p_callback);
+            }
+            else
+            {
+                p_callback.Call(null, false);
+            }
+        });
     }
 
+    /// <summary>
+    /// Reads the race's leaderboard, then the player's own place in it (rank, time, award mail);
+    /// p_callback gets (RankInfo, success).
+    /// </summary>
     public void SendGetPVERank(int p_raceId, HDelegateReference p_callback)
     {
-        throw new NotImplementedException();
+        CmdUp tempCmd = new CmdUp(true);
+        tempCmd.Add("raceId", p_raceId);
+        HClientManager.instance.SendByAuthenticate<RankInfo>(HClientManager.URL_PVE_GET_RANK, tempCmd, (isSuccess, data) =>
+        {
+            if (!isSuccess || data.code != 0 || data.data == null)
+            {
+                p_callback.Call(null, false);
+                return;
+            }
+            RankInfo rankInfo = data.data;
+            CmdUp myCmd = new CmdUp(true);
+            myCmd.Add("raceId", p_raceId);
+            HClientManager.instance.SendByAuthenticate<RankInfo>(HClientManager.URL_PVE_GET_MY_RANK, myCmd, (isMySuccess, myData) =>
+            {
+                if (!isMySuccess || myData.code != 0 || myData.data == null)
+                {
+                    p_callback.Call(null, false);
+                    return;
+                }
+                rankInfo.myRank = myData.data.myRank;
+                rankInfo.myTotalTime = myData.data.myTotalTime;
+                rankInfo.ifMail = myData.data.ifMail;
+                p_callback.Call(rankInfo, true);
+            });
+        });
     }
 
     public FreeGiftResource GetBonus(City p_city, int p_position)

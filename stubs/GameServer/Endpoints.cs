@@ -33,6 +33,9 @@ public static partial class GameServer
         { "/radio/set_data", User(SetBroadcast) },
         { "/radio/get_data", User(GetBroadcasts) },
         { "/attr/setRes", User(SetRes) },
+        { "/pve_rank/set_new_rank_data", User(SetPveRankData) },
+        { "/pve_rank/get_new_rank", User(GetPveRank) },
+        { "/pve_rank/get_new_myRank", User(GetPveMyRank) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>
