@@ -1,5 +1,8 @@
 using System;
+using com.branevia.platform;
 using com.branevia.retroracers.model.item.game.race;
+using com.branevia.retroracers.model.item.game.race.ui;
+using com.branevia.retroracers.model.item.player.race;
 using Branevia.HorizonChase.UINavigation.UIAction;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,13 +65,32 @@ public class BonusRaceComponent : RaceComponent
         m_owner = p_owner;
     }
 
+    /// <summary>
+    /// Fills the card as the special-event card does; the prize car is the race's bonus award car.
+    /// </summary>
     public override void SetupRace(Race p_race)
     {
-        throw new NotImplementedException();
-    }
+        m_race = p_race;
+        m_owner.OnSelectRace(p_race);
 
-    protected void SetupFacebookLeaderboard()
-    {
-        throw new NotImplementedException();
+        PlayerRace pRace = PlayerItemContainer.Instance.GetPlayerItemByTypeId<PlayerRace>(p_race.ItemId);
+        RaceUIData data = RRMap.GetCachedUIData(p_race.ItemId);
+        m_info.NewRaceFlag.gameObject.SetActive(pRace == null || pRace.BestPosition == 0);
+        m_info.Conditions.SetConditions(HCacheManager.Instance.GetWeather(data.EnvironmentAnimation));
+        m_info.RaceInfo.SetRaceInformation(p_race.NumberOfLaps, p_race.RaceDistance);
+        if (pRace != null)
+        {
+            m_info.BestResultInfo.SetBestInformation(pRace.BestPosition, pRace.BestTime);
+        }
+
+        int carId = RaceManager.instance.GetBonusAwardCarID(RaceManager.instance.GetIDByName(p_race.ItemId));
+        m_carImage.gameObject.SetActive(carId > 0);
+        if (carId > 0)
+        {
+            m_carImage.texture = SpriteHelper.GetCarSprite(carId);
+        }
+
+        RaceComponent.SetupTrackRenderer(m_info.TrackParent, p_race.MinimapPoints, m_minimapTexture, p_race.MinimapRotation, p_race.RaceDistance, p_race.FinishLinePercentage);
+        SetupFacebookLeaderboard();
     }
 }

@@ -18,6 +18,7 @@ public class RaceManager
 
     private RaceJumpState m_raceJumpState = RaceJumpState.None;
     private City m_lastUnlockCity;
+    private List<RallyAwardConfig> m_rankAwardConfigs;
 
     /// <summary>The numeric race id: the race's place in the container's sorted race list, from 1; 0 for an unknown race.</summary>
     public int GetIDByName(string p_raceName)
@@ -49,9 +50,15 @@ public class RaceManager
         throw new NotImplementedException();
     }
 
+    /// <summary>The awards of the race leaderboard's places (Data/PveRankAward, RallyId 0), loaded once.</summary>
     public List<RallyAwardConfig> GetRankAwardConfigs()
     {
-        throw new NotImplementedException();
+        if (m_rankAwardConfigs == null)
+        {
+            RallyAwardConfig[] configs = Resourcer.LoadConfig<RallyAwardConfig>("Data/PveRankAward");
+            m_rankAwardConfigs = configs == null ? new List<RallyAwardConfig>() : new List<RallyAwardConfig>(configs);
+        }
+        return m_rankAwardConfigs;
     }
 
     /// <summary>
@@ -112,24 +119,69 @@ public class RaceManager
         });
     }
 
+    /// <summary>
+    /// The prize of a bonus city's race for a place that earns it: the race's rank award, and the
+    /// bonus car of the race while the player does not own it yet; nothing for other places.
+    /// </summary>
     public FreeGiftResource GetBonus(City p_city, int p_position)
     {
-        throw new NotImplementedException();
+        FreeGiftResource bonus = new FreeGiftResource();
+        string raceId = p_city.RacesIds[0];
+        if (p_position > GetPostionInBonus(raceId))
+        {
+            return bonus;
+        }
+        RaceAwardConfig config = TaskManager.instance.GetRaceAwardConfig(raceId);
+        if (config != null)
+        {
+            bonus = CommonAwardManager.Instance.GetAward(config.RankAwardId);
+        }
+        int carId = GetBonusAwardCarID(GetIDByName(raceId));
+        if (carId > 0 && !CarConfigManager.Instance.HasCar(carId))
+        {
+            bonus.Add(new FreeGiftResource { cars = new FreeGiftItem[] { new FreeGiftItem { id = carId, num = 1 } } });
+        }
+        return bonus;
     }
 
+    /// <summary>The places of the current race that earn the bonus prize: those that pass the race.</summary>
     public int GetPostionInBonus()
     {
-        throw new NotImplementedException();
+        return GetPostionInBonus(StaticData.Race.ItemId);
     }
 
+    private int GetPostionInBonus(string p_raceId)
+    {
+        // A race passed by any finish (no place condition) gives the prize to every place.
+        int position = UnlockManager.Instance.GetPassRacePosition(p_raceId);
+        return position > 0 ? position : int.MaxValue;
+    }
+
+    /// <summary>The car the race awards, from the switch bonus_award_car ([[raceId, carId], ...]); 0 when none.</summary>
     public int GetBonusAwardCarID(int p_raceId)
     {
-        throw new NotImplementedException();
+        int[] pair = Array.Find(GetBonusAwardCars(), it => it[0] == p_raceId);
+        return pair == null ? 0 : pair[1];
     }
 
+    /// <summary>The car of the first bonus race after this one (by race id); 0 when none follows.</summary>
     public int GetNextBonusAwardCarID(int p_raceId)
     {
-        throw new NotImplementedException();
+        int[] next = null;
+        foreach (int[] pair in GetBonusAwardCars())
+        {
+            if (pair[0] > p_raceId && (next == null || pair[0] < next[0]))
+            {
+                next = pair;
+            }
+        }
+        return next == null ? 0 : next[1];
+    }
+
+    private int[][] GetBonusAwardCars()
+    {
+        string json = HSwitchManager.GetOrDefault("bonus_award_car", string.Empty);
+        return string.IsNullOrEmpty(json) ? new int[0][] : JsonFx.Json.JsonReader.Deserialize<int[][]>(json);
     }
 
     public void RecordRaceJumpState(RaceJumpState p_state)
