@@ -4,6 +4,7 @@ using com.branevia.platform;
 using com.branevia.retroracers.model.item.game.city;
 using com.branevia.retroracers.model.item.game.cup;
 using com.branevia.retroracers.model.item.game.race;
+using com.branevia.retroracers.model.item.game.upgrade;
 using com.branevia.retroracers.model.item.player.race;
 
 /// <summary>
@@ -12,9 +13,60 @@ using com.branevia.retroracers.model.item.player.race;
 public static class PlayerItemUtils
 {
     /// <summary>Race counts, placings, pro scores, cars and upgrades of one cup.</summary>
+    /// <summary>
+    /// Counts the races of the cup's cities (tutorial cities left out): placings 1 to 5, pro scores,
+    /// fuel saved (10 a race at most); the cup's prize car, and the upgrades of the game.
+    /// </summary>
     public static CupProgress GetPlayerProgress(Cup p_cup)
     {
-        throw new NotImplementedException();
+        CupProgress progress = new CupProgress();
+        for (int i = 0; i < p_cup.CityIds.Count; i++)
+        {
+            City city = GameItemContainer.Instance.GetGameItem<City>(p_cup.CityIds[i]);
+            if (city == null || city.ItemId.Contains("tutorial"))
+            {
+                continue;
+            }
+            for (int j = 0; j < city.RacesIds.Count; j++)
+            {
+                progress.RaceCount++;
+                progress.ProScoreTotal++;
+                progress.FuelTotal += 10;
+                PlayerRace playerRace = PlayerItemContainer.Instance.GetPlayerItemByTypeId<PlayerRace>(city.RacesIds[j]);
+                if (playerRace == null)
+                {
+                    continue;
+                }
+                switch (playerRace.BestPosition)
+                {
+                    case 1: progress.FirstPlaces++; break;
+                    case 2: progress.SecondPlaces++; break;
+                    case 3: progress.ThirdPlaces++; break;
+                    case 4: progress.FourthPlaces++; break;
+                    case 5: progress.FifthPlaces++; break;
+                }
+                if (playerRace.HasProScore)
+                {
+                    progress.ProScores++;
+                }
+                progress.FuelRemaining += playerRace.FuelRemaining;
+            }
+        }
+        if (!string.IsNullOrEmpty(p_cup.PrizeCar))
+        {
+            progress.CarsTotal = 1;
+            progress.CarsUnlocked = PlayerItemContainer.Instance.HasPlayerItem(p_cup.PrizeCar) ? 1 : 0;
+        }
+        List<Upgrade> upgrades = GameItemContainer.Instance.GetItemsOfType<Upgrade>();
+        progress.UpgradesTotal = upgrades.Count;
+        for (int i = 0; i < upgrades.Count; i++)
+        {
+            if (PlayerItemContainer.Instance.HasPlayerItem(upgrades[i].ItemId))
+            {
+                progress.UpgradesUnlocked++;
+            }
+        }
+        return progress;
     }
 
     /// <summary>The progress of every cup added together.</summary>
@@ -110,7 +162,8 @@ public static class PlayerItemUtils
     /// <summary>Everything of the cup at its best: the counts of GetPlayerProgress.</summary>
     public static bool HasCompletedCupPro(Cup p_cup)
     {
-        throw new NotImplementedException();
+        CupProgress p = GetPlayerProgress(p_cup);
+        return HasCompletedCupPro(p.RaceCount, p.FirstPlaces, p.ProScores, p.ProScoreTotal, p.CarsUnlocked, p.CarsTotal, p.UpgradesUnlocked, p.UpgradesTotal);
     }
 
     /// <summary>

@@ -52,6 +52,7 @@ static class Scenes
         ["tutorial"] = new[] { "ResourceMapper = ResourceMapper", "Race: RRApplication" },
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
+        ["01_congratulations_california"] = new[] { "Congratulations = UI/Congratulations" },
     };
 
     // Inspector wirings: "path:Component.field" = "path" (an object, or the named component on it).
@@ -94,6 +95,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/RaceSelection/Next"] = "Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.OnNextButtonClicked",
         ["Map/UICanvas/WorldMap/CarSelection/Next"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowRaceShop",
         ["Map/UICanvas/WorldMap/RaceShop/m_button_normal_race"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
+        ["Congratulations/Continue"] = "Congratulations:LoadingAssist.GoToMap",
     };
 
     // "path" = the clip name its Animation must hold.
@@ -189,8 +191,9 @@ static class Scenes
             var target = listener.Value.Split(':');
             var call = target[1].Split('.');
             var owner = FindMade(made, target[0])?.GetComponent(FindType(call[0]));
-            var method = owner?.GetType().GetMethod(call[1], Type.EmptyTypes);
-            if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, null));
+            // A method whose parameters all have defaults (LoadingAssist.GoToMap(float p_delay = 0f)) is called with them.
+            var method = owner?.GetType().GetMethods().FirstOrDefault(m => m.Name == call[1] && m.GetParameters().All(p => p.IsOptional));
+            if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, method.GetParameters().Select(p => p.DefaultValue).ToArray()));
         }
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
         foreach (var root in roots) root.SetActive(true);
