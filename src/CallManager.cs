@@ -1,9 +1,8 @@
-using System;
 using UnityEngine;
 
 /// <summary>
 /// Runs a named UI call ("_call_lastlap_positive", "_call_results_after_share", ...) under a root
-/// object.
+/// object: every Animation below the root that holds a clip of that name plays it.
 /// </summary>
 public class CallManager
 {
@@ -16,6 +15,12 @@ public class CallManager
 
     public void Call(string p_callName)
     {
-        throw new NotImplementedException();
+        foreach (Animation animation in m_root.GetComponentsInChildren<Animation>(true))
+        {
+            if (animation[p_callName] != null)
+            {
+                animation.Play(p_callName);
+            }
+        }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using com.branevia.platform;
+using com.branevia.retroracers.model.item.game.race;
+using com.branevia.retroracers.model.item.player.race;
 
 /// <summary>
 /// Race flow of the race scene: start, positions, collected coins and gifts, results and quitting.
@@ -216,8 +219,70 @@ public class GameManager : MonoBehaviour
         EndPlayerPosition = PlayerPosition;
         RemainingFuel = PlayerCar.FuelTank.CurrentTotalFuelLevel;
         PlayerCar.IsActive = false;
+        if (StaticData.RaceType == RaceType.Normal)
+            GiveRaceRewards();
         RRApplication.Instance.UI.HUD.Hide();
         RRApplication.Instance.UI.ResultsRewards.Show();
+    }
+
+    /// <summary>
+    /// A normal race's rewards and record. The race's score is its place prize (the token prize,
+    /// less a fifth of it a place behind the first), the coins picked up and the fuel left; it pays
+    /// as many coins (CurrencyManager.SCORECHANGECOIN each) and as much exp, plus the level's coin
+    /// addition and the race buff's. The race keeps its best result, the next races and cities
+    /// unlock, a finished cup queues its congratulations.
+    /// </summary>
+    private void GiveRaceRewards()
+    {
+        Race race = StaticData.Race;
+        PrizeEarnedByPosition = PlayerItemValidator.GetTokensCollected(race.ItemId, EndPlayerPosition);
+        int score = PrizeEarnedByPosition + NumberOfCoinsCollected + RemainingFuel;
+        CoinDiff = (int)(score * CurrencyManager.SCORECHANGECOIN);
+        ExpDiff = score;
+        CoinLevelAddtion = ExpManager.Instance.GetCoinAddtion();
+        CoinLevelAddtionDiff = (int)(CoinDiff * CoinLevelAddtion);
+        CoinBuffAddtion = CurrentGameBuff != null && CurrentGameBuff.Type == BuffType.Coin ? CurrentGameBuff.Value : 0f;
+        CoinBuffAddtionDiff = (int)(CoinDiff * CoinBuffAddtion);
+        CoinAddtionDiff = CoinLevelAddtionDiff + CoinBuffAddtionDiff;
+        ExpBuffAddtion = CurrentGameBuff != null && CurrentGameBuff.Type == BuffType.Exp ? CurrentGameBuff.Value : 0f;
+        ExpBuffAddtionDiff = (int)(ExpDiff * ExpBuffAddtion);
+        ExpAddtionDiff = ExpBuffAddtionDiff;
+
+        BeforLevel = ExpManager.Instance.GetPlayerLevel();
+        ItemManager.Instance.AddItems(new FreeGiftResource { coin = CoinDiff + CoinAddtionDiff, exp = ExpDiff + ExpAddtionDiff }, DlogMoneyFlowReason.InGame, DlogItemFlowReason.None, false);
+        AfterLevel = ExpManager.Instance.GetPlayerLevel();
+
+        int tokensBefore = PlayerItemValidator.GetUpdatedNumberOfTokens();
+        PlayerRace playerRace = PlayerItemContainer.Instance.GetPlayerItemByTypeId<PlayerRace>(race.ItemId);
+        if (playerRace == null)
+        {
+            playerRace = new PlayerRace(race);
+            UserProfilePersistence.Instance.AddPlayerRaceToUserProfile(playerRace, false);
+        }
+        double time = PlayerCar.LapTimes.TotalTime;
+        HasNewTimeRecord = playerRace.BestTime <= 0 || time < playerRace.BestTime;
+        HasNewScoreRecord = score > playerRace.Score;
+        playerRace.MinCollisionCount = playerRace.isPlayed ? Mathf.Min(playerRace.MinCollisionCount, PlayerCar.CarCollisionCount) : PlayerCar.CarCollisionCount;
+        playerRace.isPlayed = true;
+        if (playerRace.BestPosition == 0 || EndPlayerPosition < playerRace.BestPosition)
+            playerRace.BestPosition = EndPlayerPosition;
+        if (HasNewTimeRecord)
+            playerRace.BestTime = time;
+        playerRace.Score = Mathf.Max(playerRace.Score, score);
+        playerRace.TokensCollected = Mathf.Max(playerRace.TokensCollected, PrizeEarnedByPosition);
+        playerRace.CoinsCollected = Mathf.Max(playerRace.CoinsCollected, NumberOfCoinsCollected);
+        playerRace.FuelRemaining = Mathf.Max(playerRace.FuelRemaining, RemainingFuel);
+        PlayerItemContainer.Instance.UpdateContainer();
+        PlayerItemValidator.ValidateProScore(race, EndPlayerPosition, PrizeEarnedByPosition, NumberOfCoinsCollected);
+        PlayerItemValidator.Validate();
+        PointsDiff = PlayerItemValidator.GetUpdatedNumberOfTokens() - tokensBefore;
+
+        UserProfilePersistence.Instance.SetHasFinishedFirstRace(true);
+        UserProfilePersistence.Instance.RegisterRaceFinishedTime((float)time, false);
+        UserProfilePersistence.Instance.UpdateCongratulations(race.CupId);
+        TaskManager.instance.SubmitTask(TaskSubType.PassRace, race.ItemId, EndPlayerPosition.ToString(), 1, false);
+        TaskManager.instance.SubmitTask(TaskSubType.FinishRace, race.ItemId, string.Empty, 1, false);
+        UserProfilePersistence.Instance.CommitProfile(false);
     }
 
     /// <summary>

@@ -108,6 +108,9 @@ public class ResultsRewardsView : BaseView
                 // Special event races skip the normal rewards panel.
                 bool isShowRewards = !IsSpecialEventRace();
 
+                // The podium, the time and the race's leaderboard.
+                SetResults(isShowRewards, hasUnlockedCar, hasUpgradeTokens);
+
                 if (isShowRewards)
                 {
                     //奖励、胜利升级

@@ -60,7 +60,8 @@ static class Scenes
     static string[] RaceScene => new[] {
         "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager",
         "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI",
-        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager", "Race/UI: UIManager" };
+        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager", "Race/UI: UIManager",
+        "Race/Nav: UINavContextManager, UINavContext" };
 
     // Inspector wirings: "path:Component.field" = "path" (an object, or the named component on it).
     static readonly Dictionary<string, string> Fields = new Dictionary<string, string>

@@ -41,6 +41,7 @@ public class RaceTests
             RRMap.Instance.WorldMap.OnRaceClick();
             EngineHost.Run(10);
             Assert.Equal("san_francisco_01", SceneManager.GetActiveScene().name);
+            Assert.Equal(strength - 1, CurrencyManager.Instance.GetStrength().Strength);
             GameManager game = RRApplication.Instance.Game;
             Assert.True(game.HasGameStarted);
             for (int i = 0; i < 40 && !game.HasGameFinished; i++)
@@ -49,7 +50,6 @@ public class RaceTests
                 m_output.WriteLine("lap " + game.PlayerCar.Evaluator.CurrentLap + " travelled " + game.PlayerCar.CurrentTravelled + " speed " + game.PlayerCar.CurrentSpeedKPH + " fuel " + game.PlayerCar.FuelTank.FuelLevelNumber);
             }
             Assert.True(game.HasGameFinished);
-            Assert.Equal(strength - 1, CurrencyManager.Instance.GetStrength().Strength);
         }
         finally
         {
