@@ -133,6 +133,13 @@ static class Scenes
 
     public static void RegisterAll()
     {
+        // The tests start the player again in one process: what a start does once (the title's setup, the login,
+        // the profile load the session keeps) is made to run again.
+        const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+        FindType("SplashScreenManager")?.GetField("m_played", statics)?.SetValue(null, false);
+        Type persistence = LoadGame()?.GetType("UserProfilePersistence"), account = LoadGame()?.GetType("HAccountManager");
+        persistence?.GetField("instance", statics)?.SetValue(null, null);
+        account?.GetField("m_isAuthenticated", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(account.GetProperty("Instance").GetValue(null), false);
         foreach (var scene in Table)
         {
             var objects = scene.Value;

@@ -1,0 +1,134 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using com.branevia.platform;
+using com.branevia.retroracers.model.item.game.race;
+using com.branevia.retroracers.model.item.player.race;
+
+public class AfterRaceTests
+{
+    // Runs the Player in its own process (nothing of another test's game state in it) with a seeded
+    // profile; returns what it printed and the profile it saved.
+    private static (string output, JObject profile) RunPlayer(string p_profile, params string[] p_commands)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "after-race-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), new JObject { ["CacheVersionCode"] = 37, ["user_profile"] = p_profile }.ToString());
+        var start = new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "Player")) { RedirectStandardInput = true, RedirectStandardOutput = true };
+        start.Environment["GAME_PERSISTENT_DATA_PATH"] = dir;
+        using (Process player = Process.Start(start))
+        {
+            player.StandardInput.Write(string.Join("\n", p_commands) + "\nquit\n");
+            player.StandardInput.Close();
+            string output = player.StandardOutput.ReadToEnd();
+            player.WaitForExit();
+            JObject prefs = JObject.Parse(File.ReadAllText(Path.Combine(dir, "PlayerPrefs.json")));
+            return (output, JObject.Parse((string)prefs["user_profile"]));
+        }
+    }
+
+    private static string Shown(string p_output, string p_name)
+    {
+        string line = p_output.Split('\n').Last(l => l.TrimStart().StartsWith(p_name + " \""));
+        return line.Substring(line.IndexOf('"')).Trim().Trim('"');
+    }
+
+    // A new player's first run: the start forces the tutorial race with the car legend; its results
+    // pay the race's score, the next-race step passes the cap tutorial, and the rewards' next button
+    // leads to the map (not back into the tutorial), with the first career race unlocked.
+    [Fact]
+    public void FirstRunPlaysTheTutorialRaceThenTheMapWithTheTutorialPassed()
+    {
+        var (output, profile) = RunPlayer("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"InputType\":2}",
+            "wait 200", "tree IngameUI/ResultsAndRewards/Rewards/m_text_coin",
+            "click IngameUI/ResultsAndRewards/Results/Next", "wait 5",
+            "click IngameUI/ResultsAndRewards/Rewards/Next", "wait 30", "tree Map/UICanvas/WorldMap/m_coinCount");
+
+        int earned = int.Parse(Shown(output, "m_text_coin"));
+        Assert.Equal((100 + earned).ToString(), Shown(output, "m_coinCount"));
+        Assert.Contains((int)HTutorialType.Tutorial_Cap, profile["CompleteTutorials"].Values<int>());
+        JToken[] races = profile["Races"].ToArray();
+        Assert.True((int)races.Single(r => (string)r["ItemId"] == "tutorial")["BestPosition"] > 0);
+        Assert.Contains(races, r => (string)r["ItemId"] == "san_francisco_01");
+    }
+
+    private static string Passed(string p_race, int p_position)
+    {
+        return "{\"ItemId\":\"" + p_race + "\",\"BaseGameItemId\":\"" + p_race + "\",\"BestPosition\":" + p_position + ",\"isPlayed\":true}";
+    }
+
+    // The cup's last race, as the Player runs it from the map: the finish pays the race's score in
+    // coins and exp (with the level's coin addition), keeps the result, and the rewards' next button
+    // reaches the cup's congratulations scene. The race's leaderboard keeps each player's best time.
+    [Fact]
+    public void LastRaceOfTheCupPaysItsRewardsAndReachesTheCongratulations()
+    {
+        EngineHost.Reset();
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "after-race-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.SetInt("CacheVersionCode", 37);
+        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"InputType\":2,\"CompleteTutorials\":[101,102,171,175],"
+            + "\"Races\":[" + Passed("san_francisco_01", 1) + "," + Passed("san_francisco_02", 2) + "]}");
+        Program.StartServer();
+        try
+        {
+            Scenes.RegisterAll();
+            SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
+            EngineHost.Run(30);
+            Assert.Equal("map", SceneManager.GetActiveScene().name);
+            Assert.True(UnlockManager.Instance.CheckRaceHasUnlock("san_francisco_03"));
+            Assert.False(UserProfilePersistence.Instance.ShouldLoadCongratsScene());
+            int coins = CurrencyManager.Instance.GetCoin(), exp = UserProfilePersistence.Instance.UserProfile.Exp;
+
+            StaticData.RaceType = RaceType.Normal;
+            StaticData.Race = GameItemContainer.Instance.GetGameItem<Race>("san_francisco_03");
+            StaticData.CarId = "legend";
+            UserProfilePersistence.Instance.SetLastChosenCar("legend");
+            RRMap.Instance.WorldMap.OnRaceClick();
+            EngineHost.Run(10);
+            GameManager game = RRApplication.Instance.Game;
+            for (int i = 0; i < 40 && !game.HasGameFinished; i++)
+                EngineHost.Run(10);
+            Assert.True(game.HasGameFinished);
+            EngineHost.Run(20);
+
+            Assert.Equal(PlayerItemValidator.GetTokensCollected("san_francisco_03", game.EndPlayerPosition), game.PrizeEarnedByPosition);
+            Assert.Equal(game.PrizeEarnedByPosition + game.NumberOfCoinsCollected + game.RemainingFuel, game.CoinDiff);
+            Assert.Equal(game.CoinDiff, game.ExpDiff);
+            Assert.Equal((int)(game.CoinDiff * ExpManager.Instance.GetConfig(game.BeforLevel).CoinAddition), game.CoinAddtionDiff);
+            Assert.Equal(coins + game.CoinDiff + game.CoinAddtionDiff, CurrencyManager.Instance.GetCoin());
+            Assert.Equal(exp + game.ExpDiff, UserProfilePersistence.Instance.UserProfile.Exp);
+            PlayerRace record = PlayerItemContainer.Instance.GetPlayerItemByTypeId<PlayerRace>("san_francisco_03");
+            Assert.Equal(game.EndPlayerPosition, record.BestPosition);
+            Assert.True(game.EndPlayerPosition <= 5, "the race is passed at fifth place or better");
+            Assert.True(UserProfilePersistence.Instance.ShouldLoadCongratsScene());
+
+            RankInfo ranks = null;
+            int raceId = RaceManager.instance.GetIDByName("san_francisco_03");
+            foreach (int time in new[] { 90000, 80000, 95000 })
+            {
+                RaceManager.instance.SendCommitPVEData(raceId, time, HDelegateReference.Build<Action<RankInfo, bool>>((r, ok) => ranks = r, RRApplication.Instance));
+                EngineHost.Run(1);
+            }
+            Assert.Equal((1, 80000, 1), (ranks.myRank, ranks.myTotalTime, ranks.rankList.Count));
+
+            GameObject.Find("IngameUI/ResultsAndRewards/Results/Next").GetComponent<Button>().onClick.Invoke();
+            EngineHost.Run(5);
+            GameObject.Find("IngameUI/ResultsAndRewards/Rewards/Next").GetComponent<Button>().onClick.Invoke();
+            EngineHost.Run(20);
+            Assert.Equal("01_congratulations_california", SceneManager.GetActiveScene().name);
+            Assert.Equal("3", GameObject.Find("Congratulations/Trophies/Total").GetComponent<Text>().text.TrimStart('/'));
+            Assert.False(UserProfilePersistence.Instance.ShouldLoadCongratsScene());
+        }
+        finally
+        {
+            GameServer.Stop();
+            EngineHost.Reset();
+        }
+    }
+}
