@@ -45,9 +45,10 @@ public class RaceManager
         return HSwitchManager.GetOrDefault("is_pve_rank_open", 0) == 1;
     }
 
+    /// <summary>The arena week ranks show while the switch is_arena_rank_open is on.</summary>
     public bool IsShowArenaRank()
     {
-        throw new NotImplementedException();
+        return HSwitchManager.GetOrDefault("is_arena_rank_open", 1) == 1;
     }
 
     /// <summary>The awards of the race leaderboard's places (Data/PveRankAward, RallyId 0), loaded once.</summary>
