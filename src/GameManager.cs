@@ -157,7 +157,9 @@ public class GameManager : MonoBehaviour
         for (int i = 0; i < m_cars.Count; i++)
             m_cars[i].RacePosition = i;
         PlayerPosition = PlayerCar.RacePosition + 1;
-        StartCoroutine(CountdownCR());
+        // An online race starts when the server says so (StartPVPGame).
+        if (StaticData.RaceType != RaceType.PVP)
+            StartCoroutine(CountdownCR());
     }
 
     private System.Collections.IEnumerator CountdownCR()
@@ -166,15 +168,22 @@ public class GameManager : MonoBehaviour
         {
             yield return new WaitForSeconds(1f);
         }
+        BeginRace();
+    }
+
+    /// <summary>   The online race starts at the server's signal, without a countdown of its own.   **/
+    public void StartPVPGame()
+    {
+        if (!HasGameStarted)
+            BeginRace();
+    }
+
+    private void BeginRace()
+    {
         TimeManager.Reset();
         HasGameStarted = true;
         PlayerCar.IsActive = true;
         onGameStart.SafeCall();
-    }
-
-    public void StartPVPGame()
-    {
-        throw new NotImplementedException();
     }
 
     public void RegisterCollectedCoin()
@@ -189,9 +198,15 @@ public class GameManager : MonoBehaviour
         PlayerCar.OnGiftCollect.SafeCall();
     }
 
+    /// <summary>   The rewarded video doubles the race's coins, once: they are paid again.   **/
     public int AwardDoubleCoin()
     {
-        throw new NotImplementedException();
+        if (HasClickDoubleCoin)
+            return 0;
+        HasClickDoubleCoin = true;
+        int coin = CoinDiff + CoinAddtionDiff;
+        CurrencyManager.Instance.AddCoin(coin);
+        return coin;
     }
 
     /// <summary>
@@ -239,18 +254,30 @@ public class GameManager : MonoBehaviour
         IsQuiting = true;
     }
 
+    /// <summary>   Quitting an endless race ends it where the car is.   **/
     public void EndlessQuitGame()
     {
-        throw new NotImplementedException();
+        if (!HasGameFinished)
+            FinishGame();
     }
 
+    /// <summary>   Giving up a rally race ends it in last place.   **/
     public void RallyQuitGame()
     {
-        throw new NotImplementedException();
+        GiveUp();
     }
 
+    /// <summary>   Admitting defeat in an arena or ladder race ends it in last place.   **/
     public void ArenaQuitGame()
     {
-        throw new NotImplementedException();
+        GiveUp();
+    }
+
+    private void GiveUp()
+    {
+        if (HasGameFinished)
+            return;
+        PlayerPosition = m_cars.Count;
+        FinishGame();
     }
 }

@@ -117,7 +117,8 @@ public class HudController : BaseController
 
     public void BossCarDopBox()
     {
-        throw new NotImplementedException();
+        // The boss car's dropped box: the box count on the HUD follows the boxes collected.
+        m_view.RefreshDropBoxNum();
     }
 
     /// <summary>   Pauses the race and shows the pause screen.   **/
@@ -169,31 +170,38 @@ public class HudController : BaseController
 
     public void OnRetryClick()
     {
-        throw new NotImplementedException();
+        RRApplication.Instance.RetryGame();
     }
 
     public void OnRetryClick_OutOfFuel()
     {
-        throw new NotImplementedException();
+        // Retrying after running out of fuel may offer the trial car first.
+        RRApplication.Instance.RetryGame(true);
     }
 
     public void OnRetryClick_Rewards()
     {
-        throw new NotImplementedException();
+        RRApplication.Instance.RetryGame(true);
     }
 
     public void OnNextResultsClick()
     {
-        throw new NotImplementedException();
+        // Back to the map, which shows the next race of the cup.
+        TimeManager.Reset();
+        LoadingManager.LoadScene(EProjectScene.Map, 0f, true);
     }
 
     public void OnMapResultsClick()
     {
-        throw new NotImplementedException();
+        TimeManager.Reset();
+        LoadingManager.LoadScene(EProjectScene.Map);
     }
 
     public void OnVoiceClick()
     {
-        throw new NotImplementedException();
+        // Switches the race speech on or off and keeps the choice in the profile.
+        UserProfile profile = UserProfilePersistence.Instance.UserProfile;
+        profile.SpeechOn = !profile.SpeechOn;
+        m_view.SetVoiceSwitch(profile.SpeechOn);
     }
 }

@@ -74,9 +74,17 @@ public class RaceManager
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// The car a race awards, from the remote switch "bonus_award_car" (pairs of race id and car
+    /// id); 0 when the race awards none.
+    /// </summary>
     public int GetBonusAwardCarID(int p_raceId)
     {
-        throw new NotImplementedException();
+        string awards = HSwitchManager.GetOrDefault("bonus_award_car", null);
+        if (string.IsNullOrEmpty(awards))
+            return 0;
+        int[] award = Array.Find(JsonFx.Json.JsonReader.Deserialize<int[][]>(awards), a => a[0] == p_raceId);
+        return award == null ? 0 : award[1];
     }
 
     public int GetNextBonusAwardCarID(int p_raceId)
