@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -12,18 +13,44 @@ public class GridAndLoop : MonoBehaviour
     public int maxIndex;
     public Action<GameObject, int, int> onInitializeItem;
 
+    private readonly List<RectTransform> m_items = new List<RectTransform>();
+    // Data index of the first item shown.
+    private int m_firstIndex;
+
+    /// <summary>   The children are the reused items, in their order.   **/
     public void Init()
     {
-        throw new NotImplementedException();
+        m_items.Clear();
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            m_items.Add((RectTransform)transform.GetChild(i));
+        }
     }
 
+    /// <summary>   Back to the top of the list.   **/
     public void ResetPosition()
     {
-        throw new NotImplementedException();
+        m_firstIndex = 0;
     }
 
+    /// <summary>
+    /// Lays the items out one under the other from the first shown data index; an item past the
+    /// end of the data (maxIndex) is hidden, the others are filled through onInitializeItem. The
+    /// grid's height holds ConstraintCount items.
+    /// </summary>
     public void RePosition()
     {
-        throw new NotImplementedException();
+        float height = m_items.Count > 0 ? m_items[0].sizeDelta.y : 0f;
+        RectTransform rect = (RectTransform)transform;
+        rect.sizeDelta = new Vector2(rect.sizeDelta.x, height * ConstraintCount);
+        for (int i = 0; i < m_items.Count; i++)
+        {
+            int realIndex = m_firstIndex + i;
+            bool shown = realIndex < maxIndex;
+            m_items[i].gameObject.SetActive(shown);
+            m_items[i].anchoredPosition = new Vector2(0f, -realIndex * height);
+            if (shown)
+                onInitializeItem.SafeCall(m_items[i].gameObject, i, realIndex);
+        }
     }
 }
