@@ -65,7 +65,7 @@ static class Scenes
     // the in-game UI. The race's own level (LevelData/<scene>_level) is wired in by WireRace.
     static string[] RaceScene => new[] {
         "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager",
-        "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI",
+        "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI", "RaceSounds = Audio/RaceSounds",
         "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager, Animation", "Race/UI: UIManager", "Race/UI/Speech: SpeechController" };
 
     // Inspector wirings: "path:Component.field" = "path" (an object, or the named component on it).
