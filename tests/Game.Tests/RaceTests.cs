@@ -59,8 +59,8 @@ public class RaceTests : IDisposable
     }
 
     // The countdown holds the cars; then the race order follows the distance driven, the lap is
-    // the number of finish-line crossings, the tank empties by the distance driven and the coins
-    // the car drives through are collected.
+    // the number of finish-line crossings, the tank empties by the distance driven, the coins the
+    // car drives through are collected and the rubber bands follow the player's place.
     [Fact]
     public void RaceOrderLapsAndFuelFollowTheDistanceDriven()
     {
@@ -84,6 +84,11 @@ public class RaceTests : IDisposable
             if (i > 0) Assert.True(game.GetCarAtPosition(i - 1).CurrentTravelled >= game.GetCarAtPosition(i).CurrentTravelled);
         }
         Assert.Equal(game.PlayerCar.RacePosition + 1, game.PlayerPosition);
+        // Rubber banding: opponents slow down while the player is behind its expected place, and
+        // speed up while it is ahead.
+        RubberBandingManager bands = RRApplication.Instance.RubberBanding;
+        float bonus = bands.GetPositionRubberBandBonus(RRApplication.Instance.EnemyCars.EnemyCars[0]);
+        Assert.Equal(Math.Sign(bands.PlayerExpectedPosition - bands.PlayerPosition), Math.Sign(bonus));
         Assert.Equal(game.PlayerPosition.ToString(), GameObject.Find("IngameUI/HUD/Position").GetComponent<UnityEngine.UI.Text>().text);
     }
 
