@@ -183,6 +183,7 @@ public class GameManager : MonoBehaviour
         TimeManager.Reset();
         HasGameStarted = true;
         PlayerCar.IsActive = true;
+        UserProfilePersistence.Instance.RegisterRaceStarted();
         onGameStart.SafeCall();
     }
 
@@ -231,6 +232,8 @@ public class GameManager : MonoBehaviour
         EndPlayerPosition = PlayerPosition;
         RemainingFuel = PlayerCar.FuelTank.CurrentTotalFuelLevel;
         PlayerCar.IsActive = false;
+        UserProfilePersistence.Instance.RegisterRaceFinishedTime(PlayerCar.LapTimes.CurrentTime);
+        UserProfilePersistence.Instance.SetHasFinishedFirstRace(true);
         RRApplication.Instance.UI.HUD.Hide();
         RRApplication.Instance.UI.ResultsRewards.Show();
     }
@@ -244,14 +247,23 @@ public class GameManager : MonoBehaviour
         onResultsShown.SafeCall();
     }
 
+    /// <summary>   The race is left unfinished for a new start: the player no longer drives it.   **/
     public void RetryGame()
     {
-        IsQuiting = true;
+        LeaveRace();
     }
 
+    /// <summary>   The player leaves the race for the map.   **/
     public void QuitGame()
     {
+        LeaveRace();
+    }
+
+    private void LeaveRace()
+    {
         IsQuiting = true;
+        if (PlayerCar != null)
+            PlayerCar.IsActive = false;
     }
 
     /// <summary>   Quitting an endless race ends it where the car is.   **/
