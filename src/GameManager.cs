@@ -160,7 +160,9 @@ public class GameManager : MonoBehaviour
         for (int i = 0; i < m_cars.Count; i++)
             m_cars[i].RacePosition = i;
         PlayerPosition = PlayerCar.RacePosition + 1;
-        StartCoroutine(CountdownCR());
+        // An online race starts when the server says so (StartPVPGame).
+        if (StaticData.RaceType != RaceType.PVP)
+            StartCoroutine(CountdownCR());
     }
 
     private System.Collections.IEnumerator CountdownCR()
@@ -169,15 +171,23 @@ public class GameManager : MonoBehaviour
         {
             yield return new WaitForSeconds(1f);
         }
+        BeginRace();
+    }
+
+    /// <summary>   The online race starts at the server's signal, without a countdown of its own.   **/
+    public void StartPVPGame()
+    {
+        if (!HasGameStarted)
+            BeginRace();
+    }
+
+    private void BeginRace()
+    {
         TimeManager.Reset();
         HasGameStarted = true;
         PlayerCar.IsActive = true;
+        UserProfilePersistence.Instance.RegisterRaceStarted();
         onGameStart.SafeCall();
-    }
-
-    public void StartPVPGame()
-    {
-        throw new NotImplementedException();
     }
 
     public void RegisterCollectedCoin()
@@ -192,9 +202,15 @@ public class GameManager : MonoBehaviour
         PlayerCar.OnGiftCollect.SafeCall();
     }
 
+    /// <summary>   The rewarded video doubles the race's coins, once: they are paid again.   **/
     public int AwardDoubleCoin()
     {
-        throw new NotImplementedException();
+        if (HasClickDoubleCoin)
+            return 0;
+        HasClickDoubleCoin = true;
+        int coin = CoinDiff + CoinAddtionDiff;
+        CurrencyManager.Instance.AddCoin(coin);
+        return coin;
     }
 
     /// <summary>
@@ -219,6 +235,8 @@ public class GameManager : MonoBehaviour
         EndPlayerPosition = PlayerPosition;
         RemainingFuel = PlayerCar.FuelTank.CurrentTotalFuelLevel;
         PlayerCar.IsActive = false;
+        UserProfilePersistence.Instance.RegisterRaceFinishedTime(PlayerCar.LapTimes.CurrentTime);
+        UserProfilePersistence.Instance.SetHasFinishedFirstRace(true);
         if (StaticData.RaceType == RaceType.Normal)
             GiveRaceRewards();
         RRApplication.Instance.UI.HUD.Hide();
@@ -277,8 +295,6 @@ public class GameManager : MonoBehaviour
         PlayerItemValidator.Validate();
         PointsDiff = PlayerItemValidator.GetUpdatedNumberOfTokens() - tokensBefore;
 
-        UserProfilePersistence.Instance.SetHasFinishedFirstRace(true);
-        UserProfilePersistence.Instance.RegisterRaceFinishedTime((float)time, false);
         UserProfilePersistence.Instance.UpdateCongratulations(race.CupId);
         TaskManager.instance.SubmitTask(TaskSubType.PassRace, race.ItemId, EndPlayerPosition.ToString(), 1, false);
         TaskManager.instance.SubmitTask(TaskSubType.FinishRace, race.ItemId, string.Empty, 1, false);
@@ -294,28 +310,49 @@ public class GameManager : MonoBehaviour
         onResultsShown.SafeCall();
     }
 
+    /// <summary>   The race is left unfinished for a new start: the player no longer drives it.   **/
     public void RetryGame()
     {
-        IsQuiting = true;
+        LeaveRace();
     }
 
+    /// <summary>   The player leaves the race for the map.   **/
     public void QuitGame()
     {
-        IsQuiting = true;
+        LeaveRace();
     }
 
+    private void LeaveRace()
+    {
+        IsQuiting = true;
+        if (PlayerCar != null)
+            PlayerCar.IsActive = false;
+    }
+
+    /// <summary>   Quitting an endless race ends it where the car is.   **/
     public void EndlessQuitGame()
     {
-        throw new NotImplementedException();
+        if (!HasGameFinished)
+            FinishGame();
     }
 
+    /// <summary>   Giving up a rally race ends it in last place.   **/
     public void RallyQuitGame()
     {
-        throw new NotImplementedException();
+        GiveUp();
     }
 
+    /// <summary>   Admitting defeat in an arena or ladder race ends it in last place.   **/
     public void ArenaQuitGame()
     {
-        throw new NotImplementedException();
+        GiveUp();
+    }
+
+    private void GiveUp()
+    {
+        if (HasGameFinished)
+            return;
+        PlayerPosition = m_cars.Count;
+        FinishGame();
     }
 }
