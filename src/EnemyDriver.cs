@@ -115,7 +115,9 @@ public class EnemyDriver : MonoBehaviour
 		}
 		else
 		{
+			// Driving on holds the line the car is on.
 			m_state = State.Driving;
+			DesiredOffset = m_controller.LateralOffset;
 		}
 	}
 }

@@ -21,7 +21,6 @@ public class TrackManager : MonoBehaviour
 
     private readonly List<Transform> m_pathNodes = new List<Transform>();
     private float m_lastPlayerTravelled;
-    private float m_transitionOffsetPercentage;
 
     // Distance the track moved this frame.
     public float ThisFrameOffset { get; private set; }
@@ -30,6 +29,8 @@ public class TrackManager : MonoBehaviour
     public float TransitionOffsetLength { get { return TRANSITION_LENGTH; } }
     public float ZToStartColliding { get { return COLLIDING_Z; } }
     public CurveSampler ReferenceSampler { get; private set; }
+    // Where in the view the lane transition texture starts, 0 to 1.
+    public float TransitionOffsetPercentage { get; private set; }
 
     private void Awake()
     {
@@ -68,7 +69,7 @@ public class TrackManager : MonoBehaviour
 
     public void SetTransitionOffsetPercentage(float p_percentage)
     {
-        m_transitionOffsetPercentage = p_percentage;
+        TransitionOffsetPercentage = p_percentage;
     }
 
     public float GetPropModuleDistanceFromTrack()
