@@ -64,7 +64,7 @@ static class Scenes
     // Every race scene: the managers RRApplication finds in the scene (the others it makes), the player's car and
     // the in-game UI. The race's own level (LevelData/<scene>_level) is wired in by WireRace.
     static string[] RaceScene => new[] {
-        "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager",
+        "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager", "AudioManager: AudioManager",
         "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI", "RaceSounds = Audio/RaceSounds",
         "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager, Animation", "Race/UI: UIManager", "Race/UI/Speech: SpeechController" };
 
