@@ -145,7 +145,7 @@ public class HudController : BaseController
 
     /// <summary>
     /// The race values each frame: the countdown before the start, then lap, position, race
-    /// time, speed and fuel of the player's car.
+    /// time, speed, coins collected and fuel of the player's car.
     /// </summary>
     private void Update()
     {
@@ -165,6 +165,7 @@ public class HudController : BaseController
         SpeedConverterUtils.SpeedUnity unit = UserProfilePersistence.Instance.UserProfile.FavoriteSpeedUnity;
         float speed = SpeedConverterUtils.ConvertSpeed(SpeedConverterUtils.SpeedUnity.KilometersPerHour, unit, game.PlayerCar.CurrentSpeedKPHMasked);
         m_view.SetSpeed(Mathf.RoundToInt(speed).ToString(), unit.ToString().ToLower());
+        m_view.RefreshCoinNum();
         game.PlayerCar.UpdateHUDValues();
     }
 
