@@ -68,6 +68,9 @@ public static partial class GameServer
         { "/endless/myRank", User((f, a) => Ok(EndlessRankInfo(a, null))) },
         { "/endless/intervalRank", User(EndlessIntervalRank) },
         { "/activity/set_new_video", User(SetVideo) },
+        { "/pve_rank/set_new_rank_data", User(SetPveRankData) },
+        { "/pve_rank/get_new_rank", User(GetPveRank) },
+        { "/pve_rank/get_new_myRank", User(GetPveMyRank) },
     };
 
     /// <summary>Wraps a handler that needs the account named by the request's userId; runs it under the lock.</summary>

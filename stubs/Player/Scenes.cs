@@ -76,14 +76,16 @@ static class Scenes
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
         ["endless_01"] = EndlessScene,
+        ["01_congratulations_california"] = new[] { "Congratulations = UI/Congratulations" },
     };
 
     // Every race scene: the managers RRApplication finds in the scene (the others it makes), the player's car and
     // the in-game UI. The race's own level (LevelData/<scene>_level) is wired in by WireRace.
     static string[] RaceScene => new[] {
-        "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager",
-        "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI",
-        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager, Animation", "Race/UI: UIManager", "Race/UI/Speech: SpeechController" };
+        "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager", "AudioManager: AudioManager",
+        "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI", "RaceSounds = Audio/RaceSounds",
+        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager, Animation", "Race/UI: UIManager", "Race/UI/Speech: SpeechController",
+        "Race/Nav: UINavContextManager, UINavContext" };
 
     // The endless race scene: a race scene whose environment holds its weather (laps change it) and the
     // endless scoring.
@@ -175,6 +177,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/m_btnEndless"] = "Map/UICanvas:MapHudView.ShowEndless",
         ["Map/UICanvas/WorldMap/EndlessGarage"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowEndlessGarage",
         ["Map/UICanvas/WorldMap/CarSelection/StartGame"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
+        ["Congratulations/Continue"] = "Congratulations:LoadingAssist.GoToMap",
     };
 
     // Panels that are active when their scene loads (their first OnEnable runs then) and hidden right after.
@@ -299,8 +302,9 @@ static class Scenes
             var call = target[1].Split('.');
             if (call[0] == "GameObject" && FindMade(made, target[0]) is GameObject shown && onClick != null) { onClick.AddListener(() => shown.SetActive(true)); continue; }
             var owner = FindMade(made, target[0])?.GetComponent(FindType(call[0]));
-            var method = owner?.GetType().GetMethod(call[1], Type.EmptyTypes);
-            if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, null));
+            // A method whose parameters all have defaults (LoadingAssist.GoToMap(float p_delay = 0f)) is called with them.
+            var method = owner?.GetType().GetMethods().FirstOrDefault(m => m.Name == call[1] && m.GetParameters().All(p => p.IsOptional));
+            if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, method.GetParameters().Select(p => p.DefaultValue).ToArray()));
         }
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
         if (made.ContainsKey("Race/Level")) WireRace(made, sceneName);
