@@ -40,13 +40,17 @@ public class PauseController : BaseController
         RRApplication.Instance.QuitGame();
     }
 
+    /// <summary>   Music on or off, heard at once and kept in the profile.   **/
     public void OnToggleSound(bool p_isOn)
     {
-        UserProfilePersistence.Instance.UserProfile.MusicOn = p_isOn;
+        UserProfilePersistence.Instance.SetMusic(p_isOn);
+        AudioManager.SetMusic(p_isOn);
     }
 
+    /// <summary>   Sound effects on or off, heard at once and kept in the profile.   **/
     public void OnToggleEffects(bool p_isOn)
     {
-        UserProfilePersistence.Instance.UserProfile.SFXOn = p_isOn;
+        UserProfilePersistence.Instance.SetSFX(p_isOn);
+        AudioManager.SetSFX(p_isOn);
     }
 }
