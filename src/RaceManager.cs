@@ -44,9 +44,10 @@ public class RaceManager
         return HSwitchManager.GetOrDefault("is_pve_rank_open", 0) == 1;
     }
 
+    /// <summary>The arena's week rank is shown while its remote switch opens it, as IsShowRank does for races.</summary>
     public bool IsShowArenaRank()
     {
-        throw new NotImplementedException();
+        return HSwitchManager.GetOrDefault("is_arena_rank_open", 0) == 1;
     }
 
     public List<RallyAwardConfig> GetRankAwardConfigs()
