@@ -36,8 +36,9 @@ public class CurvePosition : MonoBehaviour, ICurveEvaluator
     }
 
     /// <summary>
-    /// Places the car at a curve percentage. The travelled percentage counts from the finish line:
-    /// a car on the grid behind the line starts just below 0 and has done no lap yet.
+    /// Places the car at a curve percentage and shows it on the minimap with the given marker. The
+    /// travelled percentage counts from the finish line: a car on the grid behind the line starts
+    /// just below 0 and has done no lap yet.
     /// </summary>
     public void Initialize(float p_startPercentage, GameObject p_minimapPrefab)
     {
@@ -47,6 +48,9 @@ public class CurvePosition : MonoBehaviour, ICurveEvaluator
         CurrentPercent = StartingOffset;
         CurrentLap = 0;
         IsInitialized = true;
+        MinimapController minimap = FindObjectOfType<MinimapController>();
+        if (minimap != null && p_minimapPrefab != null)
+            minimap.RegisterEvaluator(this, p_minimapPrefab, ReferenceCar != null && ReferenceCar.IsPlayer);
     }
 
     public float DistanceInMeters(float p_percentage)

@@ -137,7 +137,7 @@ public class GameManager : MonoBehaviour
         PlayerCar.InitializeEngine();
         PlayerCar.InitializeModel(model.ModelPrefab);
         int gridPosition = app.EnemyCars.EnemyCarCount + 1;
-        evaluator.Initialize(app.GridPositioner.GetSplinePercentageForPosition(gridPosition), app.Resources.MinimapPrefabs.FirstPlacePrefab);
+        evaluator.Initialize(app.GridPositioner.GetSplinePercentageForPosition(gridPosition), app.Resources.MinimapPrefabs.EnemyPrefab);
         PlayerCar.ForceLateralOffset(app.GridPositioner.GetLateralOffsetForPosition(gridPosition));
         PlayerCar.InitHUDValues();
         PlayerCarCamera = view.GetComponentInChildren<Camera>();

@@ -70,11 +70,14 @@ public class RaceTests : IDisposable
         EngineHost.Run(3);
         Assert.True(game.HasGameStarted);
 
+        // A point of fuel every 80 m and two for each car hit (the gauge counts units of 10 points).
         float fuel = game.PlayerCar.FuelTank.FuelLevelNumber;
         float travelled = game.PlayerCar.Evaluator.TravelledPercentage;
-        EngineHost.Run(40);
+        int hits = game.PlayerCar.CarCollisionCount;
+        EngineHost.Run(10);
         float meters = game.PlayerCar.Evaluator.DistanceInMeters(game.PlayerCar.Evaluator.TravelledPercentage - travelled);
-        Assert.Equal(fuel - meters / 80f / 10f, game.PlayerCar.FuelTank.FuelLevelNumber, 1);
+        Assert.Equal(fuel - (meters / 80f + (game.PlayerCar.CarCollisionCount - hits) * 2f) / 10f, game.PlayerCar.FuelTank.FuelLevelNumber, 1);
+        EngineHost.Run(30);
         Assert.Equal(Mathf.FloorToInt(game.PlayerCar.Evaluator.TravelledPercentage), game.PlayerCar.Evaluator.CurrentLap);
         Assert.True(game.NumberOfCoinsCollected > 0);
 
