@@ -41,27 +41,27 @@ static class Scenes
             "Map/UICanvas/WorldMap/VideoCar:", "Map/UICanvas/WorldMap/VideoCar/Button: Button",
             "Map/UICanvas/WorldMap/Transition: Animator, MapTransitionAnimatorEventListener",
             "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
-            "Map/UICanvas/WorldMap/RaceSelection: RaceSelectionView, UIAnimationComponent", "Map/UICanvas/WorldMap/CarSelection: CarSelectionView, UIAnimationComponent",
+            "Map/UICanvas/WorldMap/select_track: RaceSelectionView, UIAnimationComponent", "Map/UICanvas/WorldMap/select_car: CarSelectionView, UIAnimationComponent",
             "Map/UICanvas/WorldMap/RaceShop: RaceShopView, UIAnimationComponent",
-            "Map/UICanvas/WorldMap/RaceSelection/Races3: RaceSelectionComponent, ToggleGroup",
-            "Map/UICanvas/WorldMap/RaceSelection/Races3/Race1: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Races3/Race2: NormalRaceComponent",
-            "Map/UICanvas/WorldMap/RaceSelection/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/RaceSelection/Next: Button",
-            "Map/UICanvas/WorldMap/RaceSelection/RaceName: Text", "Map/UICanvas/WorldMap/RaceSelection/CupName: Text",
-            "Map/UICanvas/WorldMap/CarSelection/Next: Button",
+            "Map/UICanvas/WorldMap/select_track/Races3: RaceSelectionComponent, ToggleGroup",
+            "Map/UICanvas/WorldMap/select_track/Races3/Race1: NormalRaceComponent", "Map/UICanvas/WorldMap/select_track/Races3/Race2: NormalRaceComponent",
+            "Map/UICanvas/WorldMap/select_track/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/select_track/Next: Button",
+            "Map/UICanvas/WorldMap/select_track/RaceName: Text", "Map/UICanvas/WorldMap/select_track/CupName: Text",
+            "Map/UICanvas/WorldMap/select_car/Next: Button",
             "Map/UICanvas/Broadcast: BroadcastView",
             "Map/UICanvas/WorldMap/Activity: Button",
             "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
             "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:",
             "Map/UICanvas/WorldMap/CoinShop: Button", "Map/UICanvas/WorldMap/DiamondShop: Button",
             "Map/UICanvas/WorldMap/Garage: Button",
-            "Map/UICanvas/WorldMap/CarSelection/Cars: ScrollRect, ScrollRectSnap", "Map/UICanvas/WorldMap/CarSelection/Cars/cars:", "Map/UICanvas/WorldMap/CarSelection/ArrowLeft: EventTrigger", "Map/UICanvas/WorldMap/CarSelection/ArrowRight: EventTrigger",
-            "Map/UICanvas/WorldMap/CarSelection/Title:", "Map/UICanvas/WorldMap/CarSelection/Title/Name: Text", "Map/UICanvas/WorldMap/CarSelection/Title/Level: Text", "Map/UICanvas/WorldMap/CarSelection/Back: Button",
-            "Map/UICanvas/WorldMap/CarSelection/Upgrade:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image:",
-            "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button/imagePanel/image/text/icon: Image",
-            "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade:", "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button:", "Map/UICanvas/WorldMap/CarSelection/Share:", "Map/UICanvas/WorldMap/CarSelection/Share/Button:", "Map/UICanvas/WorldMap/CarSelection/Blocked:", "Map/UICanvas/WorldMap/CarSelection/Blocked/Text: Text", "Map/UICanvas/WorldMap/CarSelection/Blocked/Anim: Animation",
-            "Map/UICanvas/WorldMap/CarSelection/Buy:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/CarSelection/Buy/imagePanel/image/text/icon: Image",
-            "Map/UICanvas/WorldMap/CarSelection/ToGet:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image:", "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text: Text",
-            "Map/UICanvas/WorldMap/CarSelection/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/CarSelection/ToGet/under_text: Text",
+            "Map/UICanvas/WorldMap/select_car/Cars: ScrollRect, ScrollRectSnap", "Map/UICanvas/WorldMap/select_car/Cars/cars:", "Map/UICanvas/WorldMap/select_car/ArrowLeft: EventTrigger", "Map/UICanvas/WorldMap/select_car/ArrowRight: EventTrigger",
+            "Map/UICanvas/WorldMap/select_car/Title:", "Map/UICanvas/WorldMap/select_car/Title/Name: Text", "Map/UICanvas/WorldMap/select_car/Title/Level: Text", "Map/UICanvas/WorldMap/select_car/Back: Button",
+            "Map/UICanvas/WorldMap/select_car/Upgrade:", "Map/UICanvas/WorldMap/select_car/Upgrade/Button:", "Map/UICanvas/WorldMap/select_car/Upgrade/Button/imagePanel:", "Map/UICanvas/WorldMap/select_car/Upgrade/Button/imagePanel/image:",
+            "Map/UICanvas/WorldMap/select_car/Upgrade/Button/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/select_car/Upgrade/Button/imagePanel/image/text/icon: Image",
+            "Map/UICanvas/WorldMap/select_car/MaxUpgrade:", "Map/UICanvas/WorldMap/select_car/MaxUpgrade/Button:", "Map/UICanvas/WorldMap/select_car/Share:", "Map/UICanvas/WorldMap/select_car/Share/Button:", "Map/UICanvas/WorldMap/select_car/Blocked:", "Map/UICanvas/WorldMap/select_car/Blocked/Text: Text", "Map/UICanvas/WorldMap/select_car/Blocked/Anim: Animation",
+            "Map/UICanvas/WorldMap/select_car/Buy:", "Map/UICanvas/WorldMap/select_car/Buy/imagePanel:", "Map/UICanvas/WorldMap/select_car/Buy/imagePanel/image:", "Map/UICanvas/WorldMap/select_car/Buy/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/select_car/Buy/imagePanel/image/text/icon: Image",
+            "Map/UICanvas/WorldMap/select_car/ToGet:", "Map/UICanvas/WorldMap/select_car/ToGet/imagePanel:", "Map/UICanvas/WorldMap/select_car/ToGet/imagePanel/image:", "Map/UICanvas/WorldMap/select_car/ToGet/imagePanel/image/text: Text",
+            "Map/UICanvas/WorldMap/select_car/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/select_car/ToGet/under_text: Text",
             "Map/UICanvas/WorldMap/m_arena_button:", "Map/UICanvas/WorldMap/m_ladder_button:", "Map/UICanvas/WorldMap/m_rally_button:",
             "Map/UICanvas/WorldMap/m_ui_tween_optionMenu: UITweenPosition", "Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options: Button",
             "Map/UICanvas/WorldMap/m_feedbackBtn: Button",
@@ -69,7 +69,7 @@ static class Scenes
             "Map/UICanvas/WorldMap/RedEnvelope: RedEnvelopeView",
             "Map/Sounds:", "Map/Sounds/sfx_ui_firecrackers: SoundGroup", "Map/Sounds/sfx_ui_firecrackers/Variation: AudioSource, SoundVariation",
             "Map/Sounds/sfx_ui_boom_redenvelope: SoundGroup", "Map/Sounds/sfx_ui_boom_redenvelope/Variation: AudioSource, SoundVariation",
-            "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/CarSelection/StartGame:",
+            "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/select_car/StartGame:",
             "Map/UICanvas/WorldMap/RaceShop/Anim: Animation", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text: Text",
             "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
@@ -115,52 +115,52 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_snap"] = "Map/UICanvas/WorldMap/Cups:ScrollRectSnap",
         ["Map/UICanvas/WorldMap:WorldMapView.m_buttonActivator"] = "Map/UICanvas/WorldMap/Cups:CityButtonActivator",
         ["Map/UICanvas/WorldMap:WorldMapView.m_mapAnimator"] = "Map/UICanvas/WorldMap/Transition:Animator",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_raceSelectionView"] = "Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_raceSelectionView"] = "Map/UICanvas/WorldMap/select_track:RaceSelectionView",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_carSelectionView"] = "Map/UICanvas/WorldMap/select_car:CarSelectionView",
         ["Map/UICanvas/WorldMap:WorldMapView.m_RaceShopView"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
         ["Map/UICanvas/WorldMap:WorldMapView.BroadcastView"] = "Map/UICanvas/Broadcast:BroadcastView",
-        ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
-        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/CarSelection:CarSelectionView",
-        ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/RaceSelection/RaceName:Text",
-        ["Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/RaceSelection/CupName:Text",
+        ["Map/UICanvas/WorldMap/select_track:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/select_car:CarSelectionView",
+        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/select_car:CarSelectionView",
+        ["Map/UICanvas/WorldMap/select_track:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/select_track/RaceName:Text",
+        ["Map/UICanvas/WorldMap/select_track:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/select_track/CupName:Text",
         ["Race/UI:UIManager.m_ingameUITransform"] = "IngameUI:Transform",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
         ["Map/UICanvas/WorldMap:WorldMapView.m_activityButton"] = "Map/UICanvas/WorldMap/Activity",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carsParent"] = "Map/UICanvas/WorldMap/CarSelection/Cars/cars:RectTransform",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_goArrowLeft"] = "Map/UICanvas/WorldMap/CarSelection/ArrowLeft",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_goArrowRight"] = "Map/UICanvas/WorldMap/CarSelection/ArrowRight",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_title"] = "Map/UICanvas/WorldMap/CarSelection/Title/Name:Text",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_titleLevel"] = "Map/UICanvas/WorldMap/CarSelection/Title/Level:Text",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_raceButtonGO"] = "Map/UICanvas/WorldMap/CarSelection/Next",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_upgradeButton"] = "Map/UICanvas/WorldMap/CarSelection/Upgrade/Button",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_maxUpgradeButton"] = "Map/UICanvas/WorldMap/CarSelection/MaxUpgrade/Button",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_shareButton"] = "Map/UICanvas/WorldMap/CarSelection/Share/Button",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carBlockedGO"] = "Map/UICanvas/WorldMap/CarSelection/Blocked",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_carBlocked_anim"] = "Map/UICanvas/WorldMap/CarSelection/Blocked/Anim:Animation",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_buyButton"] = "Map/UICanvas/WorldMap/CarSelection/Buy",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_toGetButton"] = "Map/UICanvas/WorldMap/CarSelection/ToGet",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/WorldMap/select_car/Cars:ScrollRect",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_carsParent"] = "Map/UICanvas/WorldMap/select_car/Cars/cars:RectTransform",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_goArrowLeft"] = "Map/UICanvas/WorldMap/select_car/ArrowLeft",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_goArrowRight"] = "Map/UICanvas/WorldMap/select_car/ArrowRight",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_title"] = "Map/UICanvas/WorldMap/select_car/Title/Name:Text",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_titleLevel"] = "Map/UICanvas/WorldMap/select_car/Title/Level:Text",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_raceButtonGO"] = "Map/UICanvas/WorldMap/select_car/Next",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_upgradeButton"] = "Map/UICanvas/WorldMap/select_car/Upgrade/Button",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_maxUpgradeButton"] = "Map/UICanvas/WorldMap/select_car/MaxUpgrade/Button",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_shareButton"] = "Map/UICanvas/WorldMap/select_car/Share/Button",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_carBlockedGO"] = "Map/UICanvas/WorldMap/select_car/Blocked",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_carBlocked_anim"] = "Map/UICanvas/WorldMap/select_car/Blocked/Anim:Animation",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_buyButton"] = "Map/UICanvas/WorldMap/select_car/Buy",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_toGetButton"] = "Map/UICanvas/WorldMap/select_car/ToGet",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_animation"] = "Map/UICanvas/WorldMap/RaceShop/Anim:Animation",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_slot"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_car_pos"] = "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:Transform",
         ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_popUp_rawImage"] = "Map/UICanvas/WorldMap/RaceShop/PopUp/Image:RawImage",
         ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_text_count"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text:Text",
         ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_View"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
-        ["Map/UICanvas/WorldMap/CarSelection/Cars:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/CarSelection/Cars/cars:RectTransform",
+        ["Map/UICanvas/WorldMap/select_car/Cars:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/select_car/Cars/cars:RectTransform",
         ["Map/UICanvas/WorldMap:WorldMapView.m_arena_button"] = "Map/UICanvas/WorldMap/m_arena_button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_ladder_button"] = "Map/UICanvas/WorldMap/m_ladder_button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_rally_button"] = "Map/UICanvas/WorldMap/m_rally_button",
         ["Map/UICanvas/WorldMap:WorldMapView.m_redEnvelope"] = "Map/UICanvas/WorldMap/RedEnvelope",
         ["Map/UICanvas/WorldMap:WorldMapView.m_btnEndless"] = "Map/UICanvas/WorldMap/m_btnEndless",
-        ["Map/UICanvas/WorldMap/CarSelection:CarSelectionView.m_startGameButton"] = "Map/UICanvas/WorldMap/CarSelection/StartGame",
+        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_startGameButton"] = "Map/UICanvas/WorldMap/select_car/StartGame",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
     // "path:GameObject.SetActive" shows that object.
     static readonly Dictionary<string, string> Listeners = new Dictionary<string, string>
     {
-        ["Map/UICanvas/WorldMap/RaceSelection/Next"] = "Map/UICanvas/WorldMap/RaceSelection:RaceSelectionView.OnNextButtonClicked",
-        ["Map/UICanvas/WorldMap/CarSelection/Next"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowRaceShop",
+        ["Map/UICanvas/WorldMap/select_track/Next"] = "Map/UICanvas/WorldMap/select_track:RaceSelectionView.OnNextButtonClicked",
+        ["Map/UICanvas/WorldMap/select_car/Next"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowRaceShop",
         ["Map/UICanvas/WorldMap/RaceShop/m_button_normal_race"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
         ["Map/UICanvas/WorldMap/Activity"] = "Map/UICanvas:MapHudView.ShowActivity",
         ["Map/UICanvas/WorldMap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
@@ -176,7 +176,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/m_feedbackBtn"] = "Map/UICanvas/WorldMap:WorldMapView.ShowFeedback",
         ["Map/UICanvas/WorldMap/m_btnEndless"] = "Map/UICanvas:MapHudView.ShowEndless",
         ["Map/UICanvas/WorldMap/EndlessGarage"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowEndlessGarage",
-        ["Map/UICanvas/WorldMap/CarSelection/StartGame"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
+        ["Map/UICanvas/WorldMap/select_car/StartGame"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
         ["Congratulations/Continue"] = "Congratulations:LoadingAssist.GoToMap",
     };
 
@@ -193,7 +193,7 @@ static class Scenes
     static readonly Dictionary<string, string> Clips = new Dictionary<string, string>
     {
         ["UICanvas/ResourceDownload/Name/Tween"] = "scale_tween",
-        ["Map/UICanvas/WorldMap/CarSelection/Blocked/Anim"] = "unlock_car",
+        ["Map/UICanvas/WorldMap/select_car/Blocked/Anim"] = "unlock_car",
         ["Map/UICanvas/WorldMap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
     };
 
@@ -342,16 +342,16 @@ static class Scenes
         snap.OnSnapEnter.AddListener(map.OnSnapEnter);
         snap.OnSnapExit.AddListener(map.OnSnapExit);
         var carList = Resources.Load<CarModelDataList>("Cars/CarModelDataList");
-        made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>().CarList = carList;
+        made["Map/UICanvas/WorldMap/select_car"].GetComponent<CarSelectionView>().CarList = carList;
         Set(made["Map/UICanvas/WorldMap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);
-        foreach (var view in new[] { "RaceSelection", "CarSelection", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
-        var garage = made["Map/UICanvas/WorldMap/CarSelection"].GetComponent<CarSelectionView>();
-        var carSnap = made["Map/UICanvas/WorldMap/CarSelection/Cars"].GetComponent<ScrollRectSnap>();
+        foreach (var view in new[] { "select_track", "select_car", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
+        var garage = made["Map/UICanvas/WorldMap/select_car"].GetComponent<CarSelectionView>();
+        var carSnap = made["Map/UICanvas/WorldMap/select_car/Cars"].GetComponent<ScrollRectSnap>();
         made["Map/UICanvas/WorldMap/Garage"].GetComponent<Button>().onClick.AddListener(map.OnShowGarage);
         carSnap.OnSnapTargetChange.AddListener(garage.OnSnapChange);
-        OnClick(made["Map/UICanvas/WorldMap/CarSelection/ArrowLeft"], carSnap.SnapLeft);
-        OnClick(made["Map/UICanvas/WorldMap/CarSelection/ArrowRight"], carSnap.SnapRight);
-        made["Map/UICanvas/WorldMap/CarSelection/Back"].GetComponent<Button>().onClick.AddListener(garage.OnBackButtonClicked);
+        OnClick(made["Map/UICanvas/WorldMap/select_car/ArrowLeft"], carSnap.SnapLeft);
+        OnClick(made["Map/UICanvas/WorldMap/select_car/ArrowRight"], carSnap.SnapRight);
+        made["Map/UICanvas/WorldMap/select_car/Back"].GetComponent<Button>().onClick.AddListener(garage.OnBackButtonClicked);
         var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
     }

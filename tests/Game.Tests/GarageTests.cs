@@ -10,7 +10,7 @@ using Xunit;
 // process of its own (Isolated).
 public class GarageTests : IDisposable
 {
-    const string Garage = "Map/UICanvas/WorldMap/CarSelection";
+    const string Garage = "Map/UICanvas/WorldMap/select_car";
 
     // Boots with a profile past the tutorials (the buy-car and upgrade steps too) and runs to the map.
     static void StartAtMap(string profile)
@@ -91,7 +91,7 @@ public class GarageTests : IDisposable
     static void ToRaceShop()
     {
         Click("Map/UICanvas/WorldMap/Cups/Content/01_california/01_san_francisco/Unlocked");
-        Click("Map/UICanvas/WorldMap/RaceSelection/Next");
+        Click("Map/UICanvas/WorldMap/select_track/Next");
         Click(Garage + "/Next");
     }
 

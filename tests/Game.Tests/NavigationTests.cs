@@ -10,11 +10,11 @@ public class NavigationTests
     {
         string output = PlayerRun.Run(PlayerRun.NewDataPath(), "wait 20",
             "tree Map/UICanvas/WorldMap/Cups/Content/01_california/01_san_francisco/Unlocked", "key Return", "wait 1",
-            "tree Map/UICanvas/WorldMap/RaceSelection", "click Map/UICanvas/WorldMap/m_button_userInfo", "wait 1",
+            "tree Map/UICanvas/WorldMap/select_track", "click Map/UICanvas/WorldMap/m_button_userInfo", "wait 1",
             "tree Map/UICanvas/UserInfoPanel/m_copyButton", "key RightArrow", "wait 1", "tree Map/UICanvas/UserInfoPanel/m_copyButton",
             "tree Map/UICanvas/UserInfoPanel/m_updateNameButton", "key Return", "wait 1", "tree Map/UICanvas/UI_ResetName/m_inputField_Name");
         Assert.Contains("Unlocked\n  m_highlight\n", output);
-        Assert.Contains("\nRaceSelection\n", output);
+        Assert.Contains("\nselect_track\n", output);
         Assert.Contains("m_copyButton\n  m_highlight\nm_copyButton\nm_updateNameButton\n  m_highlight\n", output);
         Assert.Contains("\nm_inputField_Name\n", output);
     }
