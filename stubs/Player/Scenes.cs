@@ -84,7 +84,7 @@ static class Scenes
     static string[] RaceScene => new[] {
         "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager", "AudioManager: AudioManager",
         "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI", "RaceSounds = Audio/RaceSounds",
-        "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager, Animation", "Race/UI: UIManager", "Race/UI/Speech: SpeechController",
+        "CameraModeController: CameraModeController", "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager, Animation", "Race/UI: UIManager", "Race/UI/Speech: SpeechController",
         "Race/Nav: UINavContextManager, UINavContext" };
 
     // The endless race scene: a race scene whose environment holds its weather (laps change it) and the
@@ -124,6 +124,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/select_track:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/select_track/RaceName:Text",
         ["Map/UICanvas/WorldMap/select_track:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/select_track/CupName:Text",
         ["Race/UI:UIManager.m_ingameUITransform"] = "IngameUI:Transform",
+        ["Race/Nav:UINavContext.m_defaultNavActions.CancelAction"] = "IngameUI/HUD/PauseButton:UINavTriggerAction",
         ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
         ["Map/UICanvas/WorldMap:WorldMapView.m_activityButton"] = "Map/UICanvas/WorldMap/Activity",
         ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/WorldMap/select_car/Cars:ScrollRect",
@@ -187,6 +188,7 @@ static class Scenes
     static readonly Dictionary<string, string> Values = new Dictionary<string, string>
     {
         ["Map/UICanvas/WorldMap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
+        ["Race/Nav:UINavContext.m_id"] = "Gameplay",
     };
 
     // "path" = the clip names its Animation must hold ("a, b").
@@ -266,7 +268,8 @@ static class Scenes
             var member = target[1].Split('.');
             var owner = FindType(member[0]) is Type ot ? made[target[0]].GetComponent(ot) : null;
             var valuePath = wire.Value.Split(':');
-            object value = made.TryGetValue(valuePath[0], out var vo) ? vo : null;
+            var vo = FindMade(made, valuePath[0]);
+            object value = vo;
             if (value != null && valuePath.Length > 1) value = FindType(valuePath[1]) is Type vt ? vo.GetComponent(vt) : null;
             if (owner != null && value != null) SetMember(owner, member, 1, value);
         }

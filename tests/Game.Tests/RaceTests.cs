@@ -45,14 +45,20 @@ public class RaceTests : IDisposable
         EngineHost.Reset();
     }
 
-    // The race runs its laps to the finish line; the player's place is known and the results
-    // screen is open.
+    // The race runs its laps to the finish line (paused on the way by the Escape key, the
+    // Gameplay context's cancel); the player's place is known and the results screen is open.
     [Fact]
     public void CareerRaceRunsFromTheMapToTheFinish()
     {
         if (Isolated.Elsewhere(this)) return;
         GameManager game = StartRace();
         Assert.Equal(m_strengthBefore - 1, CurrencyManager.Instance.GetStrength().Strength);
+        EngineHost.Run(10);
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.Step();
+        Assert.True(TimeManager.isPaused);
+        Assert.NotNull(GameObject.Find("IngameUI/Pause"));
+        RRApplication.Instance.UI.HUD.OnResumeClick(0f);
         for (int i = 0; i < 40 && !game.HasGameFinished; i++) EngineHost.Run(10);
         Assert.True(game.HasGameFinished);
         Assert.Equal(game.TotalLaps, game.PlayerCar.Evaluator.CurrentLap);
