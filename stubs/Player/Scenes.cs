@@ -71,7 +71,8 @@ static class Scenes
             "Map/Sounds/sfx_ui_boom_redenvelope: SoundGroup", "Map/Sounds/sfx_ui_boom_redenvelope/Variation: AudioSource, SoundVariation",
             "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/select_car/StartGame:",
             "Map/UICanvas/WorldMap/RaceShop/Anim: Animation", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text: Text",
-            "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage" },
+            "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage",
+            "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -153,6 +154,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_redEnvelope"] = "Map/UICanvas/WorldMap/RedEnvelope",
         ["Map/UICanvas/WorldMap:WorldMapView.m_btnEndless"] = "Map/UICanvas/WorldMap/m_btnEndless",
         ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_startGameButton"] = "Map/UICanvas/WorldMap/select_car/StartGame",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_uiTitle"] = "Map/UICanvas/WorldMap/Title:UIAnimationComponent",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
@@ -195,6 +197,7 @@ static class Scenes
         ["UICanvas/ResourceDownload/Name/Tween"] = "scale_tween",
         ["Map/UICanvas/WorldMap/select_car/Blocked/Anim"] = "unlock_car",
         ["Map/UICanvas/WorldMap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
+        ["Map/UICanvas/WorldMap/Title"] = "title_in",
     };
 
     static Assembly[] _assemblies;
