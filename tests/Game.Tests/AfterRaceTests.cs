@@ -58,6 +58,30 @@ public class AfterRaceTests
         Assert.Contains(races, r => (string)r["ItemId"] == "san_francisco_01");
     }
 
+    // A career race won with a strong car, from the map through the Player: the results list the race's
+    // leaderboard from the server, the map's coins grow by the score the rewards show, and the rewards'
+    // next button opens the shop of the next race, which its start button runs.
+    [Fact]
+    public void WonCareerRacePaysItsScoreAndOpensTheNextRace()
+    {
+        const string W = "Map/UICanvas/WorldMap", R = "IngameUI/ResultsAndRewards";
+        var (output, profile) = RunPlayer("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"InputType\":2,\"CompleteTutorials\":[101,102,141,142],"
+            + "\"Cars\":[{\"ItemId\":\"royal\",\"BaseGameItemId\":\"royal\"}],\"LastChosenCar\":\"royal\"}",
+            "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "tree " + W + "/m_coinCount",
+            "click " + W + "/Cups/Content/01_california/01_san_francisco/Unlocked", "wait 1", "click " + W + "/select_track/Next", "wait 1",
+            "click " + W + "/select_car/Next", "wait 1", "click " + W + "/RaceShop/m_button_normal_race", "wait 200",
+            "tree " + R + "/Results/Ranks", "click " + R + "/Results/Next", "wait 5", "tree " + R + "/Rewards", "click " + R + "/Rewards/Next", "wait 30",
+            "tree " + W + "/m_coinCount", "click " + W + "/RaceShop/m_button_normal_race", "wait 200", "tree " + R + "/Results/m_leaderboardHeader");
+
+        Assert.Equal("1st", Shown(output, "m_txtPosition"));
+        Assert.Contains("m_txtName \"Road Hawk\"", output);
+        int earned = int.Parse(Shown(output, "m_text_coin"));
+        Assert.Equal(PlayerItemValidator.GetTokensCollected("san_francisco_01", 1), int.Parse(output.Split('\n').First(l => l.Contains("m_txtEarnedAmount")).Split('"')[1]));
+        Assert.Contains("m_coinCount \"" + (100 + earned) + "\"", output);
+        Assert.Equal("California - San Francisco 2", Shown(output, "m_leaderboardHeader"));
+        Assert.Equal(1, (int)profile["Races"].Single(r => (string)r["ItemId"] == "san_francisco_01")["BestPosition"]);
+    }
+
     private static string Passed(string p_race, int p_position)
     {
         return "{\"ItemId\":\"" + p_race + "\",\"BaseGameItemId\":\"" + p_race + "\",\"BestPosition\":" + p_position + ",\"isPlayed\":true}";
