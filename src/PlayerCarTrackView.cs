@@ -51,6 +51,10 @@ public class PlayerCarTrackView : MonoBehaviour, ICarTrackView
     {
         AnimController = GetComponent<CarAnimationController>();
         TireListener = GetComponent<TireBoundsListener>();
+        // The pickups find these buffs on the view and restart them.
+        ModifyMaxSpeedBuff = GetComponent<ModifyMaxSppedBuff>() ?? gameObject.AddComponent<ModifyMaxSppedBuff>();
+        InvincibleBuff = GetComponent<InvincibleBuff>() ?? gameObject.AddComponent<InvincibleBuff>();
+        MagnetBuff = GetComponent<MagnetBuff>() ?? gameObject.AddComponent<MagnetBuff>();
     }
 
     /// <summary>

@@ -216,4 +216,36 @@ public class GarageTests : IDisposable
         lock (GameServer.State.Lock) account = GameServer.State.Accounts.Values.Single();
         Assert.Equal(1, account.VideoWatches.Values.Single()[(int)VideoIdentifier.Revive_NormalGame]);
     }
+
+    // The pickup buffs on the player's view, in an endless run: the top speed rises by the buff's speed for
+    // its time, the car is invincible for its time, the magnet draws what is within its distance, and the
+    // super nitro ends with its buff.
+    [Fact]
+    public void PickupBuffsActOnTheCarForTheirTime()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"InputType\":2");
+        RRMap.Instance.WorldMap.OnShowEndlessGarage();
+        EngineHost.Run(1);
+        RRMap.Instance.WorldMap.OnRaceClick();
+        EngineHost.Run(20);
+        PlayerCar car = RRApplication.Instance.Game.PlayerCar;
+        float top = car.PropertyManager.GetCarMaxSpeedKPH();
+        car.PlayerView.ModifyMaxSpeedBuff.Init(5f, 30f);
+        car.PlayerView.InvincibleBuff.Init(5f);
+        car.PlayerView.MagnetBuff.Init(5f, 50f);
+        car.DoSuperNitro();
+        car.PlayerView.gameObject.AddComponent<NitroBuff>().Init(5f);
+        var near = new GameObject("near").transform;
+        near.position = car.PlayerView.CarTransform.position + new Vector3(0f, 0f, 40f);
+        Assert.Equal(top + 30f, car.PropertyManager.GetCarMaxSpeedKPH());
+        Assert.True(car.IsInvincible && car.IsSuperNitroOn);
+        Assert.True(car.PlayerView.MagnetBuff.IsInMagnetScope(near));
+        near.position += new Vector3(0f, 0f, 20f);
+        Assert.False(car.PlayerView.MagnetBuff.IsInMagnetScope(near));
+
+        EngineHost.Run(6);
+        Assert.Equal(top, car.PropertyManager.GetCarMaxSpeedKPH());
+        Assert.False(car.IsInvincible || car.IsSuperNitroOn || car.PlayerView.MagnetBuff.isActive);
+    }
 }
