@@ -193,7 +193,7 @@ public class GarageTests : IDisposable
         Assert.False(CarConfigManager.Instance.HasCar(10180));
     }
 
-    // Out of fuel in the race, the panel offers fuel for diamonds and a video; the watched video refuels
+    // Out of fuel in the race, the relive package, then the panel offers fuel for diamonds and a video; the watched video refuels
     // (watch_fuel_count 3 x fuel_unit 10) and the server counts the watch.
     [Fact]
     public void OutOfFuelOffersThePanelAndAWatchedVideoRefuels()
@@ -206,6 +206,8 @@ public class GarageTests : IDisposable
         CarFuelTank tank = RRApplication.Instance.Game.PlayerCar.FuelTank;
         while (tank.CurrentTotalFuelLevel > 0) tank.LoseCarCollisionFuel();
         EngineHost.Run(1);
+        // The server's relive package (its popup place 14) is offered first; closed, the panel follows.
+        Click("IngameUI/UI_InGameRelivePackage/m_closeBtn");
         Assert.NotNull(GameObject.Find("IngameUI/OutOfFuel/_view"));
         Assert.NotNull(GameObject.Find("IngameUI/OutOfFuel/_view/Watch"));
 
