@@ -240,7 +240,7 @@ public class ActivityTests : IDisposable
         Assert.Equal(2, RandomGiftManager.Instance.GetCurrentGift().Id);
     }
 
-    // A due timed gift rides the track of a career race; hitting it keeps it for the results and
+    // A due timed gift rides the track of a career race; driving into it keeps it for the results and
     // restarts its CD.
     [Fact]
     public void DueRandomGiftIsOnTheRaceTrackAndCollectedOnTheWay()
@@ -257,15 +257,12 @@ public class ActivityTests : IDisposable
         RRMap.Instance.WorldMap.OnRaceClick();
         EngineHost.Run(10);
         Assert.Contains(RRApplication.Instance.RaceDataManager.Data.PropData, p => p.Prefab != null && p.Prefab.name == "gift_fu_coin");
-        // The road brings the gift up; the car hits it (the collision the car's detector reports).
+        // The car steers from its start lane to the middle of the road, where the gift comes up, and drives into it.
         GameManager game = RRApplication.Instance.Game;
-        RaceGift gift = null;
-        for (int i = 0; i < 400 && gift == null && !game.HasGameFinished; i++)
-        {
-            EngineHost.Run(0.5f);
-            gift = UnityEngine.Object.FindObjectOfType<RaceGift>();
-        }
-        game.PlayerCar.Collided(gift.GetComponent<Collider>());
+        EngineHost.HoldKey(KeyCode.LeftArrow);
+        EngineHost.Run(1);
+        EngineHost.ReleaseKey(KeyCode.LeftArrow);
+        for (int i = 0; i < 400 && profile.RandomGiftId == 0 && !game.HasGameFinished; i++) EngineHost.Run(0.5f);
         Assert.Equal(1, profile.RandomGiftId);
         Assert.Equal(1, game.GotGift.Id);
         Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
