@@ -1,5 +1,5 @@
 // The game server stand-in: its accounts kept in a file between runs of the host (a real server outlives the
-// app), so what a player committed (profile, nickname, mails left) is there again after a restart.
+// app), so what a player committed (profile, nickname, mails left, broadcasts) is there again after a restart.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -15,6 +15,7 @@ public static partial class GameServer
             JObject accounts = new JObject();
             foreach (KeyValuePair<string, Account> a in s_state.Accounts) accounts[a.Key] = JObject.FromObject(a.Value);
             saved["Accounts"] = accounts;
+            saved["Broadcasts"] = new JArray(s_state.Broadcasts);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, saved.ToString(Formatting.Indented));
         }
@@ -32,6 +33,7 @@ public static partial class GameServer
                 // Newtonsoft fills the account's read-only lists (mails, messages) in place.
                 s_state.Accounts[a.Key] = a.Value.ToObject<Account>();
             }
+            foreach (JToken b in saved["Broadcasts"] ?? new JArray()) s_state.Broadcasts.Add((JObject)b);
         }
     }
 }

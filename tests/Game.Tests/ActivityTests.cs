@@ -13,8 +13,7 @@ public class ActivityTests : IDisposable
 {
     const string Activity = "Map/UICanvas/Activity_UI_Activity";
 
-    // Each test runs in a process of its own (Isolated), with one server; each boot is a new start of the
-    // program on a new device.
+    // Each test runs in a process of its own (Isolated), with one server, on a new device.
     public ActivityTests()
     {
         if (!Isolated.InChild) return;
@@ -30,24 +29,18 @@ public class ActivityTests : IDisposable
         EngineHost.Reset();
     }
 
-    // What a new start of the program forgets: the title scene's first run, the login, the profile sync.
-    static void NewProgramStart()
+    // A profile past the tutorials of the map's first steps, with the given extra JSON fields.
+    static string Profile(string extra = "")
     {
-        const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-        typeof(SplashScreenManager).GetField("m_played", Flags).SetValue(null, false);
-        typeof(HAccountManager).GetField("m_isAuthenticated", Flags).SetValue(HAccountManager.Instance, false);
-        typeof(UserProfilePersistence).GetField("m_provider", Flags).SetValue(UserProfilePersistence.Instance, new HUserProfilePersistenceManager());
-        typeof(ActivityManager).GetField("m_hasShowDayGift", Flags).SetValue(ActivityManager.instance, false);
-        ActivityManager.instance.HasShowNews = false;
+        return "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,111,112,131,141,142]" + extra + "}";
     }
 
     // Boots a new device (its own persistent data path) to the map with the profile's extra JSON fields.
     static void BootToMap(string extra = "")
     {
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "activity-test-" + Guid.NewGuid().ToString("N"));
-        NewProgramStart();
         PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,111,112]" + extra + "}");
+        PlayerPrefs.SetString("user_profile", Profile(extra));
         SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
         EngineHost.Run(25);
         Assert.Equal("map", SceneManager.GetActiveScene().name);
@@ -169,18 +162,18 @@ public class ActivityTests : IDisposable
         Assert.Equal(2 + 100, answers);
     }
 
+    // Two Player runs, two devices, one server: the first account upgrades its car to the top level in the
+    // garage, which posts a broadcast; the second account's map shows it.
     [Fact]
     public void BroadcastPostedByOneAccountShowsOnAnothersMap()
     {
-        if (Isolated.Elsewhere(this)) return;
-        BootToMap();
-        BroadcastManager.Instance.SendBroadcastSetData(BroadcastType.Get_Car, new System.Collections.Generic.Dictionary<string, string> {
-            { "player", "Alice" }, { "car_star", "3" }, { "car_name", "Legend" }, { "get_car_way", "the daily gift" } });
-        EngineHost.Run(1);
-        EngineHost.Reset();
-        Scenes.RegisterAll();
-        BootToMap();
-        Assert.Equal("Alice got the 3-star Legend from the daily gift!", Shown("Map/UICanvas/Broadcast/m_text"));
+        string ann = PlayerRun.NewDataPath(Profile(",\"Coin\":300,\"CarUpgradeInfo\":[{\"CarId\":10010,\"Level\":2}]"));
+        PlayerRun.Run(ann, "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "click " + Activity + "/m_closeBtn", "wait 2",
+            "click Map/UICanvas/WorldMap/Garage", "wait 2", "click Map/UICanvas/WorldMap/select_car/Upgrade/Button", "wait 3");
+        string bob = PlayerRun.NewDataPath(Profile());
+        File.Copy(Path.Combine(ann, "game-server.json"), Path.Combine(bob, "game-server.json"));
+        string shown = PlayerRun.Run(bob, "wait 30", "tree Map/UICanvas/Broadcast");
+        Assert.Equal("Road Hawk upgraded the 1-star Legend to the top level!", PlayerRun.Shown(shown, "m_text"));
     }
 
     // A share point (the invite tab) opens the share panel; the device answers the WeChat share,
