@@ -128,10 +128,10 @@ public class ActivityTests : IDisposable
     }
 
     [Fact]
-    public void TreasureHuntRollSpendsPointsForAServerPickedSlotAndAsksToBuyWithoutPoints()
+    public void TreasureHuntRollSpendsPointsForAServerPickedSlotAndBuysThePointsItLacks()
     {
         if (Isolated.Elsewhere(this)) return;
-        BootToMap(",\"Items\":[{\"ID\":40090001,\"Count\":12}]");
+        BootToMap(",\"Diamond\":100,\"Items\":[{\"ID\":40090001,\"Count\":12}]");
         OpenTab("Treasure hunt");
         string panel = Activity + "/Panels/TreasureHunt(Clone)";
         Click(panel + "/m_huntBtn");
@@ -140,8 +140,12 @@ public class ActivityTests : IDisposable
         int won = Account().ClaimsOf(4).Single().awardId;
         Assert.Equal(3, Reload(4).data[0].content.Single(c => c.place == won).status);
         Click(panel + "/m_huntBtn");
-        Assert.NotNull(GameObject.Find("Map/UICanvas/Activity_UI_BuyTreasureHuntPoint"));
         Assert.Single(Account().ClaimsOf(4));
+        // The second roll costs 10: the buy view offers the 3 points missing, at 2 diamonds each.
+        int diamonds = CurrencyManager.Instance.GetDiamond();
+        Click("Map/UICanvas/Activity_UI_BuyTreasureHuntPoint/m_buyBtn");
+        Assert.Equal(10, ActivityManager.instance.GetTreasureHuntPointCount());
+        Assert.Equal(diamonds - 6, CurrencyManager.Instance.GetDiamond());
     }
 
     [Fact]
