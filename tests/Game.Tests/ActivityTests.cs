@@ -155,8 +155,17 @@ public class ActivityTests : IDisposable
         BootToMap();
         OpenTab("Lucky wheel");
         string panel = Activity + "/Panels/TurnTable(Clone)";
+        Func<int> wealth = () => CurrencyManager.Instance.GetCoin() + CurrencyManager.Instance.GetDiamond()
+            + ItemManager.Instance.GetItemCount(40010001) + ItemManager.Instance.GetItemCount(40020001);
+        int before = wealth();
         Click(panel + "/m_button_click");
         EngineHost.Run(12);
+        // The prize the server drew shows in the rewards panel and is given when it closes.
+        int prize;
+        lock (GameServer.State.Lock) prize = (int)((Newtonsoft.Json.Linq.JArray)GameServer.State.Turntables[0]["award"])
+            .Single(g => (int)g["goodsId"] == (int)GameServer.State.TurntableWins.Last()["goodsId"])["goodsNum"];
+        Click("Map/UICanvas/ItemRewards/m_button_close");
+        Assert.Equal(before + prize, wealth());
         Assert.Equal("Spins left today: 2", Shown(panel + "/m_text_times"));
         Assert.Equal("x50", Shown(panel + "/m_text_price"));
 
