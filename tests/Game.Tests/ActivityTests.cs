@@ -13,8 +13,7 @@ public class ActivityTests : IDisposable
 {
     const string Activity = "Map/UICanvas/Activity_UI_Activity";
 
-    // Each test runs in a process of its own (Isolated), with one server; each boot is a new start of the
-    // program on a new device.
+    // Each test runs in a process of its own (Isolated), with one server, on a new device.
     public ActivityTests()
     {
         if (!Isolated.InChild) return;
@@ -30,24 +29,18 @@ public class ActivityTests : IDisposable
         EngineHost.Reset();
     }
 
-    // What a new start of the program forgets: the title scene's first run, the login, the profile sync.
-    static void NewProgramStart()
+    // A profile past the tutorials of the map's first steps, with the given extra JSON fields.
+    static string Profile(string extra = "")
     {
-        const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-        typeof(SplashScreenManager).GetField("m_played", Flags).SetValue(null, false);
-        typeof(HAccountManager).GetField("m_isAuthenticated", Flags).SetValue(HAccountManager.Instance, false);
-        typeof(UserProfilePersistence).GetField("m_provider", Flags).SetValue(UserProfilePersistence.Instance, new HUserProfilePersistenceManager());
-        typeof(ActivityManager).GetField("m_hasShowDayGift", Flags).SetValue(ActivityManager.instance, false);
-        ActivityManager.instance.HasShowNews = false;
+        return "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,111,112,131,141,142]" + extra + "}";
     }
 
     // Boots a new device (its own persistent data path) to the map with the profile's extra JSON fields.
     static void BootToMap(string extra = "")
     {
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "activity-test-" + Guid.NewGuid().ToString("N"));
-        NewProgramStart();
         PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,111,112]" + extra + "}");
+        PlayerPrefs.SetString("user_profile", Profile(extra));
         SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
         EngineHost.Run(25);
         Assert.Equal("map", SceneManager.GetActiveScene().name);
@@ -135,10 +128,10 @@ public class ActivityTests : IDisposable
     }
 
     [Fact]
-    public void TreasureHuntRollSpendsPointsForAServerPickedSlotAndAsksToBuyWithoutPoints()
+    public void TreasureHuntRollSpendsPointsForAServerPickedSlotAndBuysThePointsItLacks()
     {
         if (Isolated.Elsewhere(this)) return;
-        BootToMap(",\"Items\":[{\"ID\":40090001,\"Count\":12}]");
+        BootToMap(",\"Diamond\":100,\"Items\":[{\"ID\":40090001,\"Count\":12}]");
         OpenTab("Treasure hunt");
         string panel = Activity + "/Panels/TreasureHunt(Clone)";
         Click(panel + "/m_huntBtn");
@@ -147,8 +140,12 @@ public class ActivityTests : IDisposable
         int won = Account().ClaimsOf(4).Single().awardId;
         Assert.Equal(3, Reload(4).data[0].content.Single(c => c.place == won).status);
         Click(panel + "/m_huntBtn");
-        Assert.NotNull(GameObject.Find("Map/UICanvas/Activity_UI_BuyTreasureHuntPoint"));
         Assert.Single(Account().ClaimsOf(4));
+        // The second roll costs 10: the buy view offers the 3 points missing, at 2 diamonds each.
+        int diamonds = CurrencyManager.Instance.GetDiamond();
+        Click("Map/UICanvas/Activity_UI_BuyTreasureHuntPoint/m_buyBtn");
+        Assert.Equal(10, ActivityManager.instance.GetTreasureHuntPointCount());
+        Assert.Equal(diamonds - 6, CurrencyManager.Instance.GetDiamond());
     }
 
     [Fact]
@@ -158,8 +155,17 @@ public class ActivityTests : IDisposable
         BootToMap();
         OpenTab("Lucky wheel");
         string panel = Activity + "/Panels/TurnTable(Clone)";
+        Func<int> wealth = () => CurrencyManager.Instance.GetCoin() + CurrencyManager.Instance.GetDiamond()
+            + ItemManager.Instance.GetItemCount(40010001) + ItemManager.Instance.GetItemCount(40020001);
+        int before = wealth();
         Click(panel + "/m_button_click");
         EngineHost.Run(12);
+        // The prize the server drew shows in the rewards panel and is given when it closes.
+        int prize;
+        lock (GameServer.State.Lock) prize = (int)((Newtonsoft.Json.Linq.JArray)GameServer.State.Turntables[0]["award"])
+            .Single(g => (int)g["goodsId"] == (int)GameServer.State.TurntableWins.Last()["goodsId"])["goodsNum"];
+        Click("Map/UICanvas/ItemRewards/m_button_close");
+        Assert.Equal(before + prize, wealth());
         Assert.Equal("Spins left today: 2", Shown(panel + "/m_text_times"));
         Assert.Equal("x50", Shown(panel + "/m_text_price"));
 
@@ -169,18 +175,18 @@ public class ActivityTests : IDisposable
         Assert.Equal(2 + 100, answers);
     }
 
+    // Two Player runs, two devices, one server: the first account upgrades its car to the top level in the
+    // garage, which posts a broadcast; the second account's map shows it.
     [Fact]
     public void BroadcastPostedByOneAccountShowsOnAnothersMap()
     {
-        if (Isolated.Elsewhere(this)) return;
-        BootToMap();
-        BroadcastManager.Instance.SendBroadcastSetData(BroadcastType.Get_Car, new System.Collections.Generic.Dictionary<string, string> {
-            { "player", "Alice" }, { "car_star", "3" }, { "car_name", "Legend" }, { "get_car_way", "the daily gift" } });
-        EngineHost.Run(1);
-        EngineHost.Reset();
-        Scenes.RegisterAll();
-        BootToMap();
-        Assert.Equal("Alice got the 3-star Legend from the daily gift!", Shown("Map/UICanvas/Broadcast/m_text"));
+        string ann = PlayerRun.NewDataPath(Profile(",\"Coin\":300,\"CarUpgradeInfo\":[{\"CarId\":10010,\"Level\":2}]"));
+        PlayerRun.Run(ann, "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "click " + Activity + "/m_closeBtn", "wait 2",
+            "click Map/UICanvas/WorldMap/Garage", "wait 2", "click Map/UICanvas/WorldMap/select_car/Upgrade/Button", "wait 3");
+        string bob = PlayerRun.NewDataPath(Profile());
+        File.Copy(Path.Combine(ann, "game-server.json"), Path.Combine(bob, "game-server.json"));
+        string shown = PlayerRun.Run(bob, "wait 30", "tree Map/UICanvas/Broadcast");
+        Assert.Equal("Road Hawk upgraded the 1-star Legend to the top level!", PlayerRun.Shown(shown, "m_text"));
     }
 
     // A share point (the invite tab) opens the share panel; the device answers the WeChat share,
@@ -240,7 +246,7 @@ public class ActivityTests : IDisposable
         Assert.Equal(2, RandomGiftManager.Instance.GetCurrentGift().Id);
     }
 
-    // A due timed gift rides the track of a career race; hitting it keeps it for the results and
+    // A due timed gift rides the track of a career race; driving into it keeps it for the results and
     // restarts its CD.
     [Fact]
     public void DueRandomGiftIsOnTheRaceTrackAndCollectedOnTheWay()
@@ -257,15 +263,12 @@ public class ActivityTests : IDisposable
         RRMap.Instance.WorldMap.OnRaceClick();
         EngineHost.Run(10);
         Assert.Contains(RRApplication.Instance.RaceDataManager.Data.PropData, p => p.Prefab != null && p.Prefab.name == "gift_fu_coin");
-        // The road brings the gift up; the car hits it (the collision the car's detector reports).
+        // The car steers from its start lane to the middle of the road, where the gift comes up, and drives into it.
         GameManager game = RRApplication.Instance.Game;
-        RaceGift gift = null;
-        for (int i = 0; i < 400 && gift == null && !game.HasGameFinished; i++)
-        {
-            EngineHost.Run(0.5f);
-            gift = UnityEngine.Object.FindObjectOfType<RaceGift>();
-        }
-        game.PlayerCar.Collided(gift.GetComponent<Collider>());
+        EngineHost.HoldKey(KeyCode.LeftArrow);
+        EngineHost.Run(1);
+        EngineHost.ReleaseKey(KeyCode.LeftArrow);
+        for (int i = 0; i < 400 && profile.RandomGiftId == 0 && !game.HasGameFinished; i++) EngineHost.Run(0.5f);
         Assert.Equal(1, profile.RandomGiftId);
         Assert.Equal(1, game.GotGift.Id);
         Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
