@@ -85,7 +85,7 @@ static class Scenes
         "ResourceMapper = ResourceMapper", "GlobalConfiguration = Race/GlobalConfiguration", "EnemyCarManager = Race/EnemyCarManager", "AudioManager: AudioManager",
         "PlayerCar = Race/PlayerCar", "IngameUI = UI/IngameUI", "RaceSounds = Audio/RaceSounds",
         "Race: RRApplication", "Race/Level: LevelManager, RaceDataManager, SplineManager, EnvironmentManager, Animation", "Race/UI: UIManager", "Race/UI/Speech: SpeechController",
-        "Race/Nav: UINavContextManager, UINavContext" };
+        "Race/Nav: UINavContextManager, UINavContext", "Race/CameraModeController: CameraModeController" };
 
     // The endless race scene: a race scene whose environment holds its weather (laps change it) and the
     // endless scoring.

@@ -8,7 +8,7 @@ public class OptionsTests
 
     // Each option of the map's options panel, switched, is kept in the profile and shown again after a
     // restart: music, SFX and speech off, the classic tune and the retro pixel camera on, speeds in mph,
-    // English chosen (the language view's way back to the title commits the profile).
+    // English chosen (the options commit the profile when they open again).
     [Fact]
     public void OptionsAreKeptAfterARestart()
     {
@@ -16,7 +16,7 @@ public class OptionsTests
         PlayerRun.Run(data, "wait 20", OpenOptions, "click Map/UICanvas/Options/Music/On", "click Map/UICanvas/Options/SFX/On",
             "click Map/UICanvas/Options/Speech/On", "click Map/UICanvas/Options/ClassicTune/Off", "click Map/UICanvas/Options/RetroMode/Off",
             "click Map/UICanvas/Options/Units/m_miles", "click Map/UICanvas/Options/Language/m_english",
-            "click Map/UICanvas/Options/Language/m_backToTitleButton", "wait 5");
+            "click Map/UICanvas/Options/Back", "wait 1", OpenOptions, "wait 1");
         string after = PlayerRun.Run(data, "wait 20", OpenOptions, "wait 1", "tree Map/UICanvas/Options", "tree Map/CameraModeController");
 
         var profile = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")))["user_profile"]);

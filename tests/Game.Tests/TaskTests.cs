@@ -9,18 +9,25 @@ public class TaskTests
             + "{\"Id\":2003,\"Condition\":\"\",\"CurValue\":1,\"Desc\":\"Use 2 items in races\",\"Status\":0,\"AwardId\":1004,\"Order\":3}]}";
     }
 
-    // A finished daily task's row on the map's task panel gives its award (200 coins) once; the row then
-    // goes last, shown as got, and a second click on it gives nothing.
+    // A career race finishes the daily "Finish 3 races" task (2 done before): after the race the task pop-up
+    // offers its 200 coins and takes them; on the map the task row is shown as got and gives nothing more.
     [Fact]
-    public void AFinishedTaskGivesItsAwardOnce()
+    public void ARaceFinishesADailyTaskWhoseAwardIsTakenOnce()
     {
-        string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile("12/31/2099 00:00:00", 1, 3)), "wait 20",
-            "click Map/UICanvas/WorldMap/m_task_button", "wait 1", "click Map/UICanvas/TaskPanel/m_scrollRect/Tasks/Task0", "wait 1",
-            "tree Map/UICanvas/ItemRewards", "click Map/UICanvas/ItemRewards/m_button_close", "wait 1",
-            "click Map/UICanvas/TaskPanel/m_scrollRect/Tasks/Task0(Clone)", "wait 1", "tree Map/UICanvas/ItemRewards",
-            "tree Map/UICanvas/WorldMap/m_coinCount", "tree Map/UICanvas/TaskPanel/m_scrollRect/Tasks/Task0(Clone)");
+        string data = PlayerRun.NewDataPath(Profile("12/31/2099 00:00:00", 0, 2).Replace("[101]", "[101,102,104,105,111,112,141,142,171,175]"));
+        string output = PlayerRun.Run(data, "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "wait 1",
+            "click Map/UICanvas/WorldMap/Cups/Content/01_california/01_san_francisco/Unlocked", "wait 1",
+            "click Map/UICanvas/WorldMap/select_track/Next", "wait 1", "click Map/UICanvas/WorldMap/select_car/Next", "wait 1",
+            "click Map/UICanvas/WorldMap/RaceShop/m_button_normal_race", "wait 5", "hold UpArrow", "wait 170",
+            "click IngameUI/ResultsAndRewards/Results/Next", "wait 5", "click IngameUI/TaskPopPanel/m_btnGoTask", "wait 2",
+            "tree IngameUI/ItemRewards", "click IngameUI/ItemRewards/m_button_close", "wait 1",
+            "click IngameUI/ResultsAndRewards/Rewards/Next", "wait 30", "tree Map/UICanvas/WorldMap/m_coinCount",
+            "click Map/UICanvas/WorldMap/m_task_button", "wait 1", "click Map/UICanvas/TaskPanel/m_scrollRect/Tasks/Task0(Clone)", "wait 1",
+            "tree Map/UICanvas/ItemRewards", "tree Map/UICanvas/WorldMap/m_coinCount", "tree Map/UICanvas/TaskPanel/m_scrollRect/Tasks/Task0(Clone)");
         Assert.Equal(2, output.Split("Coins x200").Length);
-        Assert.Equal("300", PlayerRun.Shown(output, "m_coinCount"));
+        int coins = int.Parse(PlayerRun.Shown(output, "m_coinCount"));
+        Assert.True(coins > 300, output);
+        Assert.Equal(3, output.Split("m_coinCount \"" + coins + "\"").Length);
         Assert.Contains("m_FinishedMark", output.Substring(output.LastIndexOf("Task0(Clone)")));
     }
 
