@@ -1,7 +1,7 @@
 // The start: the host program that does the Unity player's part. It registers the scenes, loads the first
 // one and runs the player loop, reading one command a line from standard input:
 //   wait <seconds> | click <path> | key <KeyCode> | hold <KeyCode> | release <KeyCode> | tree [path] | type <path> <text> | quit
-// (tree prints each active object with the text of its Text, and the width of a bar the game sized)
+// (tree prints each active object with the text of its Text, the width of a bar the game sized and an audio source's clip)
 using System;
 using System.Globalization;
 using System.IO;
@@ -130,7 +130,10 @@ static class Program
         var text = t.GetComponent<Text>();
         // A bar (an Image whose width the game set, such as the fuel gauge) shows its width.
         string bar = t.GetComponent<Image>() != null && t is RectTransform rt && rt.sizeDelta.x != 100f ? $" [width {rt.sizeDelta.x.ToString("0.#", CultureInfo.InvariantCulture)}]" : "";
-        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? $" \"{text.text}\"" : "") + bar);
+        // An audio source shows the clip the game gave it (music, speech voice): placeholder clips are silent.
+        var source = t.GetComponent<AudioSource>();
+        string clip = source != null && source.clip != null ? $" [clip {source.clip.name}]" : "";
+        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? $" \"{text.text}\"" : "") + bar + clip);
         for (int i = 0; i < t.childCount; i++)
             if (t.GetChild(i).gameObject.activeSelf) Print(t.GetChild(i), depth + 1);
     }

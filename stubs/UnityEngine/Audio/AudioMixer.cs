@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: audio mixers hold their exposed parameters and the snapshot last moved to.
+// Part of the Unity engine stand-in: audio mixers hold their exposed parameters and the snapshot last moved to (logged when it changes).
 using System.Collections.Generic;
 
 namespace UnityEngine.Audio
@@ -39,6 +39,7 @@ namespace UnityEngine.Audio
 
         public void TransitionTo(float timeToReach)
         {
+            if (lastTransitioned != this) Debug.Log("[AudioMixer] snapshot " + name);
             lastTransitioned = this;
             lastTransitionDuration = timeToReach;
             if (audioMixer != null) audioMixer.currentSnapshot = this;
