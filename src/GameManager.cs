@@ -305,6 +305,8 @@ public class GameManager : MonoBehaviour
     {
         RallyConfig config = ArenaManager.Instance.GetConfig(StaticData.RallyId);
         bool isFree = ArenaManager.Instance.GetFreeTimeSeconds(config.RallyId) <= 0;
+        ArenaPlayerCarId = StaticData.CarId;
+        ArenaEnemyCarId = ArenaManager.Instance.CurrentAiCarId;
         bool win = EndPlayerPosition == 1;
         CurrencyManager.Instance.AddCoin((win ? config.MaxCoins : 0) - (isFree ? 0 : config.EntryCoins), false);
         CurrencyManager.Instance.AddDiamond((win ? config.MaxDiamonds : 0) - (isFree ? 0 : config.EntryDiamonds), false);
@@ -321,6 +323,8 @@ public class GameManager : MonoBehaviour
     /// </summary>
     private void EndLadder(int p_timeMs)
     {
+        LadderPlayerCarId = StaticData.CarId;
+        LadderEnemyCarId = LadderManager.Instance.CurrentAiCarId;
         if (EndPlayerPosition != 1)
         {
             HUIManager.Instance.ShowPanel<LadderResultView>("LadderResultPanel").Init(false);

@@ -83,6 +83,8 @@ public class ResultsRewardsView : BaseView
 
         if (StaticData.RaceType == RaceType.Rally)
         {
+            // The podium, the time and the league's standings of this race.
+            SetResults(false, false, false);
             SetRewards(false, false);
             if (AdvertisementManager.instance.CanShowVideo(VideoIdentifier.Rally))
             {

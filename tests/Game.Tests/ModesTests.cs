@@ -22,7 +22,6 @@ public class ModesTests : IDisposable
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "modes-test-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.SetInt("CacheVersionCode", 37);
         PlayerPrefs.SetString("user_profile", PROFILE);
-        StartAfresh();
         Program.StartServer();
         Scenes.RegisterAll();
         SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
@@ -36,18 +35,6 @@ public class ModesTests : IDisposable
         EngineHost.Run(2);
         GameServer.Stop();
         EngineHost.Reset();
-        StartAfresh();
-    }
-
-    // As a new process would start: the title plays again, logs in to the (new) server and loads its profile.
-    private static void StartAfresh()
-    {
-        const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
-        typeof(SplashScreenManager).GetField("m_played", Any).SetValue(null, false);
-        typeof(HAccountManager).GetField("m_isAuthenticated", Any).SetValue(HAccountManager.Instance, false);
-        object provider = typeof(UserProfilePersistence).GetField("m_provider", Any).GetValue(UserProfilePersistence.Instance);
-        object remote = typeof(HUserProfilePersistenceManager).GetField("m_remoteProvider", Any).GetValue(provider);
-        typeof(HPersistenceProvider).GetField("m_profile", Any).SetValue(remote, null);
     }
 
     // A callback reference held by a live object (one with no live owner is dropped, as the game does).
