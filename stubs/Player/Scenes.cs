@@ -77,6 +77,7 @@ static class Scenes
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
         ["endless_01"] = EndlessScene,
         ["01_congratulations_california"] = new[] { "Congratulations = UI/Congratulations" },
+        ["arena_01"] = RaceScene,
     };
 
     // Every race scene: the managers RRApplication finds in the scene (the others it makes), the player's car and
