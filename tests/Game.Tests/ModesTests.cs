@@ -152,6 +152,7 @@ public class ModesTests : IDisposable
         EngineHost.Run(20);
         Assert.False(string.IsNullOrEmpty(ArenaManager.Instance.GetCurrentAi().nickname));
         GameManager game = RaceToTheEnd();
+        Assert.Equal(2, game.CarCount);
         bool win = game.EndPlayerPosition == 1;
         Assert.Equal(5000 - 100 + (win ? 180 : 0), CurrencyManager.Instance.GetCoin());
         Assert.Equal(win, ArenaManager.Instance.HasArenaWin(2001));
@@ -233,15 +234,15 @@ public class ModesTests : IDisposable
         Assert.Equal(game.CarCount, standings.PlayerList.Count);
         Assert.Equal(score, standings.PlayerList.Single(p => p.BaseInfo.userId == HAccountManager.Instance.UserId).TotalScore);
 
-        RallyScoreRankView view = HUIManager.Instance.ShowPanel<RallyScoreRankView>("rally_rank_score");
-        view.Init(3001);
-        EngineHost.Run(1);
+        // The results list the race's standings; their award button opens the league's score ranking.
+        Assert.Equal(game.CarCount, GameObject.Find("IngameUI/ResultsAndRewards/Results/Ranks/List").transform.childCount);
+        Click("IngameUI/ResultsAndRewards/Results/RallyAward");
         int mine = standings.PlayerList.FindIndex(p => p.BaseInfo.userId == HAccountManager.Instance.UserId);
-        Transform row = view.transform.Find("Scores/Items").GetChild(mine);
+        Transform row = GameObject.Find("IngameUI/ResultsAndRewards/RallyScore/Scores/Items").transform.GetChild(mine);
         Assert.Equal(score.ToString(), row.Find("m_txtTotal").GetComponent<UnityEngine.UI.Text>().text);
         // The award of the place (diamonds for 1 to 3, coins below), once: asking again changes nothing.
         (int, int) before = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
-        Click("IngameUI/rally_rank_score/m_awardButton");
+        Click("IngameUI/ResultsAndRewards/RallyScore/m_awardButton");
         (int, int) awarded = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
         Assert.Equal(game.EndPlayerPosition <= 3 ? (before.Item1, before.Item2 + 5) : (before.Item1 + 200, before.Item2), awarded);
         RallyManager.Instance.SendGetRallyAward(3001, mine + 1, Ref(() => { }), Ref(() => { }));
