@@ -22,7 +22,6 @@ public class ModesTests : IDisposable
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "modes-test-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.SetInt("CacheVersionCode", 37);
         PlayerPrefs.SetString("user_profile", PROFILE);
-        StartAfresh();
         Program.StartServer();
         Scenes.RegisterAll();
         SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
@@ -36,18 +35,6 @@ public class ModesTests : IDisposable
         EngineHost.Run(2);
         GameServer.Stop();
         EngineHost.Reset();
-        StartAfresh();
-    }
-
-    // As a new process would start: the title plays again, logs in to the (new) server and loads its profile.
-    private static void StartAfresh()
-    {
-        const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
-        typeof(SplashScreenManager).GetField("m_played", Any).SetValue(null, false);
-        typeof(HAccountManager).GetField("m_isAuthenticated", Any).SetValue(HAccountManager.Instance, false);
-        object provider = typeof(UserProfilePersistence).GetField("m_provider", Any).GetValue(UserProfilePersistence.Instance);
-        object remote = typeof(HUserProfilePersistenceManager).GetField("m_remoteProvider", Any).GetValue(provider);
-        typeof(HPersistenceProvider).GetField("m_profile", Any).SetValue(remote, null);
     }
 
     // A callback reference held by a live object (one with no live owner is dropped, as the game does).
@@ -165,6 +152,7 @@ public class ModesTests : IDisposable
         EngineHost.Run(20);
         Assert.False(string.IsNullOrEmpty(ArenaManager.Instance.GetCurrentAi().nickname));
         GameManager game = RaceToTheEnd();
+        Assert.Equal(2, game.CarCount);
         bool win = game.EndPlayerPosition == 1;
         Assert.Equal(5000 - 100 + (win ? 180 : 0), CurrencyManager.Instance.GetCoin());
         Assert.Equal(win, ArenaManager.Instance.HasArenaWin(2001));
@@ -246,15 +234,15 @@ public class ModesTests : IDisposable
         Assert.Equal(game.CarCount, standings.PlayerList.Count);
         Assert.Equal(score, standings.PlayerList.Single(p => p.BaseInfo.userId == HAccountManager.Instance.UserId).TotalScore);
 
-        RallyScoreRankView view = HUIManager.Instance.ShowPanel<RallyScoreRankView>("rally_rank_score");
-        view.Init(3001);
-        EngineHost.Run(1);
+        // The results list the race's standings; their award button opens the league's score ranking.
+        Assert.Equal(game.CarCount, GameObject.Find("IngameUI/ResultsAndRewards/Results/Ranks/List").transform.childCount);
+        Click("IngameUI/ResultsAndRewards/Results/RallyAward");
         int mine = standings.PlayerList.FindIndex(p => p.BaseInfo.userId == HAccountManager.Instance.UserId);
-        Transform row = view.transform.Find("Scores/Items").GetChild(mine);
+        Transform row = GameObject.Find("IngameUI/ResultsAndRewards/RallyScore/Scores/Items").transform.GetChild(mine);
         Assert.Equal(score.ToString(), row.Find("m_txtTotal").GetComponent<UnityEngine.UI.Text>().text);
         // The award of the place (diamonds for 1 to 3, coins below), once: asking again changes nothing.
         (int, int) before = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
-        Click("IngameUI/rally_rank_score/m_awardButton");
+        Click("IngameUI/ResultsAndRewards/RallyScore/m_awardButton");
         (int, int) awarded = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
         Assert.Equal(game.EndPlayerPosition <= 3 ? (before.Item1, before.Item2 + 5) : (before.Item1 + 200, before.Item2), awarded);
         RallyManager.Instance.SendGetRallyAward(3001, mine + 1, Ref(() => { }), Ref(() => { }));
