@@ -135,7 +135,7 @@ public class EndlessProcess : MonoBehaviour
         }
         float disSec = 0;
         PlayerCar pc = RRApplication.Instance.Game.PlayerCar;
-        float totalTime = pc.LapTimes.TotalTime;
+        float totalTime = pc.LapTimes.CurrentTime;
         if (totalTime <= 30)
         {
             disSec = 1;
