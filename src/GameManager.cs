@@ -282,11 +282,12 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The endless run's score becomes the profile's best score when it beats it; the result view
-    /// reports the best score to the server.
+    /// The endless run's score becomes the profile's best score when it beats it, and the boxes
+    /// picked up give their awards; the result view reports the best score to the server.
     /// </summary>
     private void FinishEndless()
     {
+        ItemManager.Instance.AddItems(CommonAwardManager.Instance.CombineFreeGiftResource(EndlessProcess.instance.DropedBoxAwards), DlogMoneyFlowReason.InGame, DlogItemFlowReason.None, false);
         UserProfile profile = UserProfilePersistence.Instance.UserProfile;
         HasNewScoreRecord = EndlessProcess.instance.Score > profile.EndlessBestScore;
         if (HasNewScoreRecord)

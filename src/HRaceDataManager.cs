@@ -147,8 +147,9 @@ public class HRaceDataManager
     }
 
     /// <summary>
-    /// The boss car starts just ahead of the player (as dropped boxes do, so the next window
-    /// holds it) and races one normal lap; the next boss may come once the player has passed its end.
+    /// The boss car starts 0.7 track units (of 10 m, as the boss distances count) ahead of the
+    /// player, inside the next window, and races one normal lap; the next boss may come once the
+    /// player has passed its end.
     /// </summary>
     public void SetBossCar(OtherPropData p_bossCar)
     {
@@ -158,7 +159,7 @@ public class HRaceDataManager
             return;
         }
         PlayerCar playerCar = RRApplication.Instance.Game.PlayerCar;
-        float travelled = playerCar.Evaluator.TravelledPercentage + 0.7f / RRApplication.Instance.Spline.LastBakedCurve.CalculateLinearLength();
+        float travelled = playerCar.Evaluator.TravelledPercentage + 0.7f / 0.1f / RRApplication.Instance.Spline.LastBakedCurve.CalculateLinearLength();
         p_bossCar.SplinePercentage = travelled;
         p_bossCar.Position = PropPosition.Center;
         p_bossCar.floats.Add(new FloatPair() { key = "playerCarMaxSpeed", value = playerCar.PropertyManager.GetCarMaxSpeed() });
