@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using Protocols;
 using UnityEngine;
@@ -88,21 +87,11 @@ public class PkRaceTests
         RunUntil(() => loggedIn == true);
     }
 
-    // As a new process with its own data folder: no scene, no race type, the splash not played; the account manager
-    // (not logged in), the profile persistence and the socket components (on a DontDestroyOnLoad object that an
-    // engine reset destroys) made anew.
+    // Each test runs in a process of its own (Isolated), with its own data folder.
     private static void NewProcess(string name)
     {
-        const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
         EngineHost.Reset();
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
-        typeof(SplashScreenManager).GetField("m_played", hidden).SetValue(null, false);
-        FieldInfo account = typeof(HAccountManager).GetField("m_instance", hidden);
-        account.SetValue(null, null);
-        account.SetValue(null, Activator.CreateInstance(typeof(HAccountManager), true));
-        typeof(HMessageManager).GetField("m_instance", hidden).SetValue(null, null);
-        typeof(UserProfilePersistence).GetField("instance", hidden).SetValue(null, null);
-        StaticData.RaceType = RaceType.None;
     }
 
     // The server stops; the next start finds a new process.
@@ -136,6 +125,7 @@ public class PkRaceTests
     [Fact]
     public void TwoMembersAreRoomedRaceRelayTheirCarsAndGetResultsAndSettlement()
     {
+        if (Isolated.Elsewhere(this)) return;
         StartLoggedIn();
         try
         {
@@ -200,6 +190,7 @@ public class PkRaceTests
     [Fact]
     public void DroppedConnectionEndsTheMatchAndReconnectsFailAfterTheWatcherRetries()
     {
+        if (Isolated.Elsewhere(this)) return;
         StartLoggedIn();
         try
         {
@@ -236,6 +227,7 @@ public class PkRaceTests
     [Fact]
     public void PkRoomMeetsTheSecondMemberLoadsTheRaceAndShowsTheSettledResult()
     {
+        if (Isolated.Elsewhere(this)) return;
         NewProcess("pk-room-test");
         PlayerPrefs.SetInt("CacheVersionCode", 37);
         PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142],\"InputType\":2}");
