@@ -46,10 +46,13 @@ public class TrackManager : MonoBehaviour
 
     /// <summary>
     /// Spawns the prop's prefab where it lies on the road in view (its TrackPercentage of the view),
-    /// on its side of the road; its mover scrolls it towards the player.
+    /// on its side of the road; its mover scrolls it towards the player. A collect-once prop picked up on an
+    /// earlier lap (ShouldSpawn cleared by its mover) is not spawned again.
     /// </summary>
     public void ActivateProp(PropData p_prop, PropProperty p_property)
     {
+        if (!p_prop.ShouldSpawn)
+            return;
         GameObject prop = ObjectPool.Spawn(p_prop.Prefab, transform.position + new Vector3(0f, 0f, p_prop.TrackPercentage * VIEW_LENGTH), Quaternion.identity);
         prop.transform.SetParent(transform, true);
         PropAutoMover mover = prop.GetComponent<PropAutoMover>();

@@ -247,7 +247,7 @@ public class ActivityTests : IDisposable
     }
 
     // A due timed gift rides the track of a career race; driving into it keeps it for the results and
-    // restarts its CD.
+    // restarts its CD; a collected gift is not on the track again.
     [Fact]
     public void DueRandomGiftIsOnTheRaceTrackAndCollectedOnTheWay()
     {
@@ -270,7 +270,9 @@ public class ActivityTests : IDisposable
         EngineHost.ReleaseKey(KeyCode.LeftArrow);
         for (int i = 0; i < 400 && profile.RandomGiftId == 0 && !game.HasGameFinished; i++) EngineHost.Run(0.5f);
         Assert.Equal(1, profile.RandomGiftId);
-        Assert.Equal(1, game.GotGift.Id);
         Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
+        // Picked up once: the next laps don't bring it again, and the race ends holding it.
+        while (!game.HasGameFinished) EngineHost.Run(1);
+        Assert.Equal(1, game.GotGift.Id);
     }
 }
