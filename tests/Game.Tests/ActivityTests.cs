@@ -238,12 +238,12 @@ public class ActivityTests : IDisposable
         RandomGiftManager.Instance.LoginInitRandomGiftTime();
         Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
         profile.RandomGiftStartCDTime = profile.RandomGiftStartCDTime.AddSeconds(-60);
-        Assert.Equal(1, RandomGiftManager.Instance.GetCurrentGift().Id);
+        Assert.Equal(10001, RandomGiftManager.Instance.GetCurrentGift().Id);
 
-        RandomGiftManager.Instance.CollectRandomGift(1);
+        RandomGiftManager.Instance.CollectRandomGift(10001);
         Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
         profile.RandomGiftStartCDTime = profile.RandomGiftStartCDTime.AddSeconds(-601);
-        Assert.Equal(2, RandomGiftManager.Instance.GetCurrentGift().Id);
+        Assert.Equal(10002, RandomGiftManager.Instance.GetCurrentGift().Id);
     }
 
     // A due timed gift rides the track of a career race; driving into it keeps it for the results and
@@ -269,10 +269,10 @@ public class ActivityTests : IDisposable
         EngineHost.Run(1);
         EngineHost.ReleaseKey(KeyCode.LeftArrow);
         for (int i = 0; i < 400 && profile.RandomGiftId == 0 && !game.HasGameFinished; i++) EngineHost.Run(0.5f);
-        Assert.Equal(1, profile.RandomGiftId);
+        Assert.Equal(10001, profile.RandomGiftId);
         Assert.Null(RandomGiftManager.Instance.GetCurrentGift());
         // Picked up once: the next laps don't bring it again, and the race ends holding it.
         while (!game.HasGameFinished) EngineHost.Run(1);
-        Assert.Equal(1, game.GotGift.Id);
+        Assert.Equal(10001, game.GotGift.Id);
     }
 }
