@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 // The shop as the Player shows it, for a saved profile past the tutorial.
@@ -107,5 +108,52 @@ public class RedeemTests
         Assert.Contains("[Device] ShowRedeemView", output);
         Assert.Equal(TextLocalization.Localize("redeem_fail"), PlayerRun.Shown(output, "_content"));
         Assert.Equal("60", PlayerRun.Shown(output, "m_diamondsCount"));
+    }
+}
+
+// The car packages: a server pop-up of type "cg" offers the Royal package (89010007: 300 diamonds for the car
+// royal and 100 diamonds); buying it gives the car once and closes the panel after the rewards.
+public class FirstPackageTests : IDisposable
+{
+    public FirstPackageTests()
+    {
+        if (!Isolated.InChild) return;
+        EngineHost.Reset();
+        Program.StartServer();
+        Scenes.RegisterAll();
+    }
+
+    public void Dispose()
+    {
+        if (!Isolated.InChild) return;
+        GameServer.Stop();
+        EngineHost.Reset();
+    }
+
+    [Fact]
+    public void RoyalPackagePopupIsBoughtWithDiamondsAndGivesItsCar()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        lock (GameServer.State.Lock)
+            GameServer.State.Popups.Add(Newtonsoft.Json.Linq.JObject.Parse("{\"GiftType\":\"cg\",\"PopupPlace\":1,\"PopupType\":1,\"PopupOrder\":0,\"PopupNum\":1}"));
+        EngineHost.PersistentDataPath = PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Diamond\":400}");
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(Program.FirstScene, UnityEngine.SceneManagement.LoadSceneMode.Single);
+        EngineHost.Run(30);
+        Assert.False(CarConfigManager.Instance.HasCar(10180));
+        Click("Map/UICanvas/UI_FirstPackage/m_carGroup/FirstPackageroyal(Clone)/m_buyBtn");
+        Click("Map/UICanvas/ShareGetCarPanel/m_button_yes");
+        Click("Map/UICanvas/ItemRewards/m_button_close");
+        Assert.True(CarConfigManager.Instance.HasCar(10180));
+        Assert.Equal(200, (int)UserProfilePersistence.Instance.UserProfile.Diamond);
+        Assert.Null(GameObject.Find("Map/UICanvas/UI_FirstPackage"));
+    }
+
+    static void Click(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        UnityEngine.UI.Button button = go.GetComponent<UnityEngine.UI.Button>();
+        if (button != null) button.onClick.Invoke();
+        else go.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        EngineHost.Run(3);
     }
 }
