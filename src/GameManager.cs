@@ -299,7 +299,8 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// The arena round: the entry fee is paid unless the stage's free entry has come back (which restarts its
-    /// cooldown), the winner of the duel takes the stage's prize, and the time is committed to the week rank.
+    /// cooldown), the winner of the duel takes the stage's prize, and the time is committed to the week rank. A lost
+    /// duel shows the loss (time or empty tank) before its result.
     /// </summary>
     private void EndArena(int p_timeMs)
     {
@@ -314,12 +315,15 @@ public class GameManager : MonoBehaviour
         if (win)
             ArenaManager.Instance.SaveArenaWin(config.RallyId);
         ArenaManager.Instance.SendEndArena(p_timeMs);
-        HUIManager.Instance.ShowPanel<ArenaResultView>("ArenaResultPanel").Init(win);
+        if (win)
+            HUIManager.Instance.ShowPanel<ArenaResultView>("ArenaResultPanel").Init(true);
+        else
+            HUIManager.Instance.ShowPanel<ArenaLoseView>("ArenaLosePanel").Init(PlayerCar.CarEngine.OutOfFuel);
     }
 
     /// <summary>
     /// The ladder duel: its loss was taken when the match started, so only a win is sent, and the result
-    /// shows once the server has answered.
+    /// shows once the server has answered; a loss shows as in the arena.
     /// </summary>
     private void EndLadder(int p_timeMs)
     {
@@ -327,7 +331,7 @@ public class GameManager : MonoBehaviour
         LadderEnemyCarId = LadderManager.Instance.CurrentAiCarId;
         if (EndPlayerPosition != 1)
         {
-            HUIManager.Instance.ShowPanel<LadderResultView>("LadderResultPanel").Init(false);
+            HUIManager.Instance.ShowPanel<ArenaLoseView>("ArenaLosePanel").Init(PlayerCar.CarEngine.OutOfFuel);
             return;
         }
         LadderManager.Instance.SendEndGame(p_timeMs, (success, code) => HUIManager.Instance.ShowPanel<LadderResultView>("LadderResultPanel").Init(success));

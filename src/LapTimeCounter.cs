@@ -11,7 +11,7 @@ public class LapTimeCounter
     private readonly List<float> m_lapTimes = new List<float>();
     private float m_lapStart;
 
-    // Race clock second when the timer started.
+    // Game clock second when the timer started: positive once it has started.
     public int StartTime { get; private set; }
     public float TotalTime { get; private set; }
     public List<float> LapTimes { get { return m_lapTimes; } }
@@ -23,7 +23,7 @@ public class LapTimeCounter
 
     public void StartTimer()
     {
-        StartTime = Mathf.FloorToInt(TimeManager.time);
+        StartTime = Mathf.FloorToInt(Time.time);
         m_lapStart = TimeManager.time;
         m_lapTimes.Clear();
         TotalTime = 0f;
