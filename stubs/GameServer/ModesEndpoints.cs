@@ -208,11 +208,11 @@ public static partial class GameServer
         return Runs(a);
     }
 
-    /// <summary>The league ticket: the bought run starts again from its first race.</summary>
+    /// <summary>Quits the entered league: its run is dropped, and entering again takes another ticket.</summary>
     private static JObject ResetLeague(Form f, Account a, JObject run)
     {
         if (!(bool)run["buyState"]) return Reply(ERR_WRONG_STATE, "league not entered", null);
-        Run(a, League((int)run["rallyId"]), true)["buyState"] = true;
+        Run(a, League((int)run["rallyId"]), true);
         return Runs(a);
     }
 
