@@ -16,7 +16,7 @@ public class EndlessTests
     }
 
     // The endless race from the map's endless garage: the score counts meters (one point a meter in the
-    // first 30 s, more later), the run ends when the tank is empty, the score becomes the profile's best and
+    // first 30 s, more later), the boss car gives boxes, the run ends when the tank is empty, the score becomes the profile's best and
     // the server's, and the result view lists the ranks (a second account's lower score below the player's).
     // A second, shorter run (quit early) leaves the best score as it was.
     [Fact]
@@ -46,6 +46,9 @@ public class EndlessTests
             Assert.True(game.HasGameStarted);
             Assert.Equal(Mathf.CeilToInt(EndlessProcess.instance.GetMeters()), EndlessProcess.instance.Score);
             Assert.True(EndlessProcess.instance.Score > 0);
+            // Past 30 s of racing (within the first lap) a meter counts more than a point.
+            EngineHost.Run(30);
+            Assert.True(EndlessProcess.instance.Score > Mathf.CeilToInt(EndlessProcess.instance.GetMeters()));
             // The empty tank offers fuel (switch can_buy_fuel_in_game); the player declines.
             for (int i = 0; i < 60 && !game.HasGameFinished; i++)
             {
@@ -57,6 +60,7 @@ public class EndlessTests
             int score = EndlessProcess.instance.Score;
             Assert.True(score > EndlessProcess.instance.GetMeters());
             Assert.True(game.HasNewScoreRecord);
+            Assert.NotEmpty(EndlessProcess.instance.DropedBoxAwards); // the boss car's boxes
             Assert.Equal(score, UserProfilePersistence.Instance.UserProfile.EndlessBestScore);
             EngineHost.Run(5);
             Assert.Equal(score, Account(HAccountManager.Instance.UserId).endlessBest);
