@@ -14,6 +14,14 @@ public class CupLockComponent : MonoBehaviour
     private Text m_txtCupName;
     [SerializeField]
     private Text m_txtConditions;
+    [SerializeField]
+    private GameObject m_unlockButton;
+
+    private void Start()
+    {
+        // The locked cup can be bought open while the channel allows it (UnlockManager.IsOpenUnlockFunction).
+        UIEventListener.Get(m_unlockButton).onClick = go => HUIManager.Instance.ShowPanel("UnlockCupPanel");
+    }
 
     /// <summary>
     /// One line a condition: its description, then the text of each of its icon rows (text, atlas,
@@ -33,6 +41,7 @@ public class CupLockComponent : MonoBehaviour
             text.Append("\n");
         }
         m_txtConditions.text = text.ToString().TrimEnd('\n');
+        m_unlockButton.SetActive(!p_isIgnored && UnlockManager.Instance.IsOpenUnlockFunction());
     }
 
     public void SetTitleState(bool p_isIgnored)

@@ -72,7 +72,8 @@ static class Scenes
             "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/select_car/StartGame:",
             "Map/UICanvas/WorldMap/RaceShop/Anim: Animation", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text: Text",
             "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage",
-            "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation" },
+            "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation",
+            "Map/UICanvas/WorldMap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/WorldMap/NextCup: Button" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
@@ -155,6 +156,8 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_btnEndless"] = "Map/UICanvas/WorldMap/m_btnEndless",
         ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_startGameButton"] = "Map/UICanvas/WorldMap/select_car/StartGame",
         ["Map/UICanvas/WorldMap:WorldMapView.m_uiTitle"] = "Map/UICanvas/WorldMap/Title:UIAnimationComponent",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_goPopUpBlocked"] = "Map/UICanvas/WorldMap/PopUpBlocked",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_uiPopUpBlocked"] = "Map/UICanvas/WorldMap/PopUpBlocked:UIAnimationComponent",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
@@ -180,6 +183,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/EndlessGarage"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowEndlessGarage",
         ["Map/UICanvas/WorldMap/select_car/StartGame"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
         ["Congratulations/Continue"] = "Congratulations:LoadingAssist.GoToMap",
+        ["Map/UICanvas/WorldMap/NextCup"] = "Map/UICanvas/WorldMap/Cups:ScrollRectSnap.SnapRight",
     };
 
     // Panels that are active when their scene loads (their first OnEnable runs then) and hidden right after.
@@ -198,6 +202,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/select_car/Blocked/Anim"] = "unlock_car",
         ["Map/UICanvas/WorldMap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
         ["Map/UICanvas/WorldMap/Title"] = "title_in",
+        ["Map/UICanvas/WorldMap/PopUpBlocked"] = "pop_up_in",
     };
 
     static Assembly[] _assemblies;

@@ -82,6 +82,24 @@ public class AfterRaceTests
         Assert.Equal(1, (int)profile["Races"].Single(r => (string)r["ItemId"] == "san_francisco_01")["BestPosition"]);
     }
 
+    // The locked second cup (switch Buy_Unlock_Cup on in the server's seed): its lock shows the condition,
+    // its unlock button opens the offer, buying one cup (86010005, 50 diamonds) force-finishes it and the
+    // first cup, and the confirmation reloads the map on the unlocked cup.
+    [Fact]
+    public void BuyingTheLockedCupUnlocksItOnTheMap()
+    {
+        const string W = "Map/UICanvas/WorldMap";
+        var (output, profile) = RunPlayer("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142],\"Diamond\":60}",
+            "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "click " + W + "/NextCup", "wait 8", "tree " + W + "/PopUpBlocked",
+            "click " + W + "/PopUpBlocked/m_unlockButton", "wait 2", "click Map/UICanvas/UnlockCupPanel/m_buyOneBtn", "wait 3",
+            "click Map/UICanvas/ConfirmPanel/m_button_no", "wait 30", "tree " + W + "/m_title", "tree " + W + "/m_diamondsCount");
+
+        Assert.Equal("Gold trophies in California  x3", Shown(output, "m_txtConditions"));
+        Assert.Equal("Nevada", Shown(output, "m_title"));
+        Assert.Equal("11", Shown(output, "m_diamondsCount"));
+        Assert.Equal(new[] { "02_nevada", "01_california" }, profile["ForceFinishedCupIds"].Values<string>());
+    }
+
     private static string Passed(string p_race, int p_position)
     {
         return "{\"ItemId\":\"" + p_race + "\",\"BaseGameItemId\":\"" + p_race + "\",\"BestPosition\":" + p_position + ",\"isPlayed\":true}";
