@@ -73,8 +73,10 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceShop/Anim: Animation", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text: Text",
             "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage",
             "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation",
-            "Map/UICanvas/WorldMap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/WorldMap/NextCup: Button" },
+            "Map/UICanvas/WorldMap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/WorldMap/NextCup: Button",
+            "Map/UICanvas/WorldMap/select_track/Races1: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/WorldMap/select_track/Races1/Race1: NormalRaceComponent" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
+        ["las_vegas_01"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
         ["endless_01"] = EndlessScene,
@@ -193,6 +195,7 @@ static class Scenes
     static readonly Dictionary<string, string> Values = new Dictionary<string, string>
     {
         ["Map/UICanvas/WorldMap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
+        ["Map/UICanvas/WorldMap/select_track/Races1:RaceSelectionComponent.m_isTutorial"] = "true",
     };
 
     // "path" = the clip names its Animation must hold ("a, b").
