@@ -81,6 +81,7 @@ static class Scenes
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
         ["endless_01"] = EndlessScene,
         ["01_congratulations_california"] = new[] { "Congratulations = UI/Congratulations" },
+        ["02_congratulations_nevada"] = new[] { "Congratulations = UI/Congratulations" },
     };
 
     // Every race scene: the managers RRApplication finds in the scene (the others it makes), the player's car and
