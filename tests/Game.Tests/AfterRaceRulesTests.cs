@@ -33,7 +33,8 @@ public class AfterRaceRulesTests
 
     // Data/UnlockConfig: a San Francisco race is passed at fifth place or better; a passed race
     // unlocks the next one, a cup is finished when every race of its cities is (the tutorial city
-    // aside), and a bought cup unlocks its cities whatever was raced.
+    // aside), the next cup opens with three golds in the finished one, and a bought cup unlocks its
+    // cities whatever was raced.
     [Fact]
     public void RacesUnlockByPlaceAndCupsFinishWithTheirLastRace()
     {
@@ -51,6 +52,10 @@ public class AfterRaceRulesTests
         Assert.False(UnlockManager.Instance.CheckCupFinished(cup));
         Finish("san_francisco_03", 5);
         Assert.True(UnlockManager.Instance.CheckCupFinished(cup));
+        Assert.False(UnlockManager.Instance.CheckCupHasUnlock("02_nevada"));
+        Finish("san_francisco_01", 1);
+        Finish("san_francisco_03", 1);
+        Assert.True(UnlockManager.Instance.CheckCupHasUnlock("02_nevada"));
 
         NewProfile().ForceFinishedCupIds.Add("01_california");
         City city = GameItemContainer.Instance.GetGameItem<City>("01_san_francisco");
