@@ -72,13 +72,17 @@ static class Scenes
             "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/select_car/StartGame:",
             "Map/UICanvas/WorldMap/RaceShop/Anim: Animation", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text: Text",
             "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage",
-            "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation" },
+            "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation",
+            "Map/UICanvas/WorldMap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/WorldMap/NextCup: Button",
+            "Map/UICanvas/WorldMap/select_track/Races1: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/WorldMap/select_track/Races1/Race1: NormalRaceComponent" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
+        ["las_vegas_01"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
         ["endless_01"] = EndlessScene,
         ["01_congratulations_california"] = new[] { "Congratulations = UI/Congratulations" },
         ["arena_01"] = RaceScene,
+        ["02_congratulations_nevada"] = new[] { "Congratulations = UI/Congratulations" },
     };
 
     // Every race scene: the managers RRApplication finds in the scene (the others it makes), the player's car and
@@ -157,6 +161,8 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_btnEndless"] = "Map/UICanvas/WorldMap/m_btnEndless",
         ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_startGameButton"] = "Map/UICanvas/WorldMap/select_car/StartGame",
         ["Map/UICanvas/WorldMap:WorldMapView.m_uiTitle"] = "Map/UICanvas/WorldMap/Title:UIAnimationComponent",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_goPopUpBlocked"] = "Map/UICanvas/WorldMap/PopUpBlocked",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_uiPopUpBlocked"] = "Map/UICanvas/WorldMap/PopUpBlocked:UIAnimationComponent",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
@@ -182,6 +188,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/EndlessGarage"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowEndlessGarage",
         ["Map/UICanvas/WorldMap/select_car/StartGame"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
         ["Congratulations/Continue"] = "Congratulations:LoadingAssist.GoToMap",
+        ["Map/UICanvas/WorldMap/NextCup"] = "Map/UICanvas/WorldMap/Cups:ScrollRectSnap.SnapRight",
     };
 
     // Panels that are active when their scene loads (their first OnEnable runs then) and hidden right after.
@@ -192,6 +199,7 @@ static class Scenes
     {
         ["Map/UICanvas/WorldMap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
         ["Race/Nav:UINavContext.m_id"] = "Gameplay",
+        ["Map/UICanvas/WorldMap/select_track/Races1:RaceSelectionComponent.m_isTutorial"] = "true",
     };
 
     // "path" = the clip names its Animation must hold ("a, b").
@@ -201,6 +209,7 @@ static class Scenes
         ["Map/UICanvas/WorldMap/select_car/Blocked/Anim"] = "unlock_car",
         ["Map/UICanvas/WorldMap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
         ["Map/UICanvas/WorldMap/Title"] = "title_in",
+        ["Map/UICanvas/WorldMap/PopUpBlocked"] = "pop_up_in",
     };
 
     static Assembly[] _assemblies;
