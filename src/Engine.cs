@@ -103,7 +103,7 @@ public class Engine
 		if (p_accelerating && m_currentSpeed <= max)
 		{
 			m_gearTime = Mathf.Min(m_gearTime + p_deltaTime * p_accelFactor, m_zeroToMax);
-			float target = m_maxSpeedKPH * KPH_TO_MS * GearValue(m_zeroToMax > 0f ? m_gearTime / m_zeroToMax : 1f);
+			float target = max * GearValue(m_zeroToMax > 0f ? m_gearTime / m_zeroToMax : 1f);
 			m_currentSpeed = Mathf.Min(Mathf.Max(m_currentSpeed, target), max);
 		}
 		else

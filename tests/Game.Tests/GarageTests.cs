@@ -114,6 +114,15 @@ public class GarageTests : IDisposable
         PlayerCar car = RRApplication.Instance.Game.PlayerCar;
         Assert.Equal(1, car.TakeItemNitro);
         Assert.Equal(1, car.PropertyManager.RemainingNitroUses);
+
+        // Used in the race (the HUD's nitro button), it lifts the speed past the car's top speed for its time.
+        EngineHost.HoldKey(KeyCode.UpArrow);
+        EngineHost.Run(20);
+        float top = car.PropertyManager.GetCarMaxSpeedKPH();
+        GameObject.Find("IngameUI/HUD/Nitro").GetComponent<Button>().onClick.Invoke();
+        EngineHost.Run(2f);
+        Assert.True(car.IsNitroOn && car.CurrentSpeedKPH > top);
+        Assert.Equal(0, car.PropertyManager.RemainingNitroUses);
     }
 
     [Fact]
@@ -227,6 +236,7 @@ public class GarageTests : IDisposable
     {
         if (Isolated.Elsewhere(this)) return;
         StartAtMap("\"InputType\":2");
+        UserProfilePersistence.Instance.UserProfile.CompleteTutorials.AddRange(new[] { HTutorialType.Endless_Control, HTutorialType.Endless_Buy, HTutorialType.Endless_PropCar_Coming, HTutorialType.Endless_PropCar_Trace, HTutorialType.Endless_PropCar_Coin });
         RRMap.Instance.WorldMap.OnShowEndlessGarage();
         EngineHost.Run(1);
         RRMap.Instance.WorldMap.OnRaceClick();
