@@ -85,6 +85,13 @@ public class GarageTests : IDisposable
         Assert.Equal(150, CurrencyManager.Instance.GetCoin());
         Assert.Equal(" Lv2", Shown(Garage + "/Title/Level"));
         Assert.Equal("178 km/h", Shown(speed));
+
+        // The max upgrade has a money price, asked of the device's Pay: unpaid, the level stays; paid, it is the top.
+        Click(Garage + "/MaxUpgrade/Button");
+        Assert.Equal(2, CarUpgradeManager.Instance.GetPlayerCarLevel("legend"));
+        AndroidDevice.PayAnswer = "OK";
+        Click(Garage + "/MaxUpgrade/Button");
+        Assert.Equal(CarUpgradeManager.Instance.GetUpgradeConfig("legend", 1).MaxLevel, CarUpgradeManager.Instance.GetPlayerCarLevel("legend"));
     }
 
     // From the map through the race selection and the garage to the race shop, as the player goes.
