@@ -85,6 +85,13 @@ public class GarageTests : IDisposable
         Assert.Equal(150, CurrencyManager.Instance.GetCoin());
         Assert.Equal(" Lv2", Shown(Garage + "/Title/Level"));
         Assert.Equal("178 km/h", Shown(speed));
+
+        // The max upgrade has a money price, asked of the device's Pay: unpaid, the level stays; paid, it is the top.
+        Click(Garage + "/MaxUpgrade/Button");
+        Assert.Equal(2, CarUpgradeManager.Instance.GetPlayerCarLevel("legend"));
+        AndroidDevice.PayAnswer = "OK";
+        Click(Garage + "/MaxUpgrade/Button");
+        Assert.Equal(CarUpgradeManager.Instance.GetUpgradeConfig("legend", 1).MaxLevel, CarUpgradeManager.Instance.GetPlayerCarLevel("legend"));
     }
 
     // From the map through the race selection and the garage to the race shop, as the player goes.
@@ -114,6 +121,15 @@ public class GarageTests : IDisposable
         PlayerCar car = RRApplication.Instance.Game.PlayerCar;
         Assert.Equal(1, car.TakeItemNitro);
         Assert.Equal(1, car.PropertyManager.RemainingNitroUses);
+
+        // Used in the race (the HUD's nitro button), it lifts the speed past the car's top speed for its time.
+        EngineHost.HoldKey(KeyCode.UpArrow);
+        EngineHost.Run(20);
+        float top = car.PropertyManager.GetCarMaxSpeedKPH();
+        GameObject.Find("IngameUI/HUD/Nitro").GetComponent<Button>().onClick.Invoke();
+        EngineHost.Run(2f);
+        Assert.True(car.IsNitroOn && car.CurrentSpeedKPH > top);
+        Assert.Equal(0, car.PropertyManager.RemainingNitroUses);
     }
 
     [Fact]
@@ -227,6 +243,7 @@ public class GarageTests : IDisposable
     {
         if (Isolated.Elsewhere(this)) return;
         StartAtMap("\"InputType\":2");
+        UserProfilePersistence.Instance.UserProfile.CompleteTutorials.AddRange(new[] { HTutorialType.Endless_Control, HTutorialType.Endless_Buy, HTutorialType.Endless_PropCar_Coming, HTutorialType.Endless_PropCar_Trace, HTutorialType.Endless_PropCar_Coin });
         RRMap.Instance.WorldMap.OnShowEndlessGarage();
         EngineHost.Run(1);
         RRMap.Instance.WorldMap.OnRaceClick();
