@@ -9,6 +9,10 @@ using UnityEngine.UI;
 public class DiamondPackageView : MonoBehaviour
 {
     private const string MODAL_ANIM = "pop_up_in";
+
+    // The package's activity and picture; the coin package (CoinPackageView) is the same popup with its own.
+    protected virtual int ActivityId { get { return 12; } }
+    protected virtual Texture PackageTexture { get { return ActivityManager.instance.DiamondPackageTexture; } }
     
     [SerializeField]
     private Animation m_animation;
@@ -43,7 +47,7 @@ public class DiamondPackageView : MonoBehaviour
     void UpdateInfo()
     {
         // Activity 12 supplies the price and the button text.
-        ActivityData akData = ActivityManager.instance.GetActivityData(12);
+        ActivityData akData = ActivityManager.instance.GetActivityData(ActivityId);
         if (akData != null && akData.data != null && akData.data.Length > 0)
         {
             m_info = akData.data[0];
@@ -52,7 +56,7 @@ public class DiamondPackageView : MonoBehaviour
         if (m_image != null)
         {
             m_image.gameObject.SetActive(true);
-            m_image.texture = ActivityManager.instance.DiamondPackageTexture;
+            m_image.texture = PackageTexture;
             m_image.SetNativeSize();
         }
 

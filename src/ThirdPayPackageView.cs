@@ -12,6 +12,10 @@ public class ThirdPayPackageView : MonoBehaviour
 {
 	private const string MODAL_ANIM = "pop_up_in";
 	
+	// The package's activity and picture; the cheat package (CheatPackageView) is the same popup with its own.
+	protected virtual int ActivityId { get { return (int)ActivityCommonID.ThirdPayPackage; } }
+	protected virtual Texture PackageTexture { get { return ActivityManager.instance.ThirdPayPackageTexture; } }
+	
 	[SerializeField]
 	private Animation m_animation;
 
@@ -45,7 +49,7 @@ public class ThirdPayPackageView : MonoBehaviour
 	
 	private void UpdateInfo()
 	{
-		var activityData = ActivityManager.instance.GetActivityData((int)ActivityCommonID.ThirdPayPackage);
+		var activityData = ActivityManager.instance.GetActivityData(ActivityId);
 		if (activityData != null)
 		{
 			if (activityData.data != null && activityData.data.Length > 0)
@@ -59,7 +63,7 @@ public class ThirdPayPackageView : MonoBehaviour
 		if (m_image != null)
 		{
 			m_image.gameObject.SetActive(true);
-			m_image.texture = ActivityManager.instance.ThirdPayPackageTexture;
+			m_image.texture = PackageTexture;
 			m_image.SetNativeSize();
 		}
 
