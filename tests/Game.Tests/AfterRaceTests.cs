@@ -112,18 +112,10 @@ public class AfterRaceTests
     public void LastRaceOfTheCupPaysItsRewardsAndReachesTheCongratulations()
     {
         if (Isolated.Elsewhere(this)) return;
-        EngineHost.Reset();
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "after-race-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"InputType\":2,\"CompleteTutorials\":[101,102,171,175],"
+        Isolated.StartAtMap("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"InputType\":2,\"CompleteTutorials\":[101,102,171,175],"
             + "\"Races\":[" + Passed("san_francisco_01", 1) + "," + Passed("san_francisco_02", 2) + "]}");
-        Program.StartServer();
         try
         {
-            Scenes.RegisterAll();
-            SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
-            EngineHost.Run(30);
-            Assert.Equal("map", SceneManager.GetActiveScene().name);
             Assert.True(UnlockManager.Instance.CheckRaceHasUnlock("san_francisco_03"));
             Assert.False(UserProfilePersistence.Instance.ShouldLoadCongratsScene());
             int coins = CurrencyManager.Instance.GetCoin(), exp = UserProfilePersistence.Instance.UserProfile.Exp;

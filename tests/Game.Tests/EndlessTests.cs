@@ -23,17 +23,9 @@ public class EndlessTests
     public void EndlessRunEndsOnAnEmptyTankWithItsScoreRanked()
     {
         if (Isolated.Elsewhere(this)) return;
-        EngineHost.Reset();
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "endless-test-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142],\"InputType\":2}");
-        Program.StartServer();
+        Isolated.StartAtMap("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142],\"InputType\":2}");
         try
         {
-            Scenes.RegisterAll();
-            SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
-            EngineHost.Run(30);
-            Assert.Equal("map", SceneManager.GetActiveScene().name);
             lock (GameServer.State.Lock)
                 GameServer.State.Accounts["rival"] = new GameServer.Account { userId = "rival", nickname = "Rival", endlessBest = 5000 };
 

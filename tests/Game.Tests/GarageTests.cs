@@ -15,14 +15,7 @@ public class GarageTests : IDisposable
     // Boots with a profile past the tutorials (the buy-car and upgrade steps too) and runs to the map.
     static void StartAtMap(string profile)
     {
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "garage-test-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,131,141,142]," + profile + "}");
-        Program.StartServer();
-        Scenes.RegisterAll();
-        SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
-        EngineHost.Run(30);
-        Assert.Equal("map", SceneManager.GetActiveScene().name);
+        Isolated.StartAtMap("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,131,141,142]," + profile + "}");
     }
 
     public void Dispose()

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit.Abstractions;
 
 /// <summary>
@@ -31,6 +33,23 @@ public static class Isolated
             if (p.ExitCode != 0) throw new Exception($"{method} failed in its process:\n{error.Result}\n{Tail(output)}");
         }
         return true;
+    }
+
+    /// <summary>
+    /// Starts the game as the Player does, on a new device holding the saved profile (PlayerPrefs user_profile),
+    /// with the server stand-in, and runs it to the map.
+    /// </summary>
+    public static void StartAtMap(string userProfile)
+    {
+        EngineHost.Reset();
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.SetInt("CacheVersionCode", 37);
+        PlayerPrefs.SetString("user_profile", userProfile);
+        Program.StartServer();
+        Scenes.RegisterAll();
+        SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
+        EngineHost.Run(30);
+        Xunit.Assert.Equal("map", SceneManager.GetActiveScene().name);
     }
 
     static string Tail(string s) { return s.Length > 4000 ? s.Substring(s.Length - 4000) : s; }

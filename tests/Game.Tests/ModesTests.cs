@@ -18,15 +18,7 @@ public class ModesTests : IDisposable
     public ModesTests()
     {
         if (!Isolated.InChild) return;
-        EngineHost.Reset();
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "modes-test-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", PROFILE);
-        Program.StartServer();
-        Scenes.RegisterAll();
-        SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
-        EngineHost.Run(30);
-        Assert.Equal("map", SceneManager.GetActiveScene().name);
+        Isolated.StartAtMap(PROFILE);
     }
 
     public void Dispose()

@@ -228,16 +228,9 @@ public class PkRaceTests
     public void PkRoomMeetsTheSecondMemberLoadsTheRaceAndShowsTheSettledResult()
     {
         if (Isolated.Elsewhere(this)) return;
-        NewProcess("pk-room-test");
-        PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142],\"InputType\":2}");
-        Program.StartServer();
+        Isolated.StartAtMap("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142],\"InputType\":2}");
         try
         {
-            Scenes.RegisterAll();
-            SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
-            EngineHost.Run(30);
-            Assert.Equal("map", SceneManager.GetActiveScene().name);
             var net = HNetGameManager.Instance;
             MembersResult[] earlier = net.PlayersResult;
             bool statusRead = false;

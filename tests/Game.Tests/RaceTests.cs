@@ -14,18 +14,7 @@ public class RaceTests : IDisposable
     // handler loads san_francisco_01, spending one strength.
     private GameManager StartRace()
     {
-        EngineHost.Reset();
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "race-test-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142]}");
-        Program.StartServer();
-        Scenes.RegisterAll();
-        SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
-        EngineHost.Run(30);
-        Assert.Equal("map", SceneManager.GetActiveScene().name);
-        // The server may still hold the profile of an earlier test of this process.
-        var tutorials = UserProfilePersistence.Instance.UserProfile.CompleteTutorials;
-        if (!tutorials.Contains(HTutorialType.Tutorial_Cap_San_Francisco)) tutorials.Add(HTutorialType.Tutorial_Cap_San_Francisco);
+        Isolated.StartAtMap("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142]}");
         UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
         m_strengthBefore = CurrencyManager.Instance.GetStrength().Strength;
         StaticData.RaceType = RaceType.Normal;

@@ -15,18 +15,9 @@ public class StartTests
     public void StartRunsThroughLoginAndProfileSyncToTheMap()
     {
         if (Isolated.Elsewhere(this)) return;
-        EngineHost.Reset();
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.SetInt("CacheVersionCode", 37);
-        PlayerPrefs.SetString("user_profile", "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102]}");
-        Program.StartServer();
+        Isolated.StartAtMap("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102]}");
         try
         {
-            Scenes.RegisterAll();
-            SceneManager.LoadSceneAsync(Program.FirstScene, LoadSceneMode.Single);
-            EngineHost.Run(30);
-
-            Assert.Equal("map", SceneManager.GetActiveScene().name);
             string Shown(string name) => GameObject.Find("Map/UICanvas/WorldMap/" + name).GetComponent<UnityEngine.UI.Text>().text;
             Assert.Equal(new[] { "100", "0", "5" }, new[] { Shown("m_coinCount"), Shown("m_diamondsCount"), Shown("m_strengthCount") });
             Assert.Equal(HAccountManager.Instance.Nickname, Shown("m_text_user_name"));
