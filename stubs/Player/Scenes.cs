@@ -73,7 +73,8 @@ static class Scenes
             "Map/UICanvas/WorldMap/RaceShop/Anim: Animation", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text: Text",
             "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage",
             "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation",
-            "Map/UICanvas/WorldMap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/WorldMap/NextCup: Button",
+            "Map/UICanvas/WorldMap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/WorldMap/NextCup: Button, EventTrigger, UINavTriggerAction",
+            "Map/UICanvas/WorldMap/PrevCup: EventTrigger, UINavTriggerAction",
             "Map/UICanvas/WorldMap/select_track/Races1: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/WorldMap/select_track/Races1/Race1: NormalRaceComponent" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["las_vegas_01"] = RaceScene,
@@ -163,6 +164,10 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_uiTitle"] = "Map/UICanvas/WorldMap/Title:UIAnimationComponent",
         ["Map/UICanvas/WorldMap:WorldMapView.m_goPopUpBlocked"] = "Map/UICanvas/WorldMap/PopUpBlocked",
         ["Map/UICanvas/WorldMap:WorldMapView.m_uiPopUpBlocked"] = "Map/UICanvas/WorldMap/PopUpBlocked:UIAnimationComponent",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_nextCupAction"] = "Map/UICanvas/WorldMap/NextCup:UINavTriggerAction",
+        ["Map/UICanvas/WorldMap:WorldMapView.m_prevCupAction"] = "Map/UICanvas/WorldMap/PrevCup:UINavTriggerAction",
+        ["Map/UICanvas/WorldMap/NextCup:UINavTriggerAction.m_eventTrigger"] = "Map/UICanvas/WorldMap/NextCup:EventTrigger",
+        ["Map/UICanvas/WorldMap/PrevCup:UINavTriggerAction.m_eventTrigger"] = "Map/UICanvas/WorldMap/PrevCup:EventTrigger",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
@@ -367,6 +372,8 @@ static class Scenes
         carSnap.OnSnapTargetChange.AddListener(garage.OnSnapChange);
         OnClick(made["Map/UICanvas/WorldMap/select_car/ArrowLeft"], carSnap.SnapLeft);
         OnClick(made["Map/UICanvas/WorldMap/select_car/ArrowRight"], carSnap.SnapRight);
+        OnClick(made["Map/UICanvas/WorldMap/NextCup"], snap.SnapRight);
+        OnClick(made["Map/UICanvas/WorldMap/PrevCup"], snap.SnapLeft);
         made["Map/UICanvas/WorldMap/select_car/Back"].GetComponent<Button>().onClick.AddListener(garage.OnBackButtonClicked);
         var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
