@@ -182,7 +182,7 @@ public class ActivityManager
 	{
 		CmdUp cmd = new CmdUp(true);
 		cmd.Add("version", HVersionManager.Instance.GetLocalBaseVersion());
-        cmd.Add("templateId", "1,9,31,17,3,4,5,7,10,11,12,13,15,16,18,19,25,26");
+        cmd.Add("templateId", "1,9,31,17,2,3,4,5,6,7,10,11,12,13,15,16,18,19,25,26");
         cmd.isSerializable = false;
         cmd.data = new Dictionary<string, object>() { { "payType", NetGetSimCardOperator() } };
 

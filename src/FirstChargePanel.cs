@@ -118,6 +118,7 @@ public class FirstChargePanel : ActivityPanelBase
 		UpdateRedPoint();
 		if (m_activityInfo.data != null && m_activityInfo.data.Length > 0)
 		{
+			ItemManager.Instance.AddItems(m_activityInfo.data[0].resources);
 			HUIManager.Instance.ShowItemRewardsPanel(m_activityInfo.data[0].resources);
 		}
 	}

@@ -64,9 +64,9 @@ public class SharePanel : ActivityPanelBase
 		// 红点
 		UpdateRedPoint();
 
-		// Shows reward UI only; unlike the invite panel, no items are added to the inventory here.
 		if (m_activityInfo.data != null && m_activityInfo.data.Length > 0)
 		{
+			ItemManager.Instance.AddItems(m_activityInfo.data[0].resources);
 			if (m_activityInfo.data[0].resources.cars != null && m_activityInfo.data[0].resources.cars.Length > 0)
 			{
 				// From the garage, the panel closes and the garage runs the unlock animation for

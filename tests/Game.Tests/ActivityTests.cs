@@ -189,18 +189,40 @@ public class ActivityTests : IDisposable
         Assert.Equal("Road Hawk upgraded the 1-star Legend to the top level!", PlayerRun.Shown(shown, "m_text"));
     }
 
-    // A share point (the invite tab) opens the share panel; the device answers the WeChat share,
-    // and the game records the share in the profile.
+    // The Share tab's share button opens the share panel; the device answers the WeChat share, the game
+    // records it in the profile and the tab's reward (30 diamonds) is claimed once.
     [Fact]
-    public void ShareFromTheInviteTabGoesThroughTheDeviceAndMarksTheProfileShared()
+    public void ShareTabSharesThroughTheDeviceThenGivesItsRewardOnce()
     {
         if (Isolated.Elsewhere(this)) return;
         BootToMap();
-        OpenTab("Invite a friend");
-        Click(Activity + "/Panels/InviteGiveCar(Clone)/m_shareBtn");
+        OpenTab("Share");
+        Click(Activity + "/Panels/Share(Clone)/m_shareBtn");
         Click("Map/UICanvas/ShareSelectPanel/m_button_wechat");
         Assert.Null(GameObject.Find("Map/UICanvas/ShareSelectPanel"));
         Assert.Equal(1, UserProfilePersistence.Instance.UserProfile.share);
+        Click(Activity + "/Panels/Share(Clone)/m_drawBtn");
+        Assert.Equal("30", Shown("Map/UICanvas/WorldMap/m_diamondsCount"));
+        Assert.NotNull(GameObject.Find(Activity + "/Panels/Share(Clone)/m_hasDrawBtn"));
+        Assert.Equal(3, Reload(6).status);
+    }
+
+    // The first top-up tab sends the player to the diamond shop; a paid pack of 6 or more opens the
+    // tab's reward, which is then claimed.
+    [Fact]
+    public void FirstTopUpOpensItsRewardAfterAPaidPack()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap();
+        OpenTab("First top-up");
+        Click(Activity + "/Panels/FirstCharge(Clone)/m_chargeBtn");
+        AndroidDevice.PayAnswer = "OK";
+        Click("Map/UICanvas/shopCommodity/Scroll/Content/92030009/m_button");
+        Assert.Null(GameObject.Find(Activity + "/Panels/FirstCharge(Clone)/m_drawBtn"));
+        Click("Map/UICanvas/shopCommodity/Scroll/Content/92030016/m_button");
+        Click(Activity + "/Panels/FirstCharge(Clone)/m_drawBtn");
+        Assert.Equal(2000 + 100, CurrencyManager.Instance.GetCoin());
+        Assert.Equal(3, Reload(2).status);
     }
 
     // The map's firecracker gives a coin a tap (or, on the code's own chance, an envelope) up to the

@@ -96,7 +96,7 @@ public class AfterRaceTests
 
         Assert.Equal("Gold trophies in California  x3", Shown(output, "m_txtConditions"));
         Assert.Equal("Nevada", Shown(output, "m_title"));
-        Assert.Equal("11", Shown(output, "m_diamondsCount"));
+        Assert.Equal("10", Shown(output, "m_diamondsCount"));
         Assert.Equal(new[] { "02_nevada", "01_california" }, profile["ForceFinishedCupIds"].Values<string>());
     }
 

@@ -10,7 +10,8 @@ public class ShopTests
         return "{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Coin\":" + coin + ",\"Diamond\":" + diamond + "}";
     }
 
-    // 20 coins for 1 diamond (CommodityConfig 92020017); with no diamond left the same slot opens the diamond shop.
+    // 20 coins for 1 diamond (CommodityConfig 92020017); with no diamond left the same slot opens the diamond shop
+    // (its diamond packs only).
     [Fact]
     public void ShopBuysCoinsWithDiamondsAndOpensTheDiamondShopWhenShort()
     {
@@ -22,6 +23,7 @@ public class ShopTests
         Assert.Equal("120", PlayerRun.Shown(output, "m_coinCount"));
         Assert.NotNull(PlayerRun.Shown(output, "92030009"));
         Assert.Null(PlayerRun.Shown(output, "92020017"));
+        Assert.DoesNotContain("Exception", output);
     }
 
     // 200 coins for money (92020018): the device's Pay is asked and answers unpaid, so nothing is given.
