@@ -336,9 +336,10 @@ static class Scenes
     }
 
     // The map's wiring that the table cannot hold: one page per cup under the cup scroller's map/points, named after the cup
-    // and holding one city button per city (UI/CityButton), with its snap target; the snap events' persistent
-    // listeners; the car list asset of the garage views; the views the map opens start hidden; and the map
-    // animator's transition clip, whose end event calls FinishedTransition on the animator's object.
+    // and holding one city button per city (UI/CityButton) side by side, with its snap target; the snap events' persistent
+    // listeners; the car list asset of the garage views; the views the map opens start hidden; the map animator's
+    // transition clip, whose end event calls FinishedTransition on the animator's object; and the canvas's UI camera,
+    // orthographic as a canvas camera is.
     static void WireMap(Dictionary<string, GameObject> made)
     {
         var map = made["Map/UICanvas/_mainmap"].GetComponent<WorldMapView>();
@@ -355,6 +356,7 @@ static class Scenes
             {
                 var button = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/CityButton"), page.transform);
                 button.name = cup.CityIds[i];
+                ((RectTransform)button.transform).anchoredPosition = new Vector2(i * 200f, 0f);
                 // The tutorial city (the code tells it by its id) shows its one race's button.
                 if (cup.CityIds[i].Contains("tutorial")) button.transform.Find("city_button/_button_3_races").name = "_button_tutorial";
                 Set(button.GetComponent<CityButtonComponent>(), "m_cityNumber", i);
@@ -380,6 +382,7 @@ static class Scenes
         made["Map/UICanvas/_mainmap/select_car/Back"].GetComponent<Button>().onClick.AddListener(garage.OnBackButtonClicked);
         var clips = made["Map/UICanvas/_mainmap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
+        made["Map/UICamera"].GetComponent<Camera>().orthographic = true;
     }
 
     // An object of the table, or one that filling the serialized fields made under it.

@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: the host's keyboard entry point.
+// Part of the Unity engine stand-in: the host's keyboard and pointer entry point.
 namespace UnityEngine
 {
     public static partial class EngineHost
@@ -9,5 +9,9 @@ namespace UnityEngine
         // The key reads as held (Input.GetKey, the axes) from the next frame until ReleaseKey.
         public static void HoldKey(KeyCode key) => Input.HoldKey(key);
         public static void ReleaseKey(KeyCode key) => Input.ReleaseKey(key);
+
+        // The pointer (mouse button 0) goes down, or up, at the screen point (Input.mousePosition) during the next frame.
+        public static void PointerDown(Vector3 screenPoint) => Input.Pointer(screenPoint, true);
+        public static void PointerUp(Vector3 screenPoint) => Input.Pointer(screenPoint, false);
     }
 }

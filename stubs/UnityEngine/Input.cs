@@ -1,5 +1,6 @@
 // Part of the Unity engine stand-in: UnityEngine.Input (keys pressed through EngineHost.PressKey for one frame, or held
-// down through EngineHost.HoldKey until ReleaseKey; no accelerometer, no pointer).
+// down through EngineHost.HoldKey until ReleaseKey; the pointer's button down or up for one frame through
+// EngineHost.PointerDown/PointerUp; no accelerometer).
 using System;
 using System.Collections.Generic;
 
@@ -50,6 +51,12 @@ namespace UnityEngine
         }
 
         internal static void ReleaseKey(KeyCode key) => s_KeysHeld.Remove(key);
+
+        internal static void Pointer(Vector3 screenPoint, bool down)
+        {
+            s_MousePosition = screenPoint;
+            (down ? s_MouseDown : s_MouseUp).Add(0);
+        }
 
         // Called by the player loop at the end of each frame: presses last one frame.
         internal static void EndFrame()
