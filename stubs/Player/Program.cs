@@ -70,13 +70,10 @@ static class Program
         // A click reaches the object's Button (or Toggle) and its click trigger alike; as in Unity, an exception
         // of a click handler is logged and the player goes on.
         var trigger = go.GetComponent<UnityEngine.EventSystems.EventTrigger>();
-        // The pointer goes down on the object's place on the screen (as its canvas camera shows it) one frame before
-        // it goes up there, where the click fires, as a tap in Unity.
+        // The pointer taps the object's place on the screen, as its canvas camera shows it: down in the click's frame,
+        // up in the next one.
         var camera = go.GetComponentInParent<Canvas>()?.worldCamera;
-        Vector3 point = camera != null ? camera.WorldToScreenPoint(go.transform.position) : go.transform.position;
-        EngineHost.PointerDown(point);
-        EngineHost.Step();
-        EngineHost.PointerUp(point);
+        EngineHost.Tap(camera != null ? camera.WorldToScreenPoint(go.transform.position) : go.transform.position);
         try
         {
             if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();

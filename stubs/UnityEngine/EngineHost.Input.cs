@@ -10,8 +10,7 @@ namespace UnityEngine
         public static void HoldKey(KeyCode key) => Input.HoldKey(key);
         public static void ReleaseKey(KeyCode key) => Input.ReleaseKey(key);
 
-        // The pointer (mouse button 0) goes down, or up, at the screen point (Input.mousePosition) during the next frame.
-        public static void PointerDown(Vector3 screenPoint) => Input.Pointer(screenPoint, true);
-        public static void PointerUp(Vector3 screenPoint) => Input.Pointer(screenPoint, false);
+        // A tap at the screen point (Input.mousePosition): mouse button 0 goes down during the next frame, up the frame after.
+        public static void Tap(Vector3 screenPoint) => Input.Tap(screenPoint);
     }
 }

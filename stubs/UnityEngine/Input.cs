@@ -1,6 +1,5 @@
 // Part of the Unity engine stand-in: UnityEngine.Input (keys pressed through EngineHost.PressKey for one frame, or held
-// down through EngineHost.HoldKey until ReleaseKey; the pointer's button down or up for one frame through
-// EngineHost.PointerDown/PointerUp; no accelerometer).
+// down through EngineHost.HoldKey until ReleaseKey; a tap through EngineHost.Tap; no accelerometer).
 using System;
 using System.Collections.Generic;
 
@@ -52,18 +51,20 @@ namespace UnityEngine
 
         internal static void ReleaseKey(KeyCode key) => s_KeysHeld.Remove(key);
 
-        internal static void Pointer(Vector3 screenPoint, bool down)
+        internal static void Tap(Vector3 screenPoint)
         {
             s_MousePosition = screenPoint;
-            (down ? s_MouseDown : s_MouseUp).Add(0);
+            s_MouseDown.Add(0);
         }
 
         // Called by the player loop at the end of each frame: presses last one frame.
         internal static void EndFrame()
         {
             s_KeysDown.Clear();
-            s_MouseDown.Clear();
             s_MouseUp.Clear();
+            // A tap's pointer goes up the frame after it went down.
+            if (s_MouseDown.Remove(0)) s_MouseUp.Add(0);
+            s_MouseDown.Clear();
         }
     }
 }

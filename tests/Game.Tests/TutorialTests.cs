@@ -16,7 +16,8 @@ public class TutorialTests
             "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "wait 20", "tree Map/UICanvas/UI_Tutorial(Clone)/Content",
             "click Map/UICanvas/_mainmap/map_scroll_rect/map/points/01_california/01_san_francisco/city_button/_button_3_races",
             "wait 1", "tree Map/UICanvas/UI_Tutorial(Clone)/Content");
-        Assert.Contains("Content \"Tap San Francisco to pick your next race.\"\n[Device] DlogCustomEventFlow \"tutorial_Tutorial_Cap_San_Francisco_click\"", output);
+        int shown = output.IndexOf("Content \"Tap San Francisco to pick your next race.\"");
+        Assert.True(shown >= 0 && shown < output.IndexOf("\"tutorial_Tutorial_Cap_San_Francisco_click\""), output);
         Assert.Equal("Tap Next to choose your car.", PlayerRun.Shown(output, "Content"));
         var profile = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")))["user_profile"]);
         Assert.Contains(102, profile["CompleteTutorials"].ToObject<int[]>());
