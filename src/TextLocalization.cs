@@ -4,8 +4,8 @@ using JsonFx.Json;
 using UnityEngine;
 
 /// <summary>
-/// Looks keys up in the table of the selected language. A key the table lacks comes back as the
-/// key itself, so a missing text shows up on screen as its key.
+/// Looks keys up in the table of the selected language. A key the table lacks takes the text of
+/// the default language's table; a key neither holds comes back as the key itself.
 /// </summary>
 public static class TextLocalization
 {
@@ -38,7 +38,7 @@ public static class TextLocalization
 		if (string.IsNullOrEmpty(p_key))
 			return p_key;
 		string text;
-		if (GetTable(CurrentLanguage).TryGetValue(p_key, out text))
+		if (GetTable(CurrentLanguage).TryGetValue(p_key, out text) || GetTable(DEFAULT_LANGUAGE).TryGetValue(p_key, out text))
 			return text;
 		HDebug.LogWarning("[TextLocalization] Missing key '" + p_key + "' for language " + CurrentLanguage);
 		return p_key;
@@ -56,7 +56,7 @@ public static class TextLocalization
 	}
 
 	// The texts of a language: Resources/Localization/<language>, a JSON object of key to text. A
-	// language without a table gets an empty one, so its keys show as themselves.
+	// language without a table gets an empty one, so its keys show the default language's texts.
 	private static Dictionary<string, string> LoadTable(string p_language)
 	{
 		TextAsset asset = Resources.Load<TextAsset>("Localization/" + p_language);
