@@ -731,14 +731,17 @@ public class RewardsComponent : MonoBehaviour
                 CreateGift();
                 m_giftParent.SetActive(true);
                 AwardListComponent awardlist = m_giftParent.transform.Find("awardList").GetComponent<AwardListComponent>();
+                // The award is rolled once: the list shows it and the opened gift gives it.
+                FreeGiftResource giftAward;
                 if (Application.platform == RuntimePlatform.IPhonePlayer)
                 {
-                    awardlist.Init(RandomGiftManager.Instance.GetIOSAwardID());
+                    giftAward = CommonAwardManager.Instance.GetAward(RandomGiftManager.Instance.GetIOSAwardID());
                 }
 				else
 				{
-					awardlist.Init(RRApplication.Instance.Game.GotGift.AwardId);
+					giftAward = CommonAwardManager.Instance.GetAward(RRApplication.Instance.Game.GotGift.AwardId);
 				}
+                awardlist.Init(CommonAwardManager.Instance.GetAwardInfos(giftAward));
                 
                 awardlist.gameObject.SetActive(false);
                 GameObject awardbg = m_giftParent.transform.Find("awardbg").gameObject;
@@ -792,6 +795,7 @@ public class RewardsComponent : MonoBehaviour
 
 				if(isOpenGift)
 				{
+					ItemManager.Instance.AddItems(giftAward, DlogMoneyFlowReason.RandomGift, DlogItemFlowReason.RandomGift, true);
 					Animator giftAnim = m_giftGo.GetComponentInChildren<Animator>();
 					if(giftAnim != null)
 					{
