@@ -282,12 +282,17 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The endless run's score becomes the profile's best score when it beats it, and the boxes
-    /// picked up give their awards; the result view reports the best score to the server.
+    /// The endless run's score becomes the profile's best score when it beats it, the run pays its
+    /// coins and exp (ComputeRaceRewards) and the boxes picked up give their awards; the result view
+    /// reports the best score to the server.
     /// </summary>
     private void FinishEndless()
     {
-        ItemManager.Instance.AddItems(CommonAwardManager.Instance.CombineFreeGiftResource(EndlessProcess.instance.DropedBoxAwards), DlogMoneyFlowReason.InGame, DlogItemFlowReason.None, false);
+        ComputeRaceRewards();
+        FreeGiftResource awards = CommonAwardManager.Instance.CombineFreeGiftResource(EndlessProcess.instance.DropedBoxAwards);
+        awards.coin += CoinDiff + CoinAddtionDiff;
+        awards.exp += ExpDiff + ExpAddtionDiff;
+        ItemManager.Instance.AddItems(awards, DlogMoneyFlowReason.InGame, DlogItemFlowReason.None, false);
         UserProfile profile = UserProfilePersistence.Instance.UserProfile;
         HasNewScoreRecord = EndlessProcess.instance.Score > profile.EndlessBestScore;
         if (HasNewScoreRecord)
@@ -340,10 +345,12 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// The rally race: every car's place (the rivals are the rally's players) scores in the rally's local
-    /// standings, and the player's result is committed.
+    /// standings, and the player's result is committed with the race's coins and exp (ComputeRaceRewards),
+    /// which the rally's award pays.
     /// </summary>
     private void EndRally(int p_timeMs)
     {
+        ComputeRaceRewards();
         List<PlayerBaceInfo> players = RallyManager.Instance.RallyPlayers[StaticData.RallyId];
         List<RallyPlayerInfo> results = new List<RallyPlayerInfo>();
         foreach (BaseCar car in new List<BaseCar>(RRApplication.Instance.EnemyCars.EnemyCars) { PlayerCar })
@@ -355,33 +362,20 @@ public class GameManager : MonoBehaviour
         results.Sort((a, b) => a.Positon.CompareTo(b.Positon));
         RallyManager.Instance.CurrentRallyRaceResult = results;
         RallyManager.Instance.SaveRallyResultToUserProfile(StaticData.RallyId, StaticData.RallyRaceId, results);
-        RallyRaceInfo mine = new RallyRaceInfo { raceId = StaticData.RallyRaceId, carId = CarConfigManager.Instance.GetIntId(StaticData.CarId), position = EndPlayerPosition, time = p_timeMs, score = RallyManager.Instance.GetRallyScore(EndPlayerPosition) };
+        RallyRaceInfo mine = new RallyRaceInfo { raceId = StaticData.RallyRaceId, carId = CarConfigManager.Instance.GetIntId(StaticData.CarId), position = EndPlayerPosition, time = p_timeMs, score = RallyManager.Instance.GetRallyScore(EndPlayerPosition),
+            exp = ExpDiff, gameCoin = CoinDiff, coinLevel = CoinLevelAddtion, coinWish = CoinBuffAddtion, expWish = ExpBuffAddtion,
+            fuelCoin = RemainingFuel, tokenCoin = NumberOfCoinsCollected, positionCoin = PrizeEarnedByPosition };
         RallyManager.Instance.SendEndRally(mine, null);
     }
 
     /// <summary>
-    /// A normal race's rewards and record. The race's score is its place prize (the token prize,
-    /// less a fifth of it a place behind the first), the coins picked up and the fuel left; it pays
-    /// as many coins (CurrencyManager.SCORECHANGECOIN each) and as much exp, plus the level's coin
-    /// addition and the race buff's. The race keeps its best result, the next races and cities
-    /// unlock, a finished cup queues its congratulations.
+    /// A normal race's rewards (ComputeRaceRewards) and record. The race keeps its best result, the
+    /// next races and cities unlock, a finished cup queues its congratulations.
     /// </summary>
     private void GiveRaceRewards()
     {
         Race race = StaticData.Race;
-        PrizeEarnedByPosition = PlayerItemValidator.GetTokensCollected(race.ItemId, EndPlayerPosition);
-        int score = PrizeEarnedByPosition + NumberOfCoinsCollected + RemainingFuel;
-        CoinDiff = (int)(score * CurrencyManager.SCORECHANGECOIN);
-        ExpDiff = score;
-        CoinLevelAddtion = ExpManager.Instance.GetCoinAddtion();
-        CoinLevelAddtionDiff = (int)(CoinDiff * CoinLevelAddtion);
-        CoinBuffAddtion = CurrentGameBuff != null && CurrentGameBuff.Type == BuffType.Coin ? CurrentGameBuff.Value : 0f;
-        CoinBuffAddtionDiff = (int)(CoinDiff * CoinBuffAddtion);
-        CoinAddtionDiff = CoinLevelAddtionDiff + CoinBuffAddtionDiff;
-        ExpBuffAddtion = CurrentGameBuff != null && CurrentGameBuff.Type == BuffType.Exp ? CurrentGameBuff.Value : 0f;
-        ExpBuffAddtionDiff = (int)(ExpDiff * ExpBuffAddtion);
-        ExpAddtionDiff = ExpBuffAddtionDiff;
-
+        int score = ComputeRaceRewards();
         BeforLevel = ExpManager.Instance.GetPlayerLevel();
         ItemManager.Instance.AddItems(new FreeGiftResource { coin = CoinDiff + CoinAddtionDiff, exp = ExpDiff + ExpAddtionDiff }, DlogMoneyFlowReason.InGame, DlogItemFlowReason.None, false);
         AfterLevel = ExpManager.Instance.GetPlayerLevel();
@@ -415,6 +409,30 @@ public class GameManager : MonoBehaviour
         TaskManager.instance.SubmitTask(TaskSubType.PassRace, race.ItemId, EndPlayerPosition.ToString(), 1, false);
         TaskManager.instance.SubmitTask(TaskSubType.FinishRace, race.ItemId, string.Empty, 1, false);
         UserProfilePersistence.Instance.CommitProfile(false);
+    }
+
+    /// <summary>
+    /// A race's coins and exp (normal, endless and rally races alike). The race's score is its place
+    /// prize (the token prize, less a fifth of it a place behind the first), the coins picked up and
+    /// the fuel left; it makes as many coins (CurrencyManager.SCORECHANGECOIN each) and as much exp,
+    /// plus the level's coin addition and the race buff's, each rounded up (as RallyManager pays a rally race's).
+    /// </summary>
+    private int ComputeRaceRewards()
+    {
+        Race race = StaticData.Race;
+        PrizeEarnedByPosition = PlayerItemValidator.GetTokensCollected(race.ItemId, EndPlayerPosition);
+        int score = PrizeEarnedByPosition + NumberOfCoinsCollected + RemainingFuel;
+        CoinDiff = (int)(score * CurrencyManager.SCORECHANGECOIN);
+        ExpDiff = score;
+        CoinLevelAddtion = ExpManager.Instance.GetCoinAddtion();
+        CoinLevelAddtionDiff = Mathf.CeilToInt(CoinDiff * CoinLevelAddtion);
+        CoinBuffAddtion = CurrentGameBuff != null && CurrentGameBuff.Type == BuffType.Coin ? CurrentGameBuff.Value : 0f;
+        CoinBuffAddtionDiff = Mathf.CeilToInt(CoinDiff * CoinBuffAddtion);
+        CoinAddtionDiff = CoinLevelAddtionDiff + CoinBuffAddtionDiff;
+        ExpBuffAddtion = CurrentGameBuff != null && CurrentGameBuff.Type == BuffType.Exp ? CurrentGameBuff.Value : 0f;
+        ExpBuffAddtionDiff = Mathf.CeilToInt(ExpDiff * ExpBuffAddtion);
+        ExpAddtionDiff = ExpBuffAddtionDiff;
+        return score;
     }
 
     /// <summary>

@@ -139,7 +139,7 @@ public class AfterRaceTests
             Assert.Equal(PlayerItemValidator.GetTokensCollected("san_francisco_03", game.EndPlayerPosition), game.PrizeEarnedByPosition);
             Assert.Equal(game.PrizeEarnedByPosition + game.NumberOfCoinsCollected + game.RemainingFuel, game.CoinDiff);
             Assert.Equal(game.CoinDiff, game.ExpDiff);
-            Assert.Equal((int)(game.CoinDiff * ExpManager.Instance.GetConfig(game.BeforLevel).CoinAddition), game.CoinAddtionDiff);
+            Assert.Equal(Mathf.CeilToInt(game.CoinDiff * ExpManager.Instance.GetConfig(game.BeforLevel).CoinAddition), game.CoinAddtionDiff);
             Assert.Equal(coins + game.CoinDiff + game.CoinAddtionDiff, CurrencyManager.Instance.GetCoin());
             Assert.Equal(exp + game.ExpDiff, UserProfilePersistence.Instance.UserProfile.Exp);
             PlayerRace record = PlayerItemContainer.Instance.GetPlayerItemByTypeId<PlayerRace>("san_francisco_03");

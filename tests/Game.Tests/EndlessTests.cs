@@ -29,6 +29,7 @@ public class EndlessTests
             lock (GameServer.State.Lock)
                 GameServer.State.Accounts["rival"] = new GameServer.Account { userId = "rival", nickname = "Rival", endlessBest = 5000 };
 
+            int coins = CurrencyManager.Instance.GetCoin();
             RRMap.Instance.WorldMap.OnShowEndlessGarage();
             EngineHost.Run(1);
             RRMap.Instance.WorldMap.OnRaceClick();
@@ -54,7 +55,13 @@ public class EndlessTests
             Assert.True(game.HasNewScoreRecord);
             Assert.NotEmpty(EndlessProcess.instance.DropedBoxAwards); // the boss car's boxes
             Assert.Equal(score, UserProfilePersistence.Instance.UserProfile.EndlessBestScore);
+            // The run pays the coins picked up (and any fuel left) as a race does, with the boxes' coins.
+            Assert.True(game.NumberOfCoinsCollected > 0);
+            Assert.Equal(game.NumberOfCoinsCollected + game.RemainingFuel, game.CoinDiff);
+            int boxCoins = CommonAwardManager.Instance.CombineFreeGiftResource(EndlessProcess.instance.DropedBoxAwards).coin;
+            Assert.Equal(coins + game.CoinDiff + game.CoinAddtionDiff + boxCoins, CurrencyManager.Instance.GetCoin());
             EngineHost.Run(5);
+            Assert.Equal(game.CoinDiff.ToString(), GameObject.Find("IngameUI/UI_EndlessResult/m_txtCoin").GetComponent<Text>().text);
             Assert.Equal(score, Account(HAccountManager.Instance.UserId).endlessBest);
 
             var rows = GameObject.Find("IngameUI/UI_EndlessResult/Ranks").GetComponentsInChildren<EndlessRankItemComponent>()
