@@ -184,10 +184,10 @@ public static partial class GameServer
         return run;
     }
 
-    /// <summary>RallyInfoDown per league, the player's current one (bought, award not taken) first.</summary>
+    /// <summary>RallyInfoDown per league, the player's current one (bought) first.</summary>
     private static JObject Runs(Account a)
     {
-        return Ok(new JArray(s_state.Rallies.Select(l => Run(a, l)).OrderBy(r => (bool)r["buyState"] && !(bool)r["awardState"] ? 0 : 1).Select(r => r.DeepClone())));
+        return Ok(new JArray(s_state.Rallies.Select(l => Run(a, l)).OrderBy(r => (bool)r["buyState"] ? 0 : 1).Select(r => r.DeepClone())));
     }
 
     /// <summary>Wraps a league handler: the league named by rallyId must be offered.</summary>
@@ -200,10 +200,10 @@ public static partial class GameServer
         };
     }
 
-    /// <summary>Enters the league: a new run, unless one is bought and its award not yet taken.</summary>
+    /// <summary>Enters the league: a new run, unless one is bought (until its award or quit).</summary>
     private static JObject BuyLeague(Form f, Account a, JObject run)
     {
-        if ((bool)run["buyState"] && !(bool)run["awardState"]) return Reply(ERR_WRONG_STATE, "league already entered", null);
+        if ((bool)run["buyState"]) return Reply(ERR_WRONG_STATE, "league already entered", null);
         Run(a, League((int)run["rallyId"]), true)["buyState"] = true;
         return Runs(a);
     }
@@ -242,12 +242,13 @@ public static partial class GameServer
 
     /// <summary>
     /// position: the award of a run whose races were all started (a race started and never committed counts
-    /// as a last place, as the client closes it), taken once.
+    /// as a last place, as the client closes it), taken once: the run ends with it, and the league is offered
+    /// unbought again (a new run takes another ticket).
     /// </summary>
     private static JObject AwardLeague(Form f, Account a, JObject run)
     {
-        if ((bool)run["awardState"] || run["rallyData"].Any(r => (int)r["carId"] <= 0)) return Reply(ERR_WRONG_STATE, "no award to take", null);
-        run["awardState"] = true;
+        if (run["rallyData"].Any(r => (int)r["carId"] <= 0)) return Reply(ERR_WRONG_STATE, "no award to take", null);
+        Run(a, League((int)run["rallyId"]), true);
         return Runs(a);
     }
 

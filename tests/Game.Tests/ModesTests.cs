@@ -232,15 +232,20 @@ public class ModesTests : IDisposable
         int mine = standings.PlayerList.FindIndex(p => p.BaseInfo.userId == HAccountManager.Instance.UserId);
         Transform row = GameObject.Find("IngameUI/ResultsAndRewards/RallyScore/Scores/Items").transform.GetChild(mine);
         Assert.Equal(score.ToString(), row.Find("m_txtTotal").GetComponent<UnityEngine.UI.Text>().text);
-        // The award of the place (diamonds for 1 to 3, coins below), once: asking again changes nothing.
-        (int, int) before = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
+        // The award of the place (diamonds for 1 to 3, coins below) with the race's coins shown in its results,
+        // once: asking again changes nothing, and the league is offered again, bought without quitting.
+        Assert.True(game.CoinDiff > 0);
+        (int, int) before = (CurrencyManager.Instance.GetCoin() + game.CoinDiff + game.CoinAddtionDiff, CurrencyManager.Instance.GetDiamond());
         Click("IngameUI/ResultsAndRewards/RallyScore/m_awardButton");
         (int, int) awarded = (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond());
         Assert.Equal(game.EndPlayerPosition <= 3 ? (before.Item1, before.Item2 + 5) : (before.Item1 + 200, before.Item2), awarded);
         RallyManager.Instance.SendGetRallyAward(3001, mine + 1, Ref(() => { }), Ref(() => { }));
         EngineHost.Run(2);
         Assert.Equal(awarded, (CurrencyManager.Instance.GetCoin(), CurrencyManager.Instance.GetDiamond()));
-        lock (GameServer.State.Lock) Assert.True((bool)Account().RallyRuns[3001]["awardState"]);
+        Assert.False(RallyManager.Instance.CheckRallyHasBuy(3001));
+        RallyManager.Instance.SendBuyRally(3001, Ref(() => { }));
+        EngineHost.Run(2);
+        Assert.True(RallyManager.Instance.CheckRallyHasBuy(3001) && !RallyManager.Instance.CheckRallyHasFinished(3001));
         RankInfo rank = null;
         RallyManager.Instance.SendGetRallyRank(3001, r => rank = r);
         EngineHost.Run(2);
