@@ -274,7 +274,7 @@ public class ActivityTests : IDisposable
     public void DueRandomGiftIsOnTheRaceTrackAndCollectedOnTheWay()
     {
         if (Isolated.Elsewhere(this)) return;
-        BootToMap(",\"InputType\":2");
+        BootToMap(",\"InputType\":2,\"Coin\":300");
         UserProfile profile = UserProfilePersistence.Instance.UserProfile;
         profile.CompleteTutorials.AddRange(new[] { HTutorialType.BuyCar, HTutorialType.BuyCar_2 });
         profile.RandomGiftStartCDTime = HTimeManager.Now.AddSeconds(-400);
@@ -296,5 +296,15 @@ public class ActivityTests : IDisposable
         // Picked up once: the next laps don't bring it again, and the race ends holding it.
         while (!game.HasGameFinished) EngineHost.Run(1);
         Assert.Equal(10001, game.GotGift.Id);
+        // The results offer it for 200 coins; opened, it gives the award its list shows (rolled once).
+        EngineHost.Run(20);
+        Click("IngameUI/ResultsAndRewards/Results/Next");
+        EngineHost.Run(5);
+        int shown = int.Parse(GameObject.Find("IngameUI/ResultsAndRewards/Rewards").transform.Find("m_giftParent/awardList/Award/Text").GetComponent<Text>().text);
+        int coins = CurrencyManager.Instance.GetCoin();
+        Click("IngameUI/UI_IOSRandomGift/m_coinBtn");
+        EngineHost.Run(5);
+        Assert.Equal(coins - 200 + shown, CurrencyManager.Instance.GetCoin());
+        Assert.Null(game.GotGift);
     }
 }
