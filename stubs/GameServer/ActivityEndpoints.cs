@@ -46,7 +46,7 @@ public static partial class GameServer
     private static int DayGiftStatus(int day, List<Claim> claims)
     {
         if (day <= claims.Count) return STATUS_CLAIMED;
-        bool claimedToday = claims.Count > 0 && claims[claims.Count - 1].time.Date >= DateTime.Now.Date;
+        bool claimedToday = claims.Count > 0 && GameDay(claims[claims.Count - 1].time) >= GameDay(UtcNow());
         return day == claims.Count + 1 && !claimedToday ? STATUS_CLAIMABLE : STATUS_CLOSED;
     }
 
@@ -80,7 +80,7 @@ public static partial class GameServer
             entry = (int)activity["status"] == STATUS_CLAIMED ? null : data.OfType<JObject>().FirstOrDefault() ?? new JObject();
         }
         if (entry == null) return Reply(ERR_AWARD_NOT_CLAIMABLE, "award not claimable", null);
-        a.ClaimsOf(templateId).Add(new Claim { awardId = awardId, time = DateTime.Now });
+        a.ClaimsOf(templateId).Add(new Claim { awardId = awardId, time = UtcNow() });
         return Ok(entry);
     }
 
@@ -98,9 +98,9 @@ public static partial class GameServer
     {
         if (s_state.Turntables.Count == 0) return Reply(ERR_BAD_REQUEST, "no turntable", null);
         JObject table = (JObject)s_state.Turntables[0];
-        if (a.turntableDay != DateTime.Now.Date)
+        if (a.turntableDay != GameDay(UtcNow()))
         {
-            a.turntableDay = DateTime.Now.Date;
+            a.turntableDay = GameDay(UtcNow());
             a.turntableSpins = 0;
         }
         if (a.turntableSpins >= (int)table["dayMaxNum"]) return Reply(ERR_NO_SPINS_LEFT, "no spins left today", null);
@@ -133,6 +133,7 @@ public static partial class GameServer
     public class Claim
     {
         public int awardId;
+        /// <summary>UTC.</summary>
         public DateTime time;
     }
 
@@ -141,6 +142,7 @@ public static partial class GameServer
         /// <summary>templateId to the awards claimed, oldest first.</summary>
         public readonly Dictionary<int, List<Claim>> Claims = new Dictionary<int, List<Claim>>();
 
+        /// <summary>The game's day of the last spin (GameDay).</summary>
         public DateTime turntableDay;
         public int turntableSpins;
 

@@ -11,13 +11,13 @@ public static partial class GameServer
 
     public partial class ServerState
     {
-        /// <summary>"raceId/yyyyMMdd" to (userId to best entry {userId, nickname, avatar, IsVip, totalTime}).</summary>
+        /// <summary>"raceId/yyyyMMdd" (the game's day) to (userId to best entry {userId, nickname, avatar, IsVip, totalTime}).</summary>
         public readonly Dictionary<string, Dictionary<string, JObject>> PveRanks = new Dictionary<string, Dictionary<string, JObject>>();
     }
 
     private static Dictionary<string, JObject> PveBoard(Form f)
     {
-        string key = f.Int("raceId", 0) + "/" + DateTime.UtcNow.ToString("yyyyMMdd");
+        string key = f.Int("raceId", 0) + "/" + GameDay(UtcNow()).ToString("yyyyMMdd");
         Dictionary<string, JObject> board;
         if (!s_state.PveRanks.TryGetValue(key, out board)) s_state.PveRanks[key] = board = new Dictionary<string, JObject>();
         return board;

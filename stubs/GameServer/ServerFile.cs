@@ -1,5 +1,5 @@
 // The game server stand-in: its accounts kept in a file between runs of the host (a real server outlives the
-// app), so what a player committed (profile, nickname, mails left, broadcasts) is there again after a restart.
+// app), so what a player committed (profile, nickname, mails left, broadcasts, feedback) is there again after a restart.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -30,7 +30,7 @@ public static partial class GameServer
             s_state.LastMailId = (int)saved["LastMailId"];
             foreach (KeyValuePair<string, JToken> a in (JObject)saved["Accounts"])
             {
-                // Newtonsoft fills the account's read-only lists (mails, messages) in place.
+                // Newtonsoft fills the account's read-only lists (mails, claims) in place and sets its JArrays (messages).
                 s_state.Accounts[a.Key] = a.Value.ToObject<Account>();
             }
             foreach (JToken b in saved["Broadcasts"] ?? new JArray()) s_state.Broadcasts.Add((JObject)b);

@@ -1,12 +1,22 @@
 // The game server stand-in: its in-memory state. Accounts (keyed by userId) hold what the clients committed;
 // the server-wide lists hold what the server offers (its own small seed, Seed/*.json: each file an object
 // whose keys name these lists) and what players posted (broadcasts, leaderboard scores). Every access holds Lock.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json.Linq;
 
 public static partial class GameServer
 {
+    /// <summary>The server's clock (UTC); a test may set it to another hour.</summary>
+    public static Func<DateTime> UtcNow = () => DateTime.UtcNow;
+
+    /// <summary>
+    /// The game's day of a UTC moment: the date on the game's clock, UTC+8 (HTimeManager.timeZone). Each daily
+    /// limit (sign-in day, spins, video watches, a race's day board) turns over with it, as the game's own count does.
+    /// </summary>
+    public static DateTime GameDay(DateTime utc) { return utc.AddHours(8).Date; }
+
     public partial class ServerState
     {
         public readonly object Lock = new object();

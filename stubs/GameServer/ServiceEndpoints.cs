@@ -8,10 +8,10 @@ public static partial class GameServer
     public partial class Account
     {
         /// <summary>{type, msg, time} as sent to /log/set_msg, oldest first.</summary>
-        public readonly JArray Messages = new JArray();
+        public JArray Messages = new JArray();
 
         /// <summary>{phone, productId, price, ptype, pcount} as sent to /record/phone.</summary>
-        public readonly JArray PhoneRecords = new JArray();
+        public JArray PhoneRecords = new JArray();
     }
 
     private static JObject SetMsg(Form f, Account a)

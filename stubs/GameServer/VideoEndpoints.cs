@@ -8,13 +8,13 @@ public static partial class GameServer
 {
     public partial class Account
     {
-        /// <summary>Day (yyyyMMdd, server time) to video id to watches.</summary>
+        /// <summary>The game's day (yyyyMMdd, GameDay) to video id to watches.</summary>
         public readonly Dictionary<string, Dictionary<int, int>> VideoWatches = new Dictionary<string, Dictionary<int, int>>();
     }
 
     private static Dictionary<int, int> TodaysWatches(Account a)
     {
-        string day = DateTime.UtcNow.ToString("yyyyMMdd");
+        string day = GameDay(UtcNow()).ToString("yyyyMMdd");
         Dictionary<int, int> watches;
         if (!a.VideoWatches.TryGetValue(day, out watches))
         {

@@ -93,7 +93,7 @@ public class ActivityTests : IDisposable
         Assert.Equal(new[] { 3, 2 }, Reload(1).data.Take(2).Select(d => d.status));
 
         // The next day (the claim a day older) opens day 2 and only day 2.
-        lock (GameServer.State.Lock) Account().ClaimsOf(1)[0].time = DateTime.Now.AddDays(-1);
+        lock (GameServer.State.Lock) Account().ClaimsOf(1)[0].time = DateTime.UtcNow.AddDays(-1);
         Assert.Equal(new[] { 3, 1, 2 }, Reload(1).data.Take(3).Select(d => d.status));
     }
 
