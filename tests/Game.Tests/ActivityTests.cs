@@ -180,7 +180,7 @@ public class ActivityTests : IDisposable
     [Fact]
     public void BroadcastPostedByOneAccountShowsOnAnothersMap()
     {
-        string ann = PlayerRun.NewDataPath(Profile(",\"Coin\":300,\"CarUpgradeInfo\":[{\"CarId\":10010,\"Level\":2}]"));
+        string ann = PlayerRun.NewDataPath(Profile(",\"Coin\":300,\"CarUpgradeInfo\":[{\"CarId\":10060,\"Level\":2}]"));
         PlayerRun.Run(ann, "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "click " + Activity + "/m_closeBtn", "wait 2",
             "click Map/UICanvas/WorldMap/Garage", "wait 2", "click Map/UICanvas/WorldMap/select_car/Upgrade/Button", "wait 3");
         string bob = PlayerRun.NewDataPath(Profile());
