@@ -1,4 +1,5 @@
-// Stand-in for the desktop billing and exit hook MainCamera: no product list, every payment answers unpaid.
+// Stand-in for the desktop billing and exit hook MainCamera: its product list is the device's store answer (the
+// game's money commodities, under the payment service's ids that ProductIdInfo gives), every payment answers unpaid.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,7 +9,7 @@ public class MainCamera : MonoBehaviour
     private readonly Queue<string> m_unpaid = new Queue<string>();
 
     public BFCallback _exitGameCallback;
-    public List<Product> _products;            // null: the billing service never delivers a product list
+    public List<Product> _products;
 
     public static MainCamera GetInstance()
     {
@@ -17,6 +18,13 @@ public class MainCamera : MonoBehaviour
             GameObject go = new GameObject("MainCamera");
             DontDestroyOnLoad(go);
             s_instance = go.AddComponent<MainCamera>();
+            s_instance._products = new List<Product>();
+            foreach (KeyValuePair<string, string> p in AndroidDevice.Products())
+            {
+                // A commodity the payment service has no id for (ProductIdInfo logs it) is not in its list.
+                string id = ProductIdInfo.Instance.GetSDKProductId(p.Key);
+                if (id.Length > 0) s_instance._products.Add(new Product { id = id, currencyId = AndroidDevice.ProductCurrency, price = p.Value });
+            }
         }
         return s_instance;
     }

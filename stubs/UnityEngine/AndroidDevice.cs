@@ -29,6 +29,20 @@ namespace UnityEngine
         // The SIM card in the device (0 none, 1 China Mobile, ... as GAME_OPERATOR counts): none.
         public static int SimOperator { get; set; }
 
+        /// <summary>The currency of the store's prices.</summary>
+        public const string ProductCurrency = "CNY";
+
+        /// <summary>
+        /// The store's product query: the game's money commodities (Data/CommodityConfig, Paytype 3), each as
+        /// (commodity id, price from that config).
+        /// </summary>
+        public static List<KeyValuePair<string, string>> Products()
+        {
+            TextAsset config = Resources.Load<TextAsset>("Data/CommodityConfig");
+            return JArray.Parse(config.text).Where(c => (int)c["Paytype"] == 3)
+                .Select(c => new KeyValuePair<string, string>((string)c["CommodityID"], (string)c["Price"])).ToList();
+        }
+
         public const string CallbackObject = "HUnityCallbacks";
         const string ChannelId = "np";
         const string VersionName = "2.6.37.0"; // the package's versionName: HBundleVersion.cs's Android version
