@@ -207,6 +207,22 @@ public class ActivityTests : IDisposable
         Assert.Equal(3, Reload(6).status);
     }
 
+    // A profile without the Fury (car 10010; the starter Legend is another car) is offered the Fury package tab
+    // beside the other packages; the Royal package is bought with diamonds and gives its car.
+    [Fact]
+    public void PackageTabsOfferTheFuryAndSellTheRoyalForDiamonds()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap(",\"Diamond\":300");
+        Assert.False(CarConfigManager.Instance.HasCar(10010));
+        OpenTab("Fury package");
+        Assert.Equal("Fury", Shown(Activity + "/Panels/FuryPackage(Clone)/m_carName"));
+        OpenTab("Royal package");
+        Click(Activity + "/Panels/RoyalPackage(Clone)/m_buyBtn");
+        Assert.True(CarConfigManager.Instance.HasCar(10180));
+        Assert.Equal(300 - 300 + 100, CurrencyManager.Instance.GetDiamond());
+    }
+
     // The first top-up tab sends the player to the diamond shop; a paid pack of 6 or more opens the
     // tab's reward, which is then claimed.
     [Fact]
