@@ -32,50 +32,50 @@ static class Scenes
             "AudioManager: AudioManager",
             "Map/UICanvas: Canvas, MapHudView", "Map/UICanvas/MapMail: MapMailView", "Map/UICanvas/MapMail/Badge:",
             "Map/UICanvas/MapMail/Badge/Count: Text", "Map/UICanvas/MapMail/OptionsBadge:", "Map/UICanvas/MapMail/OptionsBadge/Count: Text",
-            "Map/UICanvas/WorldMap: WorldMapView", "Map/UICanvas/WorldMap/Service:", "Map/UICanvas/WorldMap/Service/Box:",
-            "Map/UICanvas/WorldMap/Service/Box/CustomService: Button", "Map/UICanvas/WorldMap/Video:",
-            "Map/UICanvas/WorldMap/Video/Box:", "Map/UICanvas/WorldMap/Video/Box/Video: Button",
-            "Map/UICanvas/WorldMap/DayPackage:", "Map/UICanvas/WorldMap/DayPackage/Button: Button",
-            "Map/UICanvas/WorldMap/BroadcastStart:", "Map/UICanvas/WorldMap/BroadcastStart/Button: Button",
-            "Map/UICanvas/WorldMap/YybGift:", "Map/UICanvas/WorldMap/YybGift/Button: Button",
-            "Map/UICanvas/WorldMap/VideoCar:", "Map/UICanvas/WorldMap/VideoCar/Button: Button",
-            "Map/UICanvas/WorldMap/Transition: Animator, MapTransitionAnimatorEventListener",
-            "Map/UICanvas/WorldMap/Cups: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/WorldMap/Cups/Content:",
-            "Map/UICanvas/WorldMap/select_track: RaceSelectionView, UIAnimationComponent", "Map/UICanvas/WorldMap/select_car: CarSelectionView, UIAnimationComponent",
-            "Map/UICanvas/WorldMap/RaceShop: RaceShopView, UIAnimationComponent",
-            "Map/UICanvas/WorldMap/select_track/Races3: RaceSelectionComponent, ToggleGroup",
-            "Map/UICanvas/WorldMap/select_track/Races3/Race1: NormalRaceComponent", "Map/UICanvas/WorldMap/select_track/Races3/Race2: NormalRaceComponent",
-            "Map/UICanvas/WorldMap/select_track/Races3/Race3: NormalRaceComponent", "Map/UICanvas/WorldMap/select_track/Next: Button",
-            "Map/UICanvas/WorldMap/select_track/RaceName: Text", "Map/UICanvas/WorldMap/select_track/CupName: Text",
-            "Map/UICanvas/WorldMap/select_car/Next: Button",
+            "Map/UICanvas/_mainmap: WorldMapView", "Map/UICanvas/_mainmap/Service:", "Map/UICanvas/_mainmap/Service/Box:",
+            "Map/UICanvas/_mainmap/Service/Box/CustomService: Button", "Map/UICanvas/_mainmap/Video:",
+            "Map/UICanvas/_mainmap/Video/Box:", "Map/UICanvas/_mainmap/Video/Box/Video: Button",
+            "Map/UICanvas/_mainmap/DayPackage:", "Map/UICanvas/_mainmap/DayPackage/Button: Button",
+            "Map/UICanvas/_mainmap/BroadcastStart:", "Map/UICanvas/_mainmap/BroadcastStart/Button: Button",
+            "Map/UICanvas/_mainmap/YybGift:", "Map/UICanvas/_mainmap/YybGift/Button: Button",
+            "Map/UICanvas/_mainmap/VideoCar:", "Map/UICanvas/_mainmap/VideoCar/Button: Button",
+            "Map/UICanvas/_mainmap/Transition: Animator, MapTransitionAnimatorEventListener",
+            "Map/UICanvas/_mainmap/map_scroll_rect: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/_mainmap/map_scroll_rect/map:",
+            "Map/UICanvas/_mainmap/select_track: RaceSelectionView, UIAnimationComponent", "Map/UICanvas/_mainmap/select_car: CarSelectionView, UIAnimationComponent",
+            "Map/UICanvas/_mainmap/RaceShop: RaceShopView, UIAnimationComponent",
+            "Map/UICanvas/_mainmap/select_track/Races3: RaceSelectionComponent, ToggleGroup",
+            "Map/UICanvas/_mainmap/select_track/Races3/Race1: NormalRaceComponent", "Map/UICanvas/_mainmap/select_track/Races3/Race2: NormalRaceComponent",
+            "Map/UICanvas/_mainmap/select_track/Races3/Race3: NormalRaceComponent", "Map/UICanvas/_mainmap/select_track/Next: Button",
+            "Map/UICanvas/_mainmap/select_track/RaceName: Text", "Map/UICanvas/_mainmap/select_track/CupName: Text",
+            "Map/UICanvas/_mainmap/select_car/Next: Button",
             "Map/UICanvas/Broadcast: BroadcastView",
-            "Map/UICanvas/WorldMap/Activity: Button",
-            "Map/UICanvas/WorldMap/m_task_button: Button", "Map/UICanvas/WorldMap/m_task_button/task_button:",
-            "Map/UICanvas/WorldMap/m_task_button/task_button/image:", "Map/UICanvas/WorldMap/m_task_button/task_button/image/icon:",
-            "Map/UICanvas/WorldMap/CoinShop: Button", "Map/UICanvas/WorldMap/DiamondShop: Button",
-            "Map/UICanvas/WorldMap/Garage: Button",
-            "Map/UICanvas/WorldMap/select_car/Cars: ScrollRect, ScrollRectSnap", "Map/UICanvas/WorldMap/select_car/Cars/cars:", "Map/UICanvas/WorldMap/select_car/ArrowLeft: EventTrigger", "Map/UICanvas/WorldMap/select_car/ArrowRight: EventTrigger",
-            "Map/UICanvas/WorldMap/select_car/Title:", "Map/UICanvas/WorldMap/select_car/Title/Name: Text", "Map/UICanvas/WorldMap/select_car/Title/Level: Text", "Map/UICanvas/WorldMap/select_car/Back: Button",
-            "Map/UICanvas/WorldMap/select_car/Upgrade:", "Map/UICanvas/WorldMap/select_car/Upgrade/Button:", "Map/UICanvas/WorldMap/select_car/Upgrade/Button/imagePanel:", "Map/UICanvas/WorldMap/select_car/Upgrade/Button/imagePanel/image:",
-            "Map/UICanvas/WorldMap/select_car/Upgrade/Button/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/select_car/Upgrade/Button/imagePanel/image/text/icon: Image",
-            "Map/UICanvas/WorldMap/select_car/MaxUpgrade:", "Map/UICanvas/WorldMap/select_car/MaxUpgrade/Button:", "Map/UICanvas/WorldMap/select_car/Share:", "Map/UICanvas/WorldMap/select_car/Share/Button:", "Map/UICanvas/WorldMap/select_car/Blocked:", "Map/UICanvas/WorldMap/select_car/Blocked/Text: Text", "Map/UICanvas/WorldMap/select_car/Blocked/Anim: Animation",
-            "Map/UICanvas/WorldMap/select_car/Buy:", "Map/UICanvas/WorldMap/select_car/Buy/imagePanel:", "Map/UICanvas/WorldMap/select_car/Buy/imagePanel/image:", "Map/UICanvas/WorldMap/select_car/Buy/imagePanel/image/text: Text", "Map/UICanvas/WorldMap/select_car/Buy/imagePanel/image/text/icon: Image",
-            "Map/UICanvas/WorldMap/select_car/ToGet:", "Map/UICanvas/WorldMap/select_car/ToGet/imagePanel:", "Map/UICanvas/WorldMap/select_car/ToGet/imagePanel/image:", "Map/UICanvas/WorldMap/select_car/ToGet/imagePanel/image/text: Text",
-            "Map/UICanvas/WorldMap/select_car/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/WorldMap/select_car/ToGet/under_text: Text",
-            "Map/UICanvas/WorldMap/m_arena_button:", "Map/UICanvas/WorldMap/m_ladder_button:", "Map/UICanvas/WorldMap/m_rally_button:",
-            "Map/UICanvas/WorldMap/m_ui_tween_optionMenu: UITweenPosition", "Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options: Button",
-            "Map/UICanvas/WorldMap/m_feedbackBtn: Button",
-            "Map/UICanvas/Options = UI/Options", "Map/UICanvas/WorldMap/m_mapNavContext: UINavContext", "Map/CameraModeController: CameraModeController",
-            "Map/UICanvas/WorldMap/RedEnvelope: RedEnvelopeView",
+            "Map/UICanvas/_mainmap/Activity: Button",
+            "Map/UICanvas/_mainmap/m_task_button: Button", "Map/UICanvas/_mainmap/m_task_button/task_button:",
+            "Map/UICanvas/_mainmap/m_task_button/task_button/image:", "Map/UICanvas/_mainmap/m_task_button/task_button/image/icon:",
+            "Map/UICanvas/_mainmap/CoinShop: Button", "Map/UICanvas/_mainmap/DiamondShop: Button",
+            "Map/UICanvas/_mainmap/Garage: Button",
+            "Map/UICanvas/_mainmap/select_car/Cars: ScrollRect, ScrollRectSnap", "Map/UICanvas/_mainmap/select_car/Cars/cars:", "Map/UICanvas/_mainmap/select_car/ArrowLeft: EventTrigger", "Map/UICanvas/_mainmap/select_car/ArrowRight: EventTrigger",
+            "Map/UICanvas/_mainmap/select_car/Title:", "Map/UICanvas/_mainmap/select_car/Title/Name: Text", "Map/UICanvas/_mainmap/select_car/Title/Level: Text", "Map/UICanvas/_mainmap/select_car/Back: Button",
+            "Map/UICanvas/_mainmap/select_car/bottom_bar/Upgrade_Group/Upgrade:", "Map/UICanvas/_mainmap/select_car/bottom_bar/Upgrade_Group/Upgrade/Button_Upgrade:", "Map/UICanvas/_mainmap/select_car/bottom_bar/Upgrade_Group/Upgrade/Button_Upgrade/imagePanel:", "Map/UICanvas/_mainmap/select_car/bottom_bar/Upgrade_Group/Upgrade/Button_Upgrade/imagePanel/image:",
+            "Map/UICanvas/_mainmap/select_car/bottom_bar/Upgrade_Group/Upgrade/Button_Upgrade/imagePanel/image/text: Text", "Map/UICanvas/_mainmap/select_car/bottom_bar/Upgrade_Group/Upgrade/Button_Upgrade/imagePanel/image/text/icon: Image",
+            "Map/UICanvas/_mainmap/select_car/MaxUpgrade:", "Map/UICanvas/_mainmap/select_car/MaxUpgrade/Button:", "Map/UICanvas/_mainmap/select_car/Share:", "Map/UICanvas/_mainmap/select_car/Share/Button:", "Map/UICanvas/_mainmap/select_car/Blocked:", "Map/UICanvas/_mainmap/select_car/Blocked/Text: Text", "Map/UICanvas/_mainmap/select_car/Blocked/Anim: Animation",
+            "Map/UICanvas/_mainmap/select_car/Buy:", "Map/UICanvas/_mainmap/select_car/Buy/imagePanel:", "Map/UICanvas/_mainmap/select_car/Buy/imagePanel/image:", "Map/UICanvas/_mainmap/select_car/Buy/imagePanel/image/text: Text", "Map/UICanvas/_mainmap/select_car/Buy/imagePanel/image/text/icon: Image",
+            "Map/UICanvas/_mainmap/select_car/ToGet:", "Map/UICanvas/_mainmap/select_car/ToGet/imagePanel:", "Map/UICanvas/_mainmap/select_car/ToGet/imagePanel/image:", "Map/UICanvas/_mainmap/select_car/ToGet/imagePanel/image/text: Text",
+            "Map/UICanvas/_mainmap/select_car/ToGet/imagePanel/image/text/icon: Image", "Map/UICanvas/_mainmap/select_car/ToGet/under_text: Text",
+            "Map/UICanvas/_mainmap/m_arena_button:", "Map/UICanvas/_mainmap/m_ladder_button:", "Map/UICanvas/_mainmap/m_rally_button:",
+            "Map/UICanvas/_mainmap/m_ui_tween_optionMenu: UITweenPosition", "Map/UICanvas/_mainmap/m_ui_tween_optionMenu/Options: Button",
+            "Map/UICanvas/_mainmap/m_feedbackBtn: Button",
+            "Map/UICanvas/Options = UI/Options", "Map/UICanvas/_mainmap/m_mapNavContext: UINavContext", "Map/CameraModeController: CameraModeController",
+            "Map/UICanvas/_mainmap/RedEnvelope: RedEnvelopeView",
             "Map/Sounds:", "Map/Sounds/sfx_ui_firecrackers: SoundGroup", "Map/Sounds/sfx_ui_firecrackers/Variation: AudioSource, SoundVariation",
             "Map/Sounds/sfx_ui_boom_redenvelope: SoundGroup", "Map/Sounds/sfx_ui_boom_redenvelope/Variation: AudioSource, SoundVariation",
-            "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/select_car/StartGame:",
-            "Map/UICanvas/WorldMap/RaceShop/Anim: Animation", "Map/UICanvas/WorldMap/RaceShop/Slots:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text: Text",
-            "Map/UICanvas/WorldMap/RaceShop/Car:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage:", "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/WorldMap/RaceShop/PopUp:", "Map/UICanvas/WorldMap/RaceShop/PopUp/Image: RawImage",
-            "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation",
-            "Map/UICanvas/WorldMap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/WorldMap/NextCup: Button, EventTrigger, UINavTriggerAction",
-            "Map/UICanvas/WorldMap/PrevCup: EventTrigger, UINavTriggerAction",
-            "Map/UICanvas/WorldMap/select_track/Races1: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/WorldMap/select_track/Races1/Race1: NormalRaceComponent" },
+            "Map/UICanvas/_mainmap/m_btnEndless:", "Map/UICanvas/_mainmap/EndlessGarage:", "Map/UICanvas/_mainmap/select_car/StartGame:",
+            "Map/UICanvas/_mainmap/RaceShop/Anim: Animation", "Map/UICanvas/_mainmap/RaceShop/Slots:", "Map/UICanvas/_mainmap/RaceShop/Slots/Slot: RaceShopSlotComponent", "Map/UICanvas/_mainmap/RaceShop/Slots/Slot/Count:", "Map/UICanvas/_mainmap/RaceShop/Slots/Slot/Count/Text: Text",
+            "Map/UICanvas/_mainmap/RaceShop/Car:", "Map/UICanvas/_mainmap/RaceShop/Car/Stage:", "Map/UICanvas/_mainmap/RaceShop/Car/Stage/Pos:", "Map/UICanvas/_mainmap/RaceShop/PopUp:", "Map/UICanvas/_mainmap/RaceShop/PopUp/Image: RawImage",
+            "Map/UICanvas/_mainmap/Title: UIAnimationComponent, Animation",
+            "Map/UICanvas/_mainmap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/_mainmap/NextCup: Button, EventTrigger, UINavTriggerAction",
+            "Map/UICanvas/_mainmap/PrevCup: EventTrigger, UINavTriggerAction",
+            "Map/UICanvas/_mainmap/select_track/Races1: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/_mainmap/select_track/Races1/Race1: NormalRaceComponent" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["las_vegas_01"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
@@ -113,87 +113,87 @@ static class Scenes
         ["UICanvas:RRUIManager.mainCanvas"] = "UICanvas",
         ["Map/UICanvas/MapMail:MapMailView.m_mailCount"] = "Map/UICanvas/MapMail/Badge/Count:Text",
         ["Map/UICanvas/MapMail:MapMailView.m_mailCount_Options"] = "Map/UICanvas/MapMail/OptionsBadge/Count:Text",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_btnCustomServie"] = "Map/UICanvas/WorldMap/Service/Box/CustomService",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_btnVideo"] = "Map/UICanvas/WorldMap/Video/Box/Video",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_dayPackageButton"] = "Map/UICanvas/WorldMap/DayPackage/Button",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_broadcastStart"] = "Map/UICanvas/WorldMap/BroadcastStart/Button",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_yybGiftBtn"] = "Map/UICanvas/WorldMap/YybGift/Button",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_videoCarBtn"] = "Map/UICanvas/WorldMap/VideoCar/Button",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_snap"] = "Map/UICanvas/WorldMap/Cups:ScrollRectSnap",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_buttonActivator"] = "Map/UICanvas/WorldMap/Cups:CityButtonActivator",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_mapAnimator"] = "Map/UICanvas/WorldMap/Transition:Animator",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_raceSelectionView"] = "Map/UICanvas/WorldMap/select_track:RaceSelectionView",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_carSelectionView"] = "Map/UICanvas/WorldMap/select_car:CarSelectionView",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_RaceShopView"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
-        ["Map/UICanvas/WorldMap:WorldMapView.BroadcastView"] = "Map/UICanvas/Broadcast:BroadcastView",
-        ["Map/UICanvas/WorldMap/select_track:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/WorldMap/select_car:CarSelectionView",
-        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/WorldMap/select_car:CarSelectionView",
-        ["Map/UICanvas/WorldMap/select_track:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/WorldMap/select_track/RaceName:Text",
-        ["Map/UICanvas/WorldMap/select_track:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/WorldMap/select_track/CupName:Text",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_btnCustomServie"] = "Map/UICanvas/_mainmap/Service/Box/CustomService",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_btnVideo"] = "Map/UICanvas/_mainmap/Video/Box/Video",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_dayPackageButton"] = "Map/UICanvas/_mainmap/DayPackage/Button",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_broadcastStart"] = "Map/UICanvas/_mainmap/BroadcastStart/Button",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_yybGiftBtn"] = "Map/UICanvas/_mainmap/YybGift/Button",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_videoCarBtn"] = "Map/UICanvas/_mainmap/VideoCar/Button",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_snap"] = "Map/UICanvas/_mainmap/map_scroll_rect:ScrollRectSnap",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_buttonActivator"] = "Map/UICanvas/_mainmap/map_scroll_rect:CityButtonActivator",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_mapAnimator"] = "Map/UICanvas/_mainmap/Transition:Animator",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_raceSelectionView"] = "Map/UICanvas/_mainmap/select_track:RaceSelectionView",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_carSelectionView"] = "Map/UICanvas/_mainmap/select_car:CarSelectionView",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_RaceShopView"] = "Map/UICanvas/_mainmap/RaceShop:RaceShopView",
+        ["Map/UICanvas/_mainmap:WorldMapView.BroadcastView"] = "Map/UICanvas/Broadcast:BroadcastView",
+        ["Map/UICanvas/_mainmap/select_track:RaceSelectionView.m_carSelectionView"] = "Map/UICanvas/_mainmap/select_car:CarSelectionView",
+        ["Map/UICanvas/_mainmap/RaceShop:RaceShopView.m_carSelectionView"] = "Map/UICanvas/_mainmap/select_car:CarSelectionView",
+        ["Map/UICanvas/_mainmap/select_track:RaceSelectionView.m_background.RaceName"] = "Map/UICanvas/_mainmap/select_track/RaceName:Text",
+        ["Map/UICanvas/_mainmap/select_track:RaceSelectionView.m_background.CupName"] = "Map/UICanvas/_mainmap/select_track/CupName:Text",
         ["Race/UI:UIManager.m_ingameUITransform"] = "IngameUI:Transform",
         ["Race/Nav:UINavContext.m_defaultNavActions.CancelAction"] = "IngameUI/HUD/PauseButton:UINavTriggerAction",
-        ["Map/UICanvas/WorldMap/Cups:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/Cups/Content:RectTransform",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_activityButton"] = "Map/UICanvas/WorldMap/Activity",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/WorldMap/select_car/Cars:ScrollRect",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_carsParent"] = "Map/UICanvas/WorldMap/select_car/Cars/cars:RectTransform",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_goArrowLeft"] = "Map/UICanvas/WorldMap/select_car/ArrowLeft",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_goArrowRight"] = "Map/UICanvas/WorldMap/select_car/ArrowRight",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_title"] = "Map/UICanvas/WorldMap/select_car/Title/Name:Text",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_titleLevel"] = "Map/UICanvas/WorldMap/select_car/Title/Level:Text",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_raceButtonGO"] = "Map/UICanvas/WorldMap/select_car/Next",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_upgradeButton"] = "Map/UICanvas/WorldMap/select_car/Upgrade/Button",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_maxUpgradeButton"] = "Map/UICanvas/WorldMap/select_car/MaxUpgrade/Button",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_shareButton"] = "Map/UICanvas/WorldMap/select_car/Share/Button",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_carBlockedGO"] = "Map/UICanvas/WorldMap/select_car/Blocked",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_carBlocked_anim"] = "Map/UICanvas/WorldMap/select_car/Blocked/Anim:Animation",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_buyButton"] = "Map/UICanvas/WorldMap/select_car/Buy",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_toGetButton"] = "Map/UICanvas/WorldMap/select_car/ToGet",
-        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_animation"] = "Map/UICanvas/WorldMap/RaceShop/Anim:Animation",
-        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_slot"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot",
-        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_car_pos"] = "Map/UICanvas/WorldMap/RaceShop/Car/Stage/Pos:Transform",
-        ["Map/UICanvas/WorldMap/RaceShop:RaceShopView.m_popUp_rawImage"] = "Map/UICanvas/WorldMap/RaceShop/PopUp/Image:RawImage",
-        ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_text_count"] = "Map/UICanvas/WorldMap/RaceShop/Slots/Slot/Count/Text:Text",
-        ["Map/UICanvas/WorldMap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_View"] = "Map/UICanvas/WorldMap/RaceShop:RaceShopView",
-        ["Map/UICanvas/WorldMap/select_car/Cars:ScrollRect.m_Content"] = "Map/UICanvas/WorldMap/select_car/Cars/cars:RectTransform",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_arena_button"] = "Map/UICanvas/WorldMap/m_arena_button",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_ladder_button"] = "Map/UICanvas/WorldMap/m_ladder_button",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_rally_button"] = "Map/UICanvas/WorldMap/m_rally_button",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_redEnvelope"] = "Map/UICanvas/WorldMap/RedEnvelope",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_btnEndless"] = "Map/UICanvas/WorldMap/m_btnEndless",
-        ["Map/UICanvas/WorldMap/select_car:CarSelectionView.m_startGameButton"] = "Map/UICanvas/WorldMap/select_car/StartGame",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_uiTitle"] = "Map/UICanvas/WorldMap/Title:UIAnimationComponent",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_goPopUpBlocked"] = "Map/UICanvas/WorldMap/PopUpBlocked",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_uiPopUpBlocked"] = "Map/UICanvas/WorldMap/PopUpBlocked:UIAnimationComponent",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_nextCupAction"] = "Map/UICanvas/WorldMap/NextCup:UINavTriggerAction",
-        ["Map/UICanvas/WorldMap:WorldMapView.m_prevCupAction"] = "Map/UICanvas/WorldMap/PrevCup:UINavTriggerAction",
-        ["Map/UICanvas/WorldMap/NextCup:UINavTriggerAction.m_eventTrigger"] = "Map/UICanvas/WorldMap/NextCup:EventTrigger",
-        ["Map/UICanvas/WorldMap/PrevCup:UINavTriggerAction.m_eventTrigger"] = "Map/UICanvas/WorldMap/PrevCup:EventTrigger",
+        ["Map/UICanvas/_mainmap/map_scroll_rect:ScrollRect.m_Content"] = "Map/UICanvas/_mainmap/map_scroll_rect/map:RectTransform",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_activityButton"] = "Map/UICanvas/_mainmap/Activity",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_carScrollRect"] = "Map/UICanvas/_mainmap/select_car/Cars:ScrollRect",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_carsParent"] = "Map/UICanvas/_mainmap/select_car/Cars/cars:RectTransform",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_goArrowLeft"] = "Map/UICanvas/_mainmap/select_car/ArrowLeft",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_goArrowRight"] = "Map/UICanvas/_mainmap/select_car/ArrowRight",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_title"] = "Map/UICanvas/_mainmap/select_car/Title/Name:Text",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_titleLevel"] = "Map/UICanvas/_mainmap/select_car/Title/Level:Text",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_raceButtonGO"] = "Map/UICanvas/_mainmap/select_car/Next",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_upgradeButton"] = "Map/UICanvas/_mainmap/select_car/bottom_bar/Upgrade_Group/Upgrade/Button_Upgrade",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_maxUpgradeButton"] = "Map/UICanvas/_mainmap/select_car/MaxUpgrade/Button",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_shareButton"] = "Map/UICanvas/_mainmap/select_car/Share/Button",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_carBlockedGO"] = "Map/UICanvas/_mainmap/select_car/Blocked",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_carBlocked_anim"] = "Map/UICanvas/_mainmap/select_car/Blocked/Anim:Animation",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_buyButton"] = "Map/UICanvas/_mainmap/select_car/Buy",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_toGetButton"] = "Map/UICanvas/_mainmap/select_car/ToGet",
+        ["Map/UICanvas/_mainmap/RaceShop:RaceShopView.m_animation"] = "Map/UICanvas/_mainmap/RaceShop/Anim:Animation",
+        ["Map/UICanvas/_mainmap/RaceShop:RaceShopView.m_slot"] = "Map/UICanvas/_mainmap/RaceShop/Slots/Slot",
+        ["Map/UICanvas/_mainmap/RaceShop:RaceShopView.m_car_pos"] = "Map/UICanvas/_mainmap/RaceShop/Car/Stage/Pos:Transform",
+        ["Map/UICanvas/_mainmap/RaceShop:RaceShopView.m_popUp_rawImage"] = "Map/UICanvas/_mainmap/RaceShop/PopUp/Image:RawImage",
+        ["Map/UICanvas/_mainmap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_text_count"] = "Map/UICanvas/_mainmap/RaceShop/Slots/Slot/Count/Text:Text",
+        ["Map/UICanvas/_mainmap/RaceShop/Slots/Slot:RaceShopSlotComponent.m_View"] = "Map/UICanvas/_mainmap/RaceShop:RaceShopView",
+        ["Map/UICanvas/_mainmap/select_car/Cars:ScrollRect.m_Content"] = "Map/UICanvas/_mainmap/select_car/Cars/cars:RectTransform",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_arena_button"] = "Map/UICanvas/_mainmap/m_arena_button",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_ladder_button"] = "Map/UICanvas/_mainmap/m_ladder_button",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_rally_button"] = "Map/UICanvas/_mainmap/m_rally_button",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_redEnvelope"] = "Map/UICanvas/_mainmap/RedEnvelope",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_btnEndless"] = "Map/UICanvas/_mainmap/m_btnEndless",
+        ["Map/UICanvas/_mainmap/select_car:CarSelectionView.m_startGameButton"] = "Map/UICanvas/_mainmap/select_car/StartGame",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_uiTitle"] = "Map/UICanvas/_mainmap/Title:UIAnimationComponent",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_goPopUpBlocked"] = "Map/UICanvas/_mainmap/PopUpBlocked",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_uiPopUpBlocked"] = "Map/UICanvas/_mainmap/PopUpBlocked:UIAnimationComponent",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_nextCupAction"] = "Map/UICanvas/_mainmap/NextCup:UINavTriggerAction",
+        ["Map/UICanvas/_mainmap:WorldMapView.m_prevCupAction"] = "Map/UICanvas/_mainmap/PrevCup:UINavTriggerAction",
+        ["Map/UICanvas/_mainmap/NextCup:UINavTriggerAction.m_eventTrigger"] = "Map/UICanvas/_mainmap/NextCup:EventTrigger",
+        ["Map/UICanvas/_mainmap/PrevCup:UINavTriggerAction.m_eventTrigger"] = "Map/UICanvas/_mainmap/PrevCup:EventTrigger",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
     // "path:GameObject.SetActive" shows that object.
     static readonly Dictionary<string, string> Listeners = new Dictionary<string, string>
     {
-        ["Map/UICanvas/WorldMap/select_track/Next"] = "Map/UICanvas/WorldMap/select_track:RaceSelectionView.OnNextButtonClicked",
-        ["Map/UICanvas/WorldMap/select_car/Next"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowRaceShop",
-        ["Map/UICanvas/WorldMap/RaceShop/m_button_normal_race"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
-        ["Map/UICanvas/WorldMap/Activity"] = "Map/UICanvas:MapHudView.ShowActivity",
-        ["Map/UICanvas/WorldMap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
-        ["Map/UICanvas/WorldMap/CoinShop"] = "Map/UICanvas/WorldMap:WorldMapView.ShowCoinShopPanel",
-        ["Map/UICanvas/WorldMap/DiamondShop"] = "Map/UICanvas/WorldMap:WorldMapView.ShowDiamondShopPanel",
-        ["Map/UICanvas/WorldMap/DayPackage/Button"] = "Map/UICanvas/WorldMap:WorldMapView.ShowDayPackage",
+        ["Map/UICanvas/_mainmap/select_track/Next"] = "Map/UICanvas/_mainmap/select_track:RaceSelectionView.OnNextButtonClicked",
+        ["Map/UICanvas/_mainmap/select_car/Next"] = "Map/UICanvas/_mainmap:WorldMapView.OnShowRaceShop",
+        ["Map/UICanvas/_mainmap/RaceShop/m_button_normal_race"] = "Map/UICanvas/_mainmap:WorldMapView.OnRaceClick",
+        ["Map/UICanvas/_mainmap/Activity"] = "Map/UICanvas:MapHudView.ShowActivity",
+        ["Map/UICanvas/_mainmap/m_task_button"] = "Map/UICanvas:MapHudView.ShowTaskPanel",
+        ["Map/UICanvas/_mainmap/CoinShop"] = "Map/UICanvas/_mainmap:WorldMapView.ShowCoinShopPanel",
+        ["Map/UICanvas/_mainmap/DiamondShop"] = "Map/UICanvas/_mainmap:WorldMapView.ShowDiamondShopPanel",
+        ["Map/UICanvas/_mainmap/DayPackage/Button"] = "Map/UICanvas/_mainmap:WorldMapView.ShowDayPackage",
         ["Map/UICanvas/Options/m_redeemButton"] = "Map/UICanvas/Options:OptionsView.OnShowRedeem",
         ["Map/UICanvas/Options/m_restorePurchaseButton"] = "Map/UICanvas/Options:OptionsView.RestorePurchase",
-        ["Map/UICanvas/WorldMap/m_arena_button"] = "Map/UICanvas:MapHudView.OnArenaClick",
-        ["Map/UICanvas/WorldMap/m_ladder_button"] = "Map/UICanvas:MapHudView.ShowLadder",
-        ["Map/UICanvas/WorldMap/m_rally_button"] = "Map/UICanvas:MapHudView.ShowRally",
-        ["Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options"] = "Map/UICanvas/Options:GameObject.SetActive",
-        ["Map/UICanvas/WorldMap/m_feedbackBtn"] = "Map/UICanvas/WorldMap:WorldMapView.ShowFeedback",
-        ["Map/UICanvas/WorldMap/m_btnEndless"] = "Map/UICanvas:MapHudView.ShowEndless",
-        ["Map/UICanvas/WorldMap/EndlessGarage"] = "Map/UICanvas/WorldMap:WorldMapView.OnShowEndlessGarage",
-        ["Map/UICanvas/WorldMap/select_car/StartGame"] = "Map/UICanvas/WorldMap:WorldMapView.OnRaceClick",
+        ["Map/UICanvas/_mainmap/m_arena_button"] = "Map/UICanvas:MapHudView.OnArenaClick",
+        ["Map/UICanvas/_mainmap/m_ladder_button"] = "Map/UICanvas:MapHudView.ShowLadder",
+        ["Map/UICanvas/_mainmap/m_rally_button"] = "Map/UICanvas:MapHudView.ShowRally",
+        ["Map/UICanvas/_mainmap/m_ui_tween_optionMenu/Options"] = "Map/UICanvas/Options:GameObject.SetActive",
+        ["Map/UICanvas/_mainmap/m_feedbackBtn"] = "Map/UICanvas/_mainmap:WorldMapView.ShowFeedback",
+        ["Map/UICanvas/_mainmap/m_btnEndless"] = "Map/UICanvas:MapHudView.ShowEndless",
+        ["Map/UICanvas/_mainmap/EndlessGarage"] = "Map/UICanvas/_mainmap:WorldMapView.OnShowEndlessGarage",
+        ["Map/UICanvas/_mainmap/select_car/StartGame"] = "Map/UICanvas/_mainmap:WorldMapView.OnRaceClick",
         ["Congratulations/Continue"] = "Congratulations:LoadingAssist.GoToMap",
-        ["Map/UICanvas/WorldMap/NextCup"] = "Map/UICanvas/WorldMap/Cups:ScrollRectSnap.SnapRight",
+        ["Map/UICanvas/_mainmap/NextCup"] = "Map/UICanvas/_mainmap/map_scroll_rect:ScrollRectSnap.SnapRight",
     };
 
     // Panels that are active when their scene loads (their first OnEnable runs then) and hidden right after.
@@ -202,19 +202,19 @@ static class Scenes
     // Inspector values: "path:Component.field" = the value (an enum member's name, a number or a string).
     static readonly Dictionary<string, string> Values = new Dictionary<string, string>
     {
-        ["Map/UICanvas/WorldMap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
+        ["Map/UICanvas/_mainmap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
         ["Race/Nav:UINavContext.m_id"] = "Gameplay",
-        ["Map/UICanvas/WorldMap/select_track/Races1:RaceSelectionComponent.m_isTutorial"] = "true",
+        ["Map/UICanvas/_mainmap/select_track/Races1:RaceSelectionComponent.m_isTutorial"] = "true",
     };
 
     // "path" = the clip names its Animation must hold ("a, b").
     static readonly Dictionary<string, string> Clips = new Dictionary<string, string>
     {
         ["UICanvas/ResourceDownload/Name/Tween"] = "scale_tween",
-        ["Map/UICanvas/WorldMap/select_car/Blocked/Anim"] = "unlock_car",
-        ["Map/UICanvas/WorldMap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
-        ["Map/UICanvas/WorldMap/Title"] = "title_in",
-        ["Map/UICanvas/WorldMap/PopUpBlocked"] = "pop_up_in",
+        ["Map/UICanvas/_mainmap/select_car/Blocked/Anim"] = "unlock_car",
+        ["Map/UICanvas/_mainmap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
+        ["Map/UICanvas/_mainmap/Title"] = "title_in",
+        ["Map/UICanvas/_mainmap/PopUpBlocked"] = "pop_up_in",
     };
 
     static Assembly[] _assemblies;
@@ -327,7 +327,7 @@ static class Scenes
             var method = owner?.GetType().GetMethods().FirstOrDefault(m => m.Name == call[1] && m.GetParameters().All(p => p.IsOptional));
             if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, method.GetParameters().Select(p => p.DefaultValue).ToArray()));
         }
-        if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
+        if (made.ContainsKey("Map/UICanvas/_mainmap")) WireMap(made);
         if (made.ContainsKey("Race/Level")) WireRace(made, sceneName);
         foreach (var root in roots) root.SetActive(true);
         foreach (var path in HiddenAfterLoad)
@@ -340,11 +340,11 @@ static class Scenes
     // animator's transition clip, whose end event calls FinishedTransition on the animator's object.
     static void WireMap(Dictionary<string, GameObject> made)
     {
-        var map = made["Map/UICanvas/WorldMap"].GetComponent<WorldMapView>();
-        var cups = made["Map/UICanvas/WorldMap/Cups"];
+        var map = made["Map/UICanvas/_mainmap"].GetComponent<WorldMapView>();
+        var cups = made["Map/UICanvas/_mainmap/map_scroll_rect"];
         var snap = cups.GetComponent<ScrollRectSnap>();
         var activator = cups.GetComponent<CityButtonActivator>();
-        var content = made["Map/UICanvas/WorldMap/Cups/Content"].transform;
+        var content = made["Map/UICanvas/_mainmap/map_scroll_rect/map"].transform;
         const float pageWidth = 1280f;
         foreach (var cup in GameItemContainer.Instance.GetItemsOfType<com.branevia.retroracers.model.item.game.cup.Cup>())
         {
@@ -363,19 +363,19 @@ static class Scenes
         snap.OnSnapEnter.AddListener(map.OnSnapEnter);
         snap.OnSnapExit.AddListener(map.OnSnapExit);
         var carList = Resources.Load<CarModelDataList>("Cars/CarModelDataList");
-        made["Map/UICanvas/WorldMap/select_car"].GetComponent<CarSelectionView>().CarList = carList;
-        Set(made["Map/UICanvas/WorldMap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);
-        foreach (var view in new[] { "select_track", "select_car", "RaceShop" }) made["Map/UICanvas/WorldMap/" + view].SetActive(false);
-        var garage = made["Map/UICanvas/WorldMap/select_car"].GetComponent<CarSelectionView>();
-        var carSnap = made["Map/UICanvas/WorldMap/select_car/Cars"].GetComponent<ScrollRectSnap>();
-        made["Map/UICanvas/WorldMap/Garage"].GetComponent<Button>().onClick.AddListener(map.OnShowGarage);
+        made["Map/UICanvas/_mainmap/select_car"].GetComponent<CarSelectionView>().CarList = carList;
+        Set(made["Map/UICanvas/_mainmap/RaceShop"].GetComponent<RaceShopView>(), "m_carModelDataList", carList);
+        foreach (var view in new[] { "select_track", "select_car", "RaceShop" }) made["Map/UICanvas/_mainmap/" + view].SetActive(false);
+        var garage = made["Map/UICanvas/_mainmap/select_car"].GetComponent<CarSelectionView>();
+        var carSnap = made["Map/UICanvas/_mainmap/select_car/Cars"].GetComponent<ScrollRectSnap>();
+        made["Map/UICanvas/_mainmap/Garage"].GetComponent<Button>().onClick.AddListener(map.OnShowGarage);
         carSnap.OnSnapTargetChange.AddListener(garage.OnSnapChange);
-        OnClick(made["Map/UICanvas/WorldMap/select_car/ArrowLeft"], carSnap.SnapLeft);
-        OnClick(made["Map/UICanvas/WorldMap/select_car/ArrowRight"], carSnap.SnapRight);
-        OnClick(made["Map/UICanvas/WorldMap/NextCup"], snap.SnapRight);
-        OnClick(made["Map/UICanvas/WorldMap/PrevCup"], snap.SnapLeft);
-        made["Map/UICanvas/WorldMap/select_car/Back"].GetComponent<Button>().onClick.AddListener(garage.OnBackButtonClicked);
-        var clips = made["Map/UICanvas/WorldMap/Transition"].AddComponent<AnimatorClipEvents>();
+        OnClick(made["Map/UICanvas/_mainmap/select_car/ArrowLeft"], carSnap.SnapLeft);
+        OnClick(made["Map/UICanvas/_mainmap/select_car/ArrowRight"], carSnap.SnapRight);
+        OnClick(made["Map/UICanvas/_mainmap/NextCup"], snap.SnapRight);
+        OnClick(made["Map/UICanvas/_mainmap/PrevCup"], snap.SnapLeft);
+        made["Map/UICanvas/_mainmap/select_car/Back"].GetComponent<Button>().onClick.AddListener(garage.OnBackButtonClicked);
+        var clips = made["Map/UICanvas/_mainmap/Transition"].AddComponent<AnimatorClipEvents>();
         clips.EndEvents[Animator.StringToHash("Animated Transition")] = "FinishedTransition";
     }
 

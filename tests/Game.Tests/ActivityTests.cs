@@ -49,7 +49,7 @@ public class ActivityTests : IDisposable
     // Opens the activity view from the map's button on the tab of that name.
     static void OpenTab(string name)
     {
-        Click("Map/UICanvas/WorldMap/Activity");
+        Click("Map/UICanvas/_mainmap/Activity");
         Transform tabs = GameObject.Find(Activity + "/Tabs").transform;
         Click(Enumerable.Range(0, tabs.childCount).Select(i => tabs.GetChild(i).gameObject)
             .First(t => t.activeSelf && t.transform.Find("m_name").GetComponent<Text>().text == name));
@@ -86,10 +86,10 @@ public class ActivityTests : IDisposable
         BootToMap();
         OpenTab("Daily gift");
         Click(Activity + "/Panels/DayGift(Clone)/Days/slot0");
-        Assert.Equal("200", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Assert.Equal("200", Shown("Map/UICanvas/_mainmap/m_coinCount"));
         Click(Activity + "/Panels/DayGift(Clone)/Days/slot0");
         Click(Activity + "/Panels/DayGift(Clone)/Days/slot1");
-        Assert.Equal("200", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Assert.Equal("200", Shown("Map/UICanvas/_mainmap/m_coinCount"));
         Assert.Equal(new[] { 3, 2 }, Reload(1).data.Take(2).Select(d => d.status));
 
         // The next day (the claim a day older) opens day 2 and only day 2.
@@ -104,7 +104,7 @@ public class ActivityTests : IDisposable
         BootToMap();
         OpenTab("Free gift");
         Click(Activity + "/Panels/FreeGift(Clone)/m_drawBtn");
-        Assert.Equal("20", Shown("Map/UICanvas/WorldMap/m_diamondsCount"));
+        Assert.Equal("20", Shown("Map/UICanvas/_mainmap/m_diamondsCount"));
         Assert.Equal(3, Reload(7).status);
         bool again = false;
         ActivityManager.instance.SendGetActivityAward(HDelegateReference.Build(() => again = true), 7);
@@ -182,7 +182,7 @@ public class ActivityTests : IDisposable
     {
         string ann = PlayerRun.NewDataPath(Profile(",\"Coin\":300,\"CarUpgradeInfo\":[{\"CarId\":10060,\"Level\":2}]"));
         PlayerRun.Run(ann, "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "click " + Activity + "/m_closeBtn", "wait 2",
-            "click Map/UICanvas/WorldMap/Garage", "wait 2", "click Map/UICanvas/WorldMap/select_car/Upgrade/Button", "wait 3");
+            "click Map/UICanvas/_mainmap/Garage", "wait 2", "click Map/UICanvas/_mainmap/select_car/bottom_bar/Upgrade_Group/Upgrade/Button_Upgrade", "wait 3");
         string bob = PlayerRun.NewDataPath(Profile());
         File.Copy(Path.Combine(ann, "game-server.json"), Path.Combine(bob, "game-server.json"));
         string shown = PlayerRun.Run(bob, "wait 30", "tree Map/UICanvas/Broadcast");
@@ -202,7 +202,7 @@ public class ActivityTests : IDisposable
         Assert.Null(GameObject.Find("Map/UICanvas/ShareSelectPanel"));
         Assert.Equal(1, UserProfilePersistence.Instance.UserProfile.share);
         Click(Activity + "/Panels/Share(Clone)/m_drawBtn");
-        Assert.Equal("30", Shown("Map/UICanvas/WorldMap/m_diamondsCount"));
+        Assert.Equal("30", Shown("Map/UICanvas/_mainmap/m_diamondsCount"));
         Assert.NotNull(GameObject.Find(Activity + "/Panels/Share(Clone)/m_hasDrawBtn"));
         Assert.Equal(3, Reload(6).status);
     }
@@ -252,11 +252,11 @@ public class ActivityTests : IDisposable
         profile.RedEnvelopeGetCoinCount = 999;
         profile.RedEnvelopeGetCoinTime = profile.RedEnvelopeGetRedEnvelopeTime = HTimeManager.Now;
         profile.RedEnvelopeGetRedEnvelopeCount = 3;
-        Click("Map/UICanvas/WorldMap/RedEnvelope/m_button");
-        Assert.Equal("101", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Click("Map/UICanvas/_mainmap/RedEnvelope/m_button");
+        Assert.Equal("101", Shown("Map/UICanvas/_mainmap/m_coinCount"));
         Assert.True(RedEnvelopeManager.Instance.IsGotCoinMax());
-        Click("Map/UICanvas/WorldMap/RedEnvelope/m_button");
-        Assert.Equal("101", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Click("Map/UICanvas/_mainmap/RedEnvelope/m_button");
+        Assert.Equal("101", Shown("Map/UICanvas/_mainmap/m_coinCount"));
 
         profile.RedEnvelopeGetCoinTime = HTimeManager.Now.AddDays(-1);
         Assert.False(RedEnvelopeManager.Instance.IsGotCoinMax());

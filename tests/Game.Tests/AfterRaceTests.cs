@@ -48,7 +48,7 @@ public class AfterRaceTests
         var (output, profile) = RunPlayer("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"InputType\":2}",
             "wait 200", "tree IngameUI/ResultsAndRewards/Rewards/m_text_coin",
             "click IngameUI/ResultsAndRewards/Results/Next", "wait 5",
-            "click IngameUI/ResultsAndRewards/Rewards/Next", "wait 30", "tree Map/UICanvas/WorldMap/m_coinCount");
+            "click IngameUI/ResultsAndRewards/Rewards/Next", "wait 30", "tree Map/UICanvas/_mainmap/m_coinCount");
 
         int earned = int.Parse(Shown(output, "m_text_coin"));
         Assert.Equal((100 + earned).ToString(), Shown(output, "m_coinCount"));
@@ -64,11 +64,11 @@ public class AfterRaceTests
     [Fact]
     public void WonCareerRacePaysItsScoreAndOpensTheNextRace()
     {
-        const string W = "Map/UICanvas/WorldMap", R = "IngameUI/ResultsAndRewards";
+        const string W = "Map/UICanvas/_mainmap", R = "IngameUI/ResultsAndRewards";
         var (output, profile) = RunPlayer("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"InputType\":2,\"CompleteTutorials\":[101,102,141,142],"
             + "\"Cars\":[{\"ItemId\":\"royal\",\"BaseGameItemId\":\"royal\"}],\"LastChosenCar\":\"royal\"}",
             "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "tree " + W + "/m_coinCount",
-            "click " + W + "/Cups/Content/01_california/01_san_francisco/Unlocked", "wait 1", "click " + W + "/select_track/Next", "wait 1",
+            "click " + W + "/map_scroll_rect/map/points/01_california/01_san_francisco/city_button/_button_3_races", "wait 1", "click " + W + "/select_track/Next", "wait 1",
             "click " + W + "/select_car/Next", "wait 1", "click " + W + "/RaceShop/m_button_normal_race", "wait 200",
             "tree " + R + "/Results/Ranks", "click " + R + "/Results/Next", "wait 5", "tree " + R + "/Rewards", "click " + R + "/Rewards/Next", "wait 30",
             "tree " + W + "/m_coinCount", "click " + W + "/RaceShop/m_button_normal_race", "wait 200", "tree " + R + "/Results/m_leaderboardHeader");
@@ -88,7 +88,7 @@ public class AfterRaceTests
     [Fact]
     public void BuyingTheLockedCupUnlocksItOnTheMap()
     {
-        const string W = "Map/UICanvas/WorldMap";
+        const string W = "Map/UICanvas/_mainmap";
         var (output, profile) = RunPlayer("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142],\"Diamond\":60}",
             "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "click " + W + "/NextCup", "wait 8", "tree " + W + "/PopUpBlocked",
             "click " + W + "/PopUpBlocked/m_unlockButton", "wait 2", "click Map/UICanvas/UnlockCupPanel/m_buyOneBtn", "wait 3",

@@ -10,7 +10,7 @@ using Xunit;
 // process of its own (Isolated).
 public class GarageTests : IDisposable
 {
-    const string Garage = "Map/UICanvas/WorldMap/select_car";
+    const string Garage = "Map/UICanvas/_mainmap/select_car";
 
     // Boots with a profile past the tutorials (the buy-car and upgrade steps too) and runs to the map.
     static void StartAtMap(string profile)
@@ -45,7 +45,7 @@ public class GarageTests : IDisposable
     {
         if (Isolated.Elsewhere(this)) return;
         StartAtMap("\"Coin\":350");
-        Click("Map/UICanvas/WorldMap/Garage");
+        Click("Map/UICanvas/_mainmap/Garage");
         Click(Garage + "/ArrowRight");
         Assert.Equal("Falcon", Shown(Garage + "/Title/Name"));
         Assert.Equal("300", Shown(Garage + "/Buy/imagePanel/image/text"));
@@ -53,7 +53,7 @@ public class GarageTests : IDisposable
         Click(Garage + "/Buy");
         Assert.True(CarConfigManager.Instance.HasCar(10020));
         Assert.Equal(50, CurrencyManager.Instance.GetCoin());
-        Assert.Equal("50", Shown("Map/UICanvas/WorldMap/m_coinCount"));
+        Assert.Equal("50", Shown("Map/UICanvas/_mainmap/m_coinCount"));
         Assert.Equal("falcon", UserProfilePersistence.Instance.GetLastChosenCar());
         Assert.False(GameObject.Find(Garage + "/Buy") != null);
 
@@ -68,12 +68,12 @@ public class GarageTests : IDisposable
     {
         if (Isolated.Elsewhere(this)) return;
         StartAtMap("\"Coin\":250");
-        Click("Map/UICanvas/WorldMap/Garage");
+        Click("Map/UICanvas/_mainmap/Garage");
         string speed = Garage + "/m_carStatsComponent/m_maxSpeedElement/m_txtInfo";
         Assert.Equal(" Lv1", Shown(Garage + "/Title/Level"));
         Assert.Equal("172 km/h", Shown(speed));
 
-        Click(Garage + "/Upgrade/Button");
+        Click(Garage + "/bottom_bar/Upgrade_Group/Upgrade/Button_Upgrade");
         Assert.Equal(2, CarUpgradeManager.Instance.GetPlayerCarLevel("legend"));
         Assert.Equal(150, CurrencyManager.Instance.GetCoin());
         Assert.Equal(" Lv2", Shown(Garage + "/Title/Level"));
@@ -90,8 +90,8 @@ public class GarageTests : IDisposable
     // From the map through the race selection and the garage to the race shop, as the player goes.
     static void ToRaceShop()
     {
-        Click("Map/UICanvas/WorldMap/Cups/Content/01_california/01_san_francisco/Unlocked");
-        Click("Map/UICanvas/WorldMap/select_track/Next");
+        Click("Map/UICanvas/_mainmap/map_scroll_rect/map/points/01_california/01_san_francisco/city_button/_button_3_races");
+        Click("Map/UICanvas/_mainmap/select_track/Next");
         Click(Garage + "/Next");
     }
 
@@ -103,12 +103,12 @@ public class GarageTests : IDisposable
         // The shop's gift video takes the place of one slot's buy button at random: this seed gives it to another.
         UnityEngine.Random.seed = 4;
         ToRaceShop();
-        Assert.Equal("One nitro", Shown("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/m_text_desc"));
-        Click("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/m_button");
+        Assert.Equal("One nitro", Shown("Map/UICanvas/_mainmap/RaceShop/Slots/slot0/m_text_desc"));
+        Click("Map/UICanvas/_mainmap/RaceShop/Slots/slot0/m_button");
         Assert.Equal(50, CurrencyManager.Instance.GetCoin());
-        Assert.Equal("1", Shown("Map/UICanvas/WorldMap/RaceShop/Slots/slot0/Count/Text"));
+        Assert.Equal("1", Shown("Map/UICanvas/_mainmap/RaceShop/Slots/slot0/Count/Text"));
 
-        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        Click("Map/UICanvas/_mainmap/RaceShop/m_button_normal_race");
         EngineHost.Run(10);
         Assert.Equal("san_francisco_01", SceneManager.GetActiveScene().name);
         PlayerCar car = RRApplication.Instance.Game.PlayerCar;
@@ -131,13 +131,13 @@ public class GarageTests : IDisposable
         if (Isolated.Elsewhere(this)) return;
         StartAtMap("\"Strength\":0");
         ToRaceShop();
-        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        Click("Map/UICanvas/_mainmap/RaceShop/m_button_normal_race");
         Assert.Equal("map", SceneManager.GetActiveScene().name);
         Click("Map/UICanvas/add_strength/m_button_vedio");
         Assert.Null(GameObject.Find("Map/UICanvas/add_strength"));
         Assert.Equal(5, CurrencyManager.Instance.GetStrength().Strength);
 
-        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        Click("Map/UICanvas/_mainmap/RaceShop/m_button_normal_race");
         Assert.Equal("san_francisco_01", SceneManager.GetActiveScene().name);
         Assert.Equal(4, CurrencyManager.Instance.GetStrength().Strength);
     }
@@ -210,7 +210,7 @@ public class GarageTests : IDisposable
         if (Isolated.Elsewhere(this)) return;
         StartAtMap("\"Diamond\":0,\"InputType\":2");
         ToRaceShop();
-        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        Click("Map/UICanvas/_mainmap/RaceShop/m_button_normal_race");
         EngineHost.Run(15);
         CarFuelTank tank = RRApplication.Instance.Game.PlayerCar.FuelTank;
         while (tank.CurrentTotalFuelLevel > 0) tank.LoseCarCollisionFuel();

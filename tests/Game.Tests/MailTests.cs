@@ -13,7 +13,7 @@ public class MailTests
         string before = PlayerRun.Run(PlayerRun.NewDataPath(), "wait 20", "tree Map/UICanvas/MapMail/Badge", "click Map/UICanvas/MapMail/m_mail_button", "wait 1",
             "tree Map/UICanvas/Mail/Grid/slot0", "click Map/UICanvas/Mail/Grid/slot0/m_button", "wait 1", "tree Map/UICanvas/ItemRewards",
             "click Map/UICanvas/ItemRewards/m_button_close", "wait 1", "tree Map/UICanvas/Mail/Grid", "tree Map/UICanvas/MapMail/Badge",
-            "tree Map/UICanvas/WorldMap/m_coinCount");
+            "tree Map/UICanvas/_mainmap/m_coinCount");
         string[] parts = before.Split("Coins x500");
         Assert.Equal(2, parts.Length);
         Assert.Equal("2", PlayerRun.Shown(parts[0], "Count"));

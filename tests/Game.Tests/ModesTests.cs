@@ -60,7 +60,7 @@ public class ModesTests : IDisposable
     public void HonorShopSellsForHonorAndRefusesWhenShort()
     {
         if (Isolated.Elsewhere(this)) return;
-        Click("Map/UICanvas/WorldMap/m_ladder_button");
+        Click("Map/UICanvas/_mainmap/m_ladder_button");
         Click("Map/UICanvas/LadderPanel/m_shopButton");
         const string item = "Map/UICanvas/UI_LadderShop/Honor/Item(Clone)";
         Assert.Equal("25", GameObject.Find("Map/UICanvas/UI_LadderShop/m_honorCount").GetComponent<UnityEngine.UI.Text>().text);

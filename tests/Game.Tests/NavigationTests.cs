@@ -11,8 +11,8 @@ public class NavigationTests
     {
         string output = PlayerRun.Run(PlayerRun.NewDataPath(), "wait 20",
             "tree Map/UICanvas/ModalView(Clone)/OkTrigger", "key Return", "wait 1",
-            "tree Map/UICanvas/WorldMap/Cups/Content/01_california/01_san_francisco/Unlocked", "key Return", "wait 1",
-            "tree Map/UICanvas/WorldMap/select_track", "click Map/UICanvas/WorldMap/m_button_userInfo", "wait 1",
+            "tree Map/UICanvas/_mainmap/map_scroll_rect/map/points/01_california/01_san_francisco/city_button/_button_3_races", "key Return", "wait 1",
+            "tree Map/UICanvas/_mainmap/select_track", "click Map/UICanvas/_mainmap/m_button_userInfo", "wait 1",
             "tree Map/UICanvas/UserInfoPanel/m_copyButton", "key RightArrow", "wait 1", "tree Map/UICanvas/UserInfoPanel/m_copyButton",
             "tree Map/UICanvas/UserInfoPanel/m_updateNameButton", "key Return", "wait 1", "tree Map/UICanvas/UI_ResetName/m_inputField_Name");
         Assert.Contains("OkTrigger\n  m_highlight\n", output);
@@ -27,12 +27,12 @@ public class NavigationTests
     [Fact]
     public void ArrowsMoveTheMapHighlightFromCupToCup()
     {
-        const string W = "Map/UICanvas/WorldMap";
+        const string W = "Map/UICanvas/_mainmap";
         System.Func<string, string> items = ids => string.Join(",", ids.Split(' ').Select(id => "{\"ItemId\":\"" + id + "\",\"BaseGameItemId\":\"" + id + "\"}"));
         string output = PlayerRun.Run(PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Cups\":[" +
             items("01_california 02_nevada") + "],\"Cities\":[" + items("00_tutorial 01_san_francisco 02_las_vegas") + "]}"), "wait 20", "key Return", "wait 1",
-            "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "wait 2", "tree " + W + "/Cups/Content/02_nevada", "key RightArrow", "wait 8",
-            "tree " + W + "/m_title", "tree " + W + "/Cups/Content/02_nevada", "key Return", "wait 1", "tree " + W + "/select_track/RaceName");
+            "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "wait 2", "tree " + W + "/map_scroll_rect/map/points/02_nevada", "key RightArrow", "wait 8",
+            "tree " + W + "/m_title", "tree " + W + "/map_scroll_rect/map/points/02_nevada", "key Return", "wait 1", "tree " + W + "/select_track/RaceName");
         Assert.Contains("02_las_vegas\n    Name\n    Unlocked\n    Locked\n", output);
         Assert.Contains("m_title \"Nevada\"", output);
         Assert.Contains("02_las_vegas\n    Name \"Las Vegas\"\n    Unlocked\n      m_highlight\n", output);

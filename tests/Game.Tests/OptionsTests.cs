@@ -4,7 +4,7 @@ using Xunit;
 
 public class OptionsTests
 {
-    private const string OpenOptions = "click Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options";
+    private const string OpenOptions = "click Map/UICanvas/_mainmap/m_ui_tween_optionMenu/Options";
 
     // Each option of the map's options panel, switched, is kept in the profile and shown again after a
     // restart: music, SFX and speech off, the classic tune and the retro pixel camera on, speeds in mph,

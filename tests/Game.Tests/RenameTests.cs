@@ -4,13 +4,13 @@ using Xunit;
 
 public class RenameTests
 {
-    private static readonly string[] Open = { "click Map/UICanvas/WorldMap/m_button_userInfo", "wait 1", "click Map/UICanvas/UserInfoPanel/m_updateNameButton", "wait 1" };
+    private static readonly string[] Open = { "click Map/UICanvas/_mainmap/m_button_userInfo", "wait 1", "click Map/UICanvas/UserInfoPanel/m_updateNameButton", "wait 1" };
 
     private static string[] Rename(string name)
     {
         return new[] { Open[0], Open[1], Open[2], Open[3], "type Map/UICanvas/UI_ResetName/m_inputField_Name " + name,
             "click Map/UICanvas/UI_ResetName/m_button_Yes", "wait 1", "tree Map/UICanvas/UI_HintPanel(Clone)", "wait 3",
-            "click Map/UICanvas/UI_ResetName/m_button_No", "wait 1", "tree Map/UICanvas/WorldMap/m_text_user_name", "tree Map/UICanvas/WorldMap/m_diamondsCount" };
+            "click Map/UICanvas/UI_ResetName/m_button_No", "wait 1", "tree Map/UICanvas/_mainmap/m_text_user_name", "tree Map/UICanvas/_mainmap/m_diamondsCount" };
     }
 
     // From the map's avatar: the first rename is free, the next costs reset_name_price (5) diamonds, and a

@@ -15,7 +15,7 @@ public class ServiceTests
     public void FeedbackIsSentAndHeldByTheServer()
     {
         string data = PlayerRun.NewDataPath();
-        string output = PlayerRun.Run(data, "wait 20", "click Map/UICanvas/WorldMap/m_feedbackBtn", "wait 1",
+        string output = PlayerRun.Run(data, "wait 20", "click Map/UICanvas/_mainmap/m_feedbackBtn", "wait 1",
             "click Map/UICanvas/UI_Feedback/m_submitBtn", "tree Map/UICanvas/UI_HintPanel(Clone)", "wait 4",
             "type Map/UICanvas/UI_Feedback/m_content The third race is too hard", "click Map/UICanvas/UI_Feedback/m_submitBtn", "wait 1",
             "tree Map/UICanvas/UI_HintPanel(Clone)", "tree Map/UICanvas/UI_Feedback");

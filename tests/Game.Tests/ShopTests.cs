@@ -15,10 +15,10 @@ public class ShopTests
     [Fact]
     public void ShopBuysCoinsWithDiamondsAndOpensTheDiamondShopWhenShort()
     {
-        string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile(100, 1)), "wait 30", "click Map/UICanvas/WorldMap/CoinShop", "wait 1",
-            "click Map/UICanvas/shopCommodity/Scroll/Content/92020017/m_button", "wait 2", "tree Map/UICanvas/WorldMap/m_coinCount",
-            "tree Map/UICanvas/WorldMap/m_diamondsCount", "click Map/UICanvas/shopCommodity/Scroll/Content/92020017/m_button", "wait 2",
-            "tree Map/UICanvas/shopCommodity", "tree Map/UICanvas/WorldMap/m_coinCount");
+        string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile(100, 1)), "wait 30", "click Map/UICanvas/_mainmap/CoinShop", "wait 1",
+            "click Map/UICanvas/shopCommodity/Scroll/Content/92020017/m_button", "wait 2", "tree Map/UICanvas/_mainmap/m_coinCount",
+            "tree Map/UICanvas/_mainmap/m_diamondsCount", "click Map/UICanvas/shopCommodity/Scroll/Content/92020017/m_button", "wait 2",
+            "tree Map/UICanvas/shopCommodity", "tree Map/UICanvas/_mainmap/m_coinCount");
         Assert.Equal("0", PlayerRun.Shown(output, "m_diamondsCount"));
         Assert.Equal("120", PlayerRun.Shown(output, "m_coinCount"));
         Assert.NotNull(PlayerRun.Shown(output, "92030009"));
@@ -30,8 +30,8 @@ public class ShopTests
     [Fact]
     public void MoneyItemAsksTheDeviceAndGivesNothingUnpaid()
     {
-        string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile(100, 0)), "wait 30", "click Map/UICanvas/WorldMap/CoinShop", "wait 1",
-            "click Map/UICanvas/shopCommodity/Scroll/Content/92020018/m_button", "wait 2", "tree Map/UICanvas/WorldMap/m_coinCount");
+        string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile(100, 0)), "wait 30", "click Map/UICanvas/_mainmap/CoinShop", "wait 1",
+            "click Map/UICanvas/shopCommodity/Scroll/Content/92020018/m_button", "wait 2", "tree Map/UICanvas/_mainmap/m_coinCount");
         Assert.Contains("[Device] Pay ", output);
         Assert.Contains("\"cancelBuy\"", output);
         Assert.Equal("100", PlayerRun.Shown(output, "m_coinCount"));
@@ -47,7 +47,7 @@ public class PackageTests
     public void CoinPackagePopupOnTheMapIsBoughtWithDiamonds()
     {
         string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile + "}"), "wait 30", "tree Map/UICanvas/UI_CoinPackage",
-            "click Map/UICanvas/UI_CoinPackage/m_buyBtn", "wait 2", "tree Map/UICanvas/WorldMap/m_coinCount", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+            "click Map/UICanvas/UI_CoinPackage/m_buyBtn", "wait 2", "tree Map/UICanvas/_mainmap/m_coinCount", "tree Map/UICanvas/_mainmap/m_diamondsCount");
         Assert.Equal("1280 coins for 50 diamonds", PlayerRun.Shown(output, "m_buyText"));
         Assert.Equal(("1380", "10"), (PlayerRun.Shown(output, "m_coinCount"), PlayerRun.Shown(output, "m_diamondsCount")));
     }
@@ -59,7 +59,7 @@ public class PackageTests
     {
         string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile.Replace("\"Diamond\":60", "\"Diamond\":10") + "}"), "wait 30",
             "click Map/UICanvas/UI_CoinPackage/m_buyBtn", "wait 2", "click Map/UICanvas/urgentCommodity/m_button_yes", "wait 2",
-            "tree Map/UICanvas/WorldMap/m_coinCount", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+            "tree Map/UICanvas/_mainmap/m_coinCount", "tree Map/UICanvas/_mainmap/m_diamondsCount");
         Assert.Matches("\\[Device\\] Pay \"\\d+\", \"92030016\"", output);
         Assert.Equal(("100", "10"), (PlayerRun.Shown(output, "m_coinCount"), PlayerRun.Shown(output, "m_diamondsCount")));
     }
@@ -90,8 +90,8 @@ public class MembershipTests
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         string data = PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Diamond\":60,\"MonthCardExpireTime\":"
             + (now + 10 * 86400) + ",\"MonthCardDrawTime\":" + (now - 86400) + "}");
-        string output = PlayerRun.Run(data, "wait 30", "click Map/UICanvas/WorldMap/m_vip_btn", "wait 2", "click Map/UICanvas/UI_Vip/m_drawMonthCardBtn",
-            "wait 2", "click Map/UICanvas/UI_Vip/m_drawMonthCardBtn", "wait 2", "tree Map/UICanvas/UI_Vip", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+        string output = PlayerRun.Run(data, "wait 30", "click Map/UICanvas/_mainmap/m_vip_btn", "wait 2", "click Map/UICanvas/UI_Vip/m_drawMonthCardBtn",
+            "wait 2", "click Map/UICanvas/UI_Vip/m_drawMonthCardBtn", "wait 2", "tree Map/UICanvas/UI_Vip", "tree Map/UICanvas/_mainmap/m_diamondsCount");
         Assert.Equal("70", PlayerRun.Shown(output, "m_diamondsCount"));
         Assert.Contains("[Player] no active object at Map/UICanvas/UI_Vip/m_drawMonthCardBtn", output);
         Assert.NotNull(PlayerRun.Shown(output, "m_drawedMonthCardBtn"));
@@ -106,7 +106,7 @@ public class RedeemTests
     public void RedeemCodeTheDeviceDoesNotHoldIsRefused()
     {
         string output = PlayerRun.Run(PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Diamond\":60}"),
-            "wait 30", "click Map/UICanvas/WorldMap/m_ui_tween_optionMenu/Options", "click Map/UICanvas/Options/m_redeemButton", "wait 1", "tree Map/UICanvas/UI_HintPanel(Clone)", "tree Map/UICanvas/WorldMap/m_diamondsCount");
+            "wait 30", "click Map/UICanvas/_mainmap/m_ui_tween_optionMenu/Options", "click Map/UICanvas/Options/m_redeemButton", "wait 1", "tree Map/UICanvas/UI_HintPanel(Clone)", "tree Map/UICanvas/_mainmap/m_diamondsCount");
         Assert.Contains("[Device] ShowRedeemView", output);
         Assert.Equal(TextLocalization.Localize("redeem_fail"), PlayerRun.Shown(output, "_content"));
         Assert.Equal("60", PlayerRun.Shown(output, "m_diamondsCount"));

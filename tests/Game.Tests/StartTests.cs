@@ -18,7 +18,7 @@ public class StartTests
         Isolated.StartAtMap("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102]}");
         try
         {
-            string Shown(string name) => GameObject.Find("Map/UICanvas/WorldMap/" + name).GetComponent<UnityEngine.UI.Text>().text;
+            string Shown(string name) => GameObject.Find("Map/UICanvas/_mainmap/" + name).GetComponent<UnityEngine.UI.Text>().text;
             Assert.Equal(new[] { "100", "0", "5" }, new[] { Shown("m_coinCount"), Shown("m_diamondsCount"), Shown("m_strengthCount") });
             Assert.Equal(HAccountManager.Instance.Nickname, Shown("m_text_user_name"));
             Assert.NotEmpty(Shown("m_text_user_name"));

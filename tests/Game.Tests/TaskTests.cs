@@ -16,14 +16,14 @@ public class TaskTests
     {
         string data = PlayerRun.NewDataPath(Profile("12/31/2099 00:00:00", 0, 2).Replace("[101]", "[101,102,104,105,111,112,141,142,171,175]"));
         string output = PlayerRun.Run(data, "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "wait 1",
-            "click Map/UICanvas/WorldMap/Cups/Content/01_california/01_san_francisco/Unlocked", "wait 1",
-            "click Map/UICanvas/WorldMap/select_track/Next", "wait 1", "click Map/UICanvas/WorldMap/select_car/Next", "wait 1",
-            "click Map/UICanvas/WorldMap/RaceShop/m_button_normal_race", "wait 5", "hold UpArrow", "wait 170",
+            "click Map/UICanvas/_mainmap/map_scroll_rect/map/points/01_california/01_san_francisco/city_button/_button_3_races", "wait 1",
+            "click Map/UICanvas/_mainmap/select_track/Next", "wait 1", "click Map/UICanvas/_mainmap/select_car/Next", "wait 1",
+            "click Map/UICanvas/_mainmap/RaceShop/m_button_normal_race", "wait 5", "hold UpArrow", "wait 170",
             "click IngameUI/ResultsAndRewards/Results/Next", "wait 5", "click IngameUI/TaskPopPanel/m_btnGoTask", "wait 2",
             "tree IngameUI/ItemRewards", "click IngameUI/ItemRewards/m_button_close", "wait 1",
-            "click IngameUI/ResultsAndRewards/Rewards/Next", "wait 30", "tree Map/UICanvas/WorldMap/m_coinCount",
-            "click Map/UICanvas/WorldMap/m_task_button", "wait 1", "click Map/UICanvas/TaskPanel/m_scrollRect/Tasks/Task0(Clone)", "wait 1",
-            "tree Map/UICanvas/ItemRewards", "tree Map/UICanvas/WorldMap/m_coinCount", "tree Map/UICanvas/TaskPanel/m_scrollRect/Tasks/Task0(Clone)");
+            "click IngameUI/ResultsAndRewards/Rewards/Next", "wait 30", "tree Map/UICanvas/_mainmap/m_coinCount",
+            "click Map/UICanvas/_mainmap/m_task_button", "wait 1", "click Map/UICanvas/TaskPanel/m_scrollRect/Tasks/Task0(Clone)", "wait 1",
+            "tree Map/UICanvas/ItemRewards", "tree Map/UICanvas/_mainmap/m_coinCount", "tree Map/UICanvas/TaskPanel/m_scrollRect/Tasks/Task0(Clone)");
         Assert.Equal(2, output.Split("Coins x200").Length);
         int coins = int.Parse(PlayerRun.Shown(output, "m_coinCount"));
         Assert.True(coins > 300, output);
@@ -36,7 +36,7 @@ public class TaskTests
     [Fact]
     public void DayTasksResetAfterTheLatestFiveOClock()
     {
-        string[] commands = { "wait 20", "click Map/UICanvas/WorldMap/m_task_button", "wait 1", "tree Map/UICanvas/TaskPanel/m_scrollRect/Tasks" };
+        string[] commands = { "wait 20", "click Map/UICanvas/_mainmap/m_task_button", "wait 1", "tree Map/UICanvas/TaskPanel/m_scrollRect/Tasks" };
         string kept = PlayerRun.Run(PlayerRun.NewDataPath(Profile("12/31/2099 00:00:00", 0, 2)), commands);
         Assert.Contains("m_progressTxtItem \"2/3\"", kept);
         Assert.Contains("m_progressTxtItem \"1/2\"", kept);
