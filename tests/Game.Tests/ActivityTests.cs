@@ -93,7 +93,7 @@ public class ActivityTests : IDisposable
         Assert.Equal(new[] { 3, 2 }, Reload(1).data.Take(2).Select(d => d.status));
 
         // The next day (the claim a day older) opens day 2 and only day 2.
-        lock (GameServer.State.Lock) Account().ClaimsOf(1)[0].time = DateTime.Now.AddDays(-1);
+        lock (GameServer.State.Lock) Account().ClaimsOf(1)[0].time = DateTime.UtcNow.AddDays(-1);
         Assert.Equal(new[] { 3, 1, 2 }, Reload(1).data.Take(3).Select(d => d.status));
     }
 
@@ -180,7 +180,7 @@ public class ActivityTests : IDisposable
     [Fact]
     public void BroadcastPostedByOneAccountShowsOnAnothersMap()
     {
-        string ann = PlayerRun.NewDataPath(Profile(",\"Coin\":300,\"CarUpgradeInfo\":[{\"CarId\":10010,\"Level\":2}]"));
+        string ann = PlayerRun.NewDataPath(Profile(",\"Coin\":300,\"CarUpgradeInfo\":[{\"CarId\":10060,\"Level\":2}]"));
         PlayerRun.Run(ann, "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "click " + Activity + "/m_closeBtn", "wait 2",
             "click Map/UICanvas/_mainmap/Garage", "wait 2", "click Map/UICanvas/_mainmap/select_car/bottom_bar/Upgrade_Group/Upgrade/Button_Upgrade", "wait 3");
         string bob = PlayerRun.NewDataPath(Profile());
@@ -205,6 +205,22 @@ public class ActivityTests : IDisposable
         Assert.Equal("30", Shown("Map/UICanvas/_mainmap/m_diamondsCount"));
         Assert.NotNull(GameObject.Find(Activity + "/Panels/Share(Clone)/m_hasDrawBtn"));
         Assert.Equal(3, Reload(6).status);
+    }
+
+    // A profile without the Fury (car 10010; the starter Legend is another car) is offered the Fury package tab
+    // beside the other packages; the Royal package is bought with diamonds and gives its car.
+    [Fact]
+    public void PackageTabsOfferTheFuryAndSellTheRoyalForDiamonds()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap(",\"Diamond\":300");
+        Assert.False(CarConfigManager.Instance.HasCar(10010));
+        OpenTab("Fury package");
+        Assert.Equal("Fury", Shown(Activity + "/Panels/FuryPackage(Clone)/m_carName"));
+        OpenTab("Royal package");
+        Click(Activity + "/Panels/RoyalPackage(Clone)/m_buyBtn");
+        Assert.True(CarConfigManager.Instance.HasCar(10180));
+        Assert.Equal(300 - 300 + 100, CurrencyManager.Instance.GetDiamond());
     }
 
     // The first top-up tab sends the player to the diamond shop; a paid pack of 6 or more opens the
