@@ -67,6 +67,7 @@ static class Scenes
             "Map/UICanvas/WorldMap/m_feedbackBtn: Button",
             "Map/UICanvas/Options = UI/Options", "Map/UICanvas/WorldMap/m_mapNavContext: UINavContext", "Map/CameraModeController: CameraModeController",
             "Map/UICanvas/WorldMap/RedEnvelope: RedEnvelopeView",
+            "Map/UICanvas/WorldMap/ChineseNewYear: SpecialEventView",
             "Map/Sounds:", "Map/Sounds/sfx_ui_firecrackers: SoundGroup", "Map/Sounds/sfx_ui_firecrackers/Variation: AudioSource, SoundVariation",
             "Map/Sounds/sfx_ui_boom_redenvelope: SoundGroup", "Map/Sounds/sfx_ui_boom_redenvelope/Variation: AudioSource, SoundVariation",
             "Map/UICanvas/WorldMap/m_btnEndless:", "Map/UICanvas/WorldMap/EndlessGarage:", "Map/UICanvas/WorldMap/select_car/StartGame:",

@@ -62,6 +62,19 @@ public class AfterRaceRulesTests
         Assert.True(UnlockManager.Instance.CheckCityHasUnlock(city, GameItemContainer.Instance.GetGameItem<City>("00_tutorial")));
     }
 
+    // A later cup's first city needs no predecessor (its id starts with 01_): once three golds in California
+    // open Nevada, Las Vegas is unlocked, checked as the validation checks a cup's first city (against itself).
+    [Fact]
+    public void GoldsOpenTheFirstCityOfTheNextCup()
+    {
+        NewProfile();
+        foreach (string race in new[] { "san_francisco_01", "san_francisco_02", "san_francisco_03" })
+            Finish(race, 1);
+        Assert.True(UnlockManager.Instance.CheckCupHasUnlock("02_nevada"));
+        City first = GameItemContainer.Instance.GetGameItem<City>(GameItemContainer.Instance.GetGameItem<Cup>("02_nevada").CityIds[0]);
+        Assert.True(UnlockManager.Instance.CheckCityHasUnlock(first, first));
+    }
+
     // The place prize drops by a fifth of the race's token prize a place, to nothing from sixth on;
     // exp past a level's need carries into the next level, past the last level it stays there.
     [Fact]
