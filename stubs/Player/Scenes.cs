@@ -76,9 +76,11 @@ static class Scenes
             "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation",
             "Map/UICanvas/WorldMap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/WorldMap/NextCup: Button, EventTrigger, UINavTriggerAction",
             "Map/UICanvas/WorldMap/PrevCup: EventTrigger, UINavTriggerAction",
-            "Map/UICanvas/WorldMap/select_track/Races1: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/WorldMap/select_track/Races1/Race1: NormalRaceComponent" },
+            "Map/UICanvas/WorldMap/select_track/Races1: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/WorldMap/select_track/Races1/Race1: NormalRaceComponent",
+            "Map/UICanvas/WorldMap/select_track/Bonus: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/WorldMap/select_track/Bonus/Race1: NormalRaceComponent" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["las_vegas_01"] = RaceScene,
+        ["los_angeles_01"] = RaceScene, ["reno_01"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
         ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
         ["endless_01"] = EndlessScene,
@@ -206,6 +208,12 @@ static class Scenes
         ["Map/UICanvas/WorldMap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
         ["Race/Nav:UINavContext.m_id"] = "Gameplay",
         ["Map/UICanvas/WorldMap/select_track/Races1:RaceSelectionComponent.m_isTutorial"] = "true",
+    };
+
+    // Race scenes whose Inspector holds another race's level: the bonus races run on the tracks of their cups.
+    static readonly Dictionary<string, string> Levels = new Dictionary<string, string>
+    {
+        ["los_angeles_01"] = "san_francisco_01", ["reno_01"] = "las_vegas_01",
     };
 
     // "path" = the clip names its Animation must hold ("a, b").
@@ -415,7 +423,7 @@ static class Scenes
     // track's spline (a copy of the level's spline object, whose children are the control points).
     static void WireRace(Dictionary<string, GameObject> made, string sceneName)
     {
-        var level = Resources.Load<LevelData>("LevelData/" + sceneName + "_level");
+        var level = Resources.Load<LevelData>("LevelData/" + (Levels.TryGetValue(sceneName, out var other) ? other : sceneName) + "_level");
         var holder = made["Race/Level"];
         holder.GetComponent<LevelManager>().SetLevelData(level);
         holder.GetComponent<RaceDataManager>().Data = level.GameplayData;

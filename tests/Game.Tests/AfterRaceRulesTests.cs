@@ -33,7 +33,7 @@ public class AfterRaceRulesTests
 
     // Data/UnlockConfig: a San Francisco race is passed at fifth place or better; a passed race
     // unlocks the next one, a cup is finished when every race of its cities is (the tutorial city
-    // aside), the next cup opens with three golds in the finished one, and a bought cup unlocks its
+    // aside, the bonus city in), the next cup opens with three golds in the finished one, and a bought cup unlocks its
     // cities whatever was raced.
     [Fact]
     public void RacesUnlockByPlaceAndCupsFinishWithTheirLastRace()
@@ -51,6 +51,8 @@ public class AfterRaceRulesTests
         Finish("san_francisco_02", 1);
         Assert.False(UnlockManager.Instance.CheckCupFinished(cup));
         Finish("san_francisco_03", 5);
+        Assert.False(UnlockManager.Instance.CheckCupFinished(cup));
+        Finish("los_angeles_01", 3);
         Assert.True(UnlockManager.Instance.CheckCupFinished(cup));
         Assert.False(UnlockManager.Instance.CheckCupHasUnlock("02_nevada"));
         Finish("san_francisco_01", 1);
@@ -63,13 +65,15 @@ public class AfterRaceRulesTests
     }
 
     // A later cup's first city needs no predecessor (its id starts with 01_): once three golds in California
-    // open Nevada, Las Vegas is unlocked, checked as the validation checks a cup's first city (against itself).
+    // (its bonus race passed too) open Nevada, Las Vegas is unlocked, checked as the validation checks a cup's
+    // first city (against itself).
     [Fact]
     public void GoldsOpenTheFirstCityOfTheNextCup()
     {
         NewProfile();
         foreach (string race in new[] { "san_francisco_01", "san_francisco_02", "san_francisco_03" })
             Finish(race, 1);
+        Finish("los_angeles_01", 3);
         Assert.True(UnlockManager.Instance.CheckCupHasUnlock("02_nevada"));
         City first = GameItemContainer.Instance.GetGameItem<City>(GameItemContainer.Instance.GetGameItem<Cup>("02_nevada").CityIds[0]);
         Assert.True(UnlockManager.Instance.CheckCityHasUnlock(first, first));

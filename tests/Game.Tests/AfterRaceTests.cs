@@ -113,7 +113,7 @@ public class AfterRaceTests
     {
         if (Isolated.Elsewhere(this)) return;
         Isolated.StartAtMap("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"InputType\":2,\"CompleteTutorials\":[101,102,171,175],"
-            + "\"Races\":[" + Passed("san_francisco_01", 1) + "," + Passed("san_francisco_02", 2) + "]}");
+            + "\"Races\":[" + Passed("san_francisco_01", 1) + "," + Passed("san_francisco_02", 2) + "," + Passed("los_angeles_01", 3) + "]}");
         try
         {
             Assert.True(UnlockManager.Instance.CheckRaceHasUnlock("san_francisco_03"));
