@@ -158,6 +158,32 @@ public class ModesTests : IDisposable
         Assert.Equal(HAccountManager.Instance.UserId, rank.rankList.Single().userId);
     }
 
+    // Giving up a duel from the race HUD (its quit button, then yes in QuitGamePanel) ends it in last place: lost,
+    // no prize (the free first round costs nothing), and the loss shown.
+    [Fact]
+    public void ArenaGiveUpEndsTheDuelLost()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        ArenaManager.Instance.SendGetAllInfo(Ref<bool>(s => { }));
+        EngineHost.Run(2);
+        StaticData.RaceType = RaceType.Arena;
+        StaticData.RallyId = 2001;
+        StaticData.RallyRaceId = ArenaManager.Instance.GetConfig(2001).RacesIntIds[0];
+        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>(ArenaManager.Instance.GetRallyRaceStrId(StaticData.RallyRaceId));
+        StaticData.CarId = "legend";
+        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
+        HUIManager.Instance.ShowPanel<ArenaMatchView>("ArenaMatchPanel").Init(false);
+        EngineHost.Run(30);
+        GameManager game = RRApplication.Instance.Game;
+        Click("IngameUI/HUD/m_arenaQuitBtn");
+        Click("IngameUI/QuitGamePanel/m_button_yes");
+        Assert.True(game.HasGameFinished);
+        Assert.Equal(2, game.EndPlayerPosition);
+        Assert.False(ArenaManager.Instance.HasArenaWin(2001));
+        Assert.Equal(5000, CurrencyManager.Instance.GetCoin());
+        Assert.True(GameObject.Find("IngameUI/ArenaLosePanel") != null);
+    }
+
     // Free entry: a stage never entered for free is free; a free entry restarts its FreeTime cooldown, a paid
     // one does not; the stage is started this week either way.
     [Fact]
