@@ -346,11 +346,16 @@ public class GameManager : MonoBehaviour
     {
         List<PlayerBaceInfo> players = RallyManager.Instance.RallyPlayers[StaticData.RallyId];
         List<RallyPlayerInfo> results = new List<RallyPlayerInfo>();
-        foreach (BaseCar car in new List<BaseCar>(RRApplication.Instance.EnemyCars.EnemyCars) { PlayerCar })
+        // The cars in race order, the player at the place the race ended with (the last when given up).
+        List<BaseCar> cars = new List<BaseCar>(m_cars);
+        cars.Remove(PlayerCar);
+        cars.Insert(EndPlayerPosition - 1, PlayerCar);
+        for (int i = 0; i < cars.Count; i++)
         {
+            BaseCar car = cars[i];
             PlayerBaceInfo info = players.Find(p => p.userId == car.UserID);
             if (info != null)
-                results.Add(new RallyPlayerInfo(info, car.RacePosition + 1, car.LapTimes.TotalTime, RallyManager.Instance.GetRallyScore(car.RacePosition + 1), car == PlayerCar ? StaticData.CarId : string.Empty));
+                results.Add(new RallyPlayerInfo(info, i + 1, car.LapTimes.TotalTime, RallyManager.Instance.GetRallyScore(i + 1), car == PlayerCar ? StaticData.CarId : string.Empty));
         }
         results.Sort((a, b) => a.Positon.CompareTo(b.Positon));
         RallyManager.Instance.CurrentRallyRaceResult = results;
