@@ -231,7 +231,7 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// The race ends when the player completes the last lap (the endless race has no last lap), or
-    /// stands still with an empty tank.
+    /// stands still with an empty tank (a career race then ends unfinished).
     /// </summary>
     private void Update()
     {
@@ -239,8 +239,21 @@ public class GameManager : MonoBehaviour
             return;
         if (StaticData.RaceType != RaceType.Endless && PlayerCar.Evaluator.CurrentLap >= TotalLaps)
             FinishGame();
+        else if (PlayerCar.CarEngine.OutOfFuel && PlayerCar.CurrentSpeed <= 0f && StaticData.RaceType == RaceType.Normal)
+            EndOutOfFuel();
         else if (PlayerCar.CarEngine.OutOfFuel && PlayerCar.CurrentSpeed <= 0f)
             FinishGame();
+    }
+
+    /// <summary>
+    /// A career race that ends on an empty tank is not finished: no place prize, record or rank; the
+    /// HUD offers its retry.
+    /// </summary>
+    private void EndOutOfFuel()
+    {
+        HasGameFinished = true;
+        PlayerCar.IsActive = false;
+        RRApplication.Instance.UI.HUD.ShowRaceOver();
     }
 
     /// <summary>

@@ -90,6 +90,13 @@ public class HudController : BaseController
         m_view.PickUpNitro();
     }
 
+    /// <summary>   The race ended on an empty tank: the pause button goes and the race-over view (retry) shows.   **/
+    public void ShowRaceOver()
+    {
+        m_view.OnGameEnd();
+        m_view.SetRaceOverFlagActive(true);
+    }
+
     public void ShowReliveFullFuelAlert()
     {
         m_view.ShowReliveFullFuelAlert();
@@ -119,6 +126,18 @@ public class HudController : BaseController
     {
         // The boss car's dropped box: the box count on the HUD follows the boxes collected.
         m_view.RefreshDropBoxNum();
+    }
+
+    protected override void Start()
+    {
+        base.Start();
+        RRApplication.Instance.onInitializationComplete += HandleInitializationComplete;
+    }
+
+    // The HUD's nitro count follows each nitro fired.
+    private void HandleInitializationComplete()
+    {
+        RRApplication.Instance.Game.PlayerCar.OnNitro += SetNitroCount;
     }
 
     /// <summary>   Pauses the race and shows the pause screen.   **/
