@@ -73,6 +73,8 @@ namespace UnityEngine
         // One frame, in Unity's order.
         public static void Step()
         {
+            // What was destroyed between frames (a click's handler, as in Unity's Update) is gone before this frame's physics.
+            ProcessDestroys();
             AwaitIO();
             Time.Advance(FrameTime);
             AndroidDevice.DeliverMessages();
