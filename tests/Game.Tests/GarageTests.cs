@@ -202,10 +202,10 @@ public class GarageTests : IDisposable
         Assert.False(CarConfigManager.Instance.HasCar(10180));
     }
 
-    // Out of fuel in the race, the relive package, then the panel offers fuel for diamonds and a video; the watched video refuels
-    // (watch_fuel_count 3 x fuel_unit 10) and the server counts the watch.
+    // Out of fuel in the race, the relive package holds the race, then the panel offers fuel for diamonds and a video; the watched
+    // video refuels (watch_fuel_count 3 x fuel_unit 10) and the server counts the watch.
     [Fact]
-    public void OutOfFuelOffersThePanelAndAWatchedVideoRefuels()
+    public void OutOfFuelHoldsTheRaceUnderTheOffersAndAWatchedVideoRefuels()
     {
         if (Isolated.Elsewhere(this)) return;
         StartAtMap("\"Diamond\":0,\"InputType\":2");
@@ -215,7 +215,11 @@ public class GarageTests : IDisposable
         CarFuelTank tank = RRApplication.Instance.Game.PlayerCar.FuelTank;
         while (tank.CurrentTotalFuelLevel > 0) tank.LoseCarCollisionFuel();
         EngineHost.Run(1);
-        // The server's relive package (its popup place 14) is offered first; closed, the panel follows.
+        // The server's relive package (its popup place 14) is offered first and holds the race; closed, the panel follows.
+        float raceTime = RRApplication.Instance.Game.PlayerCar.LapTimes.CurrentTime;
+        EngineHost.Run(10);
+        Assert.Equal(raceTime, RRApplication.Instance.Game.PlayerCar.LapTimes.CurrentTime);
+        Assert.False(RRApplication.Instance.Game.HasGameFinished);
         Click("IngameUI/UI_InGameRelivePackage/m_closeBtn");
         Assert.NotNull(GameObject.Find("IngameUI/OutOfFuel/_view"));
         Assert.NotNull(GameObject.Find("IngameUI/OutOfFuel/_view/Watch"));
@@ -226,6 +230,37 @@ public class GarageTests : IDisposable
         GameServer.Account account;
         lock (GameServer.State.Lock) account = GameServer.State.Accounts.Values.Single();
         Assert.Equal(1, account.VideoWatches.Values.Single()[(int)VideoIdentifier.Revive_NormalGame]);
+    }
+
+    // A career race that stops on an empty tank, the offers declined, ends unfinished: no results screen, prize or record; the
+    // HUD's race-over view retries it.
+    [Fact]
+    public void EmptyTankEndsTheCareerRaceUnfinishedAndItsRetryStartsItAgain()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        StartAtMap("\"InputType\":2");
+        ToRaceShop();
+        Click("Map/UICanvas/WorldMap/RaceShop/m_button_normal_race");
+        EngineHost.Run(15);
+        int coins = CurrencyManager.Instance.GetCoin();
+        GameManager game = RRApplication.Instance.Game;
+        while (game.PlayerCar.FuelTank.CurrentTotalFuelLevel > 0) game.PlayerCar.FuelTank.LoseCarCollisionFuel();
+        EngineHost.Run(1);
+        Click("IngameUI/UI_InGameRelivePackage/m_closeBtn");
+        Click("IngameUI/OutOfFuel/_view/Close");
+        EngineHost.Run(20);
+
+        Assert.True(game.HasGameFinished);
+        Assert.Null(GameObject.Find("IngameUI/ResultsAndRewards"));
+        Assert.Equal(coins, CurrencyManager.Instance.GetCoin());
+        var race = com.branevia.platform.PlayerItemContainer.Instance.GetPlayerItemByTypeId<com.branevia.retroracers.model.item.player.race.PlayerRace>("san_francisco_01");
+        Assert.True(race == null || (race.BestPosition == 0 && race.BestTime == 0), "no place or best time kept");
+
+        Click("IngameUI/HUD/RaceOver/Retry");
+        if (GameObject.Find("IngameUI/UI_TrailCar") != null) Click("IngameUI/UI_TrailCar/m_trailBtn");
+        EngineHost.Run(15);
+        Assert.NotSame(game, RRApplication.Instance.Game);
+        Assert.True(RRApplication.Instance.Game.HasGameStarted && !RRApplication.Instance.Game.HasGameFinished);
     }
 
     // The pickup buffs on the player's view, in an endless run: the top speed rises by the buff's speed for
