@@ -127,10 +127,12 @@ public class AfterRaceTests
             RRMap.Instance.WorldMap.OnRaceClick();
             EngineHost.Run(10);
             GameManager game = RRApplication.Instance.Game;
-            // An empty tank offers fuel (switch can_buy_fuel_in_game): the player watches the video for it.
+            // An empty tank offers the relive package, which the player closes, then fuel (switch can_buy_fuel_in_game):
+            // the player watches the video for it.
             for (int i = 0; i < 40 && !game.HasGameFinished; i++)
             {
                 EngineHost.Run(10);
+                if (GameObject.Find("IngameUI/UI_InGameRelivePackage/m_closeBtn") is GameObject close) UIEventListener.Get(close).onClick(close);
                 if (game.PlayerCar.FuelTank.CurrentTotalFuelLevel < 1) UnityEngine.Object.FindObjectOfType<OutOfFuelBuyPanel>()?.Watch();
             }
             Assert.True(game.HasGameFinished);

@@ -41,10 +41,11 @@ public class EndlessTests
             // Past 30 s of racing (within the first lap) a meter counts more than a point.
             EngineHost.Run(30);
             Assert.True(EndlessProcess.instance.Score > Mathf.CeilToInt(EndlessProcess.instance.GetMeters()));
-            // The empty tank offers fuel (switch can_buy_fuel_in_game); the player declines.
+            // The empty tank offers the relive package, then fuel (switch can_buy_fuel_in_game); the player declines both.
             for (int i = 0; i < 60 && !game.HasGameFinished; i++)
             {
                 EngineHost.Run(10);
+                if (GameObject.Find("IngameUI/UI_InGameRelivePackage/m_closeBtn") is GameObject close) UIEventListener.Get(close).onClick(close);
                 if (game.PlayerCar.FuelTank.CurrentTotalFuelLevel < 1) UnityEngine.Object.FindObjectOfType<OutOfFuelBuyPanel>()?.Close();
             }
             Assert.True(game.HasGameFinished);
