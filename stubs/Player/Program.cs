@@ -1,6 +1,6 @@
 // The start: the host program that does the Unity player's part. It registers the scenes, loads the first
 // one and runs the player loop, reading one command a line from standard input:
-//   wait <seconds> | click <path> | key <KeyCode> | hold <KeyCode> | release <KeyCode> | tree [path] | type <path> <text> | quit
+//   wait <seconds> | click <path> | key <KeyCode> | hold <KeyCode|path> | release <KeyCode|path> | tree [path] | type <path> <text> | quit
 // (tree prints each active object with the text of its Text, the width of a bar the game sized and an audio source's clip)
 using System;
 using System.Globalization;
@@ -34,6 +34,8 @@ static class Program
                 case "wait": EngineHost.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "click": Click(arg); break;
                 case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); EngineHost.Step(); break;
+                case "hold" when arg.Contains('/'): Press(arg, true); break;
+                case "release" when arg.Contains('/'): Press(arg, false); break;
                 case "hold": EngineHost.HoldKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
                 case "release": EngineHost.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
                 case "tree": Tree(arg); break;
@@ -75,7 +77,27 @@ static class Program
             if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
             else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
             else if (trigger == null) { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
-            if (trigger != null) trigger.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+            if (trigger != null)
+            {
+                // A tap: the trigger's pointer down, up and click entries, in Unity's order.
+                trigger.OnPointerDown(new PointerEventData(null));
+                trigger.OnPointerUp(new PointerEventData(null));
+                trigger.OnPointerClick(new PointerEventData(null));
+            }
+        }
+        catch (Exception e) { Console.WriteLine(e); }
+        EngineHost.Step();
+    }
+
+    // A finger held on (or lifted from) the object at path: its EventTrigger's pointer down (or up) entries.
+    static void Press(string path, bool down)
+    {
+        var trigger = Find(path)?.GetComponent<EventTrigger>();
+        if (trigger == null) { Console.WriteLine($"[Player] no active EventTrigger at {path}"); return; }
+        try
+        {
+            if (down) trigger.OnPointerDown(new PointerEventData(null));
+            else trigger.OnPointerUp(new PointerEventData(null));
         }
         catch (Exception e) { Console.WriteLine(e); }
         EngineHost.Step();

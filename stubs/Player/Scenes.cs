@@ -75,7 +75,9 @@ static class Scenes
             "Map/UICanvas/WorldMap/Title: UIAnimationComponent, Animation",
             "Map/UICanvas/WorldMap/PopUpBlocked: CupLockComponent, UIAnimationComponent, Animation", "Map/UICanvas/WorldMap/NextCup: Button, EventTrigger, UINavTriggerAction",
             "Map/UICanvas/WorldMap/PrevCup: EventTrigger, UINavTriggerAction",
-            "Map/UICanvas/WorldMap/select_track/Races1: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/WorldMap/select_track/Races1/Race1: NormalRaceComponent" },
+            "Map/UICanvas/WorldMap/select_track/Races1: RaceSelectionComponent, ToggleGroup", "Map/UICanvas/WorldMap/select_track/Races1/Race1: NormalRaceComponent",
+            "Map/UICanvas/WorldMap/select_track/Back: EventTrigger, UINavTriggerAction", "Map/UICanvas/WorldMap/select_track/Races3/m_navContext: UINavContext",
+            "Map/UICanvas/WorldMap/select_track/Races1/m_navContext: UINavContext", "Map/UICanvas/WorldMap/select_car/Nav: UINavContext" },
         ["tutorial"] = RaceScene, ["san_francisco_01"] = RaceScene, ["san_francisco_02"] = RaceScene, ["san_francisco_03"] = RaceScene,
         ["las_vegas_01"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
@@ -168,6 +170,12 @@ static class Scenes
         ["Map/UICanvas/WorldMap:WorldMapView.m_prevCupAction"] = "Map/UICanvas/WorldMap/PrevCup:UINavTriggerAction",
         ["Map/UICanvas/WorldMap/NextCup:UINavTriggerAction.m_eventTrigger"] = "Map/UICanvas/WorldMap/NextCup:EventTrigger",
         ["Map/UICanvas/WorldMap/PrevCup:UINavTriggerAction.m_eventTrigger"] = "Map/UICanvas/WorldMap/PrevCup:EventTrigger",
+        ["Map/UICanvas/WorldMap/select_track/Back:UINavTriggerAction.m_eventTrigger"] = "Map/UICanvas/WorldMap/select_track/Back:EventTrigger",
+        ["Map/UICanvas/WorldMap/select_track/Races3/m_navContext:UINavContext.m_defaultNavActions.CancelAction"] = "Map/UICanvas/WorldMap/select_track/Back:UINavTriggerAction",
+        ["Map/UICanvas/WorldMap/select_track/Races1/m_navContext:UINavContext.m_defaultNavActions.CancelAction"] = "Map/UICanvas/WorldMap/select_track/Back:UINavTriggerAction",
+        ["Map:UINavContextManager.m_navContexts[0]"] = "Map/UICanvas/WorldMap/select_track/Races3/m_navContext:UINavContext",
+        ["Map:UINavContextManager.m_navContexts[1]"] = "Map/UICanvas/WorldMap/select_track/Races1/m_navContext:UINavContext",
+        ["Map:UINavContextManager.m_navContexts[2]"] = "Map/UICanvas/WorldMap/select_car/Nav:UINavContext",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
@@ -205,6 +213,25 @@ static class Scenes
         ["Map/UICanvas/WorldMap/m_mapNavContext:UINavContext.m_id"] = "WorldMap",
         ["Race/Nav:UINavContext.m_id"] = "Gameplay",
         ["Map/UICanvas/WorldMap/select_track/Races1:RaceSelectionComponent.m_isTutorial"] = "true",
+        ["Map/UICanvas/WorldMap/select_track/Races3/m_navContext:UINavContext.m_id"] = "RaceSelection3",
+        ["Map/UICanvas/WorldMap/select_track/Races1/m_navContext:UINavContext.m_id"] = "RaceSelectionTutorial",
+        ["Map/UICanvas/WorldMap/select_car/Nav:UINavContext.m_id"] = "CarSelection",
+    };
+
+    // Persistent calls with an argument, or on an EventTrigger entry or a Toggle, in the prefab "listeners" form:
+    // "holder path" = the calls, their paths under the holder. An EventTrigger entry they name is a pointer click.
+    static readonly Dictionary<string, string> Calls = new Dictionary<string, string>
+    {
+        ["Map/UICanvas/WorldMap"] = @"[
+            {'event': 'select_track/Back:EventTrigger.m_Delegates[0].callback', 'target': 'select_track:UIAnimationComponent.PlayBackward1xAndDeactivate', 'arg': 'select_track_out'},
+            {'event': 'select_track/Back:EventTrigger.m_Delegates[0].callback', 'target': '.:WorldMapView.SetMapMainObjectsActive', 'arg': true},
+            {'event': 'select_track/Back:EventTrigger.m_Delegates[0].callback', 'target': '.:WorldMapView.CheckCupLock'},
+            {'event': 'select_track/Back:EventTrigger.m_Delegates[0].callback', 'target': '.:WorldMapView.ActivateNavContext'},
+            {'event': 'select_track/Back:EventTrigger.m_Delegates[0].callback', 'target': 'select_track:RaceSelectionView.OnBackButtonClick', 'arg': './select_track/Back'},
+            {'event': 'select_track/Races3/Race1/m_toggle:Toggle.onValueChanged', 'target': 'select_track:RaceSelectionView.OnDeselectRace'},
+            {'event': 'select_track/Races3/Race2/m_toggle:Toggle.onValueChanged', 'target': 'select_track:RaceSelectionView.OnDeselectRace'},
+            {'event': 'select_track/Races3/Race3/m_toggle:Toggle.onValueChanged', 'target': 'select_track:RaceSelectionView.OnDeselectRace'},
+            {'event': 'select_track/Races1/Race1/m_toggle:Toggle.onValueChanged', 'target': 'select_track:RaceSelectionView.OnDeselectRace'}]",
     };
 
     // "path" = the clip names its Animation must hold ("a, b").
@@ -327,6 +354,18 @@ static class Scenes
             var method = owner?.GetType().GetMethods().FirstOrDefault(m => m.Name == call[1] && m.GetParameters().All(p => p.IsOptional));
             if (onClick != null && method != null) onClick.AddListener(() => method.Invoke(owner, method.GetParameters().Select(p => p.DefaultValue).ToArray()));
         }
+        foreach (var calls in Calls)
+        {
+            if (!made.TryGetValue(calls.Key, out var holder)) continue;
+            var list = Newtonsoft.Json.Linq.JArray.Parse(calls.Value);
+            foreach (var call in list)
+            {
+                var entry = System.Text.RegularExpressions.Regex.Match((string)call["event"], @"^(.*):EventTrigger\.m_Delegates\[(\d+)\]");
+                if (entry.Success && holder.transform.Find(entry.Groups[1].Value)?.GetComponent<UnityEngine.EventSystems.EventTrigger>() is var trigger && trigger != null)
+                    while (trigger.triggers.Count <= int.Parse(entry.Groups[2].Value)) trigger.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry());
+            }
+            holder.AddComponent<PrefabListeners>().m_calls = list.Select(c => c.ToString(Newtonsoft.Json.Formatting.None)).ToArray();
+        }
         if (made.ContainsKey("Map/UICanvas/WorldMap")) WireMap(made);
         if (made.ContainsKey("Race/Level")) WireRace(made, sceneName);
         foreach (var root in roots) root.SetActive(true);
@@ -388,11 +427,20 @@ static class Scenes
         return parent?.transform.Find(path.Substring(slash + 1))?.gameObject;
     }
 
-    // Sets owner.a.b... (members[i..]); a struct or class in between is written back.
+    // Sets owner.a.b... (members[i..]), or the element n of a list (owner.list[n]); a struct or class in between is
+    // written back.
     static void SetMember(object owner, string[] members, int i, object value)
     {
-        var field = owner.GetType().GetField(members[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        var index = System.Text.RegularExpressions.Regex.Match(members[i], @"^(.*)\[(\d+)\]$");
+        var field = owner.GetType().GetField(index.Success ? index.Groups[1].Value : members[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         if (field == null) return;
+        // An element of a list, as the Inspector lists them: "field[n]".
+        if (index.Success && field.GetValue(owner) is System.Collections.IList list)
+        {
+            while (list.Count <= int.Parse(index.Groups[2].Value)) list.Add(null);
+            list[int.Parse(index.Groups[2].Value)] = value;
+            return;
+        }
         if (i < members.Length - 1)
         {
             var inner = field.GetValue(owner) ?? Activator.CreateInstance(field.FieldType);
