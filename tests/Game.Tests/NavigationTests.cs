@@ -38,4 +38,16 @@ public class NavigationTests
         Assert.Contains("02_las_vegas\n    Name \"Las Vegas\"\n    Unlocked\n      m_highlight\n", output);
         Assert.Contains("RaceName \"Las Vegas 1\"", output);
     }
+
+    // The race selection is left by Escape (its navigation context's cancel) and by its back button alike.
+    [Fact]
+    public void EscapeAndTheBackButtonLeaveTheRaceSelection()
+    {
+        const string W = "Map/UICanvas/WorldMap", City = "click " + W + "/Cups/Content/01_california/01_san_francisco/Unlocked";
+        string output = PlayerRun.Run(PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101,102,141,142]}"),
+            "wait 30", "click Map/UICanvas/UI_CoinPackage/m_closeBtn", City, "wait 1", "tree " + W + "/select_track/RaceName", "key Escape", "wait 1",
+            "tree " + W + "/select_track", City, "wait 1", "click " + W + "/select_track/Back", "wait 1", "tree " + W + "/select_track");
+        Assert.Contains("RaceName \"San Francisco 1\"", output);
+        Assert.Equal(2, output.Split("no active object at " + W + "/select_track\n").Length - 1);
+    }
 }

@@ -35,7 +35,7 @@ public class RaceTests : IDisposable
     }
 
     // The race runs its laps to the finish line (paused on the way by the Escape key, the
-    // Gameplay context's cancel); the player's place is known and the results screen is open.
+    // Gameplay context's cancel, where the sound is turned off); the player's place is known and the results screen is open.
     [Fact]
     public void CareerRaceRunsFromTheMapToTheFinish()
     {
@@ -47,12 +47,16 @@ public class RaceTests : IDisposable
         EngineHost.Step();
         Assert.True(TimeManager.isPaused);
         Assert.NotNull(GameObject.Find("IngameUI/Pause"));
+        // The pause's sound off button turns the music off in the profile (saved with the race's end).
+        GameObject.Find("IngameUI/Pause/Sound/Off").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.False(UserProfilePersistence.Instance.UserProfile.MusicOn);
         RRApplication.Instance.UI.HUD.OnResumeClick(0f);
         for (int i = 0; i < 40 && !game.HasGameFinished; i++) EngineHost.Run(10);
         Assert.True(game.HasGameFinished);
         Assert.Equal(game.TotalLaps, game.PlayerCar.Evaluator.CurrentLap);
         Assert.InRange(game.EndPlayerPosition, 1, game.CarCount);
         Assert.NotNull(GameObject.Find("IngameUI/ResultsAndRewards"));
+        Assert.Contains("\"MusicOn\":false", PlayerPrefs.GetString("user_profile"));
     }
 
     // The countdown holds the cars; then the race order follows the distance driven, the lap is
