@@ -30,7 +30,7 @@ public class NavigationTests
         const string W = "Map/UICanvas/WorldMap";
         System.Func<string, string> items = ids => string.Join(",", ids.Split(' ').Select(id => "{\"ItemId\":\"" + id + "\",\"BaseGameItemId\":\"" + id + "\"}"));
         string output = PlayerRun.Run(PlayerRun.NewDataPath("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"CompleteTutorials\":[101],\"Cups\":[" +
-            items("01_california 02_nevada") + "],\"Cities\":[" + items("00_tutorial 01_san_francisco 02_las_vegas") + "]}"), "wait 20", "key Return", "wait 1",
+            items("01_california 02_nevada") + "],\"Cities\":[" + items("00_tutorial 01_san_francisco 02_las_vegas") + "]}"), "wait 20",
             "click Map/UICanvas/UI_CoinPackage/m_closeBtn", "wait 2", "tree " + W + "/Cups/Content/02_nevada", "key RightArrow", "wait 8",
             "tree " + W + "/m_title", "tree " + W + "/Cups/Content/02_nevada", "key Return", "wait 1", "tree " + W + "/select_track/RaceName");
         Assert.Contains("02_las_vegas\n    Name\n    Unlocked\n    Locked\n", output);
