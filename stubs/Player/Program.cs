@@ -86,6 +86,8 @@ static class Program
             }
         }
         catch (Exception e) { Console.WriteLine(e); }
+        // A click is handled in a frame's Update: what it destroys is gone before the next frame's physics.
+        EngineHost.ProcessDestroys();
         EngineHost.Step();
     }
 

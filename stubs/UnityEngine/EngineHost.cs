@@ -284,7 +284,7 @@ namespace UnityEngine
             s_PendingDestroy.Add(obj);
         }
 
-        private static void ProcessDestroys()
+        internal static void ProcessDestroys()
         {
             while (s_PendingDestroy.Count > 0)
             {
