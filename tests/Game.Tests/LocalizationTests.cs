@@ -15,7 +15,7 @@ public class LocalizationTests
     {
         string src = Path.GetFullPath(Path.Combine(Here(), "../../src"));
         var keys = Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories)
-            .SelectMany(f => Regex.Matches(File.ReadAllText(f), "Localize\\(\\s*\"([^\"]+)\"\\s*\\)").Select(m => m.Groups[1].Value))
+            .SelectMany(f => Regex.Matches(File.ReadAllText(f), "Localize\\s*\\(\\s*\"([^\"]+)\"\\s*\\)").Select(m => m.Groups[1].Value))
             .Distinct().ToList();
         Assert.True(keys.Count > 250, keys.Count + " keys found");
         foreach (string table in new[] { "tw", "en" })
