@@ -133,15 +133,7 @@ public class ModesTests : IDisposable
         Assert.True(ok);
         Assert.Equal(new[] { 2001, 2002 }, ArenaManager.Instance.GetConfigAll().Select(c => c.RallyId));
         UserProfilePersistence.Instance.UserProfile.PlayerArenaInfo.Add(new PlayerArena { rallyId = 2001, lastFreeTime = HTimeManager.instance.nativeNow });
-        StaticData.RaceType = RaceType.Arena;
-        StaticData.RallyId = 2001;
-        StaticData.RallyRaceId = ArenaManager.Instance.GetConfig(2001).RacesIntIds[0];
-        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>(ArenaManager.Instance.GetRallyRaceStrId(StaticData.RallyRaceId));
-        StaticData.CarId = "legend";
-        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
-
-        HUIManager.Instance.ShowPanel<ArenaMatchView>("ArenaMatchPanel").Init(false);
-        EngineHost.Run(20);
+        EnterArenaDuel(20);
         Assert.False(string.IsNullOrEmpty(ArenaManager.Instance.GetCurrentAi().nickname));
         GameManager game = RaceToTheEnd();
         Assert.Equal(2, game.CarCount);
@@ -158,6 +150,19 @@ public class ModesTests : IDisposable
         Assert.Equal(HAccountManager.Instance.UserId, rank.rankList.Single().userId);
     }
 
+    // The first stage's duel with the legend, matched and run for the given seconds.
+    private static void EnterArenaDuel(float seconds)
+    {
+        StaticData.RaceType = RaceType.Arena;
+        StaticData.RallyId = 2001;
+        StaticData.RallyRaceId = ArenaManager.Instance.GetConfig(2001).RacesIntIds[0];
+        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>(ArenaManager.Instance.GetRallyRaceStrId(StaticData.RallyRaceId));
+        StaticData.CarId = "legend";
+        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
+        HUIManager.Instance.ShowPanel<ArenaMatchView>("ArenaMatchPanel").Init(false);
+        EngineHost.Run(seconds);
+    }
+
     // Giving up a duel from the race HUD (its quit button, then yes in QuitGamePanel) ends it in last place: lost,
     // no prize (the free first round costs nothing), and the loss shown.
     [Fact]
@@ -166,14 +171,7 @@ public class ModesTests : IDisposable
         if (Isolated.Elsewhere(this)) return;
         ArenaManager.Instance.SendGetAllInfo(Ref<bool>(s => { }));
         EngineHost.Run(2);
-        StaticData.RaceType = RaceType.Arena;
-        StaticData.RallyId = 2001;
-        StaticData.RallyRaceId = ArenaManager.Instance.GetConfig(2001).RacesIntIds[0];
-        StaticData.Race = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.race.Race>(ArenaManager.Instance.GetRallyRaceStrId(StaticData.RallyRaceId));
-        StaticData.CarId = "legend";
-        UserProfilePersistence.Instance.UserProfile.InputType = EInputType.AutoAccelerate1;
-        HUIManager.Instance.ShowPanel<ArenaMatchView>("ArenaMatchPanel").Init(false);
-        EngineHost.Run(30);
+        EnterArenaDuel(30);
         GameManager game = RRApplication.Instance.Game;
         Click("IngameUI/HUD/m_arenaQuitBtn");
         Click("IngameUI/QuitGamePanel/m_button_yes");
