@@ -1,7 +1,8 @@
 // Part of the Unity engine stand-in: trigger contacts. No physics runs, but once a frame (the physics step, after
 // FixedUpdate) every pair of enabled colliders on active objects whose boxes overlap, one of them under a Rigidbody
 // and not both under the same one, is a contact: each collider's object gets OnTriggerEnter(other) when it starts,
-// OnTriggerStay(other) while it lasts and OnTriggerExit(other) when it ends, as Unity sends them.
+// OnTriggerStay(other) while it lasts and OnTriggerExit(other) when it ends, as Unity sends them. Colliders under a
+// canvas (a view's showcase car) take no part: a screen space canvas lays them out in pixels, far from the world.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -13,7 +14,7 @@ namespace UnityEngine
 
         private static void StepTriggers()
         {
-            var colliders = LiveActiveObjects(typeof(Collider)).Cast<Collider>().Where(c => c.enabled).ToList();
+            var colliders = LiveActiveObjects(typeof(Collider)).Cast<Collider>().Where(c => c.enabled && c.GetComponentInParent<Canvas>() == null).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
