@@ -424,6 +424,10 @@ public class GameManager : MonoBehaviour
         PointsDiff = PlayerItemValidator.GetUpdatedNumberOfTokens() - tokensBefore;
 
         UserProfilePersistence.Instance.UpdateCongratulations(race.CupId);
+        // After the congratulations, which tell a first bonus finish by its car not owned yet.
+        var city = GameItemContainer.Instance.GetGameItem<com.branevia.retroracers.model.item.game.city.City>(race.CityId);
+        if (city != null && city.IsBonus)
+            RaceManager.instance.GiveBonus(city, EndPlayerPosition);
         TaskManager.instance.SubmitTask(TaskSubType.PassRace, race.ItemId, EndPlayerPosition.ToString(), 1, false);
         TaskManager.instance.SubmitTask(TaskSubType.FinishRace, race.ItemId, string.Empty, 1, false);
         UserProfilePersistence.Instance.CommitProfile(false);

@@ -18,6 +18,8 @@ public class RaceManager
 
     private RaceJumpState m_raceJumpState = RaceJumpState.None;
     private City m_lastUnlockCity;
+    private FreeGiftResource m_givenBonus;
+    private string m_givenBonusKey;
     private List<RallyAwardConfig> m_rankAwardConfigs;
 
     /// <summary>The numeric race id: the race's place in the container's sorted race list, from 1; 0 for an unknown race.</summary>
@@ -126,6 +128,10 @@ public class RaceManager
     /// </summary>
     public FreeGiftResource GetBonus(City p_city, int p_position)
     {
+        if (m_givenBonus != null && m_givenBonusKey == p_city.ItemId + p_position)
+        {
+            return m_givenBonus;
+        }
         FreeGiftResource bonus = new FreeGiftResource();
         string raceId = p_city.RacesIds[0];
         if (p_position > GetPostionInBonus(raceId))
@@ -143,6 +149,19 @@ public class RaceManager
             bonus.Add(new FreeGiftResource { cars = new FreeGiftItem[] { new FreeGiftItem { id = carId, num = 1 } } });
         }
         return bonus;
+    }
+
+    /// <summary>
+    /// Gives the prize of a bonus city's race finished at that place, once; GetBonus shows the same
+    /// prize (the car given included) for that finish.
+    /// </summary>
+    public void GiveBonus(City p_city, int p_position)
+    {
+        m_givenBonus = null;
+        FreeGiftResource bonus = GetBonus(p_city, p_position);
+        ItemManager.Instance.AddItems(bonus, DlogMoneyFlowReason.Bonus, DlogItemFlowReason.Bonus, false);
+        m_givenBonus = bonus;
+        m_givenBonusKey = p_city.ItemId + p_position;
     }
 
     /// <summary>The places of the current race that earn the bonus prize: those that pass the race.</summary>

@@ -100,6 +100,27 @@ public class AfterRaceTests
         Assert.Equal(new[] { "02_nevada", "01_california" }, profile["ForceFinishedCupIds"].Values<string>());
     }
 
+    // The bonus city's race won: its view shows the race's car (switch bonus_award_car) and the finish gives it,
+    // once; the next bonus car's view leads to the cup's congratulations; the showcase cars touch no race car.
+    [Fact]
+    public void WonBonusRaceGivesTheCarItShows()
+    {
+        const string W = "Map/UICanvas/_mainmap", I = "IngameUI";
+        var (output, profile) = RunPlayer("{\"UserProfileVersion\":5,\"RevisionNumber\":1,\"InputType\":2,\"CompleteTutorials\":[101,102,141,142],\"Races\":["
+            + Passed("san_francisco_01", 1) + "," + Passed("san_francisco_02", 1) + "," + Passed("san_francisco_03", 1)
+            + "],\"Cars\":[{\"ItemId\":\"royal\",\"BaseGameItemId\":\"royal\"}],\"LastChosenCar\":\"royal\"}",
+            "wait 30", "click Map/UICanvas/ModalView(Clone)/OkTrigger", "click Map/UICanvas/UI_CoinPackage/m_closeBtn",
+            "click " + W + "/map_scroll_rect/map/points/01_california/02_los_angeles/city_button/_button_3_races", "wait 1", "click " + W + "/select_track/Next", "wait 1",
+            "click " + W + "/select_car/Next", "wait 1", "click " + W + "/RaceShop/m_button_normal_race", "wait 200", "click " + I + "/ResultsAndRewards/Results/Next", "wait 5",
+            "tree " + I + "/CongratulationsBonus", "click " + I + "/ShareGetCarPanel/m_button_yes", "click " + I + "/CongratulationsBonus/m_next_button", "wait 2",
+            "click " + I + "/UI_BonusCar/m_nextBtn", "wait 30", "tree Congratulations/Finished");
+
+        Assert.Equal("Falcon", Shown(output, "m_carName"));
+        Assert.Single(profile["Cars"], c => (string)c["ItemId"] == "falcon");
+        Assert.Equal("You finished the cup!", Shown(output, "CupDescription"));
+        Assert.DoesNotContain("Exception", output);
+    }
+
     private static string Passed(string p_race, int p_position)
     {
         return "{\"ItemId\":\"" + p_race + "\",\"BaseGameItemId\":\"" + p_race + "\",\"BestPosition\":" + p_position + ",\"isPlayed\":true}";
