@@ -41,7 +41,7 @@ static class Scenes
             "Map/UICanvas/_mainmap/VideoCar:", "Map/UICanvas/_mainmap/VideoCar/Button: Button",
             "Map/UICanvas/_mainmap/Transition: Animator, MapTransitionAnimatorEventListener",
             "Map/UICanvas/_mainmap/map_scroll_rect: ScrollRect, ScrollRectSnap, CityButtonActivator", "Map/UICanvas/_mainmap/map_scroll_rect/map:", "Map/UICanvas/_mainmap/map_scroll_rect/map/points:",
-            "Map/UICanvas/_mainmap/select_track: RaceSelectionView, UIAnimationComponent", "Map/UICanvas/_mainmap/select_car: CarSelectionView, UIAnimationComponent",
+            "Map/UICanvas/_mainmap/select_track: RaceSelectionView, UIAnimationComponent, Animation", "Map/UICanvas/_mainmap/select_car: CarSelectionView, UIAnimationComponent",
             "Map/UICanvas/_mainmap/RaceShop: RaceShopView, UIAnimationComponent",
             "Map/UICanvas/_mainmap/select_track/Races3: RaceSelectionComponent, ToggleGroup",
             "Map/UICanvas/_mainmap/select_track/Races3/Race1: NormalRaceComponent", "Map/UICanvas/_mainmap/select_track/Races3/Race2: NormalRaceComponent",
@@ -253,6 +253,7 @@ static class Scenes
         ["Map/UICanvas/_mainmap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
         ["Map/UICanvas/_mainmap/Title"] = "title_in",
         ["Map/UICanvas/_mainmap/PopUpBlocked"] = "pop_up_in",
+        ["Map/UICanvas/_mainmap/select_track"] = "select_track_in, select_track_out",
     };
 
     static Assembly[] _assemblies;
