@@ -53,14 +53,14 @@ public class PackageTests
     }
 
     // With 10 of the 50 diamonds the urgent top-up offers the smallest diamond pack covering the 40 missing
-    // (1280 diamonds, 92030016, as 20 do not cover them); taking it asks the device's Pay, unpaid: nothing changes.
+    // (70 diamonds, 92030010); taking it asks the device's Pay, unpaid: nothing changes.
     [Fact]
     public void PackagePriceAboveThePurseOffersATopUpThatStaysUnpaid()
     {
         string output = PlayerRun.Run(PlayerRun.NewDataPath(Profile.Replace("\"Diamond\":60", "\"Diamond\":10") + "}"), "wait 30",
             "click Map/UICanvas/UI_CoinPackage/m_buyBtn", "wait 2", "click Map/UICanvas/urgentCommodity/m_button_yes", "wait 2",
             "tree Map/UICanvas/_mainmap/m_coinCount", "tree Map/UICanvas/_mainmap/m_diamondsCount");
-        Assert.Matches("\\[Device\\] Pay \"\\d+\", \"92030016\"", output);
+        Assert.Matches("\\[Device\\] Pay \"\\d+\", \"92030010\"", output);
         Assert.Equal(("100", "10"), (PlayerRun.Shown(output, "m_coinCount"), PlayerRun.Shown(output, "m_diamondsCount")));
     }
 
