@@ -22,6 +22,8 @@ public class GameManager : MonoBehaviour
 
     // Cars in race order, first place at index 0.
     private List<BaseCar> m_cars = new List<BaseCar>();
+    // The race was given up (GiveUp): its laps are no race time.
+    private bool m_hasGivenUp;
 
     public PlayerCar PlayerCar { get; private set; }
     public Camera PlayerCarCamera { get; private set; }
@@ -318,8 +320,8 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// The arena round: the entry fee is paid unless the stage's free entry has come back (which restarts its
-    /// cooldown), the winner of the duel takes the stage's prize, and the time is committed to the week rank. A lost
-    /// duel shows the loss (time or empty tank) before its result.
+    /// cooldown), the winner of the duel takes the stage's prize, and the time is committed to the week rank (a given-up
+    /// duel's none). A lost duel shows the loss (time or empty tank) before its result.
     /// </summary>
     private void EndArena(int p_timeMs)
     {
@@ -333,7 +335,8 @@ public class GameManager : MonoBehaviour
         ArenaManager.Instance.SaveArenaInfo(config.RallyId, isFree);
         if (win)
             ArenaManager.Instance.SaveArenaWin(config.RallyId);
-        ArenaManager.Instance.SendEndArena(p_timeMs);
+        if (!m_hasGivenUp)
+            ArenaManager.Instance.SendEndArena(p_timeMs);
         if (win)
             HUIManager.Instance.ShowPanel<ArenaResultView>("ArenaResultPanel").Init(true);
         else
@@ -509,6 +512,7 @@ public class GameManager : MonoBehaviour
         if (HasGameFinished)
             return;
         PlayerPosition = m_cars.Count;
+        m_hasGivenUp = true;
         FinishGame();
     }
 }

@@ -164,14 +164,14 @@ public class ModesTests : IDisposable
     }
 
     // Giving up a duel from the race HUD (its quit button, then yes in QuitGamePanel) ends it in last place: lost,
-    // no prize (the free first round costs nothing), and the loss shown.
+    // no prize (the free first round costs nothing), the loss shown, and its laps (on lap 2) no time of the week rank.
     [Fact]
     public void ArenaGiveUpEndsTheDuelLost()
     {
         if (Isolated.Elsewhere(this)) return;
         ArenaManager.Instance.SendGetAllInfo(Ref<bool>(s => { }));
         EngineHost.Run(2);
-        EnterArenaDuel(30);
+        EnterArenaDuel(100);
         GameManager game = RRApplication.Instance.Game;
         Click("IngameUI/HUD/m_arenaQuitBtn");
         Click("IngameUI/QuitGamePanel/m_button_yes");
@@ -180,6 +180,8 @@ public class ModesTests : IDisposable
         Assert.False(ArenaManager.Instance.HasArenaWin(2001));
         Assert.Equal(5000, CurrencyManager.Instance.GetCoin());
         Assert.True(GameObject.Find("IngameUI/ArenaLosePanel") != null);
+        Assert.True(game.PlayerCar.LapTimes.TotalTime > 0);
+        Assert.Empty(Account().ArenaBest);
     }
 
     // Free entry: a stage never entered for free is free; a free entry restarts its FreeTime cooldown, a paid
