@@ -298,8 +298,8 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// The endless run's score becomes the profile's best score when it beats it, the run pays its
-    /// coins and exp (ComputeRaceRewards) and the boxes picked up give their awards; the result view
-    /// reports the best score to the server.
+    /// coins and exp (ComputeRaceRewards) and the boxes picked up give their awards, and the profile is
+    /// saved; the result view reports the best score to the server.
     /// </summary>
     private void FinishEndless()
     {
@@ -311,10 +311,8 @@ public class GameManager : MonoBehaviour
         UserProfile profile = UserProfilePersistence.Instance.UserProfile;
         HasNewScoreRecord = EndlessProcess.instance.Score > profile.EndlessBestScore;
         if (HasNewScoreRecord)
-        {
             profile.EndlessBestScore = EndlessProcess.instance.Score;
-            UserProfilePersistence.Instance.CommitProfile();
-        }
+        UserProfilePersistence.Instance.CommitProfile();
         HUIManager.Instance.ShowEndlessResultView(HasNewScoreRecord);
     }
 

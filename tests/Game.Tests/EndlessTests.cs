@@ -18,7 +18,7 @@ public class EndlessTests
     // The endless race from the map's endless garage: the score counts meters (one point a meter in the
     // first 30 s, more later), the boss car gives boxes, the run ends when the tank is empty, the score becomes the profile's best and
     // the server's, and the result view lists the ranks (a second account's lower score below the player's).
-    // A second, shorter run (quit early) leaves the best score as it was.
+    // A second, shorter run (quit early) leaves the best score as it was, and its pay is saved.
     [Fact]
     public void EndlessRunEndsOnAnEmptyTankWithItsScoreRanked()
     {
@@ -79,6 +79,8 @@ public class EndlessTests
             Assert.False(RRApplication.Instance.Game.HasNewScoreRecord);
             Assert.Equal(score, UserProfilePersistence.Instance.UserProfile.EndlessBestScore);
             Assert.Equal(score, Account(HAccountManager.Instance.UserId).endlessBest);
+            Assert.True(RRApplication.Instance.Game.CoinDiff > 0);
+            Assert.Contains("\"Coin\":" + CurrencyManager.Instance.GetCoin() + ",", PlayerPrefs.GetString("user_profile"));
         }
         finally
         {
