@@ -22,6 +22,8 @@ public class GameManager : MonoBehaviour
 
     // Cars in race order, first place at index 0.
     private List<BaseCar> m_cars = new List<BaseCar>();
+    // The race was given up (GiveUp): its laps are no race time.
+    private bool m_hasGivenUp;
 
     public PlayerCar PlayerCar { get; private set; }
     public Camera PlayerCarCamera { get; private set; }
@@ -296,8 +298,8 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// The endless run's score becomes the profile's best score when it beats it, the run pays its
-    /// coins and exp (ComputeRaceRewards) and the boxes picked up give their awards; the result view
-    /// reports the best score to the server.
+    /// coins and exp (ComputeRaceRewards) and the boxes picked up give their awards, and the profile is
+    /// saved; the result view reports the best score to the server.
     /// </summary>
     private void FinishEndless()
     {
@@ -309,17 +311,15 @@ public class GameManager : MonoBehaviour
         UserProfile profile = UserProfilePersistence.Instance.UserProfile;
         HasNewScoreRecord = EndlessProcess.instance.Score > profile.EndlessBestScore;
         if (HasNewScoreRecord)
-        {
             profile.EndlessBestScore = EndlessProcess.instance.Score;
-            UserProfilePersistence.Instance.CommitProfile();
-        }
+        UserProfilePersistence.Instance.CommitProfile();
         HUIManager.Instance.ShowEndlessResultView(HasNewScoreRecord);
     }
 
     /// <summary>
     /// The arena round: the entry fee is paid unless the stage's free entry has come back (which restarts its
-    /// cooldown), the winner of the duel takes the stage's prize, and the time is committed to the week rank. A lost
-    /// duel shows the loss (time or empty tank) before its result.
+    /// cooldown), the winner of the duel takes the stage's prize, and the time is committed to the week rank (a given-up
+    /// duel's none). A lost duel shows the loss (time or empty tank) before its result.
     /// </summary>
     private void EndArena(int p_timeMs)
     {
@@ -333,7 +333,8 @@ public class GameManager : MonoBehaviour
         ArenaManager.Instance.SaveArenaInfo(config.RallyId, isFree);
         if (win)
             ArenaManager.Instance.SaveArenaWin(config.RallyId);
-        ArenaManager.Instance.SendEndArena(p_timeMs);
+        if (!m_hasGivenUp)
+            ArenaManager.Instance.SendEndArena(p_timeMs);
         if (win)
             HUIManager.Instance.ShowPanel<ArenaResultView>("ArenaResultPanel").Init(true);
         else
@@ -509,6 +510,7 @@ public class GameManager : MonoBehaviour
         if (HasGameFinished)
             return;
         PlayerPosition = m_cars.Count;
+        m_hasGivenUp = true;
         FinishGame();
     }
 }
