@@ -44,10 +44,10 @@ public static partial class GameServer
         public int value;
     }
 
-    /// <summary>Monday 00:00 (UTC) of the current week: ranks and ladder honor run by these weeks.</summary>
+    /// <summary>Monday of the current week on the game's day (GameDay, UTC+8): ranks and ladder honor run by these weeks.</summary>
     public static DateTime ThisWeek()
     {
-        DateTime today = DateTime.UtcNow.Date;
+        DateTime today = GameDay(UtcNow());
         return today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
     }
 }

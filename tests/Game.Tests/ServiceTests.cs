@@ -52,4 +52,30 @@ public class ServiceTests
             GameServer.Stop();
         }
     }
+
+    // The arena's and ladder's week turns on the game's day too: a time committed on Sunday 15:59 UTC ranks until
+    // 16:00 UTC, the game's Monday midnight.
+    [Fact]
+    public void ArenaWeekTurnsAtTheGamesMondayMidnight()
+    {
+        EngineHost.PersistentDataPath = PlayerRun.NewDataPath();
+        Program.StartServer();
+        try
+        {
+            var http = new HttpClient();
+            Func<string, JObject> post = path => JObject.Parse(http.PostAsync("http://127.0.0.1:" + GameServer.Port + path, new FormUrlEncodedContent(
+                new Dictionary<string, string> { { "userId", "u1" }, { "rallyId", "2001" }, { "time", "60000" } })).Result.Content.ReadAsStringAsync().Result);
+            post("/user/login");
+            GameServer.UtcNow = () => new DateTime(2026, 12, 20, 15, 59, 0, DateTimeKind.Utc);
+            post("/drag_race/commit_arena");
+            Assert.Equal(1, (int)post("/drag_race/arena_rank")["data"]["myRank"]);
+            GameServer.UtcNow = () => new DateTime(2026, 12, 20, 16, 0, 0, DateTimeKind.Utc);
+            Assert.Equal(0, (int)post("/drag_race/arena_rank")["data"]["myRank"]);
+        }
+        finally
+        {
+            GameServer.UtcNow = () => DateTime.UtcNow;
+            GameServer.Stop();
+        }
+    }
 }
