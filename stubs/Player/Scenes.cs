@@ -84,7 +84,9 @@ static class Scenes
         ["las_vegas_01"] = RaceScene,
         ["los_angeles_01"] = RaceScene, ["reno_01"] = RaceScene,
         ["game_over"] = new[] { "UICanvas: Canvas, GameOverView" },
-        ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView" },
+        ["easter_egg"] = new[] { "UICanvas: Canvas, EasterEggView, LoadingAssist", "UICanvas/Cards:", "UICanvas/Cards/Card1: Animation",
+            "UICanvas/Cards/Card2: Animation", "UICanvas/Cards/Card3: Animation", "UICanvas/Cards/Card4: Animation", "UICanvas/Cards/Card5: Animation",
+            "UICanvas/Previous: Button", "UICanvas/Next: Button", "UICanvas/MapButton: Button, Animation" },
         ["endless_01"] = EndlessScene,
         ["01_congratulations_california"] = new[] { "Congratulations = UI/Congratulations" },
         ["arena_01"] = RaceScene,
@@ -180,6 +182,9 @@ static class Scenes
         ["Map:UINavContextManager.m_navContexts[0]"] = "Map/UICanvas/_mainmap/select_track/Races3/m_navContext:UINavContext",
         ["Map:UINavContextManager.m_navContexts[1]"] = "Map/UICanvas/_mainmap/select_track/Races1/m_navContext:UINavContext",
         ["Map:UINavContextManager.m_navContexts[2]"] = "Map/UICanvas/_mainmap/select_car/Nav:UINavContext",
+        ["UICanvas:EasterEggView.m_rawCardList[0]"] = "UICanvas/Cards/Card1", ["UICanvas:EasterEggView.m_rawCardList[1]"] = "UICanvas/Cards/Card2",
+        ["UICanvas:EasterEggView.m_rawCardList[2]"] = "UICanvas/Cards/Card3", ["UICanvas:EasterEggView.m_rawCardList[3]"] = "UICanvas/Cards/Card4",
+        ["UICanvas:EasterEggView.m_rawCardList[4]"] = "UICanvas/Cards/Card5", ["UICanvas:EasterEggView.m_mapButton"] = "UICanvas/MapButton",
     };
 
     // Persistent onClick calls of buttons: "button path" = "path:Component.Method" (a method without arguments);
@@ -206,10 +211,17 @@ static class Scenes
         ["Map/UICanvas/_mainmap/select_car/StartGame"] = "Map/UICanvas/_mainmap:WorldMapView.OnRaceClick",
         ["Congratulations/Continue"] = "Congratulations:LoadingAssist.GoToMap",
         ["Map/UICanvas/_mainmap/NextCup"] = "Map/UICanvas/_mainmap/map_scroll_rect:ScrollRectSnap.SnapRight",
+        ["UICanvas/Next"] = "UICanvas:EasterEggView.ShowNext", ["UICanvas/Previous"] = "UICanvas:EasterEggView.ShowPrevious",
+        ["UICanvas/MapButton"] = "UICanvas:LoadingAssist.GoToMap",
     };
 
-    // Panels that are active when their scene loads (their first OnEnable runs then) and hidden right after.
-    static readonly string[] HiddenAfterLoad = { "Map/UICanvas/Options" };
+    // Panels that are active when their scene loads (their first OnEnable runs then) and hidden right after; the
+    // Easter egg's cards and map button, which its view shows.
+    static readonly string[] HiddenAfterLoad = { "Map/UICanvas/Options", "UICanvas/Cards/Card1", "UICanvas/Cards/Card2", "UICanvas/Cards/Card3",
+        "UICanvas/Cards/Card4", "UICanvas/Cards/Card5", "UICanvas/MapButton" };
+
+    // Calls a scene makes when it opens (in Unity its own Start or an animation's event): "path:Component.Method".
+    static readonly string[] Opened = { "UICanvas:EasterEggView.ShowFirst" };
 
     // Inspector values: "path:Component.field" = the value (an enum member's name, a number or a string).
     static readonly Dictionary<string, string> Values = new Dictionary<string, string>
@@ -245,7 +257,8 @@ static class Scenes
         ["los_angeles_01"] = "san_francisco_01", ["reno_01"] = "las_vegas_01",
     };
 
-    // "path" = the clip names its Animation must hold ("a, b").
+    // "path" = the clip names its Animation must hold ("a, b"); "a 0.5" is a blank clip of that length in seconds (a
+    // view that waits for its clip before it goes on, as the Easter egg's cards, sees it play).
     static readonly Dictionary<string, string> Clips = new Dictionary<string, string>
     {
         ["UICanvas/ResourceDownload/Name/Tween"] = "scale_tween",
@@ -253,6 +266,9 @@ static class Scenes
         ["Map/UICanvas/_mainmap/RaceShop/Anim"] = "raceShop_in, raceShop_out",
         ["Map/UICanvas/_mainmap/Title"] = "title_in",
         ["Map/UICanvas/_mainmap/PopUpBlocked"] = "pop_up_in",
+        ["UICanvas/Cards/Card1"] = "card_in 0.5, card_out 0.5", ["UICanvas/Cards/Card2"] = "card_in 0.5, card_out 0.5",
+        ["UICanvas/Cards/Card3"] = "card_in 0.5, card_out 0.5", ["UICanvas/Cards/Card4"] = "card_in 0.5, card_out 0.5",
+        ["UICanvas/Cards/Card5"] = "card_in 0.5, card_out 0.5", ["UICanvas/MapButton"] = "next_button 0.5",
     };
 
     static Assembly[] _assemblies;
@@ -345,8 +361,8 @@ static class Scenes
         // Animation clips the code plays by name (the art itself is not here: blank clips).
         foreach (var clip in Clips)
             if (made.TryGetValue(clip.Key, out var holder) && holder.GetComponent<Animation>() is Animation animation)
-                foreach (var name in clip.Value.Split(", "))
-                    animation.AddClip(new AnimationClip(), name);
+                foreach (var name in clip.Value.Split(", ").Select(c => c.Split(' ')))
+                    animation.AddClip(new AnimationClip { length = name.Length > 1 ? float.Parse(name[1], System.Globalization.CultureInfo.InvariantCulture) : 0f }, name[0]);
         if (made.TryGetValue("UICanvas/BtnTouchToStart", out var start) && start.GetComponent<Button>() is Button button)
         {
             var functions = start.GetComponent(FindType("TitleScreenFunctions") ?? typeof(Transform));
@@ -382,6 +398,9 @@ static class Scenes
         foreach (var root in roots) root.SetActive(true);
         foreach (var path in HiddenAfterLoad)
             if (made.TryGetValue(path, out var panel)) panel.SetActive(false);
+        foreach (var call in Opened.Select(c => c.Split(':', '.')))
+            if (made.TryGetValue(call[0], out var opener) && opener.GetComponent(FindType(call[1])) is Component component)
+                component.GetType().GetMethod(call[2]).Invoke(component, null);
     }
 
     // The map's wiring that the table cannot hold: one page per cup under the cup scroller's map/points, named after the cup
@@ -451,11 +470,12 @@ static class Scenes
         var field = owner.GetType().GetField(index.Success ? index.Groups[1].Value : members[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         // An engine property (Canvas.worldCamera) is set as the Inspector sets it.
         if (field == null) { owner.GetType().GetProperty(members[i])?.SetValue(owner, value); return; }
-        // An element of a list, as the Inspector lists them: "field[n]".
-        if (index.Success && field.GetValue(owner) is System.Collections.IList list)
+        // An element of a list, as the Inspector lists them: "field[n]" (a list not made yet is made).
+        if (index.Success && (field.GetValue(owner) ?? Activator.CreateInstance(field.FieldType)) is System.Collections.IList list)
         {
             while (list.Count <= int.Parse(index.Groups[2].Value)) list.Add(null);
             list[int.Parse(index.Groups[2].Value)] = value;
+            field.SetValue(owner, list);
             return;
         }
         if (i < members.Length - 1)
