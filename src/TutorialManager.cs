@@ -185,9 +185,9 @@ public class TutorialManager
         }
     }
 
-    public void OnTutorialViewDestroy()
+    public void OnTutorialViewDestroy(TutorialView view)
     {
-        m_view = null;
+        if (m_view == view) m_view = null;
     }
 
     /// <summary>   The camera that draws the UI canvas, or null for an overlay canvas.   **/

@@ -925,6 +925,6 @@ public class TutorialView : MonoBehaviour
 
     void OnDestroy()
     {
-        TutorialManager.Instance.OnTutorialViewDestroy();
+        TutorialManager.Instance.OnTutorialViewDestroy(this);
     }
 }
