@@ -72,22 +72,23 @@ static class Program
         // A click reaches the object's Button (or Toggle) and its click trigger alike; as in Unity, an exception
         // of a click handler is logged and the player goes on.
         var trigger = go.GetComponent<UnityEngine.EventSystems.EventTrigger>();
-        // The pointer taps the object's place on the screen, as its canvas camera shows it: down in the click's frame,
-        // up in the next one.
+        if (go.GetComponent<Button>() == null && go.GetComponent<Toggle>() == null && trigger == null) { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
+        // The pointer taps the object's place on the screen, as its canvas camera shows it: down in one frame, up in
+        // the next. As in Unity, the click is raised on the release, after that frame's updates, so a view that the
+        // click opens does not see the release.
         var camera = go.GetComponentInParent<Canvas>()?.worldCamera;
         EngineHost.Tap(camera != null ? camera.WorldToScreenPoint(go.transform.position) : go.transform.position);
+        try { trigger?.OnPointerDown(new PointerEventData(null)); }
+        catch (Exception e) { Console.WriteLine(e); }
+        EngineHost.Step();
+        EngineHost.Step();
         try
         {
+            // The trigger's pointer up, then the click: the Button's (or the Toggle's flip) and the trigger's.
+            trigger?.OnPointerUp(new PointerEventData(null));
             if (go.GetComponent<Button>() is Button button) button.onClick.Invoke();
             else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
-            else if (trigger == null) { Console.WriteLine($"[Player] {path} has no Button, Toggle or EventTrigger"); return; }
-            if (trigger != null)
-            {
-                // A tap: the trigger's pointer down, up and click entries, in Unity's order.
-                trigger.OnPointerDown(new PointerEventData(null));
-                trigger.OnPointerUp(new PointerEventData(null));
-                trigger.OnPointerClick(new PointerEventData(null));
-            }
+            trigger?.OnPointerClick(new PointerEventData(null));
         }
         catch (Exception e) { Console.WriteLine(e); }
         EngineHost.Step();
