@@ -29,34 +29,10 @@ public class ServiceTests
     }
 
     // Each daily limit of the server turns over on the game's day (UTC+8, HTimeManager's clock): the
-    // turntable's spins used up at 15:59 UTC come back at 16:00 UTC, the game's midnight.
+    // turntable's spins used up at 15:59 UTC come back at 16:00 UTC, the game's midnight. The arena's and
+    // ladder's week turns on it too: a time committed on Sunday 15:59 UTC ranks until the game's Monday midnight.
     [Fact]
-    public void TurntableSpinsComeBackAtTheGamesMidnight()
-    {
-        EngineHost.PersistentDataPath = PlayerRun.NewDataPath();
-        Program.StartServer();
-        try
-        {
-            var http = new HttpClient();
-            Func<string, int> post = path => (int)JObject.Parse(http.PostAsync("http://127.0.0.1:" + GameServer.Port + path,
-                new FormUrlEncodedContent(new Dictionary<string, string> { { "userId", "u1" } })).Result.Content.ReadAsStringAsync().Result)["code"];
-            post("/user/login");
-            GameServer.UtcNow = () => new DateTime(2026, 12, 14, 15, 59, 0, DateTimeKind.Utc);
-            Assert.Equal(new[] { 0, 0, 0, GameServer.ERR_NO_SPINS_LEFT }, Enumerable.Range(0, 4).Select(_ => post("/game/startDrawGoods")));
-            GameServer.UtcNow = () => new DateTime(2026, 12, 14, 16, 0, 0, DateTimeKind.Utc);
-            Assert.Equal(0, post("/game/startDrawGoods"));
-        }
-        finally
-        {
-            GameServer.UtcNow = () => DateTime.UtcNow;
-            GameServer.Stop();
-        }
-    }
-
-    // The arena's and ladder's week turns on the game's day too: a time committed on Sunday 15:59 UTC ranks until
-    // 16:00 UTC, the game's Monday midnight.
-    [Fact]
-    public void ArenaWeekTurnsAtTheGamesMondayMidnight()
+    public void TurntableSpinsAndTheArenaWeekTurnAtTheGamesMidnight()
     {
         EngineHost.PersistentDataPath = PlayerRun.NewDataPath();
         Program.StartServer();
@@ -66,6 +42,10 @@ public class ServiceTests
             Func<string, JObject> post = path => JObject.Parse(http.PostAsync("http://127.0.0.1:" + GameServer.Port + path, new FormUrlEncodedContent(
                 new Dictionary<string, string> { { "userId", "u1" }, { "rallyId", "2001" }, { "time", "60000" } })).Result.Content.ReadAsStringAsync().Result);
             post("/user/login");
+            GameServer.UtcNow = () => new DateTime(2026, 12, 14, 15, 59, 0, DateTimeKind.Utc);
+            Assert.Equal(new[] { 0, 0, 0, GameServer.ERR_NO_SPINS_LEFT }, Enumerable.Range(0, 4).Select(_ => (int)post("/game/startDrawGoods")["code"]));
+            GameServer.UtcNow = () => new DateTime(2026, 12, 14, 16, 0, 0, DateTimeKind.Utc);
+            Assert.Equal(0, (int)post("/game/startDrawGoods")["code"]);
             GameServer.UtcNow = () => new DateTime(2026, 12, 20, 15, 59, 0, DateTimeKind.Utc);
             post("/drag_race/commit_arena");
             Assert.Equal(1, (int)post("/drag_race/arena_rank")["data"]["myRank"]);
