@@ -24,6 +24,7 @@ public class ActivityAwardComponent:MonoBehaviour
         if (!m_isInit)
         {
             Init();
+            m_isInit = true;
         }
         
         m_image_item.sprite = sprite;
@@ -34,6 +35,10 @@ public class ActivityAwardComponent:MonoBehaviour
         {
             // Only this item id gets the 1.5x scale.
             m_image_item.transform.localScale = Vector3.one * 1.5f;
+        }
+        else
+        {
+            m_image_item.transform.localScale = Vector3.one;
         }
     }
 }
