@@ -2157,9 +2157,9 @@ public class ActivityManager
             if(ActivityManager.instance.m_activityList[i].templateId == (int)ActivityID.DayCoinPackage
                 && (CommodityManager.Instance.Platform == PlatformType.Operator))
             {
-                // On the Operator platform, reaching a DayCoinPackage entry ends the whole scan,
-                // including entries that come after it.
-                break;
+                // On the Operator platform, a DayCoinPackage entry is skipped and the scan goes
+                // on to the entries that come after it.
+                continue;
             }
 
             // 金币礼包 钻石礼包 复活礼包
