@@ -367,7 +367,7 @@ public class ActivityView : MonoBehaviour
 		{
 			flag = true;
 			// The panel prefab path comes from the template id; if loading fails orDefault stays
-			// null and the SetActive below throws.
+			// null and the current panel is kept.
 			GameObject gameObject = Resourcer.LoadGameObject(this.GetActivityPanelName(this.m_selectedItem.ActivityInfo.templateId), this.m_panelGroup.transform);
 			if (gameObject != null)
 			{
@@ -375,6 +375,10 @@ public class ActivityView : MonoBehaviour
 				orDefault.Init(this.m_selectedItem.ActivityInfo, this);
 				this.m_panelList.Add(this.m_selectedItem.ActivityInfo.templateId.ToString(), orDefault);
 			}
+		}
+		if (orDefault == null)
+		{
+			return;
 		}
 		if (this.m_selectedPanel != null)
 		{
@@ -449,7 +453,8 @@ public class ActivityView : MonoBehaviour
 			};
 			int num = 0;
 			// On iPhone the turntable goes first; elsewhere it goes right after the last entry
-			// with id 1, 2, 31 or 17, or at index 1 if none, since num starts at 0.
+			// with id 1, 2, 31 or 17, or at index 1 if none, since num starts at 0, capped at the
+			// list's end.
 			if (Application.platform == RuntimePlatform.IPhonePlayer)
 			{
 				num = 0;
@@ -464,7 +469,7 @@ public class ActivityView : MonoBehaviour
 						num = Mathf.Max(num, i);
 					}
 				}
-				num++;
+				num = Mathf.Min(num + 1, list.Count);
 			}
 			list.Insert(num, activityDatum);
 		}
