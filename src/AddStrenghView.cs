@@ -162,11 +162,12 @@ public class AddStrenghView : MonoBehaviour
     }
 
     /// <summary>
-    /// The VIP button keeps its handlers and sets neither flag, so the close runs only the close
+    /// The VIP button removes the handlers and sets neither flag, so the close runs only the close
     /// callback.
     /// </summary>
     private void OnVipClick(GameObject go)
     {
+        ClearTriggers();
         HideModal();
         HUIManager.Instance.ShowVipPopupView();
     }
