@@ -111,7 +111,7 @@ public class AnimatedBackgroundProperty : MonoBehaviour
         if (m_lastHorizon_Color != Horizon_Color)
         {
             m_lastHorizon_Color = Horizon_Color;
-            if (m_animateColor)
+            if (m_material.HasProperty(m_colorId1))
             {
                 m_material.SetColor(m_colorId1, Horizon_Color);
             }
@@ -119,7 +119,7 @@ public class AnimatedBackgroundProperty : MonoBehaviour
         if (m_lastSky_Color != Sky_Color)
         {
             m_lastSky_Color = Sky_Color;
-            if (m_animateColor)
+            if (m_material.HasProperty(m_colorId2))
             {
                 m_material.SetColor(m_colorId2, Sky_Color);
             }
