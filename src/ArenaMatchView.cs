@@ -261,9 +261,12 @@ using Branevia.DoctorAudio;
                 int orgLayer = carPos.gameObject.layer;
                 CommonFunction.SetLayer(model.transform, orgLayer);
                 CarConfigManager.Instance.AddCarEffect(carId, model, m_car_size_rate);
-                // Assumes the prefab has an Animation component. Only the earlier disable step is
-                // guarded against null.
-                model.GetComponent<Animation>().Play("select_car");
+                // The prefab may have no Animation component, so the clip plays only when one
+                // exists.
+                if (animation != null)
+                {
+                    animation.Play("select_car");
+                }
             }
             return model;
         }
