@@ -517,9 +517,8 @@ public class ArenaResultView : MonoBehaviour
 
         if (model != null)
         {
-            // The car's own Animation is disabled so it does not autoplay. Playing "select_car"
-            // later assumes the prefab has an Animation component; GetComponent returns null
-            // otherwise.
+            // The car's own Animation, if the prefab has one, is disabled so it does not autoplay;
+            // "select_car" is played on it later.
             go = GameObject.Instantiate(model.ModelPrefab, Vector3.zero, Quaternion.identity);
             Animation _anim = go.GetComponent<Animation>();
 
@@ -536,7 +535,10 @@ public class ArenaResultView : MonoBehaviour
             CommonFunction.SetLayer(go.transform, layer);
             CarConfigManager.Instance.AddCarEffect(carId, go, m_car_size_rate);
 
-            go.GetComponent<Animation>().Play("select_car");
+            if (_anim != null)
+            {
+                _anim.Play("select_car");
+            }
 
             Transform sub_root = go.transform.Find("root/sub_root");
 
