@@ -246,12 +246,12 @@ public class ArenaSelectionView : MonoBehaviour {
         Branevia.DoctorAudio.DoctorAudio.Play("sfx_ui_entermenu", false);
 
         RallyConfig rc = ArenaManager.Instance.GetConfig (StaticData.RallyId);
-        // Both fees must be covered. When short, a coin fee takes priority: if coins suffice but
-        // diamonds don't, the coin prompt still runs, with a request of zero or less.
+        // Both fees must be covered. When short, a coin shortfall is offered first; otherwise the
+        // diamond shortfall is offered.
         if (CurrencyManager.Instance.GetCoin () >= rc.EntryCoins
            && CurrencyManager.Instance.GetDiamond () >= rc.EntryDiamonds) {
             GoCarSelect ();
-        } else if (rc.EntryCoins > 0) {
+        } else if (CurrencyManager.Instance.GetCoin () < rc.EntryCoins) {
             // The shortfall is fee minus balance, e.g. fee 500 with 320 held asks for 180. Car
             // selection opens only if the callback reports success.
             CurrencyManager.Instance.NotEnoughCoin (rc.EntryCoins - CurrencyManager.Instance.GetCoin (), 
