@@ -32,6 +32,7 @@ public class BakedCurve
     {
         Points = p_bakedPoints;
         m_cachedLinearLen = 0.0f;
+        m_cachedTurns = null;
 
         PointPositions = new List<Vector3>(p_bakedPoints.Count);
         for (int i = 0; i < p_bakedPoints.Count; i++)
@@ -142,15 +143,17 @@ public class BakedCurve
 
     public List<BakedCurveTurn> CalculateTurnsWithAnticipation(float p_tolerance, float p_startAnticipation, float p_endAnticipation)
     {
-        List<BakedCurveTurn> turns = CalculateTurns(p_tolerance);
+        List<BakedCurveTurn> turns = new List<BakedCurveTurn>(CalculateTurns(p_tolerance));
         for (int i = 0; i < turns.Count; i++)
         {
             BakedCurveTurn bTurn = turns[i];
-            // These writes alter the cached turn objects, and the later removal changes the cached
-            // list too.
+            // These writes alter the cached turn objects; the later removal works on a copy of the
+            // list.
             bTurn.CustomTurnStart = bTurn.TurnStart - p_startAnticipation;
             bTurn.CustomTurnEnd = bTurn.TurnEnd - p_endAnticipation;
         }
+
+        ClampTurnAnticipation(turns);
 
         RemoveZeroLengthTurns(turns);
 
@@ -159,7 +162,7 @@ public class BakedCurve
 
     public List<BakedCurveTurn> CalculateTurnsWithLength(float p_tolerance, float p_startAnticipation, float p_length)
     {
-        List<BakedCurveTurn> turns = CalculateTurns(p_tolerance);
+        List<BakedCurveTurn> turns = new List<BakedCurveTurn>(CalculateTurns(p_tolerance));
         for (int i = 0; i < turns.Count; i++)
         {
             BakedCurveTurn bTurn = turns[i];
@@ -193,8 +196,8 @@ public class BakedCurve
             BakedCurveTurn prevTurn = ListUtils.GetPrevious(i, p_turns);
 
             // A turn whose custom start falls inside the previous turn is pushed to that turn's
-            // end; prevTurn comes from ListUtils.GetPrevious.
-            if (PercentageUtils.IsInBetween(curTurn.CustomTurnStart, prevTurn.TurnStart, prevTurn.TurnEnd))
+            // end; the first turn has none (ListUtils.GetPrevious does not wrap).
+            if (i > 0 && PercentageUtils.IsInBetween(curTurn.CustomTurnStart, prevTurn.TurnStart, prevTurn.TurnEnd))
             {
                 curTurn.CustomTurnStart = prevTurn.TurnEnd;
             }
@@ -223,6 +226,7 @@ public class BakedCurve
 
     private float InterpolateSlope(List<BakedCurvePoint> p_targetList, float p_ratio)
     {
+        p_ratio = NormalizeRatio(p_ratio);
         int fromIdx, toIdx;
         GetInterpolationIndices(p_ratio, out fromIdx, out toIdx);
         float fromValue = p_targetList[fromIdx].VerticalCurveValue;
@@ -235,6 +239,7 @@ public class BakedCurve
 
     private float InterpolateCurvature(List<BakedCurvePoint> p_targetList, float p_ratio)
     {
+        p_ratio = NormalizeRatio(p_ratio);
         int fromIdx, toIdx;
         GetInterpolationIndices(p_ratio, out fromIdx, out toIdx);
         // LerpAngle wraps at 360 degrees, so curvature values are blended as angles.
@@ -243,6 +248,7 @@ public class BakedCurve
 
     private Vector3 Interpolate(List<BakedCurvePoint> p_targetList, float p_ratio, bool p_tangent)
     {
+        p_ratio = NormalizeRatio(p_ratio);
         //get the points associated with the ratio
         int fromIdx, toIdx;
         GetInterpolationIndices(p_ratio, out fromIdx, out toIdx);
