@@ -179,6 +179,9 @@ namespace Branevia.HorizonChase.UINavigation.UIAction
         {
             // The result is true whenever the step wrapped from the last slot to index 0, even if
             // the search ends back where it started.
+            if (m_controls.Count == 0)
+                return false;
+
             bool isLooping = false;
             int initialControlIndex = m_currentControl;
 
@@ -209,6 +212,9 @@ namespace Branevia.HorizonChase.UINavigation.UIAction
         public bool NavigateBackwards()
         {
             // Mirror of NavigateForwards: wrapping from index 0 to the last slot sets the result.
+            if (m_controls.Count == 0)
+                return false;
+
             bool isLooping = false;
             int initialControlIndex = m_currentControl;
 
