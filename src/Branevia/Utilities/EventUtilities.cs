@@ -66,12 +66,12 @@ namespace Branevia.Utilities
 			{
 				return false;
 			}
-			// The field gets an empty Action, not null. SetValue throws unless the field's
-			// delegate type accepts an Action.
+			// The field gets an empty Action when its delegate type accepts an Action,
+			// otherwise null.
 			Action value = delegate
 			{
 			};
-			field.SetValue(obj, value);
+			field.SetValue(obj, field.FieldType.IsInstanceOfType(value) ? value : null);
 			return true;
 		}
 
