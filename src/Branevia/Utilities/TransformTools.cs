@@ -26,7 +26,7 @@ namespace Branevia.Utilities
 		/// </summary>
 		public static T GetSame<T>(Component p_root, Component p_originalRoot, T p_original) where T : Component
 		{
-			return p_root.transform.Find(GetPath(p_original, p_originalRoot)).GetComponent<T>();
+			return p_root.transform.Find(GetPath(p_original, p_originalRoot != null ? p_originalRoot.transform : null)).GetComponent<T>();
 		}
 
 		public static T GetSame<T>(GameObject p_root, GameObject p_originalRoot, T p_original) where T : Component
