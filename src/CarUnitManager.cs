@@ -150,7 +150,7 @@ public class CarUnitManager
         {
             for (int i = 0; i < m_configs.Count; ++i)
             {
-                if (m_configs[i].Level > maxLv)
+                if (m_configs[i].UnitType == unitType && m_configs[i].Level > maxLv)
                 {
                     maxLv = m_configs[i].Level;
                 }
