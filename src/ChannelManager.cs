@@ -33,7 +33,7 @@ public class ChannelManager
         ChannelConfig[] l_configs = Resourcer.LoadConfig<ChannelConfig>("Data/channelConfig");
         if (l_configs == null)
         {
-            m_configs = null;
+            m_configs = new List<ChannelConfig>();
             return;
         }
         
