@@ -32,10 +32,11 @@ public class CityHighlightsHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// Activates the chosen object and hides none of the others. None activates nothing.
+    /// Activates the chosen object and hides the others. None activates nothing.
     /// </summary>
     public void UpdateHighlight()
     {
+        DisableHighlights();
         GameObject highlightGO = null;
 
         switch (CurrentType)
