@@ -223,7 +223,7 @@ public class EnemyCarManager : MonoBehaviour
         }
         gameObject = carModel2.ModelPrefab;
       }
-      else if (enemyInfos != null && enemyInfos.Count > 0)
+      else if (enemyInfos != null && enemyInfos.Count > 0 && j < enemyInfos.Count)
       {
         SplineEnemyInfo splineEnemyInfo = enemyInfos[j];
         if (splineEnemyInfo.CustomModel != null)
