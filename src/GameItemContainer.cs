@@ -348,7 +348,7 @@ public class GameItemContainer : ScriptableObject
         City actualRaceCity = Instance.GetGameItem<City>(p_race.CityId);
         Race nextRace = ListUtils.GetNext(GetIndexOfRace(p_race), m_races);
         City nextRaceCity = Instance.GetGameItem<City>(nextRace.CityId);
-        if (actualRaceCity.IsBonus || nextRaceCity.IsBonus || 
+        if (actualRaceCity.IsBonus || nextRaceCity == null || nextRaceCity.IsBonus || 
             p_race.ItemName.Contains("tutorial") ||
             nextRace.CupId != p_race.CupId || GetIndexOfRace(nextRace) == 0 || 
             !actualRaceCity.ItemId.Equals(nextRaceCity.ItemId, StringComparison.OrdinalIgnoreCase)) return null;
