@@ -107,9 +107,9 @@ public class HAccountManager
         TextAsset textAsset = Resources.Load<TextAsset>("dirtyword");
         if (textAsset != null)
         {
-            // Lines ending in CRLF keep a trailing '\r' after splitting on '\n', which would stop
-            // Contains from ever matching, so it is stripped.
-            m_arrayDirtyWord = textAsset.text.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            // Splitting on both '\r' and '\n' keeps CRLF line ends and blank lines out of the
+            // entries, which would otherwise stop Contains from matching or match every word.
+            m_arrayDirtyWord = textAsset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             for (int index = 0; index < m_arrayDirtyWord.Length; index++)
             {
                 m_arrayDirtyWord[index] = m_arrayDirtyWord[index].Replace("\r", string.Empty);
