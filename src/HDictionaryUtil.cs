@@ -341,7 +341,7 @@ public static class HDictionaryUtil
         }
 
         List<object> l = value as List<object>;
-        if (l != null && l.Count == 0 || ret == null)
+        if (l != null && l.Count == 0)
         {
             return new Dictionary<string, object>();
         }
