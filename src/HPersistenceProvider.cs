@@ -39,14 +39,14 @@ public class HPersistenceProvider : IUserProfilePersistenceProvider {
 	}
 
 	/// <summary>
-	/// A profile cached earlier is handed out as it stands, so after the first successful load the
+	/// A copy of a profile cached earlier is handed out, so after the first successful load the
 	/// server is not asked again in this session.
 	/// </summary>
 	private void _Load (Action<UserProfile> p_profileLoadedCallback) {
 		if (m_profile == null) {
 			LoadAsynchronous(p_profileLoadedCallback);
 		} else {
-			if(p_profileLoadedCallback != null) p_profileLoadedCallback(m_profile);
+			if(p_profileLoadedCallback != null) p_profileLoadedCallback(new UserProfile(m_profile));
 		}
 	}
 
