@@ -11,7 +11,7 @@ public class HPhoneRecordView : MonoBehaviour
     private const string MODAL_ANIM = "panel_in_2";
 
     /// <summary>
-    /// Set while the request is in flight and cleared on failure; it does not block a second
+    /// Set while the request is in flight and cleared on failure; it blocks a second
     /// submit.
     /// </summary>
     private bool _isCommiting;
@@ -26,6 +26,8 @@ public class HPhoneRecordView : MonoBehaviour
 
     public void OnClickBtnOK()
     {
+        if (_isCommiting)
+            return;
         if (_CheckPhone())
         {
             _isCommiting = true;
