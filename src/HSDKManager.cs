@@ -529,9 +529,9 @@ public class HSDKManager
         // 每日签到提醒
         var dayGiftSecond = new System.DateTime(now.Year, now.Month, now.Day, 14, 0, 0);
         // The sign-in reminder is for 14:00, moved to tomorrow if today is already signed or the
-        // hour is past 14. For example, at 10:00 with no sign-in, the delay is 4h, which is 14400
+        // hour is 14 or later. For example, at 10:00 with no sign-in, the delay is 4h, which is 14400
         // s.
-        if (todaySigned || now.Hour > 14)
+        if (todaySigned || now.Hour >= 14)
             dayGiftSecond = dayGiftSecond.AddDays(1);
         // The delay is counted in seconds from now, and the reminder then repeats every day.
         SetNotification((int)(dayGiftSecond - now).TotalSeconds, TextLocalization.Localize("notification_title"), TextLocalization.Localize("notification_daygift_content"), null, true);
