@@ -100,7 +100,8 @@ public class HTimeManager : MonoBehaviour {
 
     /// <summary>
     /// The saved pair is only meaningful while the tick counter keeps running from the same start.
-    /// If either value is missing or zero, the device clock and the current tick are used instead.
+    /// If either value is missing or zero, or the saved tick is ahead of the current tick, the
+    /// device clock and the current tick are used instead.
     /// </summary>
     private void _AdjustSynTime()
     {
@@ -110,7 +111,7 @@ public class HTimeManager : MonoBehaviour {
         string serverTime = PlayerPrefs.GetString(SERVER_SYN_TIMESTAMP, "0");
         long.TryParse(serverTime, out _serverSynTimestamp);
 
-        if (_serverSynTimestamp == 0 || _localSynTimestamp == 0)
+        if (_serverSynTimestamp == 0 || _localSynTimestamp == 0 || _localSynTimestamp > GetElapsedRealtime())
         {
             _serverSynTimestamp = _GetCurrentUnix();
             _localSynTimestamp = GetElapsedRealtime();
