@@ -85,7 +85,7 @@ public class IOSRandomGift : MonoBehaviour
     {
         AdvertisementManager.instance.WatchVideo(VideoIdentifier.RandomGift, (success, reward) =>
         {
-            m_successFlag = true;
+            m_successFlag = success;
 
             HideModal();
         });
