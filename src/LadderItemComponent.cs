@@ -18,6 +18,7 @@ public class LadderItemComponent : MonoBehaviour
         m_itemBg.gameObject.SetActive(isMe);
         m_icon.sprite = SpriteHelper.LoadSprite("ladder", "phase_icon_" + config.phase);
         m_icon.SetNativeSize();
+        m_txtPhase.text = config.phase_name;
         m_txtIntegral.text = config.integral.ToString();
         m_awardPanel.Init(config.awardId);
     }
