@@ -75,6 +75,7 @@ public class LadderManager
 					MyInfo.honor += number;
 				}
 			}
+			callback.SafeCall( isSuccees );
 		});
 	}
 	
