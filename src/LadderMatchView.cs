@@ -161,7 +161,10 @@ public class LadderMatchView : MonoBehaviour
 			int layer = carPos.gameObject.layer;
 			CommonFunction.SetLayer(obj.transform, layer);
 			CarConfigManager.Instance.AddCarEffect(carId, obj, this.m_car_size_rate);
-			obj.GetComponent<Animation>().Play("select_car");
+			if (component != null)
+			{
+				component.Play("select_car");
+			}
 		}
 		return obj;
 	}
