@@ -465,6 +465,13 @@ public class LadderResultView : MonoBehaviour {
             int animCount = orgIntegral - orgConfig.integral;
             for (int i = 0; i < animCount; i++)
             {
+                if (orgNextConfig == null)
+                {
+                    m_progress1.text = m_progress2.text = (orgIntegral - i - 1).ToString();
+                    m_imgProgress.gameObject.SetActive(false);
+                    yield return null;
+                    continue;
+                }
                 m_progress1.text = m_progress2.text = (orgIntegral - i - 1) + "/" + orgNextConfig.integral;
                 m_imgProgress.gameObject.SetActive(true);
 
