@@ -107,10 +107,9 @@ namespace LanlaLin
             if (distance < 0.01f)
             {
                 childTracks[childTracks.Count - 1].gameObject.SetActive(false);
-                // After this Remove the last entry is the former second-to-last point, which is
-                // then destroyed.
-                childTracks.Remove(childTracks[childTracks.Count - 1]);
+                // The repeated last point is destroyed and then dropped from the list.
                 DestroyImmediate(childTracks[childTracks.Count - 1].gameObject);
+                childTracks.RemoveAt(childTracks.Count - 1);
             }
         }
 
