@@ -23,6 +23,8 @@ public class LevelManager : MonoBehaviour {
 		if( data != null )
 		{
 			m_data = data;
+			// Clear previous stuff.
+			Clear();
 		   
             SetInfo();
 		}
