@@ -418,6 +418,8 @@ public class LoadingManager : MonoBehaviour
 
     IEnumerator LoadRaceCR(Race p_race, float p_delay)
     {
+        string currentSceneName = SceneManager.GetActiveScene().name;
+
         yield return new WaitForSeconds(p_delay);
 
         yield return StartCoroutine(ShowLoadingAnimationAndCallEvent());
@@ -428,9 +430,9 @@ public class LoadingManager : MonoBehaviour
 
         yield return null;
 
-        // With a null race, the active scene is reloaded. At this point that is the loading scene.
+        // With a null race, the scene that was active when this load started is reloaded.
         string raceScene = (p_race == null)
-                            ? SceneManager.GetActiveScene().name
+                            ? currentSceneName
                             : p_race.ItemId;
 
         AsyncOperation actualLevelOp = SceneManager.LoadSceneAsync(raceScene);
