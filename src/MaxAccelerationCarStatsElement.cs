@@ -27,7 +27,7 @@ public class MaxAccelerationCarStatsElement : CarStatsElement
                 // figure is computed but not drawn.
                 float currCarValue = CarModelUtils.GetZeroTo100(ReferenceModel, mapper.BasePlayerData.GearCurve, 0);
                 float c = CarModelUtils.GetZeroTo100(ReferenceModel, mapper.BasePlayerData.GearCurve, m_combinedUpgradeValue);
-                float d = CarModelUtils.GetZeroTo100(ReferenceModel, mapper.BasePlayerData.GearCurve, m_selectedUpgradeValue);
+                float d = CarModelUtils.GetZeroTo100(ReferenceModel, mapper.BasePlayerData.GearCurve, m_combinedUpgradeValue + m_selectedUpgradeValue) - c;
                 float maxCarValue = CarModelUtils.GetZeroTo100(ReferenceModel, mapper.BasePlayerData.GearCurve, m_maxUpgradeValue);
 
                 float percentageCurrCarValue = GetPercentage(currCarValue, MinMax.x, MinMax.y);
