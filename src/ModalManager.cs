@@ -228,7 +228,11 @@ public class ModalManager : MonoBehaviour
         if (m_activated && !m_showingModal && !m_waitingMessage && m_modalMessageList.Count > 0)
         {
             ActivateModal();
-            ShowNextMessage();
+            // Without a view (no canvas yet) the message stays queued for a later frame.
+            if (m_modalView != null)
+            {
+                ShowNextMessage();
+            }
         }
         else
         {
@@ -266,14 +270,14 @@ public class ModalManager : MonoBehaviour
 
     private void ActivateModal(bool p_activate = true)
     {
-        if (m_modalView == null)
+        if (m_modalView == null && FindUICanvas() != null)
         {
             CreateView();
         }
 
-        // Root can be missing if the canvas was not found when the view was created; in that case
-        // nothing is shown.
-        if (m_modalView.Root == null)
+        // The view or its root can be missing if the canvas was not found; in that case nothing
+        // is shown.
+        if (m_modalView == null || m_modalView.Root == null)
         {
             return;
         }
@@ -500,7 +504,7 @@ public class ModalManager : MonoBehaviour
 
     private IEnumerator HideBackgroundCR()
     {
-        while (m_modalView.Animation.IsPlaying(BG_ANIM))
+        while (!_IsModalViewDisposed() && m_modalView.Animation.IsPlaying(BG_ANIM))
         {
             yield return null;
         }
