@@ -564,6 +564,7 @@ public class PKRoomView : MonoBehaviour {
 	void ConfirmMatchHandler() {
 
 		m_startMatchFlag = true;
+		ShowMatching();
 		HNetGameManager.Instance.ReqJoinRoom(0, (byte)StaticData.PKType, StaticData.PKLevel);
 
 	}
