@@ -96,7 +96,7 @@ public class PackageAndCommodityView : MonoBehaviour {
 			t_commodityName = TextLocalization.Localize("coin");
 
 		}
-		// SetPackage can destroy the dialog when no activity data exists, but the rest of this
+		// SetPackage hides the bundle button when no activity data exists, and the rest of this
 		// method still runs on the same frame.
 		SetPackage ();
 		m_text_context.text = string.Format ("{0} {1}", commodity.Amount, t_commodityName);
@@ -120,7 +120,7 @@ public class PackageAndCommodityView : MonoBehaviour {
 			m_activityData = t_data.data [0];
 		} else {
 
-			DestroyView ();
+			m_button_package.SetActive (false);
 			return ;
 
 		}
