@@ -783,7 +783,7 @@ public class PlayerCar : BaseCar
             }
 
             if (p_collidable.LateralImpact)
-                ApplyLateralImpact(p_collidable.LateralForce);
+                ApplyLateralImpact(p_collidable.LateralForce, lateralOffset >= 0 ? 1f : -1f);
         }
         else if (p_collidable.type == Collidable.Type.Car && StaticData.RaceType != RaceType.PVP)
         {
