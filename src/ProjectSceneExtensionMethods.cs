@@ -38,7 +38,7 @@ public static class ProjectSceneExtensionMethods
         {
             foreach (KeyValuePair<EProjectScene, string> KeyValue in m_stringMap)
             {
-                if ( KeyValue.Value.Equals(sceneName, StringComparison.InvariantCultureIgnoreCase))
+                if ( KeyValue.Key != EProjectScene.InvalidScene && KeyValue.Value.Equals(sceneName, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return KeyValue.Key;
                 }
