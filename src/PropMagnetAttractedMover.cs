@@ -63,6 +63,13 @@ public class PropMagnetAttractedMover : MonoBehaviour {
     {
         _phase = Phase.Check;
         _time = 0;
+        for (int i = 0; i < _disableWhenAttracted.Length; i++)
+        {
+            if (_disableWhenAttracted[i] != null)
+            {
+                _disableWhenAttracted[i].SetActive(true);
+            }
+        }
     }
 	
 	// Update is called once per frame
