@@ -26,9 +26,11 @@ public class RRScene : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Any instance being destroyed clears the reference, even one that is not the current
-        // Instance.
-        Instance = null;
+        // Only the current Instance clears the reference when it is destroyed.
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     private void Initialize()
