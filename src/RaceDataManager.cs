@@ -32,6 +32,7 @@ public class RaceDataManager : MonoBehaviour
     private bool m_trackInitialized;
 
     private int m_nextPropIndex;
+    private bool m_allPropsDispatched;
     private int m_nextTextureIndex;
 
     private SplineTextureInfo m_lastTextureInfo;
@@ -350,10 +351,14 @@ public class RaceDataManager : MonoBehaviour
     private void HandleTrackUpdate(float p_startPercent, float p_endPercent)
     {
         // Throws on an empty PropData list. The cursor wraps to 0 after the last prop, following
-        // the looping track.
+        // the looping track. With every prop inside the window the cursor comes back to one
+        // already dispatched, which waits until it has left the window.
         PropData nextProp = Data.PropData[m_nextPropIndex];
-        while (PercentageUtils.IsInBetween(nextProp.SplinePercentage, p_startPercent, p_endPercent))
+        int dispatchedProps = 0;
+        m_allPropsDispatched = m_allPropsDispatched && PercentageUtils.IsInBetween(nextProp.SplinePercentage, p_startPercent, p_endPercent);
+        while (!m_allPropsDispatched && PercentageUtils.IsInBetween(nextProp.SplinePercentage, p_startPercent, p_endPercent))
         {
+            m_allPropsDispatched = ++dispatchedProps == Data.PropData.Count;
             nextProp.PropIndex = m_nextPropIndex;
             DispatchPropActivation(nextProp, p_startPercent, p_endPercent);
 
