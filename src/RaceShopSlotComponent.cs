@@ -118,6 +118,7 @@ public class RaceShopSlotComponent : MonoBehaviour
         SpriteHelper.SetImageRawRate(m_init_image_size, m_image_commodity, m_image_commodity.sprite);
         m_text_desc.text = m_commodityConfig.Description;
         m_text_add_one.gameObject.SetActive(false);
+        m_button.SetActive(true);
 
         // Fuel is one per race. It is free on "francisco" cities in normal races, can be bought
         // only when none is owned, and otherwise shows as owned.
