@@ -298,8 +298,14 @@ public class RaceShopView : MonoBehaviour
 		CarModel tmpModel = m_carModelDataList.CarModels.Find((model) => { return model.ItemId == carId; });
 		if (tmpModel != null)
 		{
-			// A new render texture is made on every car change; only the last one is released in
-			// OnDestroy.
+			// A new render texture is made on every car change; the previous one is released first
+			// and the last one is released in OnDestroy.
+			if (m_carRT != null)
+			{
+				m_car_camera.targetTexture = null;
+				m_carRT.Release();
+				Destroy(m_carRT);
+			}
 			m_carRT = new RenderTexture(850, 540, 24);
 			m_carRT.Create();
 			m_car_camera.targetTexture = m_carRT;
