@@ -144,6 +144,7 @@ public class RallyRaceItem : RallyRaceComponent {
             }
         } else {
             Toggle toggle = GetComponent<Toggle>();
+            toggle.onValueChanged.RemoveListener(OnToggle);
             toggle.onValueChanged.AddListener(OnToggle);
             // Starts the tile deselected: hides the blue frame and next arrow.
             OnToggle(false);
