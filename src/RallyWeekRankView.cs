@@ -120,9 +120,8 @@ public class RallyWeekRankView : MonoBehaviour
                 viewMaskRect.sizeDelta = new Vector2(viewMaskRect.sizeDelta.x, 395.0f);
                 m_bottomMask.SetActive(false);
 
-                // This reads rankList before the null check below, so a null rankList with myRank
-                // 0 throws here.
-                selectIndex = p_rank.rankList.Count - 1;
+                // This runs before the null check below, so a null rankList counts as empty here.
+                selectIndex = (p_rank.rankList != null ? p_rank.rankList.Count : 0) - 1;
             }
             else
             {
