@@ -349,7 +349,7 @@ public class ResultsRewardsView : BaseView
             // instead of a time from the list.
             if (position2 > 0)
             {
-                time2 = userBestScore;
+                time2 = userBestScore > 0 ? userBestScore : p_rankInfo.myTotalTime / 1000d;
             }
             else {
                 time2 = raceItem.BestTime;
