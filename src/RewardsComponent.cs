@@ -339,8 +339,10 @@ public class RewardsComponent : MonoBehaviour
 			}
 			else
 			{
-				m_NetErrorTip.gameObject.SetActive(false);
-				m_transformConnected.gameObject.SetActive(true);
+				m_NetErrorTip.gameObject.SetActive(true);
+				m_NetErrorTip.text = TextLocalization.Localize("pve_rank_no_rank");
+				m_transformConnected.gameObject.SetActive(false);
+				return;
 			}
 		}
 
@@ -924,7 +926,8 @@ public class RewardsComponent : MonoBehaviour
 
 	private void TutorialCallOut()
 	{
-        Branevia.HorizonChase.UINavigation.Context.UINavContextManager.Instance.ActiveContext.SuspendInputs = false;
+        if (Branevia.HorizonChase.UINavigation.Context.UINavContextManager.Instance != null && Branevia.HorizonChase.UINavigation.Context.UINavContextManager.Instance.ActiveContext != null)
+            Branevia.HorizonChase.UINavigation.Context.UINavContextManager.Instance.ActiveContext.SuspendInputs = false;
         CallManager m = new CallManager(RRApplication.Instance.UI.IngameUITransform.gameObject);
         m.Call("_call_tutorial_pro_score_out");
 		AnimationsFinishCheck();
