@@ -349,9 +349,9 @@ public sealed class ScrollRectSnap : MonoBehaviour,
 
             StopSnapping();
 
-             // Requires a valid previous index; after only instant snaps from -1 this indexing can
-             // fail.
-             m_onSnapTargetChange.Invoke(m_snapTargets[m_previousSnapIndex], m_snapTargets[m_currentSnapIndex]);
+             // Reports a null previous target when no valid previous index exists.
+             SnapTarget previousTarget = (0 <= m_previousSnapIndex && m_previousSnapIndex < m_snapTargets.Count) ? m_snapTargets[m_previousSnapIndex] : null;
+             m_onSnapTargetChange.Invoke(previousTarget, m_snapTargets[m_currentSnapIndex]);
 			m_onSnapEnter.Invoke(m_snapTargets[m_currentSnapIndex]);
         }
     }
