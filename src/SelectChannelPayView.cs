@@ -30,6 +30,7 @@ public class SelectChannelPayView : MonoBehaviour
 
     bool m_isCancel;
     int m_selectMethodId;
+    bool m_isHiding;
 
     List<SelectChannelPaySlotComponent> m_listComponents = new List<SelectChannelPaySlotComponent>();
 
@@ -42,6 +43,10 @@ public class SelectChannelPayView : MonoBehaviour
 
     public void OnChannelButtonClick(ChannelPayConfig_Method method)
     {
+        if (m_isHiding)
+        {
+            return;
+        }
         m_isCancel = false;
         m_selectMethodId = method.Method;
         HidePanel();
@@ -129,6 +134,10 @@ public class SelectChannelPayView : MonoBehaviour
     private void OnNoClick(GameObject go)
     {
         ClearTriggers();
+        if (m_isHiding)
+        {
+            return;
+        }
         m_isCancel = true;
         HidePanel();
     }
@@ -145,6 +154,7 @@ public class SelectChannelPayView : MonoBehaviour
 
     void HidePanel()
     {
+        m_isHiding = true;
         // Playing from the end at speed -1 runs the opening clip backwards to close the panel.
         m_animation[ANIM_IN].normalizedTime = 1;
         m_animation[ANIM_IN].speed = -1;
