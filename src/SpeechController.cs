@@ -88,7 +88,14 @@ public class SpeechController : BaseController
     /// </summary>
     public void Initialize()
     {
-        Initialize_Nomal();
+        if (StaticData.RaceType == RaceType.Rally)
+        {
+            Initialize_Rally();
+        }
+        else
+        {
+            Initialize_Nomal();
+        }
     }
 
     private void Initialize_Nomal()
@@ -383,7 +390,7 @@ public class SpeechController : BaseController
                         m_tempConfig = t_config;
                         base.Invoke("PlayNitroSpeechVoice", 0.50f);
                     }
-                    else if (HSwitchManager.GetOrDefault("switch_game_speech", 1) == 1)
+                    else if (HSwitchManager.GetOrDefault("switch_game_speech", 1) != 1)
                     {
                         GameSpeechManager.Instance.PlayVoice(t_config);
                     }
@@ -681,7 +688,7 @@ public class SpeechController : BaseController
 
     private void RallyHandleOnOvertakeByOther(BaseCar other)
     {
-        RallyDisplayMessage(RallySpeechType.overlap_by_other, null);
+        RallyDisplayMessage(RallySpeechType.overtake_by_other, null);
         RallyDisplayMessage(RallySpeechType.enemy_overtake, other);
     }
 
