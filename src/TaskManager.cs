@@ -229,8 +229,11 @@ public class TaskManager
                     if (m_taskConfigs[i].SubType == TaskSubType.PassRace)
                     {
                         // Races are drawn without replacement, so every race task gets a different
-                        // race. The config needs no more race tasks than there are passed races,
-                        // or Range returns 0 on an empty list and the index throws.
+                        // race. A race task is skipped when no passed race is left.
+                        if (raceIds.Count == 0)
+                        {
+                            continue;
+                        }
                         int index = UnityEngine.Random.Range(0, raceIds.Count);
                         string raceId = raceIds[index];
                         raceIds.RemoveAt(index);
@@ -264,6 +267,10 @@ public class TaskManager
                         }
                         else
                         {
+                            if (raceIds.Count == 0)
+                            {
+                                continue;
+                            }
                             int index = UnityEngine.Random.Range(0, raceIds.Count);
                             raceId = raceIds[index];
                             raceIds.RemoveAt(index);
@@ -276,7 +283,7 @@ public class TaskManager
                         RaceAwardConfig conf = GetRaceAwardConfig(newTask.Condition);
                         if (conf != null)
                         {
-                            newTask.AwardId = conf.PassAwardId;
+                            newTask.AwardId = conf.RankAwardId;
                         }
                     }
                     else
@@ -456,7 +463,7 @@ public class TaskManager
         {
             TaskInfo taskInfo = GetTaskInfo(conf.Id);
             bool isSigned = ActivityManager.instance.CheckTodaySigned();
-            if (isSigned && taskInfo.Status != TaskStatus.Got)
+            if (isSigned && taskInfo != null && taskInfo.Status != TaskStatus.Got)
             {
                 SetTaskStatus(taskInfo.Id, TaskStatus.Got);
             }
