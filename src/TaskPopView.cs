@@ -129,6 +129,11 @@ public class TaskPopView : MonoBehaviour
                 TaskConfig taskConfig = TaskManager.instance.GetConfig(finishId);
                 TaskInfo taskInfo = TaskManager.instance.GetTaskInfo(finishId);
                 List<AwardInfo> awards = CommonAwardManager.Instance.GetAwardInfos(taskInfo.AwardId);
+                if (awards.Count == 0)
+                {
+                    item.gameObject.SetActive(false);
+                    continue;
+                }
                 item.Init(taskConfig.Name, awards);
             }
 
