@@ -195,6 +195,7 @@ public class TurntableView : ActivityPanelBase
         {
             // Shows as many notices as there are lines, starting at the rotating index and
             // wrapping. With 5 notices and index 4, the lines show entries 4, 0, 1.
+            m_broadcastIndex %= broadCastDowns.Length;
             int tempIndex = m_broadcastIndex;
             for (int a = 0; a < m_lstBroadcast.Count; a++)
             {
@@ -408,7 +409,7 @@ public class TurntableView : ActivityPanelBase
 
 		if (UINavContextManager.Instance != null)
 		{
-			UINavContextManager.Instance.SetActive(isMask);
+			UINavContextManager.Instance.SetActive(!isMask);
 		}
 	}
 	void OnTurnTableFinish()
