@@ -690,7 +690,7 @@ public class TutorialView : MonoBehaviour
         }
 
         // Forced tutorials use the data duration as given. Non-forced ones with a duration under
-        // 0.1 get the 3-second default; otherwise _duration keeps its previous value.
+        // 0.1 get the 3-second default; otherwise they use the data duration.
         if (TutorialManager.Instance.IsTutorialForce())
         {
             _duration = _data.duration;
@@ -699,6 +699,8 @@ public class TutorialView : MonoBehaviour
         {
             if (_data.duration < 0.1f)
                 _duration = NOT_FORCE_DURATION;
+            else
+                _duration = _data.duration;
         }
     }
 
@@ -838,9 +840,8 @@ public class TutorialView : MonoBehaviour
         //Handle Duration
         var elapseTime = 0f;
         {
-            // Tutorial timers run in real time whatever the game speed. This divides by timeScale,
-            // so a scale of zero would make it infinite.
-            elapseTime = Time.deltaTime / Time.timeScale;
+            // Tutorial timers run in real time whatever the game speed.
+            elapseTime = Time.unscaledDeltaTime;
             if (m_clickMaskAudioPlaying)
             {
                 m_clickMaskAudioDuring += elapseTime;
@@ -909,7 +910,8 @@ public class TutorialView : MonoBehaviour
             }
         }
 
-        SetTarget();
+        if (!CanShowNextTutorial)
+            SetTarget();
     }
 
     //完成当前的向导
