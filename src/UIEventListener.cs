@@ -169,9 +169,9 @@ public class UIEventListener : MonoBehaviour
 	void OnDrop(PointerEventData eventData)
 	{
 		m_Dragging = false;
-	    // Passes the event's selectedObject as the dropped object.
+	    // Passes the event's pointerDrag as the dropped object.
 	    if (onDrop != null)
-	        onDrop(gameObject, eventData.selectedObject);
+	        onDrop(gameObject, eventData.pointerDrag);
 	}
 
 	void OnPointerEnter(PointerEventData eventData)

@@ -7,5 +7,6 @@ namespace UnityEngine.EventSystems
 
         public Vector2 delta { get; set; }
         public Vector2 scrollDelta { get; set; }
+        public GameObject pointerDrag { get; set; }
     }
 }
