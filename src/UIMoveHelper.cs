@@ -63,7 +63,7 @@ public class UIMoveHelper : MonoBehaviour
             page = TotalPage;
         }
 
-        Target.localPosition = m_rawContentVec2 - Offset * (page - CurrentPage);
+        Target.localPosition = m_rawContentVec2 - Offset * page;
         
         CurrentPage = page;
 
