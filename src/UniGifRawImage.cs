@@ -135,6 +135,11 @@ public class UniGifRawImage : MonoBehaviour
             }
         }else{
             Debug.LogError("File load error.\n" + www.status);
+            loading = false;
+            if(rotateOnLoading)
+            {
+                transform.localEulerAngles = Vector3.zero;
+            }
         }
     }
 
@@ -239,6 +244,7 @@ public class UniGifRawImage : MonoBehaviour
         }
 
         StopAllCoroutines();
+        pauseAnimation = false;
         // READY lets Play start again from the first frame.
         state = STATE.READY;
     }
