@@ -752,7 +752,13 @@ public class UserProfile
             Type type = Type.GetType(typeName + ", " + assemblyName);
             if (type == null)
             {
-                return null;
+                type = AppDomain.CurrentDomain.GetAssemblies()
+                    .Select(a => a.GetType(typeName))
+                    .FirstOrDefault(t => t != null);
+            }
+            if (type == null)
+            {
+                throw new SerializationException("Type not resolved in user profile: " + typeName);
             }
             if (!IsAllowedType(type))
             {
@@ -867,12 +873,12 @@ public class UserProfile
         }
         else if (p_localProfile.LastTurnTableStartTime > p_remoteProfile.LastTurnTableStartTime)
         {
-            p_remoteProfile.LastTurnTableStartTime = p_localProfile.LastTurnTableStartTime;
+            mergedProfile.LastTurnTableStartTime = p_localProfile.LastTurnTableStartTime;
             mergedProfile.TurnTableTadayTimes = p_localProfile.TurnTableTadayTimes;
         }
         else
         {
-            p_remoteProfile.LastTurnTableStartTime = p_localProfile.LastTurnTableStartTime;
+            mergedProfile.LastTurnTableStartTime = p_localProfile.LastTurnTableStartTime;
             mergedProfile.TurnTableTadayTimes = Mathf.Max(p_remoteProfile.TurnTableTadayTimes, p_localProfile.TurnTableTadayTimes);
         }
 
