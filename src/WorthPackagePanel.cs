@@ -32,9 +32,12 @@ public class WorthPackagePanel : ActivityPanelBase
         {
             m_info = activityData.data[0];
         }
+        else
+        {
+            return;
+        }
 
-        // m_info is only assigned when urgent-gift data exists. Show reads m_info.resources
-        // without a check.
+        // m_info is only assigned when urgent-gift data exists; otherwise Show returns early.
         FreeGiftResource reward = m_info.resources;
         if (reward != null)
         {
