@@ -177,11 +177,11 @@ public struct int32_2 : System.IComparable, System.IFormattable,
     public static implicit operator decimal(int32_2 value) { return (decimal)value.InternalDecrypt(); }
 
     /// <summary>
-    /// This writes into the shared DataLock, so the operand's own copies change too, not only the
-    /// returned value.
+    /// This returns a new int32_2 with its own DataLock, so the operand's own copies keep the old
+    /// value. A default int32_2 is returned as it is, so it still reads 0.
     /// </summary>
-    public static int32_2 operator ++(int32_2 input) { Int32 val = input.InternalDecrypt() + 1; input.InternalEncrypt(val); return input; }
-    public static int32_2 operator --(int32_2 input) { Int32 val = input.InternalDecrypt() - 1; input.InternalEncrypt(val); return input; }
+    public static int32_2 operator ++(int32_2 input) { Int32 val = input.InternalDecrypt() + 1; return input.mValue == null ? input : new int32_2(val); }
+    public static int32_2 operator --(int32_2 input) { Int32 val = input.InternalDecrypt() - 1; return input.mValue == null ? input : new int32_2(val); }
 
     public int CompareTo(object value) {
         if (value == null)
@@ -267,8 +267,8 @@ public struct int32_3 : System.IComparable, System.IFormattable,
     public static implicit operator double(int32_3 value) { return (double)value.InternalDecrypt(); }
     public static implicit operator decimal(int32_3 value) { return (decimal)value.InternalDecrypt(); }
 
-    public static int32_3 operator ++(int32_3 input) { Int32 val = input.InternalDecrypt() + 1; input.InternalEncrypt(val); return input; }
-    public static int32_3 operator --(int32_3 input) { Int32 val = input.InternalDecrypt() - 1; input.InternalEncrypt(val); return input; }
+    public static int32_3 operator ++(int32_3 input) { Int32 val = input.InternalDecrypt() + 1; return input.mValue == null ? input : new int32_3(val); }
+    public static int32_3 operator --(int32_3 input) { Int32 val = input.InternalDecrypt() - 1; return input.mValue == null ? input : new int32_3(val); }
 
     public int CompareTo(object value) {
         if (value == null)

@@ -38,14 +38,14 @@ public class ObfuscatedIntTests
     }
 
     [Fact]
-    public void Int32_2CopiesShareOneValueAndADefaultReadsZeroAndDropsWrites()
+    public void Int32_2StepLeavesItsCopiesAndADefaultReadsZeroAndDropsWrites()
     {
         int32_2 a = 7;
         int32_2 b = a;
         b++;
-        Assert.Equal(8, (int)a);
+        Assert.Equal(7, (int)a);
         a--;
-        Assert.Equal(7, (int)b);
+        Assert.Equal(8, (int)b--);
         int32_2[] unset = new int32_2[1];
         unset[0]++;
         Assert.Equal(0, (int)unset[0]);
@@ -58,12 +58,12 @@ public class ObfuscatedIntTests
     }
 
     [Fact]
-    public void Int32_3CopiesShareOneValueAndADefaultReadsZeroAndDropsWrites()
+    public void Int32_3StepLeavesItsCopiesAndADefaultReadsZeroAndDropsWrites()
     {
         int32_3 a = int.MaxValue;
         int32_3 b = a;
         b++;
-        Assert.Equal(int.MinValue, (int)a);
+        Assert.Equal(int.MaxValue, (int)a++);
         int32_3 unset = default;
         unset--;
         Assert.Equal(0, (int)unset);
