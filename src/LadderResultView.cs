@@ -721,9 +721,11 @@ public class LadderResultView : MonoBehaviour {
 
             CarConfigManager.Instance.AddCarEffect(carId, go, m_car_size_rate);
 
-            // This assumes the prefab has an Animation component. It was disabled above and is now
-            // used to play the selection clip.
-            go.GetComponent<Animation>().Play("select_car");
+            // The Animation disabled above, if the prefab has one, now plays the selection clip.
+            if (ani != null)
+            {
+                ani.Play("select_car");
+            }
 
             Transform lightRoot = go.transform.Find("root/sub_root");
             if (lightRoot != null)
