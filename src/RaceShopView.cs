@@ -326,7 +326,11 @@ public class RaceShopView : MonoBehaviour
 			// layer.
 			CommonFunction.SetLayer(m_carModel.transform, posLayer);
 
-			m_carModel.GetComponent<Animation>().Play("select_car");
+			Animation anim = m_carModel.GetComponent<Animation>();
+			if (anim != null)
+			{
+				anim.Play("select_car");
+			}
 
 			Transform tra = m_carModel.transform;
 			if (tra != null)
