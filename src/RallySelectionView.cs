@@ -281,13 +281,13 @@ public class RallySelectionView : MonoBehaviour
 				{
 					RallyConfig config = RallyManager.Instance.GetConfig(StaticData.RallyId);
 					// Buys only when both the coin and diamond fees are covered. Otherwise the
-					// coin shortfall is offered first, and the diamond shortfall only when there
-					// is no coin fee.
+					// coin shortfall is offered first, and the diamond shortfall when the coins
+					// suffice.
 					if (CurrencyManager.Instance.GetCoin() >= config.EntryCoins && CurrencyManager.Instance.GetDiamond() >= config.EntryDiamonds)
 					{
 						RallyManager.Instance.SendBuyRally(StaticData.RallyId, HDelegateReference.Build(BuyAfterGoRace));
 					}
-					else if (config.EntryCoins > 0)
+					else if (CurrencyManager.Instance.GetCoin() < config.EntryCoins)
 					{
 						CurrencyManager.Instance.NotEnoughCoin(config.EntryCoins - CurrencyManager.Instance.GetCoin(), delegate(bool success)
 						{
@@ -324,7 +324,7 @@ public class RallySelectionView : MonoBehaviour
 		{
 			RallyManager.Instance.SendBuyRally(StaticData.RallyId, HDelegateReference.Build(BuyAfterGoRace));
 		}
-		else if (config.EntryCoins > 0)
+		else if (CurrencyManager.Instance.GetCoin() < config.EntryCoins)
 		{
 			CurrencyManager.Instance.NotEnoughCoin(config.EntryCoins - CurrencyManager.Instance.GetCoin(), delegate(bool success)
 			{
