@@ -633,14 +633,14 @@ public class RaceShopView : MonoBehaviour
 			var coin = CurrencyManager.Instance.GetCoin();
 			var diamond = CurrencyManager.Instance.GetDiamond();
 			// Both currencies are checked, yet only one is offered for top-up: coins when
-			// EntryCoins is positive, diamonds otherwise.
+			// they fall short, diamonds otherwise.
 			if (coin >= nextRallyConfig.EntryCoins && diamond >= nextRallyConfig.EntryDiamonds)
 			{
 				GoArenaMatchPanel();
 			}
 			else
 			{
-				if (nextRallyConfig.EntryCoins > 0)
+				if (coin < nextRallyConfig.EntryCoins)
 				{
 					CurrencyManager.Instance.NotEnoughCoin(nextRallyConfig.EntryCoins - coin, (success) =>
 					{
