@@ -759,12 +759,12 @@ public class ArenaResultView : MonoBehaviour
         else
         {
             // Both currencies are checked, since a room sets either coin or diamond entry. The
-            // shortfall prompt picks coins if the room charges coins, otherwise diamonds.
+            // shortfall prompt picks coins if they fall short, otherwise diamonds.
             if (CurrencyManager.Instance.GetCoin() >= config.EntryCoins && CurrencyManager.Instance.GetDiamond() >= config.EntryDiamonds)
             {
                 GoArenaMatchPanel();
             }
-            else if (config.EntryCoins > 0)
+            else if (CurrencyManager.Instance.GetCoin() < config.EntryCoins)
             {
                 CurrencyManager.Instance.NotEnoughCoin(config.EntryCoins - CurrencyManager.Instance.GetCoin(), (success) =>
                 {
