@@ -175,6 +175,17 @@ public class ActivityTests : IDisposable
         Assert.Equal(2 + 100, answers);
     }
 
+    // A server that offers the turntable and no other activity: the activity view opens on the wheel.
+    [Fact]
+    public void TurntableAloneOpensTheActivityViewOnTheWheel()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        lock (GameServer.State.Lock) GameServer.State.Activities.Clear();
+        BootToMap();
+        Click("Map/UICanvas/_mainmap/Activity");
+        Assert.NotNull(GameObject.Find(Activity + "/Panels/TurnTable(Clone)/m_button_click"));
+    }
+
     // Two Player runs, two devices, one server: the first account upgrades its car to the top level in the
     // garage, which posts a broadcast; the second account's map shows it.
     [Fact]
