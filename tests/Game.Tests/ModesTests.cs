@@ -54,13 +54,16 @@ public class ModesTests : IDisposable
         EngineHost.Run(2);
     }
 
-    // The map's ladder button opens the ladder (the profile's honor synced first), its shop sells for honor
-    // as long as the server holds enough, and refuses once it is short.
+    // The map's ladder button opens the ladder (the profile's honor synced first, a row named by each phase),
+    // its shop sells for honor as long as the server holds enough, and refuses once it is short.
     [Fact]
     public void HonorShopSellsForHonorAndRefusesWhenShort()
     {
         if (Isolated.Elsewhere(this)) return;
         Click("Map/UICanvas/_mainmap/m_ladder_button");
+        Transform rows = GameObject.Find("Map/UICanvas/LadderPanel/Awards").transform;
+        Assert.Equal(new[] { "Bronze", "Silver", "Gold" }, Enumerable.Range(0, rows.childCount)
+            .Select(i => rows.GetChild(i).Find("m_txtPhase").GetComponent<UnityEngine.UI.Text>().text));
         Click("Map/UICanvas/LadderPanel/m_shopButton");
         const string item = "Map/UICanvas/UI_LadderShop/Honor/Item(Clone)";
         Assert.Equal("25", GameObject.Find("Map/UICanvas/UI_LadderShop/m_honorCount").GetComponent<UnityEngine.UI.Text>().text);
