@@ -112,6 +112,27 @@ public class ModesTests : IDisposable
         Assert.Equal(!win, ok);
     }
 
+    // A duel lost in the top phase (Gold, 305 points): the start's 15-point loss demotes the player, and the
+    // loss's result counts the points down and ends on the lower phase's bar.
+    [Fact]
+    public void LadderDuelLostInTopPhaseShowsTheDemotion()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        lock (GameServer.State.Lock) Account().ladderIntegral = 305;
+        bool ok = false;
+        LadderManager.Instance.SendGetInfo(s => ok = s);
+        EngineHost.Run(2);
+        Assert.True(ok);
+        StaticData.RaceType = RaceType.Ladder;
+        StaticData.CarId = "legend";
+        HUIManager.Instance.ShowPanel<LadderMatchView>("LadderMatchPanel").Init();
+        EngineHost.Run(20);
+        Assert.Equal((-15, 290), (LadderManager.Instance.StartInfo.userIntegralChange, LadderManager.Instance.MyInfo.integral));
+        HUIManager.Instance.ShowPanel<ArenaLoseView>("ArenaLosePanel").Init(false);
+        EngineHost.Run(10);
+        Assert.Equal("290/300", GameObject.Find("IngameUI/LadderResultPanel/m_progress1").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
     // Runs the race the match view loaded to its end (the duel's or the rally's round end runs there).
     private static GameManager RaceToTheEnd()
     {
