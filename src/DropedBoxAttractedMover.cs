@@ -55,6 +55,13 @@ public class DropedBoxAttractedMover : MonoBehaviour
 	{
 		_phase = Phase.Check;
 		_time = 0f;
+		for (int i = 0; i < _disableWhenAttracted.Length; i++)
+		{
+			if (_disableWhenAttracted[i] != null)
+			{
+				_disableWhenAttracted[i].SetActive(true);
+			}
+		}
 	}
 
 	private void Update()
