@@ -97,6 +97,26 @@ public class RaceTests : IDisposable
         Assert.Equal(game.PlayerPosition.ToString(), GameObject.Find("IngameUI/HUD/Position").GetComponent<UnityEngine.UI.Text>().text);
     }
 
+    // A track whose one prop lies inside the road in view: the race goes on and the prop is
+    // placed once while it stays in view.
+    [Fact]
+    public void OnePropInViewIsPlacedOnce()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        StartRace();
+        RaceDataManager data = RRApplication.Instance.RaceDataManager;
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        float start = (float)typeof(RaceDataManager).GetField("m_currentStartPercent", flags).GetValue(data);
+        float end = (float)typeof(RaceDataManager).GetField("m_currentEndPercent", flags).GetValue(data);
+        var prefab = new GameObject("one_prop");
+        data.Data.PropData = new System.Collections.Generic.List<PropData> { new PropData { Prefab = prefab, SplinePercentage = Mathf.Repeat(start + (end - start + (end < start ? 1f : 0f)) * 0.9f, 1f) } };
+        typeof(RaceDataManager).GetField("m_nextPropIndex", flags).SetValue(data, 0);
+        Assert.True(System.Threading.Tasks.Task.Run(() => EngineHost.Run(1)).Wait(TimeSpan.FromSeconds(60)));
+        int placed = 0;
+        foreach (Transform prop in RRApplication.Instance.Track.transform) if (prop.name.StartsWith("one_prop")) placed++;
+        Assert.Equal(1, placed);
+    }
+
     // Collisions cost fuel; an empty tank takes the extra units (buff units first) before the car
     // runs out, with one low-fuel and one out-of-fuel warning; a pickup fills the tank again.
     [Fact]
