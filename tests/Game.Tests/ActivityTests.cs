@@ -97,6 +97,20 @@ public class ActivityTests : IDisposable
         Assert.Equal(new[] { 3, 1, 2 }, Reload(1).data.Take(3).Select(d => d.status));
     }
 
+    // A day's tasks built without the daily gift's task (its config deleted, or not for this channel): the gift
+    // tab opens again after the day's claim.
+    [Fact]
+    public void DailyGiftTabOpensAgainAfterTheClaimWhenTheDayHasNoGiftTask()
+    {
+        if (Isolated.Elsewhere(this)) return;
+        BootToMap(",\"DayTaskInitTime\":\"12/31/2099 00:00:00\",\"DayTasks\":[{\"Id\":2002,\"Condition\":\"\",\"CurValue\":0,\"Desc\":\"Finish 3 races\",\"Status\":0,\"AwardId\":1001,\"Order\":2}]");
+        OpenTab("Daily gift");
+        Click(Activity + "/Panels/DayGift(Clone)/Days/slot0");
+        Click(Activity + "/m_closeBtn");
+        OpenTab("Daily gift");
+        Assert.True(GameObject.Find(Activity + "/Panels/DayGift(Clone)/Days/slot0").activeInHierarchy);
+    }
+
     [Fact]
     public void FreeGiftTabIsClaimedOnce()
     {
