@@ -28,6 +28,11 @@ public class StartTests
             Assert.Contains(HTutorialType.Tutorial_Cap, profile.CompleteTutorials);
             Assert.Equal(100, (int)profile.Coin);
             Assert.Equal(HAccountManager.Instance.Nickname, account.nickname);
+            // The sync's merge takes the turntable's day and its spins from the side that spun last.
+            var local = new UserProfile { LastTurnTableStartTime = new DateTime(2026, 12, 13), TurnTableTadayTimes = 3 };
+            var remote = new UserProfile { LastTurnTableStartTime = new DateTime(2026, 12, 12), TurnTableTadayTimes = 1 };
+            UserProfile merged = UserProfile.Merge(local, remote);
+            Assert.Equal((new DateTime(2026, 12, 13), 3), (merged.LastTurnTableStartTime, merged.TurnTableTadayTimes));
         }
         finally
         {
