@@ -85,27 +85,27 @@ public class HNetGameManager
     /// </summary>
     private void RegisterCommand () {
 
-		HMessageManager.Instance.RegisterCommand(10001, RspLogin);
-        HMessageManager.Instance.RegisterCommand(10003, RspRelogin);
-        HMessageManager.Instance.RegisterCommand(20001, RspJoinRoom);
-        HMessageManager.Instance.RegisterCommand(20002, RspUpdateRoom);
-        HMessageManager.Instance.RegisterCommand(20003, RspConfirmRoom);
-        HMessageManager.Instance.RegisterCommand(20004, RspStartGame);
-        HMessageManager.Instance.RegisterCommand(20005, RspUpdateStartGame);
-        HMessageManager.Instance.RegisterCommand(20007, RspUpdateCarStatus);
-        HMessageManager.Instance.RegisterCommand(20010, RspGameResult);
+		HMessageManager.Instance.RegisterCommand(PackageType.LOGIN, RspLogin);
+        HMessageManager.Instance.RegisterCommand(PackageType.RELOGIN, RspRelogin);
+        HMessageManager.Instance.RegisterCommand(PackageType.JOINROOM, RspJoinRoom);
+        HMessageManager.Instance.RegisterCommand(PackageType.UPDATEROOM, RspUpdateRoom);
+        HMessageManager.Instance.RegisterCommand(PackageType.COMFIRMROOM, RspConfirmRoom);
+        HMessageManager.Instance.RegisterCommand(PackageType.STARTGAME, RspStartGame);
+        HMessageManager.Instance.RegisterCommand(PackageType.UPDATESTARTGAME, RspUpdateStartGame);
+        HMessageManager.Instance.RegisterCommand(PackageType.UPDATECARSTATUS, RspUpdateCarStatus);
+        HMessageManager.Instance.RegisterCommand(PackageType.GAMERESULT, RspGameResult);
 	}
 
 	private void RemoveCommand () {
-        HMessageManager.Instance.RemoveCommand(10001, RspLogin);
-        HMessageManager.Instance.RemoveCommand(10003, RspRelogin);
-        HMessageManager.Instance.RemoveCommand(20001, RspJoinRoom);
-        HMessageManager.Instance.RemoveCommand(20002, RspUpdateRoom);
-        HMessageManager.Instance.RemoveCommand(20003, RspConfirmRoom);
-        HMessageManager.Instance.RemoveCommand(20004, RspStartGame);
-        HMessageManager.Instance.RemoveCommand(20005, RspUpdateStartGame);
-        HMessageManager.Instance.RemoveCommand(20007, RspUpdateCarStatus);
-        HMessageManager.Instance.RemoveCommand(20010, RspGameResult);
+        HMessageManager.Instance.RemoveCommand(PackageType.LOGIN, RspLogin);
+        HMessageManager.Instance.RemoveCommand(PackageType.RELOGIN, RspRelogin);
+        HMessageManager.Instance.RemoveCommand(PackageType.JOINROOM, RspJoinRoom);
+        HMessageManager.Instance.RemoveCommand(PackageType.UPDATEROOM, RspUpdateRoom);
+        HMessageManager.Instance.RemoveCommand(PackageType.COMFIRMROOM, RspConfirmRoom);
+        HMessageManager.Instance.RemoveCommand(PackageType.STARTGAME, RspStartGame);
+        HMessageManager.Instance.RemoveCommand(PackageType.UPDATESTARTGAME, RspUpdateStartGame);
+        HMessageManager.Instance.RemoveCommand(PackageType.UPDATECARSTATUS, RspUpdateCarStatus);
+        HMessageManager.Instance.RemoveCommand(PackageType.GAMERESULT, RspGameResult);
     }
 
     public void ReqLogin (System.Action<bool> loginComplete) {
