@@ -281,7 +281,7 @@ public class RallyManager
     /// </summary>
     public bool CheckRallyRed()
     {
-        int count = ItemManager.Instance.GetItemCount(40050001);
+        int count = ItemManager.Instance.GetItemCount(ItemManager.LEAGUETICKETID);
         return count > 0;
     }
 

@@ -154,7 +154,7 @@ public class RallyRaceSelectionView : MonoBehaviour
     {
         SetResolution();
 
-        m_ticketCount.text = ItemManager.Instance.GetItemCount(40050001).ToString();
+        m_ticketCount.text = ItemManager.Instance.GetItemCount(ItemManager.LEAGUETICKETID).ToString();
         
         StaticData.RallyId = p_rallyId;
 
@@ -400,7 +400,7 @@ public class RallyRaceSelectionView : MonoBehaviour
 
                   new FreeGiftItem()
                   {
-                      id = 40050001,
+                      id = ItemManager.LEAGUETICKETID,
                       num = 1
                   }
               };
@@ -409,7 +409,7 @@ public class RallyRaceSelectionView : MonoBehaviour
 
               HUIManager.Instance.ShowItemRewardsPanel(p_getRes, () =>
               {
-                  m_ticketCount.text = ItemManager.Instance.GetItemCount(40050001).ToString();
+                  m_ticketCount.text = ItemManager.Instance.GetItemCount(ItemManager.LEAGUETICKETID).ToString();
               });
           }
       });

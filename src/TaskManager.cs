@@ -552,7 +552,7 @@ public class TaskManager
                     // These in-game counters notify the HUD only until they reach the target, so
                     // the count shown stops at the goal.
                     if (taskConfig.SubType == TaskSubType.CarCollition
-                        || (taskConfig.SubType == TaskSubType.UseItem && (taskConfig.Condition).ToString() == 40010001.ToString()))
+                        || (taskConfig.SubType == TaskSubType.UseItem && (taskConfig.Condition).ToString() == ItemManager.NitroID.ToString()))
                     {
                         if (info.CurValue <= taskConfig.Value)
                         {
@@ -653,7 +653,7 @@ public class TaskManager
     /// </summary>
     public int GetNitroUsedNumToday()
     {
-        string itemId = 40010001.ToString();
+        string itemId = ItemManager.NitroID.ToString();
         TaskConfig conf = m_taskConfigs.Find(it => it.Type == TaskType.Day && it.SubType == TaskSubType.UseItem && it.Condition == itemId);
         if (conf != null)
         {
