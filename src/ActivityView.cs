@@ -172,8 +172,8 @@ public class ActivityView : MonoBehaviour
 		{
 			// Starting at normalizedTime 1 with speed -1 plays "panel_in_2" from its end back to
 			// its start.
-			this.m_animation["panel_in_2"].normalizedTime = (float)1;
-			this.m_animation["panel_in_2"].speed = (float)-1;
+			this.m_animation["panel_in_2"].normalizedTime = 1f;
+			this.m_animation["panel_in_2"].speed = -1f;
 			this.m_animation.Play("panel_in_2");
 			base.StartCoroutine(this.HideModalCR());
 		}

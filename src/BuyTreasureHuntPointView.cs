@@ -96,8 +96,8 @@ public class BuyTreasureHuntPointView : MonoBehaviour
 
 	private void HideModal()
 	{
-		this.m_animation["pop_up_in"].normalizedTime = (float)1;
-		this.m_animation["pop_up_in"].speed = (float)-1;
+		this.m_animation["pop_up_in"].normalizedTime = 1f;
+		this.m_animation["pop_up_in"].speed = -1f;
 		this.m_animation.Play("pop_up_in");
 		base.StartCoroutine(this.HideModalCR());
 	}
@@ -179,7 +179,7 @@ public class BuyTreasureHuntPointView : MonoBehaviour
 
 	private void ShowModal()
 	{
-		this.m_animation["pop_up_in"].speed = (float)1;
+		this.m_animation["pop_up_in"].speed = 1f;
 		this.m_animation.Rewind("pop_up_in");
 		this.m_animation.Play("pop_up_in");
 		DoctorAudio.Play("sfx_ui_buttonupgrades", false);

@@ -54,7 +54,7 @@ public class ChargeRebatePanel : ActivityPanelBase
 		this.m_activityTime.text = string.Format(TextLocalization.Localize("chrage_rebate_time"), str, str1);
 		if (this.m_activityInfo.data != null)
 		{
-			for (int i = 0; i < (int)this.m_activityInfo.data.Length; i++)
+			for (int i = 0; i < this.m_activityInfo.data.Length; i++)
 			{
 				CommodityConfig commodity = CommodityManager.Instance.GetCommodity(this.m_activityInfo.data[i].itemId);
 				if (commodity != null)
@@ -67,10 +67,10 @@ public class ChargeRebatePanel : ActivityPanelBase
 			}
 			// Fewer than five rows moves the panel down 25 units per row missing from six; e.g. 3
 			// rows moves it 75.
-			if ((int)this.m_activityInfo.data.Length < 5)
+			if (this.m_activityInfo.data.Length < 5)
 			{
 				Vector3 localPosition = this.m_rebatePanel.transform.localPosition;
-				localPosition.y = localPosition.y - (float)((6 - (int)this.m_activityInfo.data.Length) * 25);
+				localPosition.y = localPosition.y - (float)((6 - this.m_activityInfo.data.Length) * 25);
 				this.m_rebatePanel.transform.localPosition = localPosition;
 			}
 		}

@@ -71,7 +71,7 @@ public class CoinPackagePanel : ActivityPanelBase
 		// Reads data for template id 11 from the manager, not from Init, and uses only its first
 		// detail.
 		ActivityData activityDatum = ActivityManager.instance.GetActivityData(11);
-		if (activityDatum != null && activityDatum.data != null && (int)activityDatum.data.Length > 0)
+		if (activityDatum != null && activityDatum.data != null && activityDatum.data.Length > 0)
 		{
 			this.m_info = activityDatum.data[0];
 		}
@@ -99,7 +99,7 @@ public class CoinPackagePanel : ActivityPanelBase
 			{
 				// Award items are appended each time Show runs; the view calls Show only once per
 				// panel.
-				for (int i = 0; i < (int)this.m_info.resources.items.Length; i++)
+				for (int i = 0; i < this.m_info.resources.items.Length; i++)
 				{
 					Sprite itemSprite = SpriteHelper.GetItemSprite(ItemManager.Instance.GetItemConfig(this.m_info.resources.items[i].id));
 					this.CreateAwardItem(this.m_info.resources.items[i].id, itemSprite, this.m_info.resources.items[i].num);

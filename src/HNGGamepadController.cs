@@ -108,7 +108,7 @@ public class HNGGamepadController : MonoBehaviour
 	#region gamepad events
 	void onKeyDown(string message)
 	{
-		JSONNode jsonData = (JSONNode)JSON.Parse(message);
+		JSONNode jsonData = JSON.Parse(message);
 		ButtonsConstants btn = _GetKeyCode(jsonData["KeyCode"].AsInt);
 		// Setting a button ORs its bit into the mask, so other held buttons stay set; onKeyUp
 		// clears only that bit with AND NOT.
@@ -118,7 +118,7 @@ public class HNGGamepadController : MonoBehaviour
 
 	void onKeyUp(string message)
 	{
-		JSONNode jsonData = (JSONNode)JSON.Parse(message);
+		JSONNode jsonData = JSON.Parse(message);
 		ButtonsConstants btn = _GetKeyCode(jsonData["KeyCode"].AsInt);
 		_state.dwButtons = _state.dwButtons & ~(uint)btn;
 		_isConnected = true;
@@ -126,7 +126,7 @@ public class HNGGamepadController : MonoBehaviour
 
 	void onKeyPressure(string message)
 	{
-		JSONNode jsonData = (JSONNode)JSON.Parse(message);
+		JSONNode jsonData = JSON.Parse(message);
 		// Triggers read lowercase "keyCode"; any other code leaves both triggers unchanged.
 		if (jsonData["keyCode"].AsInt == 104)
 		{
@@ -141,7 +141,7 @@ public class HNGGamepadController : MonoBehaviour
 
 	void onLeftStick(string message)
 	{
-		JSONNode jsonData = (JSONNode)JSON.Parse(message);
+		JSONNode jsonData = JSON.Parse(message);
 		_state.sThumbLX =  jsonData["xAxis"].AsFloat;
 		_state.sThumbLY =  jsonData["yAxis"].AsFloat;
 		_isConnected = true;
@@ -149,7 +149,7 @@ public class HNGGamepadController : MonoBehaviour
 
 	void onRightStick(string message)
 	{
-		JSONNode jsonData = (JSONNode)JSON.Parse(message);
+		JSONNode jsonData = JSON.Parse(message);
 		_state.sThumbRX =  jsonData["xAxis"].AsFloat;
 		_state.sThumbRY =  jsonData["yAxis"].AsFloat;
 		_isConnected = true;
@@ -161,7 +161,7 @@ public class HNGGamepadController : MonoBehaviour
 	/// </summary>
 	void onStateEvent(string message)
 	{
-		JSONNode jsonData = (JSONNode)JSON.Parse(message);
+		JSONNode jsonData = JSON.Parse(message);
 		int action = jsonData["action"].AsInt;
 		if (action == 1)
 		{

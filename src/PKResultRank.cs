@@ -48,8 +48,8 @@ public class PKResultRank : MonoBehaviour
                 // LapTimes.TotalTime is in seconds. Hundredths come from milliseconds / 10, so
                 // 83.456 s shows 01' 23'' 45.
                 System.TimeSpan time = System.TimeSpan.FromSeconds(selfPlayer.LapTimes.TotalTime);
-                m_winTime.txtMinutes.text = string.Format("{0:00}'", (int)time.Minutes);
-                m_winTime.txtSeconds.text = string.Format("{0:00}''", (int)time.Seconds);
+                m_winTime.txtMinutes.text = string.Format("{0:00}'", time.Minutes);
+                m_winTime.txtSeconds.text = string.Format("{0:00}''", time.Seconds);
                 m_winTime.txtMillis.text = string.Format("{0:00}", time.Milliseconds / 10);
             }
             else

@@ -259,9 +259,9 @@ public class PKRoomView : MonoBehaviour {
 			m_track,
 			StaticData.Race.MinimapPoints,
 			m_minimapTexture,
-			(float)StaticData.Race.MinimapRotation,
+			StaticData.Race.MinimapRotation,
 			StaticData.Race.RaceDistance,
-			(float)StaticData.Race.FinishLinePercentage);
+			StaticData.Race.FinishLinePercentage);
 	}
 
 

@@ -100,7 +100,7 @@ public class UpgradeManager : MonoBehaviour
 			for (int j = 0; j < upgradeNumbers.Count; j++)
 			{
 				// Bonuses of the same type accumulate, e.g. +2 and +3 on one type give 5.
-				m_upgradeValues[(int)upgradeNumbers[j].Type] += (float)upgradeNumbers[j].Value;
+				m_upgradeValues[(int)upgradeNumbers[j].Type] += upgradeNumbers[j].Value;
 			}
 		}
 	}
@@ -117,7 +117,7 @@ public class UpgradeManager : MonoBehaviour
 				List<Upgrade.UpgradeValues> upgradeNumbers = gameItem.UpgradeNumbers;
 				for (int j = 0; j < upgradeNumbers.Count; j++)
 				{
-					m_upgradeValues[(int)upgradeNumbers[j].Type] += (float)upgradeNumbers[j].Value;
+					m_upgradeValues[(int)upgradeNumbers[j].Type] += upgradeNumbers[j].Value;
 				}
 			}
 		}

@@ -48,7 +48,7 @@ public class testjason : MonoBehaviour
 	{
 		if (Input.GetKeyDown(KeyCode.L))
 		{
-			Debug.Log((object)"niemi");
+			Debug.Log("niemi");
 			Load();
 		}
 	}

@@ -15,13 +15,13 @@ namespace Branevia.Logging
 			switch (p_type)
 			{
 				case LogType.INFO:
-					HDebug.Log((object)p_message);
+					HDebug.Log(p_message);
 					break;
 				case LogType.WARNING:
-					HDebug.LogWarning((object)p_message);
+					HDebug.LogWarning(p_message);
 					break;
 				case LogType.ERROR:
-					HDebug.LogError((object)p_message);
+					HDebug.LogError(p_message);
 					break;
 			}
 		}

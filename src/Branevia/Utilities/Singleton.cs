@@ -36,7 +36,7 @@ namespace Branevia.Utilities
 					{
 						throw new SingletonException(string.Format("A private or protected constructor is missing for '{0}'.", typeof(T).Name));
 					}
-					m_instance = (T)((object)constructorInfo.Invoke(null));
+					m_instance = (T)constructorInfo.Invoke(null);
 				}
 				return m_instance;
 			}
