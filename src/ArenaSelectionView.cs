@@ -162,9 +162,9 @@ public class ArenaSelectionView : MonoBehaviour {
         // negative for a right inset, hence the plus.
         float maskWidth = Screen.width - m_scrollRect.viewport.offsetMin.x + m_scrollRect.viewport.offsetMax.x;
         // Assumes all items share the first content child's preferred width.
-        float childWidth = ((RectTransform)m_scrollRect.content).GetChild(0).GetComponent<LayoutElement>().preferredWidth;
+        float childWidth = m_scrollRect.content.GetChild(0).GetComponent<LayoutElement>().preferredWidth;
 
-        SetScorllLocation((RectTransform)m_scrollRect.content, maskWidth, childWidth, locationIndex, totalCount);
+        SetScorllLocation(m_scrollRect.content, maskWidth, childWidth, locationIndex, totalCount);
     }     
 
     private IEnumerator ToggleRaceNextFrame(RaceSelectionComponent p_component, Race p_race)
@@ -379,7 +379,7 @@ public class ArenaSelectionView : MonoBehaviour {
     {
         GetComponent<UIAnimationComponent>().PlayBackward2xAndDeactivate("select_panel_out");
 
-        ArenaWeekRankView rank = HUIManager.Instance.ShowPanel<ArenaWeekRankView>("ArenaWeekRankPanel", true) as ArenaWeekRankView;
+        ArenaWeekRankView rank = HUIManager.Instance.ShowPanel<ArenaWeekRankView>("ArenaWeekRankPanel", true);
         Transform title = rank.transform.Find("titlePanel/title");
         if (title != null)
         {

@@ -317,7 +317,7 @@ public class ArenaWeekRankView : MonoBehaviour {
     {
         RRMap.Instance.WorldMap.SetTitleActive(false);
 
-        ArenaSelectionView rallyPanel = HUIManager.Instance.ShowPanel<ArenaSelectionView>("ArenaSelectionPanel", true) as ArenaSelectionView;
+        ArenaSelectionView rallyPanel = HUIManager.Instance.ShowPanel<ArenaSelectionView>("ArenaSelectionPanel", true);
         UIAnimationComponent animPanel = rallyPanel.GetComponent<UIAnimationComponent>();
         animPanel.PlayForward1x("select_panel_in");
         Branevia.DoctorAudio.DoctorAudio.Play("sfx_ui_backmenu", false);

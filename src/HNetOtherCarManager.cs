@@ -115,9 +115,9 @@ public class HNetOtherCarManager : MonoBehaviour
         // Places the new car far from the track until its position is first set.
         otherCarPrefab.transform.position = Vector3.one * 1000.0f;
         if (otherCarPrefab.GetComponent<MirrorCarTrackView>() == null)
-            return otherCarPrefab.gameObject.AddComponent<MirrorCarTrackView>() as MirrorCarTrackView;
+            return otherCarPrefab.gameObject.AddComponent<MirrorCarTrackView>();
         else
-            return otherCarPrefab.gameObject.GetComponent<MirrorCarTrackView>() as MirrorCarTrackView;
+            return otherCarPrefab.gameObject.GetComponent<MirrorCarTrackView>();
     }
 
     /// <summary>

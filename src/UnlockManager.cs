@@ -568,7 +568,7 @@ public class UnlockManager
 
         if (UnlockConditionType.FinishTime == p_conType)
         {
-            return p_playerRace.BestTime <= (double)Convert.ToDouble(p_conValue);
+            return p_playerRace.BestTime <= Convert.ToDouble(p_conValue);
         }
 
         if (UnlockConditionType.CollisionCount == p_conType)
