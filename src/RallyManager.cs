@@ -134,8 +134,7 @@ public class RallyManager
 
     public RallyConfig GetConfig(int p_rallyId)
     {
-        RallyConfig tempConfig = m_configs.Find(p => p.RallyId == p_rallyId);
-        return tempConfig;
+        return m_configs.Find(p => p.RallyId == p_rallyId);
     }
 
     public List<string> GetFirstRandomRaceIds()
@@ -169,14 +168,12 @@ public class RallyManager
 
     public List<RallyAwardConfig> GetWeekAwardConfigs(int p_rallyId)
     {
-        List<RallyAwardConfig> tempConfigs = m_weekAwardConfigs.FindAll(a => a.RallyId == p_rallyId);
-        return tempConfigs;
+        return m_weekAwardConfigs.FindAll(a => a.RallyId == p_rallyId);
     }
 
     public List<RallyAwardConfig> GetRallyAwardConfigs(int p_rallyId)
     {
-        List<RallyAwardConfig> tempConfigs = m_rallyAwardConfig.FindAll(a => a.RallyId == p_rallyId);
-        return tempConfigs;
+        return m_rallyAwardConfig.FindAll(a => a.RallyId == p_rallyId);
     }
 
     /// <summary>
@@ -218,8 +215,7 @@ public class RallyManager
         int raceId = 0;
         m_raceIdMap.TryGetValue(p_rallyRaceId, out raceId);
 
-        string tempStr = RaceManager.instance.GetNameByID(raceId);
-        return tempStr;
+        return RaceManager.instance.GetNameByID(raceId);
     }
 
     public string GetRallyOpenConditionDesc(OpenType p_type, string p_value)

@@ -584,8 +584,7 @@ public class TutorialView : MonoBehaviour
 
         Vector3 tmp = camera.WorldToViewportPoint( pos);
         
-        Vector3 tmp1 = new Vector3(tmp.x * widthRadio - (widthRadio / 2f), tmp.y * heightRadio - (heightRadio / 2f), 0);
-        return tmp1;
+        return new Vector3(tmp.x * widthRadio - (widthRadio / 2f), tmp.y * heightRadio - (heightRadio / 2f), 0);
     }
     
     /// <summary>
