@@ -361,22 +361,22 @@ public class ActivityView : MonoBehaviour
 		this.m_selectedItem.SetSelected(true);
 		this.UpdateRedPoint(this.m_selectedItem.ActivityInfo.templateId);
 		this.m_title.text = ActivityManager.instance.GetActivityName(this.m_selectedItem.ActivityInfo.templateId);
-		ActivityPanelBase orDefault = HDictionaryUtil.GetOrDefault<ActivityPanelBase>(this.m_panelList, this.m_selectedItem.ActivityInfo.templateId.ToString(), null);
-		bool flag = false;
-		if (orDefault == null)
+		ActivityPanelBase panel = HDictionaryUtil.GetOrDefault<ActivityPanelBase>(this.m_panelList, this.m_selectedItem.ActivityInfo.templateId.ToString(), null);
+		bool isNewPanel = false;
+		if (panel == null)
 		{
-			flag = true;
-			// The panel prefab path comes from the template id; if loading fails orDefault stays
+			isNewPanel = true;
+			// The panel prefab path comes from the template id; if loading fails panel stays
 			// null and the current panel is kept.
 			GameObject gameObject = Resourcer.LoadGameObject(this.GetActivityPanelName(this.m_selectedItem.ActivityInfo.templateId), this.m_panelGroup.transform);
 			if (gameObject != null)
 			{
-				orDefault = gameObject.GetComponent<ActivityPanelBase>();
-				orDefault.Init(this.m_selectedItem.ActivityInfo, this);
-				this.m_panelList.Add(this.m_selectedItem.ActivityInfo.templateId.ToString(), orDefault);
+				panel = gameObject.GetComponent<ActivityPanelBase>();
+				panel.Init(this.m_selectedItem.ActivityInfo, this);
+				this.m_panelList.Add(this.m_selectedItem.ActivityInfo.templateId.ToString(), panel);
 			}
 		}
-		if (orDefault == null)
+		if (panel == null)
 		{
 			return;
 		}
@@ -385,19 +385,19 @@ public class ActivityView : MonoBehaviour
 			this.m_selectedPanel.Hide();
 			this.m_selectedPanel.gameObject.SetActive(false);
 		}
-		this.m_selectedPanel = orDefault;
+		this.m_selectedPanel = panel;
 		this.m_selectedPanel.gameObject.SetActive(true);
 		// Show runs only when the panel is first created; cached panels are just reactivated, so
 		// data they display is not refreshed.
-		if (flag)
+		if (isNewPanel)
 		{
-			bool flag1 = false;
+			bool fromGarage = false;
 			if (this.m_closeCallback != null)
 			{
 				// The fromGarage flag is true whenever Open was given a close callback.
-				flag1 = true;
+				fromGarage = true;
 			}
-			this.m_selectedPanel.Show(flag1);
+			this.m_selectedPanel.Show(fromGarage);
 		}
 		string empty = string.Empty;
 		activityID = (ActivityID)this.m_selectedItem.ActivityInfo.templateId;
@@ -451,27 +451,27 @@ public class ActivityView : MonoBehaviour
 			{
 				templateId = 102
 			};
-			int num = 0;
+			int insertIndex = 0;
 			// On iPhone the turntable goes first; elsewhere it goes right after the last entry
-			// with id 1, 2, 31 or 17, or at index 1 if none, since num starts at 0, capped at the
+			// with id 1, 2, 31 or 17, or at index 1 if none, since insertIndex starts at 0, capped at the
 			// list's end.
 			if (Application.platform == RuntimePlatform.IPhonePlayer)
 			{
-				num = 0;
+				insertIndex = 0;
 			}
 			else
 			{
 				for (int i = 0; i < list.Count; i++)
 				{
-					int num1 = list[i].templateId;
-					if (num1 == 1 || num1 == 2 || num1 == 31 || num1 == 17)
+					int templateId = list[i].templateId;
+					if (templateId == 1 || templateId == 2 || templateId == 31 || templateId == 17)
 					{
-						num = Mathf.Max(num, i);
+						insertIndex = Mathf.Max(insertIndex, i);
 					}
 				}
-				num = Mathf.Min(num + 1, list.Count);
+				insertIndex = Mathf.Min(insertIndex + 1, list.Count);
 			}
-			list.Insert(num, activityDatum);
+			list.Insert(insertIndex, activityDatum);
 		}
 	}
 

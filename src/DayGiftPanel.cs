@@ -87,14 +87,14 @@ public class DayGiftPanel : ActivityPanelBase
 		{
 			// The scroll runs at 500 units per second. The clamp stops it exactly on the target,
 			// so the equality test below ends the scroll instead of overshooting.
-			float num = 500f * Time.deltaTime;
-			num = ((m_scrollType == SCROLL_TYPE.UP) ? (num * -1f) : num);
-			float num2 = m_scrollContent.transform.localPosition.y + num;
-			num2 = ((m_scrollType == SCROLL_TYPE.UP) ? Mathf.Max(num2, m_targetContentY) : Mathf.Min(num2, m_targetContentY));
+			float step = 500f * Time.deltaTime;
+			step = ((m_scrollType == SCROLL_TYPE.UP) ? (step * -1f) : step);
+			float contentY = m_scrollContent.transform.localPosition.y + step;
+			contentY = ((m_scrollType == SCROLL_TYPE.UP) ? Mathf.Max(contentY, m_targetContentY) : Mathf.Min(contentY, m_targetContentY));
 			Vector3 localPosition = m_scrollContent.transform.localPosition;
-			localPosition.y = num2;
+			localPosition.y = contentY;
 			m_scrollContent.transform.localPosition = localPosition;
-			if (num2 == m_targetContentY)
+			if (contentY == m_targetContentY)
 			{
 				m_forceScrollFlag = false;
 			}
@@ -103,8 +103,8 @@ public class DayGiftPanel : ActivityPanelBase
 		localPosition2.x -= Time.deltaTime * 80f;
 		// The text is fully hidden once its centre is half the mask width plus half its own width
 		// left of the centre. With a mask of 400 and text of 600, it wraps at x = -500.
-		float num3 = m_contentMask.rect.width / 2f + m_content.preferredWidth / 2f;
-		if (localPosition2.x <= 0f - num3)
+		float wrapX = m_contentMask.rect.width / 2f + m_content.preferredWidth / 2f;
+		if (localPosition2.x <= 0f - wrapX)
 		{
 			m_rollIndex++;
 			if (m_rollIndex >= 2)
@@ -115,8 +115,8 @@ public class DayGiftPanel : ActivityPanelBase
 			// ROLL_COUNT. The width is measured again after the text changes, because the new line
 			// can have a different preferred width.
 			m_content.text = TextLocalization.Localize("day_gift_roll_content" + (m_rollIndex + 1));
-			num3 = m_contentMask.rect.width / 2f + m_content.preferredWidth / 2f;
-			localPosition2.x = num3;
+			wrapX = m_contentMask.rect.width / 2f + m_content.preferredWidth / 2f;
+			localPosition2.x = wrapX;
 		}
 		m_content.transform.localPosition = localPosition2;
 	}
@@ -134,10 +134,10 @@ public class DayGiftPanel : ActivityPanelBase
 
 	private void InitSlot()
 	{
-		// num tracks the day the view scrolls to: the claimable day if there is one, otherwise the
+		// focusDay tracks the day the view scrolls to: the claimable day if there is one, otherwise the
 		// furthest day that is neither claimable nor in status 2.
 		m_awardDay = 0;
-		int num = 0;
+		int focusDay = 0;
 		ActivityDetailData[] data = m_activityInfo.data;
 		if (data != null)
 		{
@@ -160,16 +160,16 @@ public class DayGiftPanel : ActivityPanelBase
 				if (data[i].status == 1)
 				{
 					m_awardDay = data[i].day;
-					num = m_awardDay;
+					focusDay = m_awardDay;
 					UIEventListener.Get(component.gameObject).onClick = AwardButtonClicked;
 				}
 				else if (data[i].status == 2)
 				{
 					UIEventListener.Get(component.gameObject).onClick = ShowTipClicked;
 				}
-				else if (data[i].day > num)
+				else if (data[i].day > focusDay)
 				{
-					num = data[i].day;
+					focusDay = data[i].day;
 				}
 				// Drag and EndDrag are registered on each slot, presumably so a drag that starts
 				// on a slot still reaches the ScrollRect.
@@ -179,7 +179,7 @@ public class DayGiftPanel : ActivityPanelBase
 		}
 		// Day 7 reached with nothing left to claim hides the marquee, the same as after day 7 is
 		// claimed.
-		if (num == 7 && m_awardDay == 0)
+		if (focusDay == 7 && m_awardDay == 0)
 		{
 			m_contentMask.gameObject.SetActive(false);
 		}
@@ -190,13 +190,13 @@ public class DayGiftPanel : ActivityPanelBase
 		m_contentMaxY = (float)constraintCount * m_scrollContent.cellSize.y - m_scrollView.GetComponent<RectTransform>().rect.height;
 		// This is the zero-based row of the focus day. Day 5 with 3 per row gives ceil(5/3) - 1 =
 		// 1, so the view scrolls one row down, capped at m_contentMaxY.
-		int num2 = Mathf.CeilToInt((float)num / (float)m_scrollContent.constraintCount) - 1;
-		float num3 = Mathf.Min((float)num2 * m_scrollContent.cellSize.y, m_contentMaxY);
+		int focusRow = Mathf.CeilToInt((float)focusDay / (float)m_scrollContent.constraintCount) - 1;
+		float rowY = Mathf.Min((float)focusRow * m_scrollContent.cellSize.y, m_contentMaxY);
 		Vector3 localPosition = m_scrollContent.transform.localPosition;
-		localPosition.y = num3;
+		localPosition.y = rowY;
 		m_scrollContent.transform.localPosition = localPosition;
-		m_upArrow.SetActive(num2 > 0);
-		m_downArrow.SetActive(num2 < constraintCount);
+		m_upArrow.SetActive(focusRow > 0);
+		m_downArrow.SetActive(focusRow < constraintCount);
 	}
 
 	private void ScrollHandler(Vector2 value)

@@ -471,21 +471,21 @@ public class PlayerCar : BaseCar
             return;
 
         m_propertyManager.NitroData = p_data;
-        int num = 0;
+        int nitroUses = 0;
         int inGameMax = CurrencyManager.Instance.GetInGameMaxNitro();
         if (StaticData.Race.ItemId.Contains("tutorial"))
         {
-            num = inGameMax;
+            nitroUses = inGameMax;
         }
         // The tutorial starts at the in-game maximum. Buff nitro is added and capped at the same
         // maximum. Item nitro then fills only the space left, limited by inventory. For example,
-        // max 5, buff 2 and 10 items give num 2 and TakeItemNitro 3, for 5 in total.
-        num = Mathf.Min(num + BuffManager.Instance.GetBuffNitro(RRApplication.Instance.Game.CurrentGameBuff), inGameMax);
-        TakeItemNitro = Mathf.Min(inGameMax - num, ItemManager.Instance.GetNitroItemCount());
-        num += TakeItemNitro;
-        m_propertyManager.NitroData.NumberOfUses = num;
+        // max 5, buff 2 and 10 items give nitroUses 2 and TakeItemNitro 3, for 5 in total.
+        nitroUses = Mathf.Min(nitroUses + BuffManager.Instance.GetBuffNitro(RRApplication.Instance.Game.CurrentGameBuff), inGameMax);
+        TakeItemNitro = Mathf.Min(inGameMax - nitroUses, ItemManager.Instance.GetNitroItemCount());
+        nitroUses += TakeItemNitro;
+        m_propertyManager.NitroData.NumberOfUses = nitroUses;
 
-        m_propertyManager.RemainingNitroUses = num;
+        m_propertyManager.RemainingNitroUses = nitroUses;
     }
 
     public override void InitializeEngine()
@@ -512,11 +512,11 @@ public class PlayerCar : BaseCar
         // Extra fuel slots are shared. Buff fuel is capped first, and item fuel may use only the
         // slots the buff left free. For example, a cap of 10 and buff 8 leave 2 slots, so at most
         // 2 of the up to 3 fuel items are used.
-        int maxCoin = Mathf.Min(HSwitchManager.GetOrDefault("max_extrafuel_item", 10), BuffManager.Instance.GetBuffFuel(RRApplication.Instance.Game.CurrentGameBuff));
-        int num2 = Mathf.Min(HSwitchManager.GetOrDefault("max_item_fuel_item", 3), ItemManager.Instance.GetFuelItemCount());
-        int num3 = HSwitchManager.GetOrDefault("max_extrafuel_item", 10) - maxCoin;
-        num2 = Mathf.Min(num3, num2);
-        m_fuelTank.SetExtraFuel(num2, maxCoin);
+        int buffFuel = Mathf.Min(HSwitchManager.GetOrDefault("max_extrafuel_item", 10), BuffManager.Instance.GetBuffFuel(RRApplication.Instance.Game.CurrentGameBuff));
+        int itemFuel = Mathf.Min(HSwitchManager.GetOrDefault("max_item_fuel_item", 3), ItemManager.Instance.GetFuelItemCount());
+        int freeSlots = HSwitchManager.GetOrDefault("max_extrafuel_item", 10) - buffFuel;
+        itemFuel = Mathf.Min(freeSlots, itemFuel);
+        m_fuelTank.SetExtraFuel(itemFuel, buffFuel);
         m_fuelTank.OnOutOfFuel += HandleOutOfFuel;
         SetNitroData(p_carModel.NitroData);
     }
