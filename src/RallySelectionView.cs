@@ -446,29 +446,29 @@ public class RallySelectionView : MonoBehaviour
 
 	private void SetScorllLocation(RectTransform contentRT, float maskWidth, float childWidth, int locationIndex, int totalCount)
 	{
-		HorizontalLayoutGroup component = contentRT.GetComponent<HorizontalLayoutGroup>();
+		HorizontalLayoutGroup layoutGroup = contentRT.GetComponent<HorizontalLayoutGroup>();
 		// Full content width, e.g. 5 items of 200 with spacing 20 and padding 10+10 gives
-		// 1000+80+20 = 1100. With a mask of 800, num2 = 150 is the furthest the centred content
+		// 1000+80+20 = 1100. With a mask of 800, offsetMax = 150 is the furthest the centred content
 		// may shift either way.
-		float num = childWidth * (float)totalCount + (float)(totalCount - 1) * component.spacing + (float)component.padding.left + (float)component.padding.right;
-		float num2 = Math.Max(num - maskWidth, 0f) / 2f;
+		float width = childWidth * (float)totalCount + (float)(totalCount - 1) * layoutGroup.spacing + (float)layoutGroup.padding.left + (float)layoutGroup.padding.right;
+		float offsetMax = Math.Max(width - maskWidth, 0f) / 2f;
 		// Content that fits inside the mask is just centred.
-		if (num2 == 0f)
+		if (offsetMax == 0f)
 		{
 			contentRT.localPosition = new Vector3(0f, contentRT.localPosition.y, contentRT.localPosition.z);
 			return;
 		}
-		int num3 = totalCount / 2;
+		int middlePos = totalCount / 2;
 		// Offset that puts the chosen item at the centre. With 5 items, index 1 gives (2-1)*220 =
 		// 220, which the clamp below cuts to 150.
-		float num4 = (float)(num3 - locationIndex) * (childWidth + component.spacing);
+		float offset = (float)(middlePos - locationIndex) * (childWidth + layoutGroup.spacing);
 		if (totalCount % 2 == 0)
 		{
 			// With an even count the centre falls between two items, so the offset moves back half
 			// a slot.
-			num4 = (float)(num3 - locationIndex) * (childWidth + component.spacing) - (childWidth + component.spacing) / 2f;
+			offset = (float)(middlePos - locationIndex) * (childWidth + layoutGroup.spacing) - (childWidth + layoutGroup.spacing) / 2f;
 		}
-		float x = Mathf.Clamp(num4, num2 * -1f, num2);
+		float x = Mathf.Clamp(offset, offsetMax * -1f, offsetMax);
 		contentRT.localPosition = new Vector3(x, contentRT.localPosition.y, contentRT.localPosition.z);
 		ResetArrowState();
 	}
