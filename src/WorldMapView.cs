@@ -548,11 +548,11 @@ public class WorldMapView : MonoBehaviour
 		CheckTutorialMessages();
 		RaceManager.instance.CheckShowLastUnlockCityPopup(RaceJumpState.GameToMap);
 		UserProfilePersistence.Instance.CommitProfile(false);
-		bool flag = UnlockManager.Instance.CheckAllRaceFinished();
+		bool allRacesFinished = UnlockManager.Instance.CheckAllRaceFinished();
 		// When every race is finished, the map goes to the cup of the last normal race, or to the
 		// first cup if there is none. Otherwise it goes to the last unlocked cup.
 		Cup cup;
-		if (flag)
+		if (allRacesFinished)
 		{
 			if (StaticData.RaceType == RaceType.Normal && StaticData.Race != null)
 			{
@@ -977,8 +977,8 @@ public class WorldMapView : MonoBehaviour
 	{
 		if (ArenaManager.Instance.IsArenaOpen())
 		{
-			bool flag = ArenaManager.Instance.HasFreeCount();
-			if (flag)
+			bool hasFreeCount = ArenaManager.Instance.HasFreeCount();
+			if (hasFreeCount)
 			{
 				m_arenFreeCountTip.SetActive(true);
 				CancelInvoke("RefreshArenaRedPoint");
@@ -1080,10 +1080,10 @@ public class WorldMapView : MonoBehaviour
 				if (cupIndex != 0)
 				{
 					string confirm = TextLocalization.Localize("cup_unlocked");
-					int num = p_cup.ItemId.IndexOf("_");
-					if (num > 0)
+					int underscoreIndex = p_cup.ItemId.IndexOf("_");
+					if (underscoreIndex > 0)
 					{
-						string word = TextLocalization.Localize("cup_unlocked" + p_cup.ItemId.Substring(num));
+						string word = TextLocalization.Localize("cup_unlocked" + p_cup.ItemId.Substring(underscoreIndex));
 						ModalManager.AddModal(confirm, word, delegate
 						{
 							if (UINavContextManager.Instance != null)
@@ -1198,8 +1198,8 @@ public class WorldMapView : MonoBehaviour
 
 		float cupCompletionPercentage = PlayerItemUtils.GetCupCompletionPercentage(cup);
 		// This truncates, so 0.999 completion shows 99 and only a complete cup shows 100.
-		int num = (int)(100f * cupCompletionPercentage);
-		m_completion.text = string.Format(TextLocalization.Localize("cup_completion_percentage"), num.ToString());
+		int percentage = (int)(100f * cupCompletionPercentage);
+		m_completion.text = string.Format(TextLocalization.Localize("cup_completion_percentage"), percentage.ToString());
 	}
 
 	private void SetupCityButtons(Cup p_cup)
@@ -1246,7 +1246,7 @@ public class WorldMapView : MonoBehaviour
 		m_mapNavContext.SetControls(new List<UINavControl>[] { list, list2 });
 		// list2 holds more than two entries only when at least two bonus controls were added. In
 		// that case the first focus goes to the second main control.
-		int num = ((list2.Count > 2) ? 1 : 0);
+		int focusIndex = ((list2.Count > 2) ? 1 : 0);
 		UINavContextManager instance = UINavContextManager.Instance;
 		UINavContext activeContext = instance.ActiveContext;
 		if (instance.ActiveContextId == UINavContextId.WorldMap)
@@ -1264,12 +1264,12 @@ public class WorldMapView : MonoBehaviour
 			}
 			else
 			{
-				activeContext.SetActiveControl(list[num]);
+				activeContext.SetActiveControl(list[focusIndex]);
 			}
 		}
 		else
 		{
-			m_mapNavContext.SetActiveControl(list[num]);
+			m_mapNavContext.SetActiveControl(list[focusIndex]);
 		}
 	}
 
@@ -1402,13 +1402,13 @@ public class WorldMapView : MonoBehaviour
 	public void OnSnapEnter(ScrollRectSnap.SnapTarget p_target)
 	{
 		m_currentCup = p_target.Content;
-		bool flag = PlayerItemContainer.Instance.HasPlayerItem(p_target.Name);
+		bool unlocked = PlayerItemContainer.Instance.HasPlayerItem(p_target.Name);
 		// The cup number is the part of the snap target name before the first underscore, so
 		// "3_cup" gives 3. When parsing fails, TryParse writes 0 into m_currentCupIndex, and
 		// m_lastCupIndex keeps its old value.
 		bool parseSuccess = int.TryParse(p_target.Name.Split('_')[0], out m_currentCupIndex);
-		bool flag2 = GameItemContainer.Instance.IsCupIgnored(p_target.Name);
-		if (flag && !flag2)
+		bool ignored = GameItemContainer.Instance.IsCupIgnored(p_target.Name);
+		if (unlocked && !ignored)
 		{
 			SetupCup(p_target.Content);
 			m_goTitle.SetActive(true);
@@ -1425,7 +1425,7 @@ public class WorldMapView : MonoBehaviour
 			CupLockComponent component = m_goPopUpBlocked.GetComponent<CupLockComponent>();
 			if (component != null)
 			{
-				if (flag2)
+				if (ignored)
 				{
 					// The leading newlines push the ignored-cup text down within the lock panel.
 					// The empty condition list means no unlock steps are listed.
@@ -1469,9 +1469,9 @@ public class WorldMapView : MonoBehaviour
 	/// </summary>
 	public void OnSnapExit(ScrollRectSnap.SnapTarget p_target)
 	{
-		bool flag = PlayerItemContainer.Instance.HasPlayerItem(p_target.Name);
-		bool flag2 = GameItemContainer.Instance.IsCupIgnored(p_target.Name);
-		if (flag && !flag2)
+		bool unlocked = PlayerItemContainer.Instance.HasPlayerItem(p_target.Name);
+		bool ignored = GameItemContainer.Instance.IsCupIgnored(p_target.Name);
+		if (unlocked && !ignored)
 		{
 			m_uiTitle.PlayBackward2xAndDeactivate("title_in");
 		}
@@ -1566,9 +1566,9 @@ public class WorldMapView : MonoBehaviour
 		}
 		else
 		{
-			bool flag = UnlockManager.Instance.CheckRaceHasUnlock(p_race);
+			bool unlocked = UnlockManager.Instance.CheckRaceHasUnlock(p_race);
 			City gameItem = GameItemContainer.Instance.GetGameItem<City>(p_race.CityId);
-			if (flag && !gameItem.IsBonus)
+			if (unlocked && !gameItem.IsBonus)
 			{
 				StaticData.RaceType = RaceType.Normal;
 				StaticData.Race = p_race;
@@ -1660,13 +1660,13 @@ public class WorldMapView : MonoBehaviour
 		{
 			cup = itemsOfType[currentSnapTargetIndex];
 		}
-		bool flag = false;
+		bool unlocked = false;
 		if (cup != null)
 		{
-			flag = UnlockManager.Instance.CheckCupHasUnlock(cup.ItemId);
+			unlocked = UnlockManager.Instance.CheckCupHasUnlock(cup.ItemId);
 		}
-		m_title.gameObject.SetActive(flag);
-		m_goPopUpBlocked.SetActive(!flag);
+		m_title.gameObject.SetActive(unlocked);
+		m_goPopUpBlocked.SetActive(!unlocked);
 	}
 
 	public void OnBroadcastStart()
