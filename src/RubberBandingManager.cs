@@ -116,20 +116,20 @@ public class RubberBandingManager : MonoBehaviour
 		}
 		// Distance is divided by the lap count to give race progress, which is clamped into the
 		// range covered by the key points.
-		float num = Mathf.Max(m_player.CurrentTravelled, 0f) / m_totalLaps;
-		num = Mathf.Clamp(num, m_minRacePercentage, m_maxRacePercentage);
+		float racePercentage = Mathf.Max(m_player.CurrentTravelled, 0f) / m_totalLaps;
+		racePercentage = Mathf.Clamp(racePercentage, m_minRacePercentage, m_maxRacePercentage);
 		KeyRacePositionPoint keyRacePositionPoint = m_data.RubberBandPositions[0];
 		KeyRacePositionPoint keyRacePositionPoint2 = m_data.RubberBandPositions[m_data.RubberBandPositions.Count - 1];
 		for (int i = 1; i < m_data.RubberBandPositions.Count; i++)
 		{
 			keyRacePositionPoint2 = m_data.RubberBandPositions[i];
-			if (PercentageUtils.IsInBetween(num, keyRacePositionPoint.RacePercentage, keyRacePositionPoint2.RacePercentage))
+			if (PercentageUtils.IsInBetween(racePercentage, keyRacePositionPoint.RacePercentage, keyRacePositionPoint2.RacePercentage))
 			{
 				break;
 			}
 			keyRacePositionPoint = keyRacePositionPoint2;
 		}
-		float t = Mathf.InverseLerp(keyRacePositionPoint.RacePercentage, keyRacePositionPoint2.RacePercentage, num);
+		float t = Mathf.InverseLerp(keyRacePositionPoint.RacePercentage, keyRacePositionPoint2.RacePercentage, racePercentage);
 		m_playerPosition = m_player.RacePosition + 1f;
 		m_playerExpectedPosition = Mathf.Round(Mathf.Lerp(keyRacePositionPoint.ExpectedPosition, keyRacePositionPoint2.ExpectedPosition, t));
 		// An exponential average in which each frame gets half weight. Its ratio to max speed is
@@ -155,15 +155,15 @@ public class RubberBandingManager : MonoBehaviour
 		{
 			return p_speedBonus;
 		}
-		float num = p_enemy.MaxSpeed + p_speedBonus;
-		float num2 = m_playerPosition - m_playerExpectedPosition;
-		float num3 = num;
-		float num4 = num * num2 * m_data.BuffFactorByPosition;
-		float num5 = m_playerPosition - (float)p_enemy.RacePosition - 1f;
-		float num6 = 1f + num5 * 0.015f;
-		num3 = num - num4 * num6;
-		float num7 = Mathf.Min(Mathf.Max(num * m_data.MinSpeedFactor, num3), num * m_data.MaxSpeedFactor);
-		return num7 - num;
+		float maxSpeed = p_enemy.MaxSpeed + p_speedBonus;
+		float positionGap = m_playerPosition - m_playerExpectedPosition;
+		float targetSpeed = maxSpeed;
+		float speedBuff = maxSpeed * positionGap * m_data.BuffFactorByPosition;
+		float placesAhead = m_playerPosition - (float)p_enemy.RacePosition - 1f;
+		float placeScale = 1f + placesAhead * 0.015f;
+		targetSpeed = maxSpeed - speedBuff * placeScale;
+		float clampedSpeed = Mathf.Min(Mathf.Max(maxSpeed * m_data.MinSpeedFactor, targetSpeed), maxSpeed * m_data.MaxSpeedFactor);
+		return clampedSpeed - maxSpeed;
 	}
 
 	/// <summary>
@@ -177,9 +177,9 @@ public class RubberBandingManager : MonoBehaviour
 			return 0f;
 		}
 		float maxSpeed = p_enemy.MaxSpeed;
-		float num = m_playerPosition - (float)p_enemy.RacePosition - 1f;
-		float num2 = maxSpeed * ((0.9f - m_playerAverageSpeedNorm) * (1f - m_data.MinEnemySpeedFactor) / (0.9f - m_data.MinPlayerSpeedFactor));
-		float num3 = 1f + 0f * num;
-        return num2 * num3 * -1f;
+		float placesAhead = m_playerPosition - (float)p_enemy.RacePosition - 1f;
+		float slowdown = maxSpeed * ((0.9f - m_playerAverageSpeedNorm) * (1f - m_data.MinEnemySpeedFactor) / (0.9f - m_data.MinPlayerSpeedFactor));
+		float placeScale = 1f + 0f * placesAhead;
+        return slowdown * placeScale * -1f;
 	}
 }
