@@ -238,16 +238,16 @@ public class EnemyCarManager : MonoBehaviour
           // second.
           if (splineEnemyInfo.CustomModelRangeWeight != null && splineEnemyInfo.CustomModelRangeWeight.Length >= splineEnemyInfo.CustomModelRange.Length)
           {
-            int num = 0;
+            int totalWeight = 0;
             for (int m = 0; m < splineEnemyInfo.CustomModelRange.Length; m++)
             {
-              num += splineEnemyInfo.CustomModelRangeWeight[m];
+              totalWeight += splineEnemyInfo.CustomModelRangeWeight[m];
             }
-            int num2 = UnityEngine.Random.Range(0, num);
+            int roll = UnityEngine.Random.Range(0, totalWeight);
             for (int n = 0; n < splineEnemyInfo.CustomModelRange.Length; n++)
             {
-              num2 -= splineEnemyInfo.CustomModelRangeWeight[n];
-              if (num2 < 0)
+              roll -= splineEnemyInfo.CustomModelRangeWeight[n];
+              if (roll < 0)
               {
                 text = splineEnemyInfo.CustomModelRange[n];
                 break;
@@ -432,20 +432,20 @@ public class EnemyCarManager : MonoBehaviour
   {
     for (int i = 0; i < m_enemyCars.Count; i++)
     {
-      bool flag = IsCarInSight(m_enemyCars[i], p_percent, p_viewDistance);
+      bool inSight = IsCarInSight(m_enemyCars[i], p_percent, p_viewDistance);
       // Appeared and Vanished fire only on a change of visibility, never on every refresh.
-      if (m_visibilityMap[m_enemyCars[i]] != flag)
+      if (m_visibilityMap[m_enemyCars[i]] != inSight)
       {
-        m_visibilityMap[m_enemyCars[i]] = flag;
+        m_visibilityMap[m_enemyCars[i]] = inSight;
         if (m_carsInSight.Contains(m_enemyCars[i]))
         {
-          if (!flag)
+          if (!inSight)
           {
             m_carsInSight.Remove(m_enemyCars[i]);
             m_controllerMap[m_enemyCars[i]].Vanished();
           }
         }
-        else if (flag)
+        else if (inSight)
         {
           m_carsInSight.Add(m_enemyCars[i]);
           m_controllerMap[m_enemyCars[i]].Appeared();
@@ -487,9 +487,9 @@ public class EnemyCarManager : MonoBehaviour
   internal bool IsPlayerOnMyLane(BaseCar m_car)
   {
     PlayerCar playerCar = RRApplication.Instance.Game.PlayerCar;
-    float num = Mathf.Abs(m_car.LateralOffset - playerCar.LateralOffset);
+    float lateralGap = Mathf.Abs(m_car.LateralOffset - playerCar.LateralOffset);
     // Lanes are treated as shared when the lateral gap is less than one player car width.
-    return num < playerCar.PlayerView.Width;
+    return lateralGap < playerCar.PlayerView.Width;
   }
 
   private static CarData BuildCarData(CarData p_baseCarData, SplineEnemyInfo p_info, float speed)
@@ -553,13 +553,13 @@ public class EnemyCarManager : MonoBehaviour
     // The step sums speed/acceleration × i for i = 1..7, which is 28 × speed/acceleration. For
     // example, speed 200 with acceleration 10 gives 560. The result is only a ranking key, not a
     // real distance.
-    float num = speed / acceleration;
-    float num2 = 0f;
+    float ratio = speed / acceleration;
+    float position = 0f;
     for (int i = 1; i <= p_seconds; i++)
     {
-      num2 += num * (float)i;
+      position += ratio * (float)i;
     }
-    return num2;
+    return position;
   }
 
   /// <summary>
@@ -569,11 +569,11 @@ public class EnemyCarManager : MonoBehaviour
   private void CalculateClosestCars()
   {
     SortCarsBySplinePosition(m_orderedCars);
-    int num = 3;
+    int maxLookAhead = 3;
     for (int i = 0; i < m_orderedCars.Count; i++)
     {
-      int num2 = 1;
-      float num3 = float.MaxValue;
+      int targetOffset = 1;
+      float closestSqrDistance = float.MaxValue;
       EnemyCar enemyCar = m_orderedCars[i] as EnemyCar;
       if (enemyCar != null)
       {
@@ -588,29 +588,29 @@ public class EnemyCarManager : MonoBehaviour
           // by squared distance. The scan stops at the first car that is not in sight. If that
           // happens before any in-sight car is found, the out-of-sight car becomes the target. If
           // nothing is chosen, the default is the next car.
-          for (int j = 1; j <= num; j++)
+          for (int j = 1; j <= maxLookAhead; j++)
           {
             BaseCar relativePosition = ListUtils.GetRelativePosition(i, j, m_orderedCars);
             if (relativePosition.IsInSight)
             {
-              float num4 = Vector3.SqrMagnitude(relativePosition.View.CarTransform.position - enemyCar.View.CarTransform.position);
-              if (num4 < num3)
+              float sqrDistance = Vector3.SqrMagnitude(relativePosition.View.CarTransform.position - enemyCar.View.CarTransform.position);
+              if (sqrDistance < closestSqrDistance)
               {
-                num3 = num4;
-                num2 = j;
+                closestSqrDistance = sqrDistance;
+                targetOffset = j;
               }
             }
             else
             {
-              if (num3 >= float.MaxValue)
+              if (closestSqrDistance >= float.MaxValue)
               {
-                num2 = j;
+                targetOffset = j;
                 break;
               }
               break;
             }
           }
-          enemyCar.EnemyView.Driver.CarInFront = ListUtils.GetRelativePosition(i, num2, m_orderedCars);
+          enemyCar.EnemyView.Driver.CarInFront = ListUtils.GetRelativePosition(i, targetOffset, m_orderedCars);
         }
       }
     }
