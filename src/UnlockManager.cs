@@ -493,17 +493,17 @@ public class UnlockManager
                 return true;
             }
 
-            bool flag = CheckRaceUnlockCondition(unlockConfig.ConditionType1, unlockConfig.ConditionValue1, playerRace);
-            if (flag)
+            bool conditionsMet = CheckRaceUnlockCondition(unlockConfig.ConditionType1, unlockConfig.ConditionValue1, playerRace);
+            if (conditionsMet)
             {
-                flag = flag && CheckRaceUnlockCondition(unlockConfig.ConditionType2, unlockConfig.ConditionValue2, playerRace);
+                conditionsMet = conditionsMet && CheckRaceUnlockCondition(unlockConfig.ConditionType2, unlockConfig.ConditionValue2, playerRace);
             }
-            if (flag)
+            if (conditionsMet)
             {
-                flag = flag && CheckRaceUnlockCondition(unlockConfig.ConditionType3, unlockConfig.ConditionValue3, playerRace);
+                conditionsMet = conditionsMet && CheckRaceUnlockCondition(unlockConfig.ConditionType3, unlockConfig.ConditionValue3, playerRace);
             }
 
-            return flag;
+            return conditionsMet;
         }
         else
         {
@@ -534,17 +534,17 @@ public class UnlockManager
                 return true;
             }
 
-            bool flag = CheckRaceUnlockCondition(unlockConfig.ConditionType1, unlockConfig.ConditionValue1, playerRace);
-            if (flag)
+            bool conditionsMet = CheckRaceUnlockCondition(unlockConfig.ConditionType1, unlockConfig.ConditionValue1, playerRace);
+            if (conditionsMet)
             {
-                flag = flag && CheckRaceUnlockCondition(unlockConfig.ConditionType2, unlockConfig.ConditionValue2, playerRace);
+                conditionsMet = conditionsMet && CheckRaceUnlockCondition(unlockConfig.ConditionType2, unlockConfig.ConditionValue2, playerRace);
             }
-            if (flag)
+            if (conditionsMet)
             {
-                flag = flag && CheckRaceUnlockCondition(unlockConfig.ConditionType3, unlockConfig.ConditionValue3, playerRace);
+                conditionsMet = conditionsMet && CheckRaceUnlockCondition(unlockConfig.ConditionType3, unlockConfig.ConditionValue3, playerRace);
             }
 
-            return flag;
+            return conditionsMet;
         }
         else
         {
