@@ -139,9 +139,9 @@ public class RallySelectionView : MonoBehaviour
 		}
 		// Assumes at least one config and that m_selectIndex is below its count, or the index
 		// throws.
-		bool flag = RallyManager.Instance.CheckRallyUnlock(configAll[m_selectIndex].RallyId);
+		bool unlocked = RallyManager.Instance.CheckRallyUnlock(configAll[m_selectIndex].RallyId);
 		Toggle toggle;
-		if (flag)
+		if (unlocked)
 		{
 			// Unlocked rallies toggle on the item root.
 			toggle = m_rallyPanel.GetChild(m_selectIndex + 1).GetComponent<Toggle>();
@@ -196,9 +196,9 @@ public class RallySelectionView : MonoBehaviour
 	{
 		m_selectIndex = selectIndex;
 		RallyConfig config = RallyManager.Instance.GetConfig(p_rallyId);
-		bool flag = RallyManager.Instance.CheckRallyUnlock(p_rallyId);
-		m_openTip.SetActive(!flag);
-		if (!flag)
+		bool unlocked = RallyManager.Instance.CheckRallyUnlock(p_rallyId);
+		m_openTip.SetActive(!unlocked);
+		if (!unlocked)
 		{
 			m_LockButton.SetActive(true);
 			m_nextButton.SetActive(false);
@@ -260,8 +260,8 @@ public class RallySelectionView : MonoBehaviour
 		// A RallyId of zero or less means no rally has been selected yet.
 		if (StaticData.RallyId > 0)
 		{
-			bool flag = RallyManager.Instance.CheckRallyHasFinished(StaticData.RallyId);
-			if (flag)
+			bool hasFinished = RallyManager.Instance.CheckRallyHasFinished(StaticData.RallyId);
+			if (hasFinished)
 			{
 				m_scoreRankView.gameObject.SetActive(true);
 				UIAnimationComponent component = m_scoreRankView.GetComponent<UIAnimationComponent>();
