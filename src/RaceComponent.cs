@@ -329,11 +329,11 @@ public abstract class RaceComponent : MonoBehaviour
         // two ratios so it keeps its shape. A track 600 wide and 190 tall gets a scale of min(0.5,
         // 1) = 0.5. A zero extent on either axis would divide by zero.
         Vector3 vector4 = new Vector3(300f / vector3.x, 190f / vector3.y, 0f);
-        float num = Mathf.Min(vector4.x, vector4.y);
+        float fitScale = Mathf.Min(vector4.x, vector4.y);
         // The texture tiling scale grows with both the race length and the fitted scale, so the
         // dash pattern is tied to the real race distance. The shader also gets the finish line
         // offset.
-        float f = 5.819E-05f * p_raceLength * num;
+        float f = 5.819E-05f * p_raceLength * fitScale;
         GameObject gameObject = new GameObject("track_stuffs");
         gameObject.layer = LayerMask.NameToLayer("UI");
         LineRenderer lineRenderer = gameObject.AddComponent<LineRenderer>();
@@ -351,7 +351,7 @@ public abstract class RaceComponent : MonoBehaviour
         transform.SetParent(p_trackParent, false);
         transform.localPosition = Vector3.zero;
         transform.localRotation = quaternion;
-        transform.localScale = new Vector3(num, num, num);
+        transform.localScale = new Vector3(fitScale, fitScale, fitScale);
         for (int j = 0; j < p_minimapPoints.Count; j++)
         {
             Vector3 pos = p_minimapPoints[j];
@@ -365,12 +365,12 @@ public abstract class RaceComponent : MonoBehaviour
     /// </summary>
     protected static float GetMinimapLength(List<Vector3> p_points)
     {
-        float num = 0f;
+        float length = 0f;
         for (int i = 0; i < p_points.Count - 1; i++)
         {
-            num += Vector3.Distance(p_points[i], p_points[i + 1]);
+            length += Vector3.Distance(p_points[i], p_points[i + 1]);
         }
-        return num + Vector3.Distance(p_points[p_points.Count - 1], p_points[0]);
+        return length + Vector3.Distance(p_points[p_points.Count - 1], p_points[0]);
     }
 
     /// <summary>
