@@ -32,24 +32,24 @@ namespace Branevia.Utilities
 		/// </summary>
 		public static T GetRandomItemFromWeightedList<T>(IEnumerable<T> p_list, IEnumerable<float> p_weights)
 		{
-			float num = 0f;
+			float totalWeight = 0f;
 			foreach (float p_weight in p_weights)
 			{
-				num += p_weight;
+				totalWeight += p_weight;
 			}
 			using (IEnumerator<T> enumerator = p_list.GetEnumerator())
 			{
 				using (IEnumerator<float> enumerator2 = p_weights.GetEnumerator())
 				{
-					float num2 = num * Random.value;
+					float remaining = totalWeight * Random.value;
 					while (enumerator.MoveNext() && enumerator2.MoveNext())
 					{
 						float current = enumerator2.Current;
-						if (num2 < current)
+						if (remaining < current)
 						{
 							return enumerator.Current;
 						}
-						num2 -= current;
+						remaining -= current;
 					}
 				}
 			}
