@@ -191,8 +191,8 @@ public class BaseCar : IComparable<BaseCar>
 	public BaseCar(CurvePosition p_evaluator, CarData p_data)
 	{
 		m_curvePosition = p_evaluator;
-		SetBaseData(p_data);
 		Init();
+		SetBaseData(p_data);
 	}
 
 	protected virtual void Init()
