@@ -158,8 +158,7 @@ namespace Branevia.DoctorAudio
         #region INTERNAL_SOUND_HANDLING_IMPL
 
         /// <summary>
-        /// Stops only the template sources of each variation, not the pooled instances that are
-        /// playing clips.
+        /// Stops each group's variations, with the pooled instances that are playing their clips.
         /// </summary>
         void InternalStopAllSounds()
         {

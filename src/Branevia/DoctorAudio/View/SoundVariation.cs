@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 using Branevia.DoctorAudio.Pool;
@@ -29,6 +30,9 @@ namespace Branevia.DoctorAudio.View
 
 	    int m_lastFramePlayed;
 	    int m_framePlayCount;
+
+        // The pooled instances this variation started; one may since play another variation's clip.
+        HashSet<DoctorAudioInstance> m_instances = new HashSet<DoctorAudioInstance>();
 
         #endregion
 
@@ -128,16 +132,23 @@ namespace Branevia.DoctorAudio.View
 		}
 
         /// <summary>
-        /// Stops the template source only; pooled copies keep playing.
+        /// Stops the template source and every pooled copy still playing this variation's clip.
         /// </summary>
         public void Stop()
         {
             m_audio.Stop();
+            foreach (DoctorAudioInstance instance in m_instances)
+            {
+                if (instance != null && instance.Source.clip == m_audio.clip)
+                    instance.Source.Stop();
+            }
+            m_instances.Clear();
         }
 
 		AudioSource Play2D(float p_volume, float p_pitch)
 		{
 			DoctorAudioInstance instance = DoctorAudio.Instance.AudioPool.GetInstance();
+			m_instances.Add(instance);
 
 			//Initialize the instance
 			instance.PlaySound(m_audio, p_volume, p_pitch, false);
@@ -149,6 +160,7 @@ namespace Branevia.DoctorAudio.View
         {
             //Get an AudioSource instance
             var instance = DoctorAudio.Instance.AudioPool.GetInstance();
+            m_instances.Add(instance);
 
             //Initialize the instance
             instance.PlaySound(m_audio, p_volume, p_pitch, p_looped, p_position);
@@ -160,6 +172,7 @@ namespace Branevia.DoctorAudio.View
         {
             //Get an AudioSource instance
             var instance = DoctorAudio.Instance.AudioPool.GetInstance();
+            m_instances.Add(instance);
 
             //Initialize the instance
             instance.PlaySound(m_audio, p_volume, p_pitch, p_looped, p_parent);
