@@ -1,20 +1,23 @@
+using System.Collections.Generic;
+
 namespace Branevia.Logging
 {
 	public class LoggerFactory
 	{
-		private static ILogger m_unityLogger;
+		private static Dictionary<string, ILogger> m_unityLoggers = new Dictionary<string, ILogger>();
 
 		/// <summary>
-		/// Only the first call builds the logger, so its prefix is used for every caller; later
-		/// prefixes are ignored.
+		/// One logger per prefix, built on the first call with that prefix.
 		/// </summary>
 		public static ILogger GetLogger(string p_prefix)
 		{
-			if (m_unityLogger == null)
+			ILogger logger;
+			if (!m_unityLoggers.TryGetValue(p_prefix, out logger))
 			{
-				m_unityLogger = new UnityLogger(p_prefix);
+				logger = new UnityLogger(p_prefix);
+				m_unityLoggers[p_prefix] = logger;
 			}
-			return m_unityLogger;
+			return logger;
 		}
 
 		public static ILogger GetLogger<T>()
