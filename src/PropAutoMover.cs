@@ -219,9 +219,6 @@ public class PropAutoMover : TrackObjectPositioner
             m_inUse = false;
 			enabled = false;
 
-			// m_data is cleared here before _OnRecycle, so RecyclePropData receives null.
-			m_data = null;
-
 			if (m_collider != null)
 			{
 				m_collider.ObjectReturnedToPool();
@@ -233,6 +230,7 @@ public class PropAutoMover : TrackObjectPositioner
 
 			this.Recycle();
 			_OnRecycle();
+			m_data = null;
 			OnPropActivate.SafeCall(false);
 		}
 	}
