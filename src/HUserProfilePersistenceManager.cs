@@ -296,10 +296,11 @@ public class HUserProfilePersistenceManager {
 		if(savedProfile != null){
 			CacheLastSyncRevisionNumber(savedProfile.RevisionNumber);
 			UserProfilePersistence.Instance.Save(savedProfile);
+			callback.SafeCall(savedProfile);
 		} else {
-			// A failed commit still records the merged revision as synced.
-			CacheLastSyncRevisionNumber(mergedProfile.RevisionNumber);
+			// A failed commit leaves the sync revision as it was.
 			UserProfilePersistence.Instance.Save(mergedProfile);
+			callback.SafeCall(mergedProfile);
 		}
 		com.branevia.platform.PlayerItemContainer.Instance.UpdateContainer ();
 		PlayerItemValidator.Validate ();

@@ -961,6 +961,10 @@ public class UserProfile
             return merged.Exists(it => it.CarId == small.CarId);
         });
         mergedProfile.sex = Mathf.Max(p_localProfile.sex, p_remoteProfile.sex);
+        mergedProfile.PackageOpenList = MergeLists(p_localProfile.PackageOpenList, p_remoteProfile.PackageOpenList, (merged, small) =>
+        {
+            return merged.Exists(it => it.GiftType == small.GiftType && it.PopupPlace == small.PopupPlace && it.PopupType == small.PopupType);
+        });
 
         mergedProfile.FreeTurntableLastTime = p_localProfile.FreeTurntableLastTime > p_remoteProfile.FreeTurntableLastTime ? p_localProfile.FreeTurntableLastTime : p_remoteProfile.FreeTurntableLastTime;
         if (TaskManager.instance.CheckTimeIsToday(p_localProfile.DayTaskInitTime) && TaskManager.instance.CheckTimeIsToday(p_remoteProfile.DayTaskInitTime))

@@ -33,6 +33,19 @@ public class StartTests
             var remote = new UserProfile { LastTurnTableStartTime = new DateTime(2026, 12, 12), TurnTableTadayTimes = 1 };
             UserProfile merged = UserProfile.Merge(local, remote);
             Assert.Equal((new DateTime(2026, 12, 13), 3), (merged.LastTurnTableStartTime, merged.TurnTableTadayTimes));
+            // ... and keeps the package pop-ups each side has shown.
+            local.PackageOpenList.Add(new PackagePopupInfo { GiftType = "first_package", PopupPlace = 1, PopupType = 1, PopupNum = 1 });
+            Assert.Single(UserProfile.Merge(local, remote).PackageOpenList);
+
+            // The server's profile saved from a device with no sync recorded merges with the server's copy: the
+            // caller gets the merged profile, and as the server took nothing (the merge changed nothing), no sync is recorded.
+            PlayerPrefs.SetInt("LAST_SYNC_REVISION_NUMBER", 0);
+            UserProfile saved = null;
+            var unchanged = new UserProfile(profile) { RevisionNumber = UserProfilePersistence.Instance.UserProfile.RevisionNumber + 1 };
+            new HUserProfilePersistenceManager().SaveProfile(unchanged, p => saved = p, false);
+            EngineHost.Run(2);
+            Assert.NotNull(saved);
+            Assert.Equal(0, PlayerPrefs.GetInt("LAST_SYNC_REVISION_NUMBER"));
         }
         finally
         {
